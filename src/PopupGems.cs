@@ -1,0 +1,54 @@
+using galrerel;
+using UnityEngine;
+
+public class PopupGems : Popup
+{
+	/// <summary>
+	/// Builds the gem shop from a prefab under a parent that carries the popup component.
+	/// </summary>
+	public static Popup Create(PopupQueue.PopupGemsParameters param)
+	{
+		// A time stop is only requested when the parameters ask for a pause.
+		if (param.ShouldPause)
+		{
+			TimeScaleHandler.RequestStop();
+		}
+		GameObject prefab = GlobalGameObjects.PrefabPreloader.GetPrefab("Prefabs/PopupLayouts/GemShop");
+		GameObject gameObject = new GameObject("PopupResourceShopParent");
+		GameObject gameObject2 = UnityEngine.Object.Instantiate(prefab);
+		gameObject2.transform.parent = gameObject.transform;
+		PopupGems popup = gameObject.AddComponent<PopupGems>();
+		popup.mPauseGame = param.ShouldPause;
+		popup.mCancelCallback = param.CallbackCancel;
+		popup.backbuttonCallback += param.CallbackSuccess;
+		Popup.PlaceInMidOfScreen(gameObject, true);
+		float shopExtentX = GlobalGameObjects.ShopHud.GetShopExtentX();
+		// Shop width is what is left of the screen after the resource display and the shop HUD.
+		float num = ScreenHelper.GetScreenWorldWidth() - GlobalGameObjects.ResourceDisplay.GetResourceDisplayWidth() - shopExtentX;
+		ResourceDisplay.ResourceGraphics graphicsForResource = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(Resource.Gem);
+		// The back button runs the success callback, not the cancel callback, and then closes; it
+		// does nothing while the popup cannot take input.
+		GameObject buttonGO = BasicButton.CreateButton("Back-Button", graphicsForResource.close, delegate
+		{
+			if (popup.CanProcessInputs())
+			{
+				if (popup.backbuttonCallback != null)
+				{
+					popup.backbuttonCallback();
+				}
+				popup.ClosePopup();
+			}
+		}, popup.transform, 12000f, true);
+		ResourceShopLayout component = gameObject2.GetComponent<ResourceShopLayout>();
+		component.Initialize(new ResourceShopLayout.ResourceShopLayoutData(gameObject.transform.position, new Vector3(num, ScreenHelper.GetScreenWorldHeight(true), 0f), popup, buttonGO, Resource.Gem));
+		// Scaled after Initialize, by the available screen height.
+		gameObject2.transform.localScale = Vector3.one * Config.GetAvailableScreenHeight(true);
+		GoogleAnalyticsHandler.LogView("GEM_TEASER_POPUP");
+		return popup;
+	}
+
+	public override void ClosePopup()
+	{
+		Popup.RemovePopup(base.gameObject);
+	}
+}

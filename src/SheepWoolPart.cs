@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[AddComponentMenu("CloudsAndSheep/Sheep/SheepWoolPart")]
+public class SheepWoolPart : SheepSprite
+{
+    public WoolSizeController.WoolPart woolPart;
+}

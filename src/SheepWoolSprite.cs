@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[AddComponentMenu("CloudsAndSheep/Sheep/SheepWoolSprite")]
+public class SheepWoolSprite : SheepSprite {
+    public WoolSizeController.WoolSize woolSize;
+    public WoolSizeController.WoolLayout woolLayout;
+}

@@ -1,0 +1,17 @@
+/// <summary>
+/// Arrow to the seesaw, then a three step picture board.
+/// </summary>
+public class TutorialSeesaw : Tutorial {
+
+    protected override bool OnStart() {
+        if (base.OnStart()) {
+            enqueueOnTargetRemoved = false;
+            saveTutorialStateHighlight = false;
+            mStepCount = 3;
+            mTutorialElements.Enqueue(new TutorialElementArrow(this, string.Empty, TutorialElementArrow.Direction.kDown, mTarget, true, 0.35f, true, false));
+            mTutorialElements.Enqueue(new TutorialElementBoard(this, "T_TUTORIAL_SEESAW_01", "tut_seesaw", mStepCount));
+            return true;
+        }
+        return false;
+    }
+}
