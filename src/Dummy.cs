@@ -1,4 +1,3 @@
-using System.Runtime.Remoting.Messaging;
 using UnityEngine;
 using System.Collections;
 

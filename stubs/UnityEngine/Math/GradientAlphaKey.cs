@@ -1,0 +1,15 @@
+// Stand-in of the Unity engine: UnityEngine.GradientAlphaKey (math computed for real).
+namespace UnityEngine
+{
+    public struct GradientAlphaKey
+    {
+        public float alpha;
+        public float time;
+
+        public GradientAlphaKey(float alpha, float time)
+        {
+            this.alpha = alpha;
+            this.time = time;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in of the Unity engine: UnityEngine.RaycastHit (what a ray cast found).
+namespace UnityEngine
+{
+    public struct RaycastHit
+    {
+        public Collider collider { get; internal set; }
+
+        public Vector3 point { get; set; }
+
+        public Vector3 normal { get; set; }
+
+        public float distance { get; set; }
+
+        public Transform transform { get { return collider != null ? collider.transform : null; } }
+
+        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+    }
+}
