@@ -713,7 +713,7 @@ public class
             challenge.StartChallenge();
             if (challenge.GetChallengeType() == Challenge.ChallengeType.GemQuest) {
                 ShowGemPopup(sheep);
-            } else if (challenge.GetChallengeType() == Challenge.ChallengeType.Quest) {
+            } else if (challenge.GetChallengeType() == Challenge.ChallengeType.Challenge) {
                 PopupQueue.CreatePopup<PopupChallenge>(new PopupQueue.PopupChallengeParameters
                     {
                         Description = challenge.GetChallengeDescription(),
@@ -1016,7 +1016,7 @@ public class
         // An identifier gets at most one balloon; a repeated call is ignored.
         if (!mBalloons.ContainsKey(identifier)) {
             var pool = ObjectPool.GetInstance();
-            GameObject balloon = pool.GetObject(ObjectPool.ObjectType.kBalloonTutorial, position);
+            GameObject balloon = pool.GetObject(ObjectPool.ObjectType.kBalloonTutorial, position: position);
             var balloonModule = balloon.GetComponent<TutorialBalloon>();
 
             balloonModule.InitData(identifier, description, animation, xp);
@@ -1048,7 +1048,7 @@ public class
             GameObject balloon = pool.GetObject(
                 isGemChallenge ? ObjectPool.ObjectType.kBalloonChallengeGem
                     : ObjectPool.ObjectType.kBalloonChallenge,
-                position);
+                position: position);
 
             if (isGemChallenge) {
                 ChallengeGemBalloon gemBalloonModule

@@ -68,7 +68,7 @@ public class Die : MonoBehaviour, IPoolable
             inputHandler.BlockInput(false);
 
         SaveGameObjectPool sgop = GetComponent<SaveGameObjectPool>();
-        if(sgop != null && sgop.type != ObjectPool.ID.Invalid)
+        if(sgop != null && sgop.type != ObjectPool.ObjectType.kNone)
         {
             // Scale is restored before pooling so a reused object is not invisible.
             transform.localScale = mStartScale;

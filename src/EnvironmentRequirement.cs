@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Environments = EnvironmentData.EnvironmentType;
 
 /// <summary>
 /// Demands an environment being unlocked before the requirement will be fullfilled.

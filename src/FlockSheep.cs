@@ -279,7 +279,7 @@ public class FlockSheep : MonoBehaviour, IResetable, IPoolable {
 
 	bool IsSheepTroubled() {
 		return mSheepValues.Any(x => x is CriticalSheepValue && (
-			(x as CriticalSheepValue).state != SheepValue.State.None &&
+			(x as CriticalSheepValue).state != SheepValue.State.Satisfied &&
 			(x as CriticalSheepValue).state != SheepValue.State.Normal));
 	}
 

@@ -344,7 +344,9 @@ public class FruitTree : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 		}
 		else
 		{
-			obj.AddComponent<JumpOutOfEmitter>();
+			// A fruit from the pool that has the component was started by the pool already.
+			if (obj.GetComponent<JumpOutOfEmitter>() == null)
+				obj.AddComponent<JumpOutOfEmitter>().OnActivated();
 		}
 
 		Consumable consumable = obj.GetComponent<Consumable>();

@@ -89,7 +89,7 @@ public static class GlobalGameObjects
 	private static Cheats mCheats;
 	private static CheckmarkController mCheckmarkController;
 	private static Cloud.CloudDensityController mCloudDensityController;
-	private static CloudMaster mCloudMaster;
+	private static Cloud.CloudMaster mCloudMaster;
 	private static Cloud.CloudSpriteProvider mCloudSpriteProvider;
 	private static CloudStorageManager mCloudStorageManager;
 	private static Config mConfig;
@@ -171,7 +171,7 @@ public static class GlobalGameObjects
 		get { return Find(ref mCloudDensityController); }
 	}
 
-	public static CloudMaster CloudMaster
+	public static Cloud.CloudMaster CloudMaster
 	{
 		get { return Find(ref mCloudMaster); }
 	}

@@ -82,7 +82,7 @@ public class HappyStarInputHandler : ResourceInputHandler, IResetable
         
         // Pooled objects go back to the pool with their saved type and variation; others are
         // destroyed.
-        if (sgop != null && sgop.type != ObjectPool.ObjectType.kNoSaveGamePool)
+        if (sgop != null && sgop.type != ObjectPool.ObjectType.kNone)
         {
             ObjectPool.GetInstance().PoolObject(gameObject, sgop.type, sgop.variation);
         }

@@ -299,9 +299,9 @@ public static class Helper
     public class SortingHelper : IComparable<SortingHelper>
     {
         public int key;
-        public Needs value;
+        public FlockSheep.Needs value;
 
-        public SortingHelper(int key, Needs value)
+        public SortingHelper(int key, FlockSheep.Needs value)
         {
             this.key = key;
             this.value = value;

@@ -86,7 +86,7 @@ public abstract class IMessageType : MonoBehaviour
         stretchBox.RecalculateMesh();
 
         // calculate and set position
-        Vector3 targetPosition = GlobalGameObjects.ExperienceDisplay.GetTargetPosition();
+        Vector3 targetPosition = GlobalGameObjects.ExperienceDisplay.GetTargetPosition(false);
         // Places the box just below the experience display, with a gap of 0.1 below its lower
         // edge.
         targetPosition.y -= stretchBox.gameObject.GetComponent<Renderer>().bounds.extents.y + 0.1f;

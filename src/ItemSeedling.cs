@@ -26,9 +26,9 @@ public class ItemSeedling : ItemPlaceable
 			{
 				int succeeded = 0;
 				
-				// kObjectTypeCount acts as "no target", which leaves succeeded at 0 and skips the
+				// kNone acts as "no target", which leaves succeeded at 0 and skips the
 				// challenge.
-				if (targetType != ObjectPool.ObjectType.kObjectTypeCount)
+				if (targetType != ObjectPool.ObjectType.kNone)
 				{
 					// single grass
 					PlaceableObjectData	placeableObjectData = target.GetComponent<PlaceableObjectData>();

@@ -45,9 +45,9 @@ public class ItemSetHat : ShopItemSheep {
 	{
 		BaseAnimationController baseAnimationController = target.GetComponent<BaseAnimationController>();
 
-		// Removing a hat (kNoHat) still plays the animation but gives no challenge or achievement
+		// Removing a hat (kHatNone) still plays the animation but gives no challenge or achievement
 		// progress.
-		if (hat != HatSpriteProvider.Hat.kNoHat)
+		if (hat != HatSpriteProvider.Hat.kHatNone)
 		{
 			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeHatRandom>(1,true,ItemEnum.PlaceHolder, (baseAnimationController.transform.position + Checkmark.OFFSET_SHEEP));
 		

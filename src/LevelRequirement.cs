@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Environments = EnvironmentData.EnvironmentType;
 
 /// <summary>
 /// Demands a fixed level before the requirement will be fullfilled.

@@ -128,7 +128,7 @@ public class LibraryDelegate : MonoBehaviour {
     }
 
     private void SetupCloudStorage () {
-        CloudStorageManager.Instance.AddDelegate(mCloudStorageDelegate, null);
-        CloudStorageManager.Instance.Init();
+        galrerel.CloudStorageManager.Instance.AddDelegate(mCloudStorageDelegate, null);
+        galrerel.CloudStorageManager.Instance.Init();
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using galrerel;
 
 /// <summary>
 /// Builds the loading scene at runtime: title, progress bar and hint start at zero scale and pop

@@ -165,7 +165,7 @@ public class PauseButtonController : ButtonInputHandler
 		{
 			// Input is blocked as soon as hiding begins and unblocked only after a full show, so a
 			// half-scaled button takes no taps.
-			mInputHandler.BlockInput();
+			mInputHandler.BlockInput(true);
 		}
 		Vector3 startScale = this.transform.localScale;
 		float timer = 0f;

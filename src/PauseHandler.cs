@@ -67,7 +67,7 @@ public class PauseHandler : MonoBehaviour, IBackButtonReceiver, INullableUnityOb
 		DeactivateGUI();
 
 		// After unpausing, input is handed back to the handlers claimed by active gamepads.
-		GamePad[] gamePads = GamePadController.GetActiveGamePads();
+		List<GamePad> gamePads = GamePadController.GetActiveGamePads();
 
 		foreach(GamePad g in gamePads)
 		{

@@ -111,7 +111,7 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
     if (item != null)
     {
       // only allow placing of placeable items and deco
-      if (item.itemType == ItemType.ITEM)
+      if (item.itemType == ShopItem.ShopItemType.kTypeConsumableItem)
       {
         return null;
       }

@@ -1,4 +1,3 @@
-using calrivan.ApiWebKit.actions.core;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

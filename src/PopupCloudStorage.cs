@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using ButtonInputHandler = PopupInputhandler.ButtonInputHandler;
+using ButtonInputHandler = global::ButtonInputHandler;
 using galrerel;
 
 public class PopupCloudStorage : Popup

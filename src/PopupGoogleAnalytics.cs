@@ -56,7 +56,7 @@ public class PopupGoogleAnalytics : PopupYesNoText
 		// full height.
 		gameObject4.transform.localPosition = new Vector3((0f - vector.x) * 0.5f, 0f - num3);
 		root.transform.localScale = Vector3.one;
-		Popup.PlaceInMidOfScreen(root, plane2d: false);
+		Popup.PlaceInMidOfScreen(root, considerAdHeight: false);
 		gameObject.transform.localPosition += new Vector3(0f, num3 * 0.5f, 0f);
 		gameObject2.transform.localPosition += new Vector3(0f, num3 * 0.5f, 0f);
 		buttons.transform.localPosition += new Vector3(0f, num3 * 0.5f, 0f);

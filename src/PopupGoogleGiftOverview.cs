@@ -629,6 +629,20 @@ public class PopupGoogleGiftOverview : Popup
 		}
 	}
 
+	/// <summary>
+	/// Puts an element's content into the grid cell (row, coloumn). Cells have mDefaultRect's size;
+	/// columns step right by the width plus the element border, rows step down by the height plus
+	/// the border. rect is the cell's rectangle, from which the name label is placed.
+	/// </summary>
+	private void CreateElement(int row, int coloumn, GameObject content, out Rect rect)
+	{
+		Vector2 border = PopupConfiguration.GoogleGiftConfig().ElementBorder;
+		rect = new Rect(mDefaultRect.x + coloumn * (mDefaultRect.width + border.x),
+			mDefaultRect.y - row * (mDefaultRect.height + border.y),
+			mDefaultRect.width, mDefaultRect.height);
+		CreateElement(new Vector2(rect.width, rect.height), new Vector2(rect.x, rect.y), PopupConfiguration.GoogleGiftConfig().ElementBackgroundColor, content);
+	}
+
 	private void CreateElement(Vector2 size, Vector2 offset, Color color, GameObject content)
 	{
 		GameObject element = new GameObject("Element");

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using XMLImporting;
 
 /// <summary>
 /// Holds the parts of one of the three reusable slides, so paging can swap text, animation and page

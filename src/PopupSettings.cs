@@ -58,7 +58,7 @@ public class PopupSettings : Popup
 		// builders and the button handlers that read them see the values of the latest popup.
 		hasPlayServices = SocialGamingManager.Instance.GetModuleType("DefaultModule") == "googleplay";
 		hasGameCenter = SocialGamingManager.Instance.GetModuleType("DefaultModule") == "gamecenter";
-		hasCloudSave = CloudStorageManager.Instance.GetModuleType("DefaultModule") == "googleplay";
+		hasCloudSave = miberen.AbstractManager<galrerel.CloudStorageManager, miberen.CloudStorageConnector, galrerel.CloudStorageManager.Delegate>.Instance.GetModuleType("DefaultModule") == "googleplay";
 		isMainMenu = param.isMainmenu;
 		// buttonPress is static and shared by every settings popup. It is reset here because any
 		// earlier popup that handled a press left it true, and every guarded handler would

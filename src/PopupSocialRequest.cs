@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Calrivan;
 
 /// <summary>
 /// Popup where the player picks how much of each of four resources to ask friends for; per-resource

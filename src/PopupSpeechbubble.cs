@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Calrivan;
 
 /// <summary>
 /// Speech bubble pinned above a target: it follows the target every frame, focuses the camera on it

@@ -56,19 +56,19 @@ public class PuddleController : MonoBehaviour, IResetable {
 
         Vector3 spawnPos = transform.position;
         spawnPos.y = mWorldgen.GetGroundHeight(transform.position);
-        GrassObject grassObject = mWorldgen.SpawnGrass(spawnPos, false);
+        GameObject grassObject = mWorldgen.SpawnGrass(spawnPos, false);
         // SpawnGrass may return null, and only a real spawn counts toward the challenge.
         if (grassObject != null) {
-            GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeGrowGrass>(1, pos: transform.position + Checkmark.OFFSET_PLANT);
+            GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeGrowGrass>(1, position: transform.position + Checkmark.OFFSET_PLANT);
         }
     }
 
     void SpawnFlower() {
         Vector3 spawnPos = transform.position;
         spawnPos.y = mWorldgen.GetGroundHeight(transform.position);
-        FlowerObject flowerObject = mWorldgen.SpawnFlower(spawnPos, false);
+        GameObject flowerObject = mWorldgen.SpawnFlower(spawnPos, false);
         if (flowerObject != null) {
-            GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeGrowFlowers>(1, pos: transform.position + new Vector3(0, 1, 0));
+            GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeGrowFlowers>(1, position: transform.position + new Vector3(0, 1, 0));
         }
     }
 

@@ -4,7 +4,6 @@ using System;
 using System.Linq;
 
 using UnityEngine;
-using CloudsAndSheep.Framework;
 
 /// <summary>
 /// Draws a puddle as two meshes over the terrain: mCachedMesh on this object, drawn with the

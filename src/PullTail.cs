@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// Holding A is listed in the gamepad hint for the tail shot; the shot itself is driven by the left
 /// shoulder button or trigger in GamePadUpdate.
 /// </summary>
-[RegisterButtonCombination(LocalizedStrings.Gamepad_Hint_SheepTailshot, GamePadButton.kButtonA)]
+[RegisterButtonCombination(LocalizedStrings.Gamepad_Hint_SheepTailshot, (int)GamePadButton.kButtonA)]
 public class PullTail : IInputModule
 {
 	/// <summary>

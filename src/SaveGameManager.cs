@@ -379,7 +379,7 @@ public class SaveGameManager : MonoBehaviour {
 		float delay = mLoadingScreen.StartAnimation ();
 		yield return StartCoroutine (Helper.WaitForRealSeconds (delay));
 
-		mLoadingScreen.SetProgress (progressOnStart + progressOnStart);
+		mLoadingScreen.SetProgress (progressOnStart + progress);
 	}
 
 	IEnumerator LoadAssetBundles ()

@@ -1,4 +1,3 @@
-using CloudsAndSheepHelper;
 using UnityEngine;
 
 /// <summary>

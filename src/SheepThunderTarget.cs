@@ -35,13 +35,13 @@ public class SheepThunderTarget : ThunderTarget
             if (!mInputHandler.HasUserInput() && (state == null || state.CanBeFlashed()))
             {
                 WoolSizeController woolSizeCtrl = GetComponent<WoolSizeController>();
-                if (woolSizeCtrl != null && woolSizeCtrl.GetWoolSize() != WoolSizeController.WoolSize.kNone)
+                if (woolSizeCtrl != null && woolSizeCtrl.GetWoolSize() != WoolSizeController.WoolSize.kSizeNone)
                 {
                     TutorialSystem.GetInstance().FinishTutorial<TutorialWool>(0, false, transform.position + Checkmark.OFFSET_SHEEP);
                     woolSizeCtrl.DecreaseWoolsize(false);
                     // Shearing progress counts only the strike that takes the wool down to none,
                     // so one sheep adds at most one step per shearing.
-                    if (woolSizeCtrl.GetWoolSize() == WoolSizeController.WoolSize.kNone)
+                    if (woolSizeCtrl.GetWoolSize() == WoolSizeController.WoolSize.kSizeNone)
                     {
                         GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeShearAllSheep>(1, true, ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_SHEEP);
                     }

@@ -359,11 +359,11 @@ public class SnowballController : MonoBehaviour, Highlightable, IPoolable, ISave
 
         if (sheepData.isBaby)
         {
-            sheepPrefab = ObjectPool.GetInstance ().GetObject (ObjectPool.ObjectType.kSheepBaby, placementPosition: position);
+            sheepPrefab = ObjectPool.GetInstance ().GetObject (ObjectPool.ObjectType.kSheepBaby, position: position);
         }
         else
         {
-            sheepPrefab = ObjectPool.GetInstance ().GetObject (ObjectPool.ObjectType.kSheepAdult, placementPosition: position);
+            sheepPrefab = ObjectPool.GetInstance ().GetObject (ObjectPool.ObjectType.kSheepAdult, position: position);
         }
 
         FlockSheep flockSheep = sheepPrefab.GetComponent<FlockSheep>();
@@ -534,7 +534,7 @@ public class SnowballController : MonoBehaviour, Highlightable, IPoolable, ISave
     private void CreatePopoutParticle()
     {
         Vector3 pos = transform.position + new Vector3(0, 0.5f, -0.25f);
-        ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kSheepSnowballPopoutParticle, placementPosition: pos);
+        ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kSheepSnowballPopoutParticle, position: pos);
     }
 
     /// <summary>
@@ -860,7 +860,7 @@ public class SnowballController : MonoBehaviour, Highlightable, IPoolable, ISave
 
     public void OnLoad(List<Type> attributes)
     {
-        GameObject obj = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kSheepSnowballRollParticle, placementPosition: transform.position);
+        GameObject obj = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kSheepSnowballRollParticle, position: transform.position);
         mRollParticle = obj.GetComponent<ActivateParticlesByValue>();
         obj.GetComponent<SaveGameObjectPool>().save = false;
 

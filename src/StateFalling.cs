@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CloudsSheepLifeCycle;
-using CloudsSheepPetting;
 
 [AddComponentMenu("CloudsAndSheep/Sheep/States/StateFalling")]
 public class StateFalling : ISheepState
@@ -66,7 +64,7 @@ public class StateFalling : ISheepState
     {
         for (int i = 0; i < collisions.Count; ++i)
         {
-            if (collisions[i].collisionState == CollisionInformation.CollisionState.kEntered || collisions[i].collisionState == CollisionInformation.CollisionState.kUpdate)
+            if (collisions[i].collisionState == CollisionInformation.CollisionState.kEnter || collisions[i].collisionState == CollisionInformation.CollisionState.kUpdate)
             { 
                 // Only other sheep are knocked over, and only when the player is not dragging them
                 // and their state allows a crash.

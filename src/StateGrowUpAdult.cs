@@ -1,5 +1,4 @@
 using UnityEngine;
-using CloudsSheepColor;
 
 public class StateGrowUpAdult : ISheepState
 {

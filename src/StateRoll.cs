@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using CloudsAndSheep2.Dialog;
 
 [StateExtensionAttribute(Environments.kWinter, typeof(StateExtensionRollWinter))]
 [AddComponentMenu("CloudsAndSheep/Sheep/States/StateRoll")]
@@ -115,14 +114,14 @@ public class StateRoll : ISheepStateExtendable<StateRoll> {
             SpriteRenderer renderer = body.GetComponent<SpriteRenderer>();
             renderer.sprite = woolSpriteProvider.GetRollSpriteForWoolSize(woolSize);
 
-            if (woolSize == WoolSizeController.WoolSize.NoWool) {
+            if (woolSize == WoolSizeController.WoolSize.kSizeNone) {
                 body.GetComponent<SheepSprite>().spriteType = SheepSprite.SheepSpriteType.kDefault;
             }
             else {
                 body.GetComponent<SheepSprite>().spriteType = SheepSprite.SheepSpriteType.kWool;
             }
 
-            if (woolSize > WoolSizeController.WoolSize.NoWool) {
+            if (woolSize > WoolSizeController.WoolSize.kSizeNone) {
                 animator.Play("man_roll_wooled");
                 // Tiny z shift so the wooled body sprite draws in front of parts at the same
                 // depth.

@@ -68,7 +68,7 @@ public class StateShearWool : ISheepState {
             {
                 mDuration = state.length;
                 // Larger wool gets its first cut at 40% of the clip, smaller wool at 80%.
-                if (mWoolSizeController.GetWoolSize() > WoolSizeController.WoolSize.Maxsize1)
+                if (mWoolSizeController.GetWoolSize() > WoolSizeController.WoolSize.kSize1)
                 {
                     mNextStep = mDuration * 0.4f;
                 }
@@ -84,7 +84,7 @@ public class StateShearWool : ISheepState {
 
             if (mTimer >= mNextStep)
             {
-                if (mWoolSizeController.GetWoolSize() != WoolSizeController.WoolSize.NoWool)
+                if (mWoolSizeController.GetWoolSize() != WoolSizeController.WoolSize.kSizeNone)
                 {
                     ShearWool(false);
                 }

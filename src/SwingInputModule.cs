@@ -105,7 +105,7 @@ public class SwingInputModule : IInputModule, Highlightable, IActivatableOnTap
 		int gamePadIndex = mInputHandler.GetClaimedGamepadIndex();
 		if(gamePadIndex != -1)
 		{
-			GamePadController.GetGamePad(gamePadIndex).SetCursorOver();
+			GamePadController.GetGamePad(gamePadIndex).SetCursorOver(mInputHandler);
 		}
 
 		mInputHandler.ReleaseAllInputs(false);

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using com.zalletor.SheepSanctuary.ChallengeSystem;
-
 using galrerel;
 
 using UnityEngine;
@@ -354,7 +352,7 @@ public class Tombstone : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
             parameters.Title = Language.GetStringWithParams("T_TOMBSTONE_HEADLINE", "name", Language.Get(sheepName).ToUpper());
             // The text depends on gender and on whether this is the first, second or a later
             // revival.
-            if (_sheepGender == FlockSheep.SheepGender.kMale) {
+            if (_sheepGender == FlockSheep.SheepGender.Male) {
                 if (reviveCount == 0) {
                     parameters.Text = Language.Get("T_TOMBSTONE_MALE");
                 }

@@ -47,7 +47,7 @@ public class TutorialPickFlowers : Tutorial {
 
         SetHightlight(flower);
 
-        ResourceSpawner resource = flower.GetComponent<ResourceSpawner>();
+        ItemSpawner resource = flower.GetComponent<ItemSpawner>();
         if (resource != null) {
             // Lets the chosen flower give petals during the tutorial.
             resource.AllowResourceHarvest();

@@ -361,7 +361,7 @@ public class TutorialSystem: MonoBehaviour, ISavegameSerializeable
 				{
 					t.hintTimer = 0;
 					bool done = true;
-					if(t.hintType != TutorialHint.HintType.kNone)
+					if(t.hintType != TutorialHint.HintType.kHintNone)
 					{
 						Tutorial th;
 						mAvailableTutorials.TryGetValue(typeof(TutorialHint), out th);
@@ -696,7 +696,7 @@ public class TutorialSystem: MonoBehaviour, ISavegameSerializeable
 				stateMachine.ForceState(stateIdle);
 			}
 			
-			t.CleanUp();
+			t.CleanUp(false);
 			t.SetState(Tutorial.TutorialState.kStateDone);
 			
 			mCurrentTutorials.RemoveAt(i);

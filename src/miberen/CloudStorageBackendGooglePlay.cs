@@ -14,7 +14,7 @@ namespace miberen {
 		public static void RegisterPlugin () {
 			PluginRegistry.RegisterModuleType (
 				new ModuleDescriptor ("googleplay", CreateBackend)
-				, typeof (CloudStorageManager)
+				, typeof (galrerel.CloudStorageManager)
 			);
 			PluginRegistry.RegisterPlugin (
 				new PluginDescriptor ("CloudStorageBackend-GooglePlay", "2.0.0", string.Empty) 

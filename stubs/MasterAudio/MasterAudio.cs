@@ -27,6 +27,12 @@ namespace DarkTonic.MasterAudio
         /// <summary>Stand-in only: the length in seconds of a variation with none set.</summary>
         public static float DefaultVariationLength { get; set; } = 1f;
 
+        /// <summary>Volume of the music playlists, 0 to 1; kept and read back, nothing plays.</summary>
+        public static float PlaylistMasterVolume { get; set; } = 1f;
+
+        /// <summary>Volume of all sound groups, 0 to 1; kept and read back, nothing plays.</summary>
+        public static float MasterVolumeLevel { get; set; } = 1f;
+
         // ---- playing ----
 
         public static PlaySoundResult PlaySound(string soundGroupName, float volumePercentage = 1f, float? pitch = null, float delaySoundTime = 0f, string variationName = null)

@@ -17,22 +17,13 @@ namespace UnityEngine
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 
         public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int value) { return Math.Abs(value); }
 
         public static float Min(float a, float b) { return a < b ? a : b; }
-        public static float Min(params float[] values)
-        {
-            if (values.Length == 0)
-                return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++)
-                if (values[i] < m)
-                    m = values[i];
-            return m;
-        }
         public static int Min(int a, int b) { return a < b ? a : b; }
 
         public static float Max(float a, float b) { return a > b ? a : b; }
+        public static int Max(int a, int b) { return a > b ? a : b; }
+
         public static float Max(params float[] values)
         {
             if (values.Length == 0)
@@ -43,7 +34,6 @@ namespace UnityEngine
                     m = values[i];
             return m;
         }
-        public static int Max(int a, int b) { return a > b ? a : b; }
 
         // Unity rounds half to even, as System.Math.Round does by default.
         public static float Round(float f) { return (float)Math.Round(f); }

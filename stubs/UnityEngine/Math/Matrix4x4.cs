@@ -120,21 +120,6 @@ namespace UnityEngine
             return r;
         }
 
-        // Full projective transform of a point (divides by w).
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector3 r;
-            r.x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-            r.y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-            r.z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            w = 1f / w;
-            r.x *= w;
-            r.y *= w;
-            r.z *= w;
-            return r;
-        }
-
         // Affine transform of a point (ignores the bottom row).
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {

@@ -1,0 +1,77 @@
+using UnityEngine;
+
+namespace Cloud
+{
+	/// <summary>
+	/// The rain of a cloud. While its cloud is a rain or thunder cloud, every
+	/// TIME_BETWEEN_RAIN_ON_TARGETS seconds it wets each rain target under the cloud (a sheep, a
+	/// campfire, a puddle) by rainPerSecond for that time. After rainDuration seconds of rain the
+	/// cloud has rained itself out and shrinks to rainedOutSize.
+	/// </summary>
+	[RequireComponent(typeof(CloudSizeController))]
+	public class RainController : MonoBehaviour
+	{
+		public const float TIME_BETWEEN_RAIN_ON_TARGETS = 0.5f;
+
+		public float rainPerSecond = 20f;
+		public float rainDuration = 40f;
+		public int rainedOutSize = CloudSizeController.RAIN_CLOUD_SIZE / 2;
+
+		private CloudSizeController mCloud;
+		private float mTimer;
+		private float mRainedTime;
+
+		private void Awake()
+		{
+			mCloud = GetComponent<CloudSizeController>();
+		}
+
+		private void OnDisable()
+		{
+			mTimer = 0f;
+			mRainedTime = 0f;
+		}
+
+		private void Update()
+		{
+			if (mCloud == null || !mCloud.IsRaining())
+			{
+				mTimer = 0f;
+				mRainedTime = 0f;
+				return;
+			}
+
+			mTimer += Time.deltaTime;
+			while (mTimer >= TIME_BETWEEN_RAIN_ON_TARGETS)
+			{
+				mTimer -= TIME_BETWEEN_RAIN_ON_TARGETS;
+				RainOnTargets(rainPerSecond * TIME_BETWEEN_RAIN_ON_TARGETS);
+				mRainedTime += TIME_BETWEEN_RAIN_ON_TARGETS;
+			}
+
+			if (mRainedTime >= rainDuration)
+			{
+				mRainedTime = 0f;
+				mCloud.SetSize(rainedOutSize);
+			}
+		}
+
+		/// <summary>
+		/// Wets every active rain target under the cloud by amount; returns how many were hit.
+		/// </summary>
+		public int RainOnTargets(float amount)
+		{
+			int hits = 0;
+			RainTarget[] targets = Object.FindObjectsOfType<RainTarget>();
+			for (int i = 0; i < targets.Length; i++)
+			{
+				if (targets[i].isActiveAndEnabled && mCloud.IsAbove(targets[i].transform.position))
+				{
+					targets[i].HitByRain(amount);
+					hits++;
+				}
+			}
+			return hits;
+		}
+	}
+}

@@ -1,0 +1,56 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Trampoline toy. A sheep that falls onto it slowly enough and towards its middle starts
+/// StateUseTrampoline (StateFalling decides); a sheep that only bounces off it makes the mat
+/// bounce too. Every bounce squashes the mat for a moment and wears the trampoline a little.
+/// </summary>
+public class TrampolineController : Toy
+{
+	public const float BOUNCE_DURATION = 0.3f;
+	public const float BOUNCE_SQUASH = 0.25f;
+
+	/// <summary>
+	/// The part squashed by a bounce; the trampoline itself when not set.
+	/// </summary>
+	public Transform mat;
+
+	private Vector3 mMatScale = Vector3.zero;
+	private IEnumerator mBounceAction;
+
+	public void StartBounce()
+	{
+		Transform target = mat != null ? mat : transform;
+		if (mBounceAction != null)
+		{
+			StopCoroutine(mBounceAction);
+			target.localScale = mMatScale;
+		}
+		else
+		{
+			mMatScale = target.localScale;
+		}
+		if (mDecayHandler != null)
+		{
+			mDecayHandler.OnObjectUse();
+		}
+		mBounceAction = Bounce(target);
+		StartCoroutine(mBounceAction);
+	}
+
+	private IEnumerator Bounce(Transform target)
+	{
+		float timer = 0f;
+		while (timer < BOUNCE_DURATION)
+		{
+			timer += Time.deltaTime;
+			// Down and back up once: sin runs 0..1..0 over the bounce.
+			float squash = Mathf.Sin(Mathf.Clamp01(timer / BOUNCE_DURATION) * Mathf.PI) * BOUNCE_SQUASH;
+			target.localScale = new Vector3(mMatScale.x * (1f + squash * 0.5f), mMatScale.y * (1f - squash), mMatScale.z);
+			yield return null;
+		}
+		target.localScale = mMatScale;
+		mBounceAction = null;
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a button of a popup (an object with a ModularInputHandler) as a target that the gamepad
+/// highlight of GamepadUIBaseInputHandler can move to. Buttons without it are left to touch and
+/// mouse.
+/// </summary>
+[AddComponentMenu("CloudsAndSheep/Interact/UIInputModule")]
+public class UIInputModule : MonoBehaviour
+{
+}
