@@ -335,6 +335,14 @@ public abstract class Challenge : MonoBehaviour
         {
             GlobalGameObjects.StatisticsManager.UpdateStatisticsToken(StatisticsManager.StatisticsTokenIdentifier.SolvedQuests);
         }   
+
+        // The reward shown in the challenge popup is paid here, once: the resource at once, the
+        // experience as bubbles from the challenge's balloon, which then goes.
+        ChallengeController controller = GlobalGameObjects.ChallengeController;
+        ChallengeBalloon balloon = controller.GetBalloon<ChallengeBalloon>(GetType().ToString());
+        GlobalGameObjects.ResourceManager.AddResource(controller.GetRewardType(this), rewardAmount, true);
+        ExpBubbles.Spawn(experience, balloon != null ? balloon.transform.position : balloonPosition);
+        controller.DestroyBalloon(GetType().ToString(), true);
     }
 
     public bool IsSolved()
