@@ -190,9 +190,15 @@ public class DailyRewardManager : MonoBehaviour, ISavegameSerializeable, Interst
 
 	/// <summary>
 	/// The double-reward ad was watched: the open popup is replaced by one with the gems doubled.
+	/// The interstitial manager outlives the scene and keeps its delegates, so a manager of an
+	/// unloaded scene ignores the call.
 	/// </summary>
 	public void OnInterstitialClosed(string moduleIdentifier)
 	{
+		if (GlobalGameObjects.DailyRewardManager != this)
+		{
+			return;
+		}
 		if (moduleIdentifier != InterstitialManager.DOUBLE_DAILY_MODULE_IDENTIFIER || !IsRewardAvailable())
 		{
 			return;

@@ -5,7 +5,6 @@ using System.Collections;
 using UnityEngine;
 using galrerel;
 
-using Helpers;
 
 using ICSharpCode.SharpZipLib.Zip;
 
@@ -408,6 +407,11 @@ public class EnvironmentsManager : MonoBehaviour, ISaveGameAuthorizer, ISavegame
 		return mDict[CurrentEnvironment];
 	}
     
+	void Awake() {
+		// A new game starts in the start environment; a save game sets its own when it loads.
+		mCurrentEnvironment = startEnvironment;
+	}
+
 	void Start() {
 		SaveGameManager saveGame = GlobalGameObjects.SaveGameManager;
 		if (saveGame != null)

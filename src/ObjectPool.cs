@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Text.RegularExpressions;
 using System.Linq;
-using CoreFramework;
-using CoreFramework.Debugging;
 
 public class ObjectPool
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using CoreFramework;
 
 /// <summary>
 /// This script class serves as a data handler for global popup objects.

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using CoreFramework.GenericCollection;
 using DarkTonic.MasterAudio;
 
 public class SnowballController : MonoBehaviour, Highlightable, IPoolable, ISavegameSerializeable

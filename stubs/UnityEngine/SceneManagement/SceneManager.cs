@@ -176,7 +176,8 @@ namespace UnityEngine
             sCreationScene = scene;
             try { Compose(() => SceneManager.RaiseLoaded(scene, mode)); }
             finally { sCreationScene = null; }
-            SendToAll("OnLevelWasLoaded", index);
+            // Like the legacy message, OnLevelWasLoaded follows a Single load only, not an additive one.
+            if (mode == LoadSceneMode.Single) SendToAll("OnLevelWasLoaded", index);
         }
 
         private static void Unload(Scene s)

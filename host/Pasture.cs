@@ -1,0 +1,217 @@
+// The Pasture scene's contents (see Scenes.cs): cameras, world, managers, HUD and the main menu.
+// Loaded additively under the loading scene. Managers that are saved sit under GlobalManager with a
+// SaveGameObjectManager; the save files name them by object name.
+using System;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	private static void BuildPasture()
+	{
+		int ui = LayerMask.NameToLayer("UI");
+
+		// ---- cameras ----
+		Camera uiCamera = NewCamera("UICamera", GlobalGameObjects.UI_CAMERA_TAG, 1f);
+		uiCamera.gameObject.layer = ui;
+		uiCamera.transform.position = new Vector3(0f, 100f, -10f);
+		uiCamera.farClipPlane = 20f;
+		uiCamera.depth = 1f;
+		uiCamera.cullingMask = 1 << ui;
+		uiCamera.clearFlags = CameraClearFlags.Depth;
+		Add<ScreenSizeController>(uiCamera.gameObject);
+		Add<CameraEffect>(uiCamera.gameObject);
+
+		Camera gameCamera = NewCamera("GameCamera", "MainCamera", 1f);
+		gameCamera.orthographic = false;
+		gameCamera.transform.position = new Vector3(0f, 3.5f, -10f);
+		gameCamera.cullingMask = ~(1 << ui);
+		Add<ModularInputHandler>(gameCamera.gameObject);
+		Add<CameraController>(gameCamera.gameObject);
+		Add<ScreenSizeController>(gameCamera.gameObject);
+
+		// ---- settings, input, state ----
+		GameObject game = new GameObject("Game");
+		Add<Config>(game);
+		Add<StateHandler>(game).OnStateChanged += (from, to) => Debug.Log("Host: state " + from + " -> " + to);
+		Add<InputMaster>(game).defaultGameObject = gameCamera.gameObject;
+		Add<PopupProvider>(game);
+		PopupConfiguration popups = Add<PopupConfiguration>(game);
+		Set(popups, "highlightFrames", Array.ConvertAll(new[] { "TopLeft", "TopRight", "BottomLeft", "BottomRight" }, c => Art<UnityEngine.Sprite>("Art/HighlightFrame" + c)));
+		Add<MessageSystem>(game);
+		Add<AmbientMusicController>(game);
+		Add<FlockManager>(game);
+		Add<InAppPurchaseManager>(game);
+		Add<ScreenshotManager>(game);
+		Add<Cheats>(game);
+		Add<GamePadHints>(game);
+		Add<OnScreenWindowManager>(game);
+		Add<CheckmarkController>(game);
+		Add<DecayManager>(game);
+		Add<DialogSystem>(game);
+		Add<EasterEggManager>(game);
+		Add<LightningController>(game);
+		Add<ObjectHighlightHandler>(game);
+		Add<SheepSpawner>(game);
+		Add<TombstoneManager>(game);
+		Add<WoolSpriteProvider>(game);
+		ConsumablesSpawnManager consumables = Add<ConsumablesSpawnManager>(game);
+		consumables.grass.objectType = ObjectPool.ObjectType.kConsumableGrass;
+		consumables.flowers.objectType = ObjectPool.ObjectType.kConsumableFlower;
+		consumables.mushrooms.objectType = ObjectPool.ObjectType.kConsumableMushroom;
+		consumables.herbs.objectType = ObjectPool.ObjectType.kConsumableHerb;
+		consumables.clovers.objectType = ObjectPool.ObjectType.kConsumableClover;
+		Add<Cloud.CloudMaster>(game);
+		Add<Cloud.CloudDensityController>(game);
+		Add<Cloud.CloudSpriteProvider>(game);
+
+		// ---- saved managers ----
+		Transform managers = new GameObject("GlobalManager").AddComponent<GlobalManager>().transform;
+		Manager<PlayerStats>(managers, "PlayerStats").MaxLevel = 50;
+		Manager<ResourceManager>(managers, "ResourceManager");
+		ResourceDisplay resources = Add<ResourceDisplay>(managers.Find("ResourceManager").gameObject);
+		resources.resourceGraphics = Array.ConvertAll((Resource[])Enum.GetValues(typeof(Resource)), r =>
+		{
+			ResourceDisplay.ResourceGraphics g = Data<ResourceDisplay.ResourceGraphics>();
+			g.type = r;
+			g.resourceDisplayPrefab = PrefabObject(r + "Display", typeof(Animator), typeof(SpriteRenderer));
+			g.resourceObjectPrefab = PrefabObject(r + "Object", typeof(SpriteRenderer));
+			return g;
+		});
+		EnvironmentsManager environments = Manager<EnvironmentsManager>(managers, "EnvironmentsManager");
+		environments.startEnvironment = Environments.kFarm;
+		environments.environments = new[] { Environment(Environments.kFarm, true), Environment(Environments.kWinter, false),
+			Environment(Environments.kPirate, false), Environment(Environments.kWildWest, false) };
+		Manager<CloudStorageManager>(managers, "CloudStorageManager");
+		Manager<DailyRewardManager>(managers, "DailyRewardManager");
+		Manager<AchievementManager>(managers, "AchievementManager");
+		Manager<StatisticsManager>(managers, "StatisticsManager");
+		Manager<ChallengeController>(managers, "ChallengeController");
+		Manager<NotificationController>(managers, "NotificationController");
+		Manager<LeaderboardManager>(managers, "LeaderboardManager");
+		Manager<DiscountManager>(managers, "DiscountManager");
+		Manager<DayController>(managers, "DayController").sunPosition = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+		Manager<TutorialSystem>(managers, "TutorialSystem");
+
+		// ---- world: constraints, then the floor chunks the editor generated into the scene ----
+		WorldConstraints constraints = Manager<WorldConstraints>(managers, "World");
+		Add<PastureLimitter>(constraints.gameObject);
+		WorldGenerator generator = Add<WorldGenerator>(constraints.gameObject);
+		generator.maxHeight = 1f;
+		generator.floorNoise = new Vector2(3f, 3f);
+		generator.GenerateFloor();
+		Child("SunAndMoon", null, new Vector3(0f, 10f, 10f));
+
+		// ---- HUD (UI layer, in front of the UI camera) ----
+		Transform hud = Child("HUD", null, uiCamera.transform.position + new Vector3(0f, 0f, 10f)).transform;
+		hud.gameObject.layer = ui;
+		ShopHud shop = Add<ShopHud>(Child("ShopHud", hud, Vector3.zero));
+		shop.chestPrefab = PrefabObject("Chest", typeof(Animator), typeof(SpriteRenderer));
+		PrefabChild("BandBack", shop.chestPrefab, typeof(ShopPartBandBack), typeof(SpriteRenderer));
+		PrefabChild("band_front_sprite", PrefabChild("band_front", PrefabChild("chest_big", shop.chestPrefab)), typeof(SpriteRenderer));
+		ExperienceDisplay experience = Add<ExperienceDisplay>(Child("ExperienceDisplay", hud, Vector3.zero));
+		experience.bubblePrefab = PrefabObject("ExpBubble", typeof(Animator), typeof(ExperienceDisplayAnimation));
+		PrefabChild("ExpBubbleFront", experience.bubblePrefab, typeof(SpriteRenderer));
+		PrefabChild("LevelText", experience.bubblePrefab, typeof(CCText));
+		Add<FlockSizeDisplay>(Child("FlockSizeDisplay", hud, Vector3.zero));
+		GameObject pause = Child("PauseButton", hud, Vector3.zero);
+		pause.AddComponent<BoxCollider>();
+		Add<ModularInputHandler>(pause);
+		Add<PauseButtonController>(pause);
+		Add<PauseHandler>(Child("PauseHandler", hud, Vector3.zero));
+		Add<ScreenshotDisplay>(Child("ScreenshotDisplay", hud, Vector3.zero));
+
+		BuildMainMenu(hud);
+		BuildShopPrefabs();
+		BuildSheepPrefab();
+	}
+
+	// ---- the shop catalogue: the holder prefab and one prefab per item under Prefabs/Shop/ShopItems ----
+	private static void BuildShopPrefabs()
+	{
+		GameObject holder = PrefabObject("prefabShopItemHolder", typeof(ShopItemHolder));
+		foreach (ShopItem.ShopItemCategory category in Enum.GetValues(typeof(ShopItem.ShopItemCategory)))
+			holder.GetComponent<ShopItemHolder>().categoryIcons.Add(new ShopItemHolder.CategoryIcon(category, Art<UnityEngine.Sprite>("Art/Category" + category),
+				Art<UnityEngine.Sprite>("Art/CategoryBack" + category), "T_SHOP_CATEGORY", "T_SHOP_CATEGORY", Environments.kUndefined));
+		StandIn.AddAsset("Prefabs/prefabShopItemHolder", holder);
+		ShopItemPrefab<ItemFood>(ItemEnum.ItemApple, ShopItem.ShopItemCategory.kSheepItem);
+		ShopItemPrefab<ItemSetColor>(ItemEnum.ItemColorBlue, ShopItem.ShopItemCategory.kSheepColor);
+		ShopItemPrefab<ItemSetHat>(ItemEnum.ItemHatBasecap, ShopItem.ShopItemCategory.kSheepHat);
+		ShopItemPrefab<ItemPlaceable>(ItemEnum.ItemCampFire, ShopItem.ShopItemCategory.kDecoObjects);
+	}
+
+	private static void ShopItemPrefab<T>(ItemEnum item, ShopItem.ShopItemCategory category) where T : ShopItem
+	{
+		GameObject prefab = PrefabObject(item.ToString(), typeof(T));
+		T shopItem = prefab.GetComponent<T>();
+		shopItem.itemIdentifier = item;
+		shopItem.category = category;
+		shopItem.itemPrice.Add(new ShopItem.CurrencyPrices(Resource.Gem, 1));
+		StandIn.AddAsset("Prefabs/Shop/ShopItems/" + item, prefab);
+	}
+
+	// ---- the sheep the pool makes: its components and its head part ----
+	private static void BuildSheepPrefab()
+	{
+		GameObject sheep = PrefabObject("prefab_sheep_man", typeof(SheepEventController), typeof(FlockSheep), typeof(SheepSoundController),
+			typeof(ModularInputHandler), typeof(SheepStateMachine), typeof(SheepAnimationController), typeof(SheepMover),
+			typeof(SheepNameDisplay), typeof(WoolSizeController));
+		PrefabChild("Head", sheep, typeof(SheepPartHead), typeof(SpriteRenderer));
+		StandIn.AddAsset("Prefabs/Sheep/prefab_sheep_man", sheep);
+	}
+
+	private static T Manager<T>(Transform globalManager, string name) where T : Component
+	{
+		GameObject go = Child(name, globalManager, Vector3.zero);
+		Add<SaveGameObjectManager>(go);
+		return Add<T>(go);
+	}
+
+	private static EnvironmentData Environment(Environments type, bool unlocked)
+	{
+		EnvironmentData data = Data<EnvironmentData>();
+		data.environmentType = type;
+		data.unlockedFromStart = unlocked;
+		data.skyGradientTop = new Gradient();
+		data.skyGradientBottom = new Gradient();
+		return data;
+	}
+
+	// ---- the main menu: logo, sheep, ground and the button bar, drawn by the UI camera ----
+	private static void BuildMainMenu(Transform hud)
+	{
+		GameObject root = Child("MainMenu", hud, Vector3.zero);
+		MainMenuController menu = Add<MainMenuController>(root);
+
+		GameObject logo = Child("Logo", Child("LogoHolder", root.transform, Vector3.zero).transform, Vector3.zero);
+		logo.AddComponent<Animator>();
+		Sprite("sun_1_sprite", Child("sun_1_transform", logo.transform, Vector3.zero).transform, Vector3.zero);
+		menu.Logo = logo;
+
+		Transform ground = Child("GroundMover", Child("Foreground", root.transform, Vector3.zero).transform, Vector3.zero).transform;
+		menu.Ground = Sprite("Ground", ground, Vector3.zero).gameObject;
+		menu.Sheep = Sprite("MenuSheep", ground, new Vector3(0.5f, 0.3f, -0.1f)).gameObject;
+		menu.Sheep.AddComponent<Animator>();
+		Set(menu, "GroundSprites", new[] { menu.Ground.GetComponent<SpriteRenderer>() });
+		Set(menu, "GroundQuads", new[] { Quad("GroundQuad", ground, new Vector3(0f, -0.5f, 0f)) });
+		menu.decoObjects = new MainMenuController.ForegroundData[4];
+		for (int i = 0; i < menu.decoObjects.Length; i++)
+		{
+			Environments env = (Environments)(i + 1);
+			menu.decoObjects[i] = new MainMenuController.ForegroundData { environment = env, material = Art<Material>("Art/MenuGround" + env),
+				gameObjects = new[] { Sprite("Deco" + env, ground, new Vector3(-0.5f, 0.2f, -0.1f)).gameObject } };
+		}
+
+		Transform bar = Child("ButtonBarMover", Child("ButtonBar", root.transform, Vector3.zero).transform, Vector3.zero).transform;
+		Set(menu, "mButtonBackground", Quad("ButtonBackground", bar, new Vector3(0.23f, 0f, 1f)));
+		Set(menu, "mOverlay", Quad("Overlay", root.transform, Vector3.zero));
+
+		menu.bounds = new ObjectBounds { minX = -8f, maxX = 8f, minZ = -3f, maxZ = 3f };
+		menu.menuSheepPrefab = PrefabObject("MenuSheep", typeof(MainMenuSheep));
+		menu.menuCloudPrefab = PrefabObject("MenuCloud", typeof(MainMenuCloud));
+		PrefabChild("CloudSprite", menu.menuCloudPrefab, typeof(SpriteRenderer));
+		GameObject grass = PrefabObject("prefab_grass_MainMenu", typeof(MainMenuGrass));
+		PrefabChild("GrassSprite", grass, typeof(SpriteRenderer));
+		Set(grass.GetComponent<MainMenuGrass>(), "sprites", new[] { Art<UnityEngine.Sprite>("Art/MenuGrass") });
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefab_grass_MainMenu", grass);
+	}
+}
