@@ -14,6 +14,7 @@ public static partial class Scenes
 		Camera uiCamera = NewCamera("UICamera", GlobalGameObjects.UI_CAMERA_TAG, 1f);
 		uiCamera.gameObject.layer = ui;
 		uiCamera.transform.position = new Vector3(0f, 100f, -10f);
+		uiCamera.nearClipPlane = -10f;
 		uiCamera.farClipPlane = 20f;
 		uiCamera.depth = 1f;
 		uiCamera.cullingMask = 1 << ui;
@@ -94,7 +95,10 @@ public static partial class Scenes
 
 		// ---- world: constraints, then the floor chunks the editor generated into the scene ----
 		WorldConstraints constraints = Manager<WorldConstraints>(managers, "World");
-		Add<PastureLimitter>(constraints.gameObject);
+		PastureLimitter limitter = Add<PastureLimitter>(constraints.gameObject);
+		limitter.maxFlockSizeOnStart = 5;
+		limitter.limitsLeft = new[] { PastureLimit(2f, 2, 10), PastureLimit(2f, 3, 20) };
+		limitter.limitsRight = new[] { PastureLimit(2f, 2, 10), PastureLimit(2f, 3, 20) };
 		WorldGenerator generator = Add<WorldGenerator>(constraints.gameObject);
 		generator.maxHeight = 1f;
 		generator.floorNoise = new Vector2(3f, 3f);
@@ -123,6 +127,21 @@ public static partial class Scenes
 		BuildMainMenu(hud);
 		BuildShopPrefabs();
 		BuildSheepPrefab();
+		BuildPoolPrefabs();
+	}
+
+	private static PastureLimitter.PastureLimit PastureLimit(float pastureIncrease, int flockIncrease, int gems)
+	{
+		return new PastureLimitter.PastureLimit { pastureIncrease = pastureIncrease, flockIncrease = flockIncrease,
+			price = new[] { new ShopItem.CurrencyPrices(Resource.Gem, gems) } };
+	}
+
+	// ---- pooled objects whose components the scripts read: the pasture's limit posts and its increase sign ----
+	private static void BuildPoolPrefabs()
+	{
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefStoneLimitter", PrefabObject("prefStoneLimitter", typeof(ModularInputHandler)));
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/IncreasePastureSign", PrefabObject("IncreasePastureSign",
+			typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(BounceOnTap), typeof(PastureIncreaseHandler)));
 	}
 
 	// ---- the shop catalogue: the holder prefab and one prefab per item under Prefabs/Shop/ShopItems ----
@@ -207,7 +226,7 @@ public static partial class Scenes
 
 		menu.bounds = new ObjectBounds { minX = -8f, maxX = 8f, minZ = -3f, maxZ = 3f };
 		menu.menuSheepPrefab = PrefabObject("MenuSheep", typeof(MainMenuSheep));
-		menu.menuCloudPrefab = PrefabObject("MenuCloud", typeof(MainMenuCloud));
+		menu.menuCloudPrefab = PrefabObject("MenuCloud", typeof(MainMenuCloud), typeof(CloudShadowMeshGenerator));
 		PrefabChild("CloudSprite", menu.menuCloudPrefab, typeof(SpriteRenderer));
 		GameObject grass = PrefabObject("prefab_grass_MainMenu", typeof(MainMenuGrass));
 		PrefabChild("GrassSprite", grass, typeof(SpriteRenderer));

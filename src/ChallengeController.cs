@@ -689,9 +689,9 @@ public class
             }
         }
 
-        if (challenge != null) {
-            // Types without an entry leave type at the default of TryGetValue, not HappyStars.
-            RewardMap.TryGetValue(challenge.GetType(), out type);
+        Resource mapped;
+        if (challenge != null && RewardMap.TryGetValue(challenge.GetType(), out mapped)) {
+            type = mapped;
         }
 
         return type;

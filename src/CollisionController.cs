@@ -5,7 +5,8 @@ using UnityEngine;
 /// Finds the colliders that touch the sheep every frame and reports them through
 /// SheepEventController.OnCollisionUpdate (kEnter on the first frame of a contact, kUpdate while it
 /// lasts, kExit once). While the sheep is thrown or rolls the increased collider is used: the
-/// sheep's bounds grown by increaseFactor, so fast sheep do not pass through others.
+/// sheep's bounds grown by increaseFactor, so fast sheep do not pass through others. Only colliders
+/// on the layers a sheep collides with (CollideWithSheep, CollisionObject3D) count.
 /// </summary>
 [RequireComponent(typeof(SheepEventController))]
 public class CollisionController : MonoBehaviour
@@ -56,7 +57,8 @@ public class CollisionController : MonoBehaviour
 
 		mCollisions.Clear();
 		Dictionary<GameObject, Bounds> touching = new Dictionary<GameObject, Bounds>();
-		Collider[] colliders = Physics.OverlapSphere(own.center, own.extents.magnitude);
+		// Only the layers a sheep collides with: obstacles and other sheep, not the terrain.
+		Collider[] colliders = Physics.OverlapSphere(own.center, own.extents.magnitude, LayerMask.GetMask("CollideWithSheep", "CollisionObject3D"));
 		for (int i = 0; i < colliders.Length; i++)
 		{
 			Collider other = colliders[i];

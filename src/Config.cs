@@ -38,7 +38,7 @@ public class Config : MonoBehaviour
 	public const float AxisPressedRatio = 0.5f;
 
 	private const string CONFIG_FILE_NAME = "Config";
-	private const string ROOT_NODE = "cloudsandsheep2";
+	private const string ROOT_NODE = "settings";
 	private const string CONFIG_NODE = "Config";
 
 	// Height of an ad banner in density independent pixels; phones up to 400 dp high get the

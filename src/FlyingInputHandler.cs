@@ -6,7 +6,6 @@ using UnityEngine;
 /// the gamepad cursor freely at its depth, without being put on the ground. It stays where it is
 /// let go. A gamepad lets go of it when A is released.
 /// </summary>
-[AddComponentMenu("CloudsAndSheep/Interact/InputHandler/FlyingInputHandler")]
 public class FlyingInputHandler : InputHandler
 {
 	public const float DEFAULT_PRIORITY = 150f;

@@ -7,7 +7,6 @@ using UnityEngine;
 /// checked. The area is a rectangle in the object's local x/y plane, so it moves, scales and
 /// mirrors with the object.
 /// </summary>
-[AddComponentMenu("CloudsAndSheep/Interact/InputArea")]
 public class InputArea : MonoBehaviour
 {
 	/// <summary>

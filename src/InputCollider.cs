@@ -5,7 +5,6 @@ using UnityEngine;
 /// an icon, a puddle's input object): a ray hitting this object's collider goes to handler, as if
 /// it had hit the handler's own object (see InputMaster.GetHandlerFromInputCollider).
 /// </summary>
-[AddComponentMenu("CloudsAndSheep/Interact/InputCollider")]
 public class InputCollider : MonoBehaviour
 {
 	public InputHandler handler;

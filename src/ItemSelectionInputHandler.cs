@@ -53,7 +53,7 @@ public class ItemSelectionInputHandler : InputHandler, IInputModuleDispatcher, I
     protected ShopHud mShopHud = null;
     protected Vector2 mLastFramesInputPosition;
     protected Vector3 mInitialInputPosition;
-    protected bool mInputStillClick = true;
+    protected bool mInputStillClick = false;
     protected float mLastInputBegin;
 
     private ShopItem mCurrentlySelectedShopItem;
@@ -137,6 +137,11 @@ public class ItemSelectionInputHandler : InputHandler, IInputModuleDispatcher, I
         // already be gone then.
         if(!Config.applicationHasQuit && !SceneManager.isLoadingScene && mShopHud != null)
             mShopHud.shopOpenStateChangedCallback -= OnShopOpenStateChanged;
+        // The settings' events are static: a destroyed handler left on them would run (and throw)
+        // when ads are removed after a scene reload.
+        Config.OnAdsDisabled -= OnScreenLayoutChanged;
+        Config.OnAdsEnabled -= OnScreenLayoutChanged;
+        Config.OnLayoutChanged -= OnScreenLayoutChanged;
     }
 
     private void OnShopOpenStateChanged()

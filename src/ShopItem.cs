@@ -108,6 +108,7 @@ public class ShopItem : MonoBehaviour, ISavegameSerializeable, IIconSupplier, IC
 	private int mCharges;
 	private long mUses;
 	private DateTime mCooldownEnd = DateTime.MinValue;
+	private FlockManager mFlockManager;
 
 	#region Saved values
 
@@ -193,6 +194,27 @@ public class ShopItem : MonoBehaviour, ISavegameSerializeable, IIconSupplier, IC
 		}
 	}
 
+	/// <summary>
+	/// Prices that follow the flock (OnRefresh) are set now and again whenever the flock changes.
+	/// </summary>
+	protected virtual void Start()
+	{
+		mFlockManager = GlobalGameObjects.FlockManager;
+		if (mFlockManager != null)
+		{
+			mFlockManager.OnSheepAmountChanged += OnRefresh;
+		}
+		OnRefresh();
+	}
+
+	protected virtual void OnDestroy()
+	{
+		if (mFlockManager != null)
+		{
+			mFlockManager.OnSheepAmountChanged -= OnRefresh;
+		}
+	}
+
 	public virtual void OnLoad(List<Type> attributes)
 	{
 		InitLock();
@@ -236,7 +258,7 @@ public class ShopItem : MonoBehaviour, ISavegameSerializeable, IIconSupplier, IC
 
 	/// <summary>
 	/// Recomputes what depends on the game state, e.g. prices that follow the flock size. Called
-	/// after every use.
+	/// at Start, after every use and when the flock changes.
 	/// </summary>
 	public virtual void OnRefresh()
 	{

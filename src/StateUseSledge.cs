@@ -7,7 +7,6 @@ using UnityEngine;
 /// throws the sheep off through StopState(force), and the sheep falls from there. Riding fills
 /// the play need and lifts the mood; a tap on the sheep is a push of fun like on any toy.
 /// </summary>
-[AddComponentMenu("CloudsAndSheep/Sheep/States/StateUseSledge")]
 public class StateUseSledge : StateUseToy
 {
     private SledgeController mSledge;

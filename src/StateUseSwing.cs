@@ -8,7 +8,6 @@ using UnityEngine;
 /// along the swing's motion (SwingController.GetForce) and the empty swing slows down. A ride that
 /// is broken off (the sheep is dragged away, forced into another state) stops the swing at once.
 /// </summary>
-[AddComponentMenu("CloudsAndSheep/Sheep/States/StateUseSwing")]
 public class StateUseSwing : StateUseToy
 {
     private SwingController mSwing;

@@ -8,7 +8,6 @@ using UnityEngine;
 /// object of highlightMask, e.g. a snowball to stack on. Subclasses react through the
 /// OnObject* hooks.
 /// </summary>
-[AddComponentMenu("CloudsAndSheep/Interact/InputHandler/TossableItem")]
 public class TossableItem : IInputModule, IHighlightRequester
 {
 	/// <summary>

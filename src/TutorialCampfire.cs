@@ -38,4 +38,13 @@ public class TutorialCampfire : Tutorial
 
         return false;
     }
+
+    /// <summary>
+    /// Challenges wait for this lesson (ChallengeController), so the first one is offered now.
+    /// </summary>
+    public override void OnSolved()
+    {
+        base.OnSolved();
+        GlobalGameObjects.ChallengeController.SkipWaitTime();
+    }
 }

@@ -5,7 +5,6 @@ using UnityEngine;
 /// highlight of GamepadUIBaseInputHandler can move to. Buttons without it are left to touch and
 /// mouse.
 /// </summary>
-[AddComponentMenu("CloudsAndSheep/Interact/UIInputModule")]
 public class UIInputModule : MonoBehaviour
 {
 }

@@ -24,6 +24,7 @@ namespace Cloud
 		private float mSpeedFactor = 1f;
 		private SpriteRenderer mRenderer;
 		private CloudShadowMeshGenerator mShadow;
+		private Dragable mDragable;
 		private bool mCreated;
 
 		/// <summary>
@@ -171,7 +172,7 @@ namespace Cloud
 
 		private void Update()
 		{
-			if (mDragged)
+			if (mDragged || (mDragable != null && mDragable.IsDragging()))
 			{
 				return;
 			}
@@ -253,6 +254,13 @@ namespace Cloud
 			mCreated = true;
 			mRenderer = GetComponentInChildren<SpriteRenderer>();
 			mShadow = GetComponent<CloudShadowMeshGenerator>();
+			// The player drags a cloud with its Dragable input module (the prefab's
+			// ModularInputHandler passes it the input); dropped onto another cloud, it merges.
+			mDragable = GetComponent<Dragable>();
+			if (mDragable != null)
+			{
+				mDragable.draggingSuccessfulCallback += () => EndDrag();
+			}
 		}
 
 		public void OnActivated()

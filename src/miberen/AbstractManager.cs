@@ -139,10 +139,12 @@ namespace miberen {
 		}
 
 		/// <summary>
-		/// The delegates that hear the given module: its own and those added for all modules.
+		/// The delegates that hear the given module: its own and those added for all modules. A
+		/// delegate that is a destroyed component hears no more and is dropped.
 		/// </summary>
 		public List<TDelegate> GetDelegates(string moduleIdentifier) {
 			List<TDelegate> delegates = new List<TDelegate>();
+			mDelegates.RemoveAll(d => d.Value is UnityEngine.Object && (d.Value as UnityEngine.Object) == null);
 			for (int i = 0; i < mDelegates.Count; ++i) {
 				if (mDelegates[i].Key == null || mDelegates[i].Key == moduleIdentifier) {
 					delegates.Add(mDelegates[i].Value);

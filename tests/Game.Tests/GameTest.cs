@@ -1,14 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of the tests: a fresh player (no objects, time at zero) and an empty data folder for each
-/// test, and the log lines the game writes.
+/// Base of the tests: a fresh player (no objects, time at zero, the game's registries emptied)
+/// and an empty data folder for each test, and the log lines the game writes.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -20,8 +21,24 @@ public abstract class GameTest : IDisposable
 		DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(DataDir);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
-		StandIn.Reset();
+		NewPlayer();
 		Debug.Logged += OnLogged;
+	}
+
+	/// <summary>A fresh player, as a new process of the game on the same data folder.</summary>
+	protected static void NewPlayer()
+	{
+		StandIn.Reset();
+		// The game's own registries outlive a scene in static fields, as in a running player.
+		GlobalGameObjects.ResetAllGameObjects();
+		// The object pool and the asset bundles keep the assets of an earlier start; a quit is remembered.
+		typeof(ObjectPool).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		ObjectPool.isInitialized = false;
+		AssetBundleManager.instance.UnloadBundles();
+		SaveGameManager.loadedFromSavegame = false;
+		Config.applicationHasQuit = false;
+		GamePadController.Reset();
+		InControl.InputManager.ResetStandIn();
 	}
 
 	private void OnLogged(LogType type, string text) { Log.Add(new KeyValuePair<LogType, string>(type, text)); }

@@ -37,14 +37,18 @@ namespace UnityEngine
         {
             distance = 0f;
             normal = Vector3.zero;
-            Matrix4x4 toLocal = transform.worldToLocalMatrix;
+            // As the physics engine does, the box is scaled to world size and tested in the space of the
+            // object's position and rotation: a scale of zero on an axis gives a flat box, still hit.
+            Matrix4x4 toLocal = Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
             Vector3 o = toLocal.MultiplyPoint3x4(ray.origin);
             Vector3 d = toLocal.MultiplyVector(ray.direction);
-            Vector3 lo = center - size * 0.5f, hi = center + size * 0.5f;
+            Vector3 a = Vector3.Scale(center - size * 0.5f, transform.lossyScale), b = Vector3.Scale(center + size * 0.5f, transform.lossyScale);
+            Vector3 lo = new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z));
+            Vector3 hi = new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z));
             if (Inside(o, lo, hi)) return false;
 
-            // Slab test in the box's own space; the local direction is not normalized, so the ray
-            // parameter is the world distance.
+            // Slab test in that space; the local direction keeps the world direction's length, so the
+            // ray parameter is the world distance.
             float tEnter = float.NegativeInfinity, tExit = float.PositiveInfinity;
             int enterAxis = 0;
             float enterSign = 0f;

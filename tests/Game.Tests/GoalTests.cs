@@ -1,0 +1,127 @@
+// Tests of the goals area: challenges, gem quests, tutorials, unlock rules.
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GoalTests : GameTest
+{
+	private ChallengeController mChallenges;
+
+	/// <summary>The managers the challenge and tutorial machinery works with, as the Pasture scene
+	/// holds them (saved managers under GlobalManager), plus the balloon prefabs the pool loads.</summary>
+	private void BuildPasture()
+	{
+		GlobalGameObjects.ResetAllGameObjects();
+		galrerel.Language.Load("Localization");
+		if (ObjectPool.isInitialized) ObjectPool.GetInstance().Reset();
+		GameObject balloon = StandIn.CreatePrefab("Challenge_Balloon_01");
+		balloon.AddComponent<SaveGameObjectPoolGlobal>();
+		balloon.AddComponent<ChallengeBalloon>();
+		StandIn.AddAsset("Prefabs/Balloons/Challenge_Balloon_01", balloon);
+		GameObject shop = StandIn.CreatePrefab("prefabShopItemHolder");
+		shop.AddComponent<ShopItemHolder>().categoryIcons = new System.Collections.Generic.List<ShopItemHolder.CategoryIcon>();
+		StandIn.AddAsset("Prefabs/prefabShopItemHolder", shop);
+		StandIn.Compose(() =>
+		{
+			GameObject game = new GameObject("Game");
+			game.AddComponent<StateHandler>();
+			game.AddComponent<MessageSystem>();
+			game.AddComponent<FlockManager>();
+			game.AddComponent<CheckmarkController>();
+			game.AddComponent<EasterEggManager>();
+			new GameObject("ExperienceDisplay").AddComponent<ExperienceDisplay>();
+			game.AddComponent<MainMenuController>();
+			Transform managers = new GameObject("GlobalManager").AddComponent<GlobalManager>().transform;
+			Manager<PlayerStats>(managers).MaxLevel = 50;
+			Manager<ResourceManager>(managers);
+			EnvironmentsManager environments = Manager<EnvironmentsManager>(managers);
+			environments.startEnvironment = Environments.kFarm;
+			environments.environments = new[] { new EnvironmentData("kFarm") { environmentType = Environments.kFarm, unlockedFromStart = true,
+				skyGradientTop = new Gradient(), skyGradientBottom = new Gradient() } };
+			Manager<StatisticsManager>(managers);
+			Manager<AchievementManager>(managers);
+			Manager<NotificationController>(managers);
+			Manager<LeaderboardManager>(managers);
+			Manager<TutorialSystem>(managers).gameObject.AddComponent<TutorialDisplay>();
+			mChallenges = Manager<ChallengeController>(managers);
+			mChallenges.Rewards = new[] { new ChallengeController.ChallengeRewardType { typeName = "ChallengeCollectWool", resource = Resource.Wool } };
+			mChallenges.ChallengeIcons = typeof(Challenge).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Challenge)))
+				.Select(t => new ChallengeController.ChallengeIcon { TypeName = t.Name, Icon = Resources.Load<Sprite>("Art/" + t.Name) }).ToArray();
+		});
+		ObjectPool.GetInstance().Initialize(true);
+		StandIn.Step(0.02f);
+	}
+
+	private static T Manager<T>(Transform parent) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.transform.parent = parent;
+		go.AddComponent<SaveGameObjectManager>();
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>A challenge record as the save game holds it (Challenge.SaveToString's order).</summary>
+	private static string Record(string type, int current, int target, int reward, int xp)
+	{
+		return string.Join("; ", type, current, 1, target, reward, xp, "null", SaveGameValueSerializer.ToSaveGameValue(Vector3.up),
+			"PlaceHolder", 0, SaveGameValueSerializer.ToSaveGameValue(DateTime.Now));
+	}
+
+	[Fact]
+	public void CountdownMarksASheepAndItsTapOffersAChallenge()
+	{
+		BuildPasture();
+		mChallenges.timeToNextChallenge = 1f;
+		SheepChallengeHandler sheep = new GameObject("Sheep").AddComponent<SheepChallengeHandler>();
+		StandIn.Run(0.5f);
+		Assert.False(sheep.hasChallenge);
+		StandIn.Run(1f);
+		Assert.True(sheep.hasChallenge);
+		Assert.NotNull(sheep.transform.Find("ExclamationMark"));
+
+		Assert.True(sheep.OnTapSuccess(Vector3.zero, false, ActivateOnTap.ActivatedByInputMethod.kTouch));
+		StandIn.Step(0.02f);
+		Assert.False(sheep.hasChallenge);
+		Assert.True(PopupQueue.PopupAlreadyInQueue(new PopupQueue.PopupChallengeParameters()));
+	}
+
+	[Fact]
+	public void ProgressSolvesALoadedChallengeAndPaysItsReward()
+	{
+		BuildPasture();
+		mChallenges.saveCurrentChallenges = Record("ChallengeSheepEat", 0, 2, 4, 12) + "||" + Record("ChallengeCollectWool", 0, 1, 3, 9);
+		int stars = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.HappyStars];
+		int wool = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool];
+
+		mChallenges.OnChallengeProgress<ChallengeSheepEat>();
+		StandIn.Step(0.02f);
+		Challenge eat = mChallenges.GetChallenge(typeof(ChallengeSheepEat));
+		Assert.Equal(1, eat.currentAmount);
+		mChallenges.OnChallengeProgress<ChallengeSheepEat>();
+		mChallenges.OnChallengeProgress<ChallengeCollectWool>();
+		StandIn.Step(0.02f);
+
+		Assert.Null(mChallenges.GetChallenge(typeof(ChallengeSheepEat)));
+		Assert.Null(mChallenges.GetChallenge(typeof(ChallengeCollectWool)));
+		Assert.Equal(stars + 4, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.HappyStars]);
+		Assert.Equal(wool + 3, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool]);
+	}
+
+	[Fact]
+	public void RequirementRulesDecideTheLockAndItsMessage()
+	{
+		BuildPasture();
+		Requirement[] campfire = Requirement.GetRequirements(ItemEnum.ItemCampFire);
+		Assert.Contains(campfire, r => r is TutorialRequirement);
+		Assert.False(campfire.First(r => r is TutorialRequirement).IsFulfilled());
+
+		LevelRequirement water = (LevelRequirement)Requirement.GetRequirements(ItemEnum.ItemWater).Single(r => r is LevelRequirement);
+		Assert.False(water.IsFulfilled());
+		Assert.Equal(galrerel.Language.GetStringWithParams("T_ITEM_UNLOCK_BY_LEVEL", "number", "3"), water.GetUnlockMessage());
+		GlobalGameObjects.PlayerStats.Level = 3;
+		Assert.True(water.IsFulfilled());
+		Assert.Empty(Requirement.GetRequirements(ItemEnum.PlaceHolder));
+		Assert.Equal(galrerel.Language.GetStringWithParams("T_SCENARIO_LOCKED", "number", "4"), LevelRequirement.GetLevelRequirement(Environments.kWinter).GetEnvironmentUnlockMessage());
+	}
+}

@@ -1,0 +1,295 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The sheep (issue 5), continued: life and death, items, weather, touch, save and load, and the
+/// rules these rest on. The pasture and the sheep are composed in SheepTests.cs.
+/// </summary>
+public partial class SheepTests
+{
+	[Fact]
+	public void ANewGameSpawnsTheFirstSheep()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		FlockSheep sheep = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
+		Assert.Equal("T_NAME_MALE_07", sheep.Name);
+		Assert.Equal(FlockSheep.SheepGender.Male, sheep.gender);
+		Assert.False(sheep.IsBaby());
+	}
+
+	[Fact]
+	public void ABoughtSheepIsALambThatGrowsUp()
+	{
+		World(newGame: true);
+		FlockSheep first = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
+		TutorialsDone();
+		ItemBuySheep buy = (ItemBuySheep)ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemBuySheep);
+		buy.isLocked = false; // as the save game of a player who has unlocked it restores it
+		GameObject drop = new GameObject("drop");
+		drop.transform.position = new Vector3(-2f, 0f, 1f);
+		buy.ActivateItem(drop.AddComponent<ModularInputHandler>(), null, null);
+		StandIn.Run(5f);
+		Assert.Equal(2, GlobalGameObjects.FlockManager.GetSheepCount());
+		FlockSheep lamb = GlobalGameObjects.FlockManager.mSheeps.Single(s => s != first);
+		Assert.True(lamb.IsBaby());
+		string name = lamb.Name;
+
+		StandIn.Run(FlockSheep.BABY_TIME_UNTIL_GROW_UP + 30f, 0.25f);
+		Assert.Equal(2, GlobalGameObjects.FlockManager.GetSheepCount());
+		FlockSheep adult = GlobalGameObjects.FlockManager.mSheeps.Single(s => s != first);
+		Assert.False(adult.IsBaby());
+		Assert.Equal(name, adult.Name);
+	}
+
+	[Fact]
+	public void ColourHatAndSexChangeItemsChangeTheSheep()
+	{
+		FlockSheep sheep = OneSheep();
+		BaseAnimationController looks = sheep.GetComponent<BaseAnimationController>();
+		FlockSheep.SheepGender gender = sheep.gender;
+		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
+		foreach (ItemEnum item in new[] { ItemEnum.ItemColorBlue, ItemEnum.ItemHatBasecap, ItemEnum.ItemSexChange })
+		{
+			ShopItemHolder.GetInstance().GetItem(item).ActivateItem(sheep.GetInputHandler());
+			StandIn.Run(5f);
+		}
+		Assert.Equal(SheepColor.kBlue, looks.GetWoolColorType());
+		Assert.Equal(CustomColor.GetColor(SheepColor.kBlue), looks.GetWoolColor());
+		Assert.Equal(HatSpriteProvider.Hat.kHatBasecap, looks.GetHatSprite());
+		Assert.Equal(AnimatedSprite.HatType.kDefault, looks.GetHatType());
+		Assert.NotEqual(gender, sheep.gender);
+		Assert.Equal(gems - 3, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+	}
+
+	[Fact]
+	public void ThunderFlashesTheSheepAndTakesAWoolStepAndRainCoolsIt()
+	{
+		FlockSheep sheep = OneSheep();
+		WoolSizeController wool = sheep.GetComponent<WoolSizeController>();
+		wool.SetWoolSize(WoolSizeController.WoolSize.kSize2, false);
+		sheep.heat.value = 50f;
+
+		Assert.True(sheep.GetComponent<SheepThunderTarget>().Strike(7)); // a thunder cloud above it strikes
+		Assert.IsType<StateFlashed>(sheep.GetComponent<SheepStateMachine>().GetCurrentState());
+		Assert.Equal(WoolSizeController.WoolSize.kSize1, wool.GetWoolSize());
+		Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultResourceWool));
+		Assert.True(sheep.health.value <= -Thunder.DAMAGE);
+		StandIn.Run(5f);
+		Assert.Contains(sheep, GlobalGameObjects.FlockManager.mSheeps);
+		Assert.IsNotType<StateFlashed>(sheep.GetComponent<SheepStateMachine>().GetCurrentState());
+
+		float heat = sheep.heat.value;
+		sheep.GetComponent<SheepRainTarget>().HitByRain(60f); // a rain cloud above it
+		Assert.NotNull(mSheepRoot.transform.Find("rain_cloud(Clone)"));
+		StandIn.Run(2f);
+		Assert.True(sheep.heat.value < heat - 4f); // 3 a second, less the warmth of its wool
+	}
+
+	[Fact]
+	public void ADraggedSheepIsLiftedAndThrownAndLands()
+	{
+		FlockSheep sheep = OneSheep();
+		SheepStateMachine states = sheep.GetComponent<SheepStateMachine>();
+		List<Type> seen = new List<Type>();
+		float landedX = float.NaN;
+		Action watch = () =>
+		{
+			ISheepState state = states.GetCurrentState();
+			if (state == null || seen.Contains(state.GetType())) return;
+			seen.Add(state.GetType());
+			if (state is StateLanding) landedX = sheep.transform.position.x;
+		};
+		float startX = sheep.transform.position.x;
+		Vector3 screen = Camera.main.WorldToScreenPoint(sheep.transform.position);
+		StandIn.SetMousePosition(screen);
+		StandIn.PressMouse(0);
+		for (int i = 1; i <= 20; i++) // drag it up, then fling it to the right
+		{
+			StandIn.SetMousePosition(screen + (i <= 15 ? new Vector3(0f, 15f * i, 0f) : new Vector3(40f * (i - 15), 225f, 0f)));
+			StandIn.Step(StandIn.DefaultFrame);
+			watch();
+		}
+		StandIn.ReleaseMouse(0);
+		StandIn.Run(6f, StandIn.DefaultFrame, watch);
+		Assert.Contains(typeof(StateUserInputMove), seen);
+		Assert.Contains(typeof(StateFalling), seen);
+		Assert.Contains(typeof(StateLanding), seen);
+		Assert.True(landedX > startX + 2f); // carried and thrown to the right
+	}
+
+	[Fact]
+	public void PullingTheTailRollsTheSheep()
+	{
+		FlockSheep sheep = OneSheep();
+		SheepStateMachine states = sheep.GetComponent<SheepStateMachine>();
+		List<Type> seen = new List<Type>();
+		Action watch = () => { if (states.GetCurrentState() != null && !seen.Contains(states.GetCurrentState().GetType())) seen.Add(states.GetCurrentState().GetType()); };
+		StandIn.Run(0.5f);
+		float startX = sheep.transform.position.x;
+		Vector3 tail = sheep.GetComponentInChildren<SheepPartTailCollider>().transform.position;
+		Vector3 from = Camera.main.WorldToScreenPoint(tail), to = Camera.main.WorldToScreenPoint(tail + new Vector3(1.2f, 0f, 0f));
+		StandIn.SetMousePosition(from);
+		StandIn.PressMouse(0);
+		StandIn.Step(StandIn.DefaultFrame);
+		for (int i = 1; i <= 10; i++) // pull the tail back, away from its head
+		{
+			StandIn.SetMousePosition(Vector3.Lerp(from, to, i / 10f));
+			StandIn.Step(StandIn.DefaultFrame);
+			watch();
+		}
+		StandIn.ReleaseMouse(0);
+		StandIn.Run(4f, StandIn.DefaultFrame, watch);
+		Assert.Equal(typeof(StateUserInputRoll), seen[0]);
+		Assert.Contains(typeof(StateRoll), seen);
+		Assert.True(sheep.transform.position.x < startX - 1f); // shot off towards its head
+	}
+
+	[Fact]
+	public void ATiredSheepSleepsUntilRestedAndAThirstyOneDrinks()
+	{
+		FlockSheep sheep = OneSheep();
+		SheepStateMachine states = sheep.GetComponent<SheepStateMachine>();
+		sheep.energy.value = -70f;
+		StandIn.Run(10f, 0.25f);
+		Assert.IsType<StateSleeping>(states.GetCurrentState());
+		float wokeWith = float.NaN;
+		StandIn.Run(150f, 0.25f, () => { if (float.IsNaN(wokeWith) && !(states.GetCurrentState() is StateSleeping)) wokeWith = sheep.energy.value; });
+		Assert.True(wokeWith >= SheepValue.LIMIT_SATISFIED - 1f); // it slept until rested
+
+		GameObject puddle = new GameObject("water");
+		puddle.layer = LayerMask.NameToLayer("Items");
+		puddle.transform.position = sheep.transform.position + new Vector3(-2f, 0f, 0f);
+		puddle.AddComponent<BoxCollider>();
+		GrowingConsumable water = puddle.AddComponent<GrowingConsumable>();
+		water.maxConsumeValue = 100f;
+		water.consumeValue = 100f;
+		water.waterFactor = 1f;
+		sheep.water.value = -40f;
+		StandIn.Run(60f, 0.1f);
+		Assert.True(sheep.water.value > 0f);
+		Assert.True(water.consumeValue < 60f);
+	}
+
+	[Fact]
+	public void ASavedSheepComesBackAfterALoad()
+	{
+		FlockSheep sheep = OneSheep();
+		sheep.Name = "T_NAME_FEMALE_03";
+		sheep.gender = FlockSheep.SheepGender.Female;
+		sheep.statisticsLifeTime = 120f;
+		sheep.food.value = -30f;
+		sheep.heat.value = 10f;
+		sheep.wool = 7f;
+		sheep.GetComponent<WoolSizeController>().SetWoolSize(WoolSizeController.WoolSize.kSize3, false);
+		sheep.GetComponent<BaseAnimationController>().SetSheepColor(SheepColor.kBlack, true);
+		sheep.GetComponent<BaseAnimationController>().SetHatSprite(HatSpriteProvider.Hat.kHatBasecap, AnimatedSprite.HatType.kDefault);
+		string file = System.IO.Path.Combine(DataDir, "GlobalObjects.xml");
+		SaveGameManager.CreateSaveFile(new SaveGameSerializer(), file, new[] { typeof(SaveGameObjectPoolGlobal) }, false, typeof(SaveGameValue));
+
+		StandIn.Reset(); // a new start of the game, which loads the save
+		World();
+		new SaveGameDeserializer().LoadGame(file);
+		StandIn.Run(0.5f);
+		FlockSheep back = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
+		Assert.Equal("T_NAME_FEMALE_03", back.Name);
+		Assert.Equal(FlockSheep.SheepGender.Female, back.gender);
+		Assert.True(back.statisticsLifeTime >= 120f);
+		Assert.InRange(back.food.value, -31f, -29f); // as saved, give or take half a second of drift
+		Assert.InRange(back.heat.value, 9f, 12f);
+		Assert.InRange(back.wool, 6.5f, 7.5f);
+		Assert.Equal(WoolSizeController.WoolSize.kSize3, back.GetWoolSize());
+		BaseAnimationController looks = back.GetComponent<BaseAnimationController>();
+		Assert.Equal(SheepColor.kBlack, looks.GetWoolColorType());
+		Assert.Equal(HatSpriteProvider.Hat.kHatBasecap, looks.GetHatSprite());
+	}
+
+	[Fact]
+	public void NeedsStayAboveTheAlarmUntilTheTutorialsAreDoneThenPassThroughTheirStates()
+	{
+		World(); // a new player: the tutorials are not done
+		FlockSheep sheep = Spawn(Vector3.zero);
+		sheep.food.valueChangeOverTime = sheep.food.valueChangeOverTimeTarget = -20f;
+		StandIn.Run(10f);
+		Assert.Equal(SheepValue.LIMIT_LOW + 1f, sheep.food.value);
+		Assert.Null(Bubble());
+
+		CriticalSheepValue food = new CriticalSheepValue();
+		food.value = -55f;
+		food.value = -56f; // sinking on: the state follows the value the need had before
+		Assert.Equal(SheepValue.State.Low, food.state);
+		Assert.Equal(-1.5f, food.moodChange);
+		Assert.Equal(0f, food.healthChange);
+		food.value = -70f;
+		food.value = -71f;
+		Assert.Equal(SheepValue.State.VeryLow, food.state);
+		Assert.Equal(-0.5f, food.healthChange, 3);
+		food.value = -90f;
+		food.value = -95f;
+		Assert.Equal(SheepValue.State.Lethal, food.state);
+		Assert.Equal(-1f, food.healthChange);
+		food.value = 60f;
+		Assert.Equal(SheepValue.State.Satisfied, food.state);
+		Assert.True(food.healthChange > 0f && food.moodChange > 0f);
+	}
+
+	[Fact]
+	public void WoolAsksForScissorsFromTheThirdStepAndStopsGrowingAtTheMaximum()
+	{
+		FlockSheep sheep = OneSheep();
+		WoolSizeController wool = sheep.GetComponent<WoolSizeController>();
+		wool.SetWoolSize(WoolSizeController.WoolSize.kSize2, false);
+		Assert.True(sheep.GetNeedsByImportance() == null || !sheep.GetNeedsByImportance().Contains(FlockSheep.Needs.kWool));
+		wool.SetWoolSize(WoolSizeController.WoolSize.kSize3, false);
+		Assert.Contains(FlockSheep.Needs.kWool, sheep.GetNeedsByImportance());
+
+		wool.SetWoolSize(WoolSizeController.WoolSize.kSizeMaximum, false);
+		sheep.wool = 20f;
+		StandIn.Run(10f);
+		Assert.Equal(0f, sheep.wool);
+		Assert.Equal(WoolSizeController.WoolSize.kSizeMaximum, wool.GetWoolSize());
+	}
+
+	[Fact]
+	public void TheRevivePriceRisesWithEachReviveUpToItsCap()
+	{
+		World();
+		TutorialsDone();
+		int[] prices = new int[3];
+		int[] revives = { 0, 1, 4 };
+		for (int i = 0; i < revives.Length; i++)
+		{
+			FlockSheep sheep = Spawn(new Vector3(-3f + 3f * i, 0f, 0f));
+			sheep.reviveCount = revives[i];
+			sheep.health.value = -85f;
+			StandIn.Run(8f);
+			Tombstone stone = UnityEngine.Object.FindObjectsOfType<Tombstone>().Single(t => t.enabled && t.reviveCount == revives[i]);
+			Tap(stone.transform.position);
+			prices[i] = ((PopupQueue.PopupYesNoPriceTextParameters)PopupQueue.currentlyOpenPopupParameters).Prices[0].amount;
+			StandIn.Run(1f);
+			Tap(GameObject.Find("ButtonNo").GetComponent<Collider>().bounds.center, GlobalGameObjects.UICamera); // no, thanks
+			StandIn.Run(1f);
+		}
+		Assert.Equal(new[] { 5, 15, TombstoneManager.GEM_COST_FOR_REVIVE }, prices);
+	}
+
+	[Fact]
+	public void TwoSheepInLoveMeetAndALambIsBorn()
+	{
+		World(newGame: true);
+		TutorialsDone();
+		FlockSheep he = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
+		FlockSheep she = Spawn(he.transform.position + new Vector3(2f, 0f, 0f));
+		she.gender = FlockSheep.SheepGender.Female;
+		he.love.value = she.love.value = -60f;
+		bool flirted = false;
+		StandIn.Run(60f, 0.1f, () => flirted |= he.GetComponent<StateFlirting>() != null || she.GetComponent<StateFlirting>() != null);
+		Assert.True(flirted);
+		Assert.True(he.love.value > 50f && she.love.value > 50f); // fulfilled (and slowly fading since)
+		Assert.Equal(3, GlobalGameObjects.FlockManager.GetSheepCount());
+		Assert.True(GlobalGameObjects.FlockManager.mSheeps.Single(s => s != he && s != she).IsBaby());
+	}
+}
