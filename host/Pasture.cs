@@ -126,8 +126,9 @@ public static partial class Scenes
 
 		BuildMainMenu(hud);
 		BuildShopPrefabs();
-		BuildSheepPrefab();
 		BuildPoolPrefabs();
+		BuildSheep();
+		BuildItemPrefabs();
 	}
 
 	private static PastureLimitter.PastureLimit PastureLimit(float pastureIncrease, int flockIncrease, int gems)
@@ -166,16 +167,6 @@ public static partial class Scenes
 		shopItem.category = category;
 		shopItem.itemPrice.Add(new ShopItem.CurrencyPrices(Resource.Gem, 1));
 		StandIn.AddAsset("Prefabs/Shop/ShopItems/" + item, prefab);
-	}
-
-	// ---- the sheep the pool makes: its components and its head part ----
-	private static void BuildSheepPrefab()
-	{
-		GameObject sheep = PrefabObject("prefab_sheep_man", typeof(SheepEventController), typeof(FlockSheep), typeof(SheepSoundController),
-			typeof(ModularInputHandler), typeof(SheepStateMachine), typeof(SheepAnimationController), typeof(SheepMover),
-			typeof(SheepNameDisplay), typeof(WoolSizeController));
-		PrefabChild("Head", sheep, typeof(SheepPartHead), typeof(SpriteRenderer));
-		StandIn.AddAsset("Prefabs/Sheep/prefab_sheep_man", sheep);
 	}
 
 	private static T Manager<T>(Transform globalManager, string name) where T : Component

@@ -67,7 +67,7 @@ public abstract class Popup : MonoBehaviour, IBackButtonReceiver, INullableUnity
             var attributes = GetType().GetCustomAttributes(typeof(PopupBaseAttribute), true);
             PopupBaseAttribute attribute = attributes[0] as PopupBaseAttribute;
             Type type = attribute.GetModuleType();
-            inputHandler.module = (PopupGamePadModule)Activator.CreateInstance(type, this);
+            inputHandler.module = (PopupGamePadModule)Activator.CreateInstance(type, new object[] { this });
         } else {
             // we do not support any resource and shop bar interaction since the attribute is not assigned
             inputHandler.module = new PopupGamePadModule(this);

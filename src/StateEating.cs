@@ -59,6 +59,8 @@ public class StateEating : ISheepState
 
         if (mDone)
         {
+            // A sheep that ate its fill finishes the feeding lesson, when it is this sheep's.
+            TutorialSystem.GetInstance().FinishTutorial<TutorialFeedSheep>(0, false, transform.position + Checkmark.OFFSET_SHEEP, gameObject);
             if (OnStateSucceded != null)
             {
                 OnStateSucceded();

@@ -68,6 +68,22 @@ public class GoalTests : GameTest
 			"PlaceHolder", 0, SaveGameValueSerializer.ToSaveGameValue(DateTime.Now));
 	}
 
+	/// <summary>The whole game from its first scene into the Game state, with the shop items the
+	/// tutorials unlock (the host's catalogue lacks them).</summary>
+	private static void StartGame()
+	{
+		foreach (ItemEnum item in new[] { ItemEnum.ItemBuySheep, ItemEnum.ItemScissors, ItemEnum.ItemFlowerSeedling, ItemEnum.ItemHerbSeedling, ItemEnum.ItemHotWaterBottle, ItemEnum.ItemHatFemale05 })
+		{
+			GameObject prefab = StandIn.CreatePrefab(item.ToString());
+			ShopItem shopItem = prefab.AddComponent<ShopItem>();
+			shopItem.itemIdentifier = item;
+			shopItem.itemPrice.Add(new ShopItem.CurrencyPrices(Resource.HappyStars, 1));
+			StandIn.AddAsset("Prefabs/Shop/ShopItems/" + item, prefab);
+		}
+		Boot.Start();
+		Boot.TapToGame();
+	}
+
 	[Fact]
 	public void CountdownMarksASheepAndItsTapOffersAChallenge()
 	{
@@ -123,5 +139,31 @@ public class GoalTests : GameTest
 		Assert.True(water.IsFulfilled());
 		Assert.Empty(Requirement.GetRequirements(ItemEnum.PlaceHolder));
 		Assert.Equal(galrerel.Language.GetStringWithParams("T_SCENARIO_LOCKED", "number", "4"), LevelRequirement.GetLevelRequirement(Environments.kWinter).GetEnvironmentUnlockMessage());
+	}
+
+	[Fact]
+	public void TheSchedulerStartsTheFirstTutorialOnTheHungriestSheep()
+	{
+		StartGame();
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		Assert.Equal(Tutorial.TutorialState.kStateHighlight, tutorials.GetTutorialState<TutorialFeedSheep>());
+		Assert.True(tutorials.IsTutorialTarget(GlobalGameObjects.FlockManager.mSheeps[0].gameObject));
+	}
+
+	[Fact]
+	public void SkippingAllTutorialsMarksEveryOneDoneAndUnlocksTheirItems()
+	{
+		StartGame();
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		GameObject sheep = GlobalGameObjects.FlockManager.mSheeps[0].gameObject;
+		Assert.True(ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemHerbSeedling).isLocked);
+
+		tutorials.SkipTutorial();
+		StandIn.Run(1f);
+		Assert.True(tutorials.IsTutorialFinished<TutorialFeedSheep>());
+		Assert.True(tutorials.IsTutorialFinished<TutorialCampfire>());
+		Assert.False(tutorials.IsTutorialTarget(sheep));
+		Assert.False(ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemHerbSeedling).isLocked);
+		Assert.True(GlobalGameObjects.ChallengeController.allowGemQuests);
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using InControl;
 using UnityEngine;
 using Xunit;
@@ -264,6 +265,9 @@ public class InputTests : GameTest
 		GamePad pad = GamePadController.GetGamePad(0);
 		Assert.Contains(pad, GamePadController.GetActiveGamePads());
 		Assert.True(pad.IsActive());
+		// The message is queued (the scene has no message art to show it with).
+		Assert.Contains(StandIn.AllGameObjects, g => g.GetComponent<TextOnlyMessage>() != null
+			&& g.GetComponent<TextOnlyMessage>().MessageText == galrerel.Language.Get("T_MESSAGE_CONTROLLER_CONNECTED"));
 
 		Vector3 start = pad.GetCursorScreenPosition(true);
 		mPad.SetControl(InputControlType.LeftStickX, 1f);
@@ -333,5 +337,56 @@ public class InputTests : GameTest
 			Assert.False(mInput.GetFallbackInputHandler().HasUserInput());
 		}
 		finally { StandIn.DebugBuild = false; }
+	}
+
+	// ---- the running game (Boot): back key fallback, popup blockers, resource bar ----
+	private static void BackKey()
+	{
+		StandIn.PressKey(KeyCode.Escape);
+		Frames(1);
+		StandIn.ReleaseKey(KeyCode.Escape);
+		StandIn.Run(2f);
+	}
+
+	private static T[] Open<T>() where T : Popup { return UnityEngine.Object.FindObjectsOfType<T>(); }
+
+	[Fact]
+	public void BackKeyWithNothingOpenShowsTheSettings_ATapOutsideThePopupClosesIt()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		Vector3 camera = Camera.main.transform.position;
+		BackKey();
+		Assert.Single(Open<PopupSettings>());
+
+		// The tap lands on the popup's blockers (modal plane, preventer), not on the pasture behind.
+		Boot.Tap(new Vector2(5f, 5f));
+		StandIn.Run(2f);
+		Assert.Empty(Open<Popup>());
+		Assert.Equal(camera, Camera.main.transform.position);
+	}
+
+	[Fact]
+	public void TappingTheGemCounterOpensTheGemShop()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		// The gem shop's layout prefab and the preloader that serves it, which the host's scene lacks.
+		new GameObject("PrefabPreloader").AddComponent<PrefabPreloader>().prefabPaths = new string[0];
+		GameObject prefab = StandIn.CreatePrefab("ResourceShopGem");
+		ResourceShopLayout layout = prefab.AddComponent<ResourceShopLayout>();
+		layout.BackgroundMaterial = layout.TextBackgroundBig = layout.TextShadowBig = layout.TitleMaterial = new Material(Shader.Find("Unlit/Transparent"));
+		layout.StretchBoxBackground = layout.StretchBox = layout.closeStretchBox = Resources.Load<Sprite>("Art/Box");
+		StandIn.AddAsset("Prefabs/PopupLayouts/ResourceShopGem", prefab);
+
+		ResourceDisplayInputHandler gems = UnityEngine.Object.FindObjectsOfType<ResourceDisplayInputHandler>().Single(r => r.resource == Resource.Gem);
+		Boot.Tap(Boot.ScreenPoint(gems.gameObject));
+		StandIn.Run(2f);
+		PopupResourceShop shop = Assert.Single(Open<PopupResourceShop>());
+		Assert.Equal(Resource.Gem, shop.GetResourceType());
+		// Its input is in place: a tap outside it closes it.
+		Boot.Tap(new Vector2(5f, 5f));
+		StandIn.Run(2f);
+		Assert.Empty(Open<Popup>());
 	}
 }

@@ -10,7 +10,7 @@ using Xunit;
 /// Popups, HUD, messages, settings and levels, in a scene composed as the Pasture scene holds
 /// them: cameras, the game object with its managers, the saved managers and the HUD.
 /// </summary>
-public class PopupTests : GameTest
+public partial class PopupTests : GameTest
 {
 	private Camera mUiCamera;
 	private bool mPoolStarted;
@@ -261,6 +261,47 @@ public class PopupTests : GameTest
 		AssertNoExceptions();
 	}
 
+	[Fact]
+	public void OpeningHidesTheHudPartsItsParametersSayAndATapOutsideClosesIt()
+	{
+		BuildScene(StateHandler.State.Game);
+		StandIn.Run(2f);
+		Vector3 xpBar = GlobalGameObjects.ExperienceDisplay.transform.position;
+		Assert.False(GlobalGameObjects.ResourceDisplay.IsVisible());
+		bool cancelled = false;
+		PopupQueue.CreatePopup<PopupYesNo>(new PopupQueue.PopupYesNoParameters { Title = "T_SKIP_CHALLENGE", CallbackCancel = () => cancelled = true,
+			XpBarVisibility = PopupQueue.Visibility.kHide, ShopVisibility = PopupQueue.Visibility.kHide, ResourceDisplayVisibility = PopupQueue.Visibility.kOpen });
+		StandIn.Run(2f);
+		Assert.NotEqual(xpBar, GlobalGameObjects.ExperienceDisplay.transform.position);
+		Assert.True(GlobalGameObjects.ShopHud.IsShopMovedOutOfScreen());
+		Assert.True(GlobalGameObjects.ResourceDisplay.IsVisible());
+
+		TapScreen(new Vector2(Screen.width * 0.05f, Screen.height * 0.05f));
+		StandIn.Run(2f);
+		Assert.True(cancelled);
+		Assert.False(GlobalGameObjects.PopupManager.IsPopupOpen());
+		Assert.Equal(xpBar, GlobalGameObjects.ExperienceDisplay.transform.position);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void PricePopupShowsThePriceAndYesRunsTheConfirmThatPays()
+	{
+		BuildScene(StateHandler.State.Game);
+		GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood] = 8;
+		// as the stove asks for its rebuild: the confirm pays the price
+		PopupQueue.CreatePopup<PopupYesNoPrice>(new PopupQueue.PopupYesNoPriceParameters { Title = "T_POPUP_PILE_UP_STOVE",
+			Prices = new[] { new ShopItem.CurrencyPrices(Resource.Wood, 5) }, ResourceDisplayVisibility = PopupQueue.Visibility.kOpen,
+			CallbackConfirm = () => GlobalGameObjects.ResourceManager.UseResource(Resource.Wood, 5, true) });
+		StandIn.Run(1f);
+		Assert.Equal("5", Find("Price_Wood").GetComponentInChildren<CCText>().Text);
+		Tap(Find("ButtonYes"));
+		StandIn.Run(1f);
+		Assert.Equal(3, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood]);
+		Assert.False(GlobalGameObjects.PopupManager.IsPopupOpen());
+		AssertNoExceptions();
+	}
+
 	// ---- helpers ----
 
 	public override void Dispose()
@@ -272,6 +313,11 @@ public class PopupTests : GameTest
 	private void AssertNoExceptions()
 	{
 		Assert.Empty(Log.Where(l => l.Key == LogType.Exception || l.Key == LogType.Error).Select(l => l.Value));
+	}
+
+	private static List<string> ActiveTexts()
+	{
+		return StandIn.AllGameObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<CCText>()).Select(t => t.Text).ToList();
 	}
 
 	private static GameObject Find(string name)

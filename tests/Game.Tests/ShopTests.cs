@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>The shop and the economy: items used on sheep, props placed, prices, discounts and
 /// storage limits, driven by frames as a player would.</summary>
-public class ShopTests : GameTest
+public partial class ShopTests : GameTest
 {
 	private ResourceManager mResources;
 

@@ -137,4 +137,112 @@ public class WorldTests : GameTest
 		Assert.True(right.IsRaining());
 
 	}
+
+	[Fact]
+	public void Day_and_night_time_advances_and_the_sky_and_what_reads_the_day_time_follow()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		DayController day = GlobalGameObjects.DayController;
+		Transform lamp = null;
+		StandIn.Compose(() =>
+		{
+			lamp = new GameObject("Lamp").transform;
+			ScaleByDaytime scaler = lamp.gameObject.AddComponent<ScaleByDaytime>();
+			scaler.scaleDay = Vector3.one;
+			scaler.scaleNight = Vector3.zero;
+			scaler.transforms = new[] { lamp };
+		});
+		float start = day.timeValue;
+		StandIn.Run(30f);
+		NoFaults();
+		Assert.Equal(start + 30f / day.dayDuration, day.timeValue, 2);
+		float sun = day.sunPosition.Evaluate(day.timeValue);
+		Assert.Equal(sun, DayController.dayTimeValue, 3);
+		Assert.Equal(1f - sun, Shader.GetGlobalFloat("_Saturation"), 3);
+		Assert.Equal(sun, lamp.localScale.x, 3);
+	}
+
+	/// <summary>Taps the active button of that name as a user would.</summary>
+	private static void TapButton(string name)
+	{
+		GameObject button = System.Linq.Enumerable.First(StandIn.AllGameObjects, g => g.name == name && g.activeInHierarchy && g.GetComponent<Collider>() != null);
+		Boot.Tap(Boot.ScreenPoint(button));
+		StandIn.Run(1f);
+	}
+
+	[Fact]
+	public void Pasture_fence_sets_the_flock_maximum_and_paying_for_a_larger_pasture_enlarges_it()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		PastureLimitter limitter = GlobalGameObjects.PastureLimitter;
+		WorldConstraints world = GlobalGameObjects.WorldConstraints;
+		Assert.Equal(limitter.maxFlockSizeOnStart, GlobalGameObjects.FlockManager.maxSheep);
+		Assert.NotEmpty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropPastureLimitter));
+		float right = world.worldMax.x;
+		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
+
+		// What the right sign's tap opens (PastureIncreaseHandler): the offer for its price, accepted.
+		limitter.OpenPastureIncreasePopup(PastureLimitter.PastureSide.kSideRight);
+		StandIn.Run(1f);
+		TapButton("ButtonYes");
+		StandIn.Run(3f);
+		NoFaults();
+		Assert.Equal(right + limitter.limitsRight[0].pastureIncrease, world.worldMax.x, 3);
+		Assert.Equal(limitter.maxFlockSizeOnStart + limitter.limitsRight[0].flockIncrease, GlobalGameObjects.FlockManager.maxSheep);
+		Assert.Equal(gems - limitter.limitsRight[0].price[0].amount, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+	}
+
+	[Fact]
+	public void Prop_physics_a_thrown_prop_bounces_and_comes_to_rest_on_the_ground_within_the_pasture()
+	{
+		World();
+		GameObject prop = new GameObject("Ball");
+		prop.AddComponent<BoxCollider>();
+		prop.transform.position = new Vector3(mConstraints.worldMax.x - 2f, 4f, 0f);
+		PhysicObject physics = prop.AddComponent<PhysicObject>();
+		physics.clampInsidePastureBounds = true;
+		int impacts = 0, clamps = 0;
+		bool bounced = false;
+		physics.OnImpact += v => impacts++;
+		physics.OnClampedInPasture += v => clamps++;
+		StandIn.Step(0.02f);
+		physics.AddForce(new Vector3(8f, 0f, 0f));
+		StandIn.Run(10f, StandIn.DefaultFrame, () => bounced |= impacts > 0 && physics.GetVelocity().y > 0f);
+		NoFaults();
+		Assert.True(bounced);
+		Assert.True(clamps > 0);
+		Assert.True(physics.isSleeping);
+		Assert.InRange(prop.transform.position.x, mConstraints.worldMin.x, mConstraints.worldMax.x + 0.5f);
+		Assert.Equal(mGenerator.GetGroundHeight(prop.transform.position), prop.transform.position.y, 3);
+	}
+
+	[Fact]
+	public void Campfire_burns_with_heat_and_rain_from_a_merged_cloud_puts_it_out()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		GameObject fire = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropCampfire);
+		fire.transform.position = new Vector3(0f, GlobalGameObjects.WorldGenerator.GetGroundHeight(0f, 0f), 0f);
+		// What the campfire prefab holds beyond the host's (host/ItemPrefabs.cs): its wear time and rain target.
+		fire.GetComponent<FireDecayHandler>().minutesToDecay = 60f;
+		fire.AddComponent<FireRainTarget>();
+		FireController controller = fire.GetComponent<FireController>();
+		controller.ActivateFire();
+		StandIn.Run(1f);
+		Assert.True(controller.fireIsActive);
+		Assert.Equal(FireController.FIRE_HEAT, fire.GetComponentInChildren<LightZone>().heat);
+
+		Cloud.CloudMaster master = GlobalGameObjects.CloudMaster;
+		float height = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(0f);
+		Cloud.CloudSizeController cloud = master.CreateCloud(new Vector3(-1f, height, 0f), 8);
+		Cloud.CloudSizeController other = master.CreateCloud(new Vector3(1f, height, 0f), 8);
+		Drag(cloud.transform.position, other.transform.position);
+		Assert.True(other.IsRaining());
+		Boot.RunUntil(() => !controller.fireIsActive, 20f);
+		NoFaults();
+		Assert.False(controller.fireIsActive);
+		Assert.Equal(0f, fire.GetComponentInChildren<LightZone>().heat);
+	}
 }

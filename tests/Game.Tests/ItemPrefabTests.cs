@@ -1,0 +1,34 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The items' prefabs and scene values the host composes (host/ItemPrefabs.cs), in the running game.</summary>
+public class ItemPrefabTests : GameTest
+{
+	[Fact]
+	public void ATapOnTheChestOpensTheShop_ConsumablesSpawn_PickupsFlyToTheBar()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		ShopHud shop = GlobalGameObjects.ShopHud;
+		shop.EnableShop(); // as the shop tutorial does
+		StandIn.Run(2f);
+		GameObject chest = shop.GetChest();
+		Assert.True(chest.GetComponent<ActivateOnTap>().WantsToClaim());
+		Boot.Tap(Boot.ScreenPoint(chest));
+		StandIn.Run(1f);
+		Assert.True(shop.shopVisible);
+		Boot.Tap(Boot.ScreenPoint(chest));
+		StandIn.Run(1f);
+		Assert.False(shop.shopVisible);
+
+		StandIn.Run(70f);
+		Assert.NotEmpty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass));
+
+		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
+		ResourceManager.SpawnResources(Resource.Gem, 2, new Vector3(0f, 0f, 1f), 0.5f);
+		StandIn.Run(5f);
+		Assert.Equal(gems + 2, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception || l.Key == LogType.Error);
+	}
+}
