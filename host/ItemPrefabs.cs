@@ -188,7 +188,11 @@ public static partial class Scenes
 		fire.GetComponent<CampFireController>().logLightRenderer = PrefabChild("logLight", fire, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 		fire.GetComponent<CampFireController>().logShadows = PrefabChild("logShadows", fire, typeof(SpriteRenderer));
 		PrefabChild("LightZone", fire, typeof(LightZone));
-		PrefabChild("ScalingHelper", PrefabChild("Complete_Root", fire), typeof(SpriteRenderer));
+		fire.GetComponent<FireDecayHandler>().minutesToDecay = 60f; // an hour of burning wears it out
+		fire.AddComponent<FireRainTarget>(); // rain puts it out
+		GameObject complete = PrefabChild("Complete_Root", fire);
+		PrefabChild("ScalingHelper", complete, typeof(SpriteRenderer));
+		fire.GetComponent<FireDecayHandler>().completeObject = complete; // what the rebuild shows and bounces
 		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefFireDecay", fire);
 
 		// The cloud: dragged on the Clouds layer, sized and raining.

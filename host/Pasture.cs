@@ -35,7 +35,7 @@ public static partial class Scenes
 		Add<Config>(game);
 		Add<StateHandler>(game).OnStateChanged += (from, to) => Debug.Log("Host: state " + from + " -> " + to);
 		Add<InputMaster>(game).defaultGameObject = gameCamera.gameObject;
-		Add<PopupProvider>(game);
+		Add<PopupConfigurationSpeed>(game); // the scene's provider: the quest popups read it as PopupConfigurationSpeed
 		PopupConfiguration popups = Add<PopupConfiguration>(game);
 		Set(popups, "highlightFrames", Array.ConvertAll(new[] { "TopLeft", "TopRight", "BottomLeft", "BottomRight" }, c => Art<UnityEngine.Sprite>("Art/HighlightFrame" + c)));
 		Add<MessageSystem>(game);

@@ -43,9 +43,11 @@ public static class BasicButton
         Vector2 size, ButtonInputHandler.InputEndDelegate callback, Transform parent)
     {
         GameObject button = new GameObject("Button_" + text);
+        // A text button is a screen button the UI pass of InputMaster must hit, whatever layer
+        // its parent (e.g. the tester menu's plain root) is on.
+        button.layer = LayerMask.NameToLayer("UI");
         if (parent != null)
         {
-            button.layer = parent.gameObject.layer;
             button.transform.SetParent(parent, false);
         }
 
@@ -81,5 +83,7 @@ public static class BasicButton
         inputHandler.SetPriority(priority);
         ButtonInputHandler buttonHandler = button.AddComponent<ButtonInputHandler>();
         if (callback != null) buttonHandler.OnInputEnd += callback;
+        // Marks it as a target the gamepad highlight of a popup or menu can move to (GamepadUIBaseInputHandler).
+        button.AddComponent<UIInputModule>();
     }
 }

@@ -107,6 +107,8 @@ public class ChallengeBalloon : BalloonModule
 		}
 		ChallengeController controller = GlobalGameObjects.ChallengeController;
 		ChallengeController.ChallengeIcon icon = challenge.GetChallengeIcon();
+		// The pool hands the balloon out parked off screen; the challenge record holds its place.
+		transform.position = challenge.balloonPosition;
 		InitData(identifier, challenge.GetChallengeDescription(),
 			icon != null ? icon.Icon : null,
 			icon != null ? icon.OverlayIcon : null,

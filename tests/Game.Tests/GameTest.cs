@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -25,9 +26,19 @@ public abstract class GameTest : IDisposable
 		Debug.Logged += OnLogged;
 	}
 
+	// The settings' statics as a new process has them: read again from the data folder on first use.
+	private static readonly Dictionary<FieldInfo, object> sConfigAtStart = typeof(Config)
+		.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+		.Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+
 	/// <summary>A fresh player, as a new process of the game on the same data folder.</summary>
 	protected static void NewPlayer()
 	{
+		foreach (KeyValuePair<FieldInfo, object> field in sConfigAtStart)
+		{
+			field.Key.SetValue(null, field.Value);
+			if (field.Value is HashSet<int>) ((HashSet<int>)field.Value).Clear();
+		}
 		StandIn.Reset();
 		// The game's own registries outlive a scene in static fields, as in a running player.
 		GlobalGameObjects.ResetAllGameObjects();

@@ -166,4 +166,103 @@ public class GoalTests : GameTest
 		Assert.False(ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemHerbSeedling).isLocked);
 		Assert.True(GlobalGameObjects.ChallengeController.allowGemQuests);
 	}
+
+	/// <summary>In the running game, offers a sheep a challenge and taps these popup buttons one after another.</summary>
+	private static Challenge OfferAndTap(params string[] buttons)
+	{
+		FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps[0];
+		Challenge challenge = GlobalGameObjects.ChallengeController.StartChallenge(typeof(ChallengeSheepEat), sheep.gameObject);
+		foreach (string button in buttons)
+		{
+			Func<GameObject> find = () => StandIn.AllGameObjects.FirstOrDefault(g => g.name == button && g.activeInHierarchy && g.GetComponent<Collider>() != null);
+			Assert.True(Boot.RunUntil(() => find() != null, 10f));
+			StandIn.Run(1f);
+			Boot.Tap(Boot.ScreenPoint(find()));
+			StandIn.Run(1f);
+		}
+		return challenge;
+	}
+
+	[Fact]
+	public void TheChallengePopupsConfirmStartsItWithABalloonAndItsSkipDropsIt()
+	{
+		StartGame();
+		ChallengeController challenges = GlobalGameObjects.ChallengeController;
+		OfferAndTap("ButtonRemove", "ButtonYes");
+		Assert.Null(challenges.GetChallenge(typeof(ChallengeSheepEat)));
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChallengeBalloon>());
+
+		OfferAndTap("ButtonConfirm");
+		Assert.NotNull(challenges.GetChallenge(typeof(ChallengeSheepEat)));
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<ChallengeBalloon>());
+	}
+
+	[Fact]
+	public void ActiveChallengesTheirCountsAndTheCountdownComeBackAfterALoad()
+	{
+		StartGame();
+		ChallengeController challenges = GlobalGameObjects.ChallengeController;
+		GlobalGameObjects.PlayerStats.Level = 3; // a target of more than one
+		Challenge eat = OfferAndTap("ButtonConfirm");
+		challenges.OnChallengeProgress<ChallengeSheepEat>();
+		challenges.timeToNextChallenge = 77f;
+		int target = eat.targetAmount;
+		Vector3 place = UnityEngine.Object.FindObjectOfType<ChallengeBalloon>().transform.position;
+		GlobalGameObjects.SaveGameManager.Save(SaveGameManager.SaveEventType.kTriggeredByUser, true);
+
+		StandIn.Reset(); // a new start of the game, which loads the save
+		Boot.Start();
+		challenges = GlobalGameObjects.ChallengeController;
+		Challenge back = challenges.GetChallenge(typeof(ChallengeSheepEat));
+		Assert.Equal(1, back.currentAmount);
+		Assert.Equal(target, back.targetAmount);
+		Assert.InRange(challenges.timeToNextChallenge, 60f, 77f);
+		Assert.True(Vector3.Distance(place, Assert.Single(UnityEngine.Object.FindObjectsOfType<ChallengeBalloon>()).transform.position) < 0.1f);
+		Assert.StartsWith("ChallengeSheepEat; 1", challenges.saveCurrentChallenges); // the balloon registered again, so a next save keeps it
+	}
+
+	/// <summary>A player who skipped all tutorials (which allows gem quests) comes back to the game:
+	/// a gem quest is offered in its window on the way into the Game state.</summary>
+	private static void SkipAllAndComeBack()
+	{
+		StartGame();
+		TutorialSystem.GetInstance().SkipTutorial();
+		StandIn.Run(1f);
+		GlobalGameObjects.SaveGameManager.Save(SaveGameManager.SaveEventType.kTriggeredByUser, true);
+		StandIn.Reset(); // a new start of the game, which loads the save
+		Boot.Start();
+		try { Boot.TapToGame(); } catch (TimeoutException) { } // the gem quest popup stays: Boot taps no ButtonConfirm
+		Assert.Equal(StateHandler.State.Game, Boot.State);
+	}
+
+	[Fact]
+	public void TutorialStatesComeBackAfterALoad()
+	{
+		SkipAllAndComeBack();
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		Assert.True(tutorials.IsTutorialFinished<TutorialFeedSheep>());
+		Assert.True(tutorials.IsTutorialFinished<TutorialCampfire>());
+		Assert.False(tutorials.IsTutorialTarget(GlobalGameObjects.FlockManager.mSheeps[0].gameObject)); // a new player's first lesson is not offered again
+	}
+
+	[Fact]
+	public void AnOfferedGemQuestStartsOnConfirmAndPaysGemsWhenSolved()
+	{
+		SkipAllAndComeBack();
+		GameObject confirm = StandIn.AllGameObjects.FirstOrDefault(g => g.name == "ButtonConfirm" && g.activeInHierarchy);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopupGemChallenge>());
+		Boot.Tap(Boot.ScreenPoint(confirm));
+		StandIn.Run(1f);
+		ChallengeController challenges = GlobalGameObjects.ChallengeController;
+		ChallengeGemBalloon balloon = Assert.Single(UnityEngine.Object.FindObjectsOfType<ChallengeGemBalloon>());
+		Type type = typeof(Challenge).Assembly.GetType(balloon.identifier);
+		Challenge gem = challenges.GetChallenge(type);
+		Assert.Equal(Challenge.ChallengeType.GemQuest, gem.GetChallengeType());
+
+		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
+		challenges.OnChallengeProgress(gem.GetType(), gem.targetAmount);
+		StandIn.Run(1f);
+		Assert.Null(challenges.GetChallenge(type));
+		Assert.Equal(gems + gem.rewardAmount, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+	}
 }

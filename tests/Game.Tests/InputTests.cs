@@ -10,7 +10,7 @@ using Xunit;
 /// InputMaster picks, as in the Pasture scene (cameras, the Game object with InputMaster and its
 /// helpers, the game camera as the fallback handler with its CameraController).
 /// </summary>
-public class InputTests : GameTest
+public partial class InputTests : GameTest
 {
 	private Camera mGameCamera;
 	private InputMaster mInput;

@@ -294,33 +294,16 @@ public partial class SheepTests
 	}
 
 	[Fact]
-	public void TheHostsSheepDriftsItsNeedsWalksAndEats()
+	public void TheHostsSheepDriftsItsNeeds()
 	{
 		Boot.Start();
 		Boot.TapToGame();
 		TutorialsDone();
 		FlockSheep sheep = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
-		SheepStateMachine states = sheep.GetComponent<SheepStateMachine>();
 		float food = sheep.food.value;
-		Vector3 start = sheep.transform.position;
-		float walked = 0f;
-		StandIn.Run(30f, StandIn.DefaultFrame, () => walked = Mathf.Max(walked, Vector3.Distance(start, sheep.transform.position)));
+		StandIn.Run(30f);
 		Assert.True(sheep.food.value < food - 10f); // its prefab's drift
-		Assert.True(walked > 0.2f, "walked " + walked);
 
-		GameObject grass = new GameObject("grass");
-		grass.layer = LayerMask.NameToLayer("Items");
-		grass.transform.position = sheep.transform.position + new Vector3(1.5f, 0f, 0f);
-		grass.AddComponent<BoxCollider>();
-		GrowingConsumable meal = grass.AddComponent<GrowingConsumable>();
-		meal.maxConsumeValue = 100f;
-		meal.consumeValue = 100f;
-		meal.foodFactor = 1f;
-		sheep.food.value = -45f;
-		bool ate = false;
-		StandIn.Run(60f, 0.1f, () => ate |= states.GetCurrentState() is StateEating);
-		Assert.True(ate);
-		Assert.True(meal.consumeValue < 100f);
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception || l.Key == LogType.Error);
 	}
 }

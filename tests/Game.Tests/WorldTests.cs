@@ -7,7 +7,7 @@ using Xunit;
 /// Each test composes the world's objects as the Pasture scene holds them (host/Pasture.cs) and
 /// drives them with frames and fed input.
 /// </summary>
-public class WorldTests : GameTest
+public partial class WorldTests : GameTest
 {
 	private WorldConstraints mConstraints;
 	private WorldGenerator mGenerator;
@@ -225,9 +225,6 @@ public class WorldTests : GameTest
 		Boot.TapToGame();
 		GameObject fire = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropCampfire);
 		fire.transform.position = new Vector3(0f, GlobalGameObjects.WorldGenerator.GetGroundHeight(0f, 0f), 0f);
-		// What the campfire prefab holds beyond the host's (host/ItemPrefabs.cs): its wear time and rain target.
-		fire.GetComponent<FireDecayHandler>().minutesToDecay = 60f;
-		fire.AddComponent<FireRainTarget>();
 		FireController controller = fire.GetComponent<FireController>();
 		controller.ActivateFire();
 		StandIn.Run(1f);
@@ -244,5 +241,68 @@ public class WorldTests : GameTest
 		NoFaults();
 		Assert.False(controller.fireIsActive);
 		Assert.Equal(0f, fire.GetComponentInChildren<LightZone>().heat);
+	}
+
+	[Fact]
+	public void Environments_a_buyable_one_is_bought_for_happy_stars_in_the_popup_and_the_switch_activates_it()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		EnvironmentsManager manager = GlobalGameObjects.EnvironmentsManager;
+		EnvironmentData winter = manager.GetEnvironmentData(Environments.kWinter);
+		Assert.Equal(EnvironmentData.State.kStateLocked, winter.GetState());
+		winter.priceToBuy = 40; // the environment's price (the host's data has none yet)
+		winter.Unlock();
+		Assert.Equal(EnvironmentData.State.kStateBuyable, winter.GetState());
+		ResourceManager resources = GlobalGameObjects.ResourceManager;
+		resources.AddResource(Resource.HappyStars, winter.GetFinalPrice() + 3, false);
+
+		manager.ShowEnvironmentSelectionPopup();
+		StandIn.Run(1f);
+		GameObject card = System.Linq.Enumerable.First(StandIn.AllGameObjects, g => g.activeInHierarchy
+			&& g.name == winter.GetEnumIdentifier() + "_Root" && g.GetComponent<Collider>() != null);
+		Boot.Tap(Boot.ScreenPoint(card));
+		Assert.True(Boot.RunUntil(() => manager.CurrentEnvironment == Environments.kWinter && manager.AllowSaveGame()
+			&& Boot.State == StateHandler.State.Game, 30f));
+		NoFaults();
+		Assert.Equal(3, resources.ResourceAmounts[Resource.HappyStars]);
+		Assert.Equal(EnvironmentData.State.kStateActive, winter.GetState());
+		Assert.Equal(EnvironmentData.State.kStateAvailable, manager.GetEnvironmentData(Environments.kFarm).GetState());
+		Assert.Equal(1, manager.TimesEnvironmentWasChanged);
+	}
+
+	[Fact]
+	public void Wear_a_burning_campfire_wears_out_breaks_and_a_tap_rebuilds_it()
+	{
+		// The rebuild's hammer and saw and its star bling (the project's art; the host has none yet).
+		Prefab("Prefabs/Props/prefBuildFXBling", typeof(MeshFilter), typeof(ParticleEmitter));
+		GameObject tools = StandIn.CreatePrefab("tools");
+		StandIn.CreatePrefab("saw_transform").transform.parent = tools.transform;
+		StandIn.CreatePrefab("hammer_transform").transform.parent = tools.transform;
+		tools.transform.parent = Prefab("Prefabs/Props/prefBuildFX", typeof(Animator), typeof(MeshFilter), typeof(ParticleEmitter)).transform;
+		Boot.Start();
+		Boot.TapToGame();
+		GameObject fire = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropCampfire);
+		fire.transform.position = new Vector3(0f, GlobalGameObjects.WorldGenerator.GetGroundHeight(0f, 0f), 0f);
+		FireDecayHandler decay = fire.GetComponent<FireDecayHandler>();
+		decay.minutesToDecay = 0.1f; // six seconds of burning instead of an hour
+		decay.minutesToBeRemoved = 1f;
+		FireController controller = fire.GetComponent<FireController>();
+		controller.ActivateFire();
+		StandIn.Run(3f);
+		Assert.InRange(decay.decayValue, 0.4f, 0.6f);
+		Assert.True(Boot.RunUntil(() => decay.isDecayed, 10f));
+		StandIn.Run(2f);
+		Assert.False(controller.fireIsActive);
+
+		Boot.Tap(Camera.main.WorldToScreenPoint(fire.GetComponent<Collider>().bounds.center));
+		StandIn.Run(1f);
+		TapButton("ButtonYes");
+		StandIn.Run(4f);
+		NoFaults();
+		// Restored to full and lit again, so it has burnt a little since.
+		Assert.InRange(decay.decayValue, 0.6f, 0.99f);
+		Assert.True(controller.fireIsActive);
+		Assert.True(fire.activeInHierarchy);
 	}
 }

@@ -35,9 +35,13 @@ namespace UnityEngine
         /// <summary>The live scene objects, in creation order.</summary>
         public static IList<GameObject> AllGameObjects { get { return LiveObjects(); } }
 
-        /// <summary>Destroys every object, forgets pending work and resets time, scenes and input: a fresh player.</summary>
+        /// <summary>
+        /// Destroys every object, forgets pending work and resets time, scenes and input: a fresh
+        /// player, whose Random gives the same numbers on every reset.
+        /// </summary>
         public static void Reset()
         {
+            Random.Seed(1);
             foreach (GameObject go in sObjects.ToList()) if (!go.mDestroyed && go.transform.parent == null) DestroyTree(go);
             sObjects.Clear();
             sDestroyQueue.Clear();

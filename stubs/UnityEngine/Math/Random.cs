@@ -3,9 +3,16 @@ namespace UnityEngine
 {
     public static class Random
     {
-        // Seeded differently on each start, as in Unity.
-        private static readonly System.Random Source = new System.Random();
+        // Seeded differently on each start, as in Unity; StandIn.Reset seeds it the same way each
+        // time, so that a test's run repeats.
+        private static System.Random Source = new System.Random();
         private static readonly object Gate = new object();
+
+        internal static void Seed(int seed)
+        {
+            lock (Gate)
+                Source = new System.Random(seed);
+        }
 
         // A number between 0 and 1, both inclusive.
         public static float value

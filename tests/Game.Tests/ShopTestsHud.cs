@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The shop screen in the running game (issue 7): categories, tiles, descriptions.</summary>
+public partial class ShopTests
+{
+	/// <summary>The running game with the shop open, as the tutorials open it.</summary>
+	private static ShopHud OpenShop()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		ShopHud shop = GlobalGameObjects.ShopHud;
+		shop.OpenShop();
+		StandIn.Run(1f);
+		return shop;
+	}
+
+	[Fact]
+	public void TappingACategoryTabShowsThatCategorysTiles()
+	{
+		ShopHud shop = OpenShop();
+		Assert.Equal(ShopItem.ShopItemCategory.kSheepItem, shop.GetCurrentlyShownCategory());
+		CategoryTab deco = UnityEngine.Object.FindObjectsOfType<CategoryTab>().First(t => t.category == ShopItem.ShopItemCategory.kDecoObjects && !t.isBackButton);
+
+		Boot.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(deco.transform.position + new Vector3(0f, -0.01f, 0f)));
+		StandIn.Run(1f);
+
+		Assert.Equal(ShopItem.ShopItemCategory.kDecoObjects, shop.GetCurrentlyShownCategory());
+		ShopHudItem[] tiles = UnityEngine.Object.FindObjectsOfType<ShopHudItem>().Where(t => t.gameObject.activeInHierarchy).ToArray();
+		Assert.NotEmpty(tiles);
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
+	}
+
+	[Fact]
+	public void ALockedTileIsGreyedWithItsLockShown()
+	{
+		OpenShop();
+		ShopHudItem tile = UnityEngine.Object.FindObjectsOfType<ShopHudItem>().First(t => t.gameObject.activeInHierarchy && t.GetShopItem().isLocked);
+		ItemSelectionInputHandler list = tile.GetComponentInParent<ItemSelectionInputHandler>();
+		SpriteRenderer icon = tile.transform.Find("shopIconContainer/counterRotator/_iconSprite").GetComponent<SpriteRenderer>();
+
+		Assert.True(icon.color.a == 0f && icon.sharedMaterial == list.materialGrayscaled);
+		Assert.Contains(tile.transform.GetComponentsInChildren<Transform>(), t => t.name.ToLower().Contains("lock") && t.gameObject.activeInHierarchy);
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
+	}
+
+	/// <summary>A finger (and mouse) down at a screen point, moved along to another, then lifted.</summary>
+	private static void Drag(Vector2 from, Vector2 to)
+	{
+		StandIn.SetMousePosition(from);
+		StandIn.FeedTouch(0, from, TouchPhase.Began);
+		StandIn.PressMouse(0);
+		StandIn.Step(StandIn.DefaultFrame);
+		for (int i = 1; i <= 10; i++)
+		{
+			Vector2 p = Vector2.Lerp(from, to, i / 10f);
+			StandIn.SetMousePosition(p);
+			StandIn.FeedTouch(0, p, TouchPhase.Moved);
+			StandIn.Step(StandIn.DefaultFrame);
+		}
+		StandIn.FeedTouch(0, to, TouchPhase.Ended);
+		StandIn.ReleaseMouse(0);
+		StandIn.Run(1f);
+	}
+
+	[Fact]
+	public void ALongPressOnALockedItemTellsItsUnmetLevelWithoutItsName()
+	{
+		OpenShop();
+		GameObject band = new GameObject("band_back_sprite"); // the chest prefab's band, which the host's chest lacks
+		band.transform.SetParent(UnityEngine.Object.FindObjectOfType<ShopChestController>().transform, false);
+		Drag(new Vector2(40f, 60f), new Vector2(40f, 610f)); // scrolls the list to its last items
+		Drag(new Vector2(40f, 60f), new Vector2(40f, 610f));
+		Vector2 point = new Vector2(40f, 300f);
+
+		StandIn.SetMousePosition(point);
+		StandIn.FeedTouch(0, point, TouchPhase.Began);
+		StandIn.PressMouse(0);
+		StandIn.Run(1f);
+		ShopItemDescription shown = UnityEngine.Object.FindObjectsOfType<ShopItemDescription>().Single(d => d.IsShown());
+		string[] texts = StandIn.AllGameObjects.Where(g => g.activeInHierarchy && g.GetComponent<CCText>() != null && g.transform.IsChildOf(GlobalGameObjects.ShopHud.transform))
+			.Select(g => g.GetComponent<CCText>().Text).ToArray();
+		Assert.True(shown.shopItem.isLocked);
+		Assert.Contains(string.Empty, texts); // no name
+		Assert.Contains(shown.shopItem.Requirements.Single(r => !r.IsFulfilled()).GetUnlockMessage() + "\n", texts);
+
+		StandIn.FeedTouch(0, point, TouchPhase.Ended);
+		StandIn.ReleaseMouse(0);
+		StandIn.Run(3f);
+		Assert.True(shown.IsShown()); // a locked item's text stays at least 4.5 s
+		StandIn.Run(2f);
+		Assert.False(shown.IsShown());
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
+	}
+}
