@@ -26,7 +26,17 @@ public static partial class Scenes
 		ResourceShopLayouts();
 		PropPrefabs();
 		ShopCategories();
+		PopupPrefabs();
+		WorldPrefabs();
+		ChallengePrefabs();
+		TutorialPrefabs();
 	}
+
+	// Each area's further prefabs, in a file of its own (PopupPrefabs.cs, WorldPrefabs.cs, ...).
+	static partial void PopupPrefabs();
+	static partial void WorldPrefabs();
+	static partial void ChallengePrefabs();
+	static partial void TutorialPrefabs();
 
 	private static int Layer(string name) { return LayerMask.NameToLayer(name); }
 
@@ -39,11 +49,17 @@ public static partial class Scenes
 		Add<ActivateOnTap>(go);
 	}
 
-	// ---- the shop chest: a tap on it opens the shop (ShopChestController registers with its ActivateOnTap) ----
+	// ---- the shop chest: a tap on it opens the shop (ShopChestController registers with its ActivateOnTap);
+	// the back band's sprite marks the shop's right edge (ShopHud.GetCurrentWidth); the big chest's
+	// front carries the discount sign (ShopHud.OnDiscountChanged) ----
 	private static void ChestTapTarget()
 	{
 		GameObject chest = GameObject.Find("ShopHud").GetComponent<ShopHud>().chestPrefab;
 		TapTarget(chest, new Vector3(0.3f, 0.3f, 0.2f), "UI");
+		PrefabChild("band_back_sprite", chest.GetComponentInChildren<ShopPartBandBack>(true).gameObject, typeof(SpriteRenderer));
+		GameObject big = chest.transform.Find("chest_big").gameObject;
+		big.name = "chest_big_transform";
+		PrefabChild("chest_front_transform", big, typeof(SpriteRenderer));
 	}
 
 	// ---- pickups the pool hands out: they hop out, are tapped or collect themselves, and fly to the bar ----
@@ -179,9 +195,12 @@ public static partial class Scenes
 	// ---- world props the pool loads, most used first ----
 	private static void PropPrefabs()
 	{
-		// The campfire: fire, its decay, the light with its shadow material, a tap target and a place on the pasture.
+		// The campfire: the prop (its pool type finds its shop item), fire, its decay, the light with its shadow
+		// material, a tap target and a place on the pasture.
 		GameObject fire = PrefabObject("prefFireDecay", typeof(SpriteRenderer));
 		TapTarget(fire, new Vector3(0.6f, 0.5f, 0.4f));
+		Add<Prop>(fire).poolType = ObjectPool.ObjectType.kPropCampfire;
+		Add<LongPressable>(fire); // a long press picks it up to move it again (Prop)
 		foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(ShadowMeshGenerator), typeof(LightMeshGenerator),
 			typeof(FireController), typeof(FireDecayHandler), typeof(CampFireController) })
 			Serialized(fire.AddComponent(t), t.Name, 0);
@@ -206,9 +225,12 @@ public static partial class Scenes
 		StandIn.AddAsset("Prefabs/Cloud/Cloud", cloud);
 	}
 
-	// ---- the shop holder prefab's category list: icon, back icon, headline and text of each category ----
+	// ---- the shop holder prefab's category list: icon, back icon, headline and text of each category;
+	// and the resource manager's price tag icon of each resource ----
 	private static void ShopCategories()
 	{
+		GameObject.Find("ResourceManager").GetComponent<ResourceManager>().shopResourceIcons = Array.ConvertAll((Resource[])Enum.GetValues(typeof(Resource)),
+			r => new ResourceManager.ResourceIcon { resource = r, icon = Art<UnityEngine.Sprite>("Art/ShopIcon" + r) });
 		ShopItemHolder holder = Resources.Load<GameObject>("Prefabs/prefabShopItemHolder").GetComponent<ShopItemHolder>();
 		holder.categoryIcons.Clear();
 		Category(holder, ShopItem.ShopItemCategory.kNone, "SHEEP", "SHEEP");

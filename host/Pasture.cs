@@ -141,8 +141,10 @@ public static partial class Scenes
 	private static void BuildPoolPrefabs()
 	{
 		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefStoneLimitter", PrefabObject("prefStoneLimitter", typeof(ModularInputHandler)));
-		StandIn.AddAsset("AssetBundles/prefabs.hd_default/IncreasePastureSign", PrefabObject("IncreasePastureSign",
-			typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(BounceOnTap), typeof(PastureIncreaseHandler)));
+		GameObject sign = PrefabObject("IncreasePastureSign", typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(BounceOnTap), typeof(PastureIncreaseHandler));
+		sign.layer = LayerMask.NameToLayer("RaycastOnly"); // tapped through its collider
+		sign.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.8f, 0.2f);
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/IncreasePastureSign", sign);
 	}
 
 	// ---- the shop catalogue: the holder prefab and one prefab per item under Prefabs/Shop/ShopItems ----
@@ -153,13 +155,22 @@ public static partial class Scenes
 			holder.GetComponent<ShopItemHolder>().categoryIcons.Add(new ShopItemHolder.CategoryIcon(category, Art<UnityEngine.Sprite>("Art/Category" + category),
 				Art<UnityEngine.Sprite>("Art/CategoryBack" + category), "T_SHOP_CATEGORY", "T_SHOP_CATEGORY", Environments.kUndefined));
 		StandIn.AddAsset("Prefabs/prefabShopItemHolder", holder);
-		ShopItemPrefab<ItemFood>(ItemEnum.ItemApple, ShopItem.ShopItemCategory.kSheepItem);
+		ShopItemPrefab<ItemFood>(ItemEnum.ItemApple, ShopItem.ShopItemCategory.kSheepItem).foodValue = 30f;
 		ShopItemPrefab<ItemSetColor>(ItemEnum.ItemColorBlue, ShopItem.ShopItemCategory.kSheepColor);
 		ShopItemPrefab<ItemSetHat>(ItemEnum.ItemHatBasecap, ShopItem.ShopItemCategory.kSheepHat);
-		ShopItemPrefab<ItemPlaceable>(ItemEnum.ItemCampFire, ShopItem.ShopItemCategory.kDecoObjects);
+		// The campfire and the swing are dragged out of the shop and placed: the pool's props.
+		PlaceableItem(ItemEnum.ItemCampFire, ObjectPool.ObjectType.kPropCampfire);
+		PlaceableItem(ItemEnum.ItemSwing, ObjectPool.ObjectType.kPropSwing);
 	}
 
-	private static void ShopItemPrefab<T>(ItemEnum item, ShopItem.ShopItemCategory category) where T : ShopItem
+	private static void PlaceableItem(ItemEnum item, ObjectPool.ObjectType poolType)
+	{
+		ItemPlaceable placeable = ShopItemPrefab<ItemPlaceable>(item, ShopItem.ShopItemCategory.kDecoObjects);
+		placeable.itemType = ShopItem.ShopItemType.kTypePlaceableItem;
+		placeable.poolType = poolType;
+	}
+
+	private static T ShopItemPrefab<T>(ItemEnum item, ShopItem.ShopItemCategory category) where T : ShopItem
 	{
 		GameObject prefab = PrefabObject(item.ToString(), typeof(T));
 		T shopItem = prefab.GetComponent<T>();
@@ -167,6 +178,7 @@ public static partial class Scenes
 		shopItem.category = category;
 		shopItem.itemPrice.Add(new ShopItem.CurrencyPrices(Resource.Gem, 1));
 		StandIn.AddAsset("Prefabs/Shop/ShopItems/" + item, prefab);
+		return shopItem;
 	}
 
 	private static T Manager<T>(Transform globalManager, string name) where T : Component
@@ -181,6 +193,7 @@ public static partial class Scenes
 		EnvironmentData data = Data<EnvironmentData>();
 		data.environmentType = type;
 		data.unlockedFromStart = unlocked;
+		data.priceToBuy = unlocked ? 0 : 40; // happy stars
 		data.skyGradientTop = new Gradient();
 		data.skyGradientBottom = new Gradient();
 		return data;

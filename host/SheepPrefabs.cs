@@ -55,7 +55,7 @@ public static partial class Scenes
 			typeof(SheepAnimationController), typeof(WoolSizeController), typeof(SheepNameDisplay), typeof(ModularInputHandler),
 			typeof(SheepInputHandler), typeof(PullTail), typeof(SheepTapped), typeof(SheepToyModule), typeof(LongPressable),
 			typeof(SheepSoundController), typeof(PoisonHandler), typeof(SheepRainTarget), typeof(SheepThunderTarget), typeof(SheepNeedHandler),
-			typeof(CollisionController), typeof(ColorizableSheep), typeof(ItemEffectController), typeof(ShadowMeshGenerator),
+			typeof(CollisionController), typeof(ColorizableSheep), typeof(ItemEffectController), typeof(ShadowMeshGenerator), typeof(SheepChallengeHandler),
 			baby ? typeof(SaveLoadBabySheepComponent) : typeof(SaveLoadSheepComponent));
 		sheep.tag = "Sheep";
 		sheep.layer = LayerMask.NameToLayer("RaycastOnly"); // the input collider
@@ -75,6 +75,8 @@ public static partial class Scenes
 		sheep.GetComponent<SheepRainTarget>().rainPrefab = rain;
 
 		PrefabChild("head", sheep, typeof(SheepPartHead), typeof(BoxCollider));
+		PrefabChild("ear_left", sheep, typeof(SheepPartEarLeft));
+		PrefabChild("ear_right", sheep, typeof(SheepPartEarRight));
 		GameObject body = PrefabChild("body", sheep, typeof(SheepPartBody), typeof(BoxCollider));
 		body.layer = LayerMask.NameToLayer("CollideWithSheep"); // what other sheep and obstacles touch
 		body.GetComponent<BoxCollider>().size = new Vector3(0.8f, 0.6f, 0.4f);

@@ -9,9 +9,10 @@ public static class BasicButton
     /// <summary>Priority of a button that does not name one: above a popup's modal plane (11999).</summary>
     public const float DEFAULT_PRIORITY = 12000f;
 
-    /// <param name="uiLayer">Puts the button on the "UI" layer.</param>
+    /// <param name="uiLayer">Puts the button on the "UI" layer, where the UI camera shows it and InputMaster's
+    /// UI pass hits it (also a placed prop's accept and cancel buttons, which name no layer).</param>
     public static GameObject CreateButton(string name, Sprite sprite, ButtonInputHandler.InputEndDelegate callback,
-        Transform parent, float priority = DEFAULT_PRIORITY, bool uiLayer = false)
+        Transform parent, float priority = DEFAULT_PRIORITY, bool uiLayer = true)
     {
         GameObject button = new GameObject(name);
         if (uiLayer) button.layer = LayerMask.NameToLayer("UI");

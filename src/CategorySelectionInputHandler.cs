@@ -146,7 +146,8 @@ public class CategorySelectionInputHandler : InputHandler
 
 	/// <summary>
 	/// The category of the tab direction steps away from the shown one among the tabs shown
-	/// (1 = up, -1 = down, 0 = the shown one); it stops at the first and the last tab.
+	/// (1 = the next one down, -1 = the one above, 0 = the shown one), as the shop's gamepad handler
+	/// steps its rows; it stops at the first and the last tab.
 	/// </summary>
 	public ShopItem.ShopItemCategory GetCategoryInDirection(int direction)
 	{
@@ -157,7 +158,7 @@ public class CategorySelectionInputHandler : InputHandler
 		{
 			return current;
 		}
-		index = Mathf.Clamp(index - direction, 0, siblings.Count - 1);
+		index = Mathf.Clamp(index + direction, 0, siblings.Count - 1);
 		return siblings[index];
 	}
 

@@ -823,7 +823,8 @@ public class InputHandler : MonoBehaviour
 	//COLLIDERS AND HIGHLIGHT
 	//===================================================================================
 	/// <summary>
-	/// Measures the enabled colliders of the object and its active children.
+	/// Measures the enabled colliders of the object and its active children, except those of a
+	/// child with an input handler of its own (e.g. a placed prop's accept and cancel buttons).
 	/// </summary>
 	public void RecalculateColliderSize()
 	{
@@ -837,6 +838,10 @@ public class InputHandler : MonoBehaviour
 		{
 			Collider current = colliders[i];
 			if (current == null || !current.enabled)
+			{
+				continue;
+			}
+			if (current.gameObject != gameObject && current.GetComponent<InputHandler>() != null)
 			{
 				continue;
 			}

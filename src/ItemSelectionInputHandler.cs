@@ -1008,6 +1008,7 @@ public class ItemSelectionInputHandler : InputHandler, IInputModuleDispatcher, I
 			if (mLongPressedItem != null)
 			{
 				mLongPressedItem.OnLongPress();
+				TutorialSystem.GetInstance().FinishTutorial<TutorialLongpressItem>();
 			}
         } 
         else

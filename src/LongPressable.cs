@@ -3,8 +3,10 @@ using UnityEngine;
 /// <summary>
 /// Module that reports a press held in place for Config.LongPressDuration seconds
 /// (callbackSuccess, with the screen position) and the end of such a long press
-/// (callbackInputEnd). It never consumes input, so the other modules still see the press. An
-/// ILongPressFilter on the same object decides where a long press may fire.
+/// (callbackInputEnd). While long presses are on, it claims presses for its object (callers that
+/// must not be long pressed, e.g. a flashed sheep or a swing in use, switch it off). It never
+/// consumes input, so the other modules still see the press. An ILongPressFilter on the same
+/// object decides where a long press may fire.
 /// </summary>
 public class LongPressable : IInputModule
 {
@@ -126,6 +128,11 @@ public class LongPressable : IInputModule
 		{
 			mPressStartTime = Time.realtimeSinceStartup - Config.LongPressDuration;
 		}
+	}
+
+	public override bool WantsToClaim()
+	{
+		return mEnabled && sLongpressActive;
 	}
 
 	//===================================================================================

@@ -6,7 +6,7 @@ using UnityEngine;
 /// size at an empty consumable to the full size at maxConsumeValue, and it is hidden when nothing
 /// is left.
 /// </summary>
-public class ObjectConsumable : SaveableConsumable
+public class ObjectConsumable : SaveableConsumable, Highlightable
 {
 	/// <summary>
 	/// The part of the object that is scaled; the object itself when not set.
@@ -37,5 +37,17 @@ public class ObjectConsumable : SaveableConsumable
 		{
 			target.localScale = mFullScale * Mathf.Lerp(minScale, 1f, fill);
 		}
+	}
+
+	/// <summary>
+	/// A flower or a mushroom by its pool type; other consumables are not highlighted.
+	/// </summary>
+	public int GetHighlightMask()
+	{
+		if (poolType == ObjectPool.ObjectType.kConsumableFlower)
+		{
+			return HighlightProperties.HIGHLIGHT_FLOWER;
+		}
+		return poolType == ObjectPool.ObjectType.kConsumableMushroom ? HighlightProperties.HIGHLIGHT_MUSHROOM : 0;
 	}
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -7,46 +6,20 @@ using UnityEngine;
 /// back, tap outside) runs CallbackClose and, like the other pages of the settings, reopens the
 /// settings.
 /// </summary>
-public class PopupNotifications : Popup
+public class PopupNotifications : PopupSettingsPage
 {
-	private Action mCloseCallback;
-	private Vector3 mScreenPosition;
-	private bool mIsMainMenu;
 	private Toggle mToggle;
 	private CCText mTextOff;
 	private CCText mTextOn;
 
 	public static Popup Create(PopupQueue.PopupNotificationsParameters param)
 	{
-		if (param.ShouldPause)
-		{
-			StopTimeScale();
-		}
 		Vector2 size = new Vector2(2f, 1.35f);
-		float border = size.y * 0.09f;
-		int layer = LayerMask.NameToLayer("UI");
-		bool isMainMenu = GlobalGameObjects.StateHandler.GetState() == StateHandler.State.Menu;
-		float popupScale = isMainMenu ? ScreenData.densityScale : Config.GetAvailableScreenHeight(true) * ScreenData.densityScale;
-
-		GameObject container = new GameObject("Popup_Notifications");
-		PopupNotifications popup = container.AddComponent<PopupNotifications>();
-		popup.mPauseGame = param.ShouldPause;
-		popup.mCloseCallback = param.CallbackClose;
-		popup.mIsMainMenu = isMainMenu;
-		popup.mScreenPosition = param.Target != null ? param.Target.transform.position : Vector3.zero;
-
-		Vector2 headlineSize = PopupConfiguration.NotificationsHeadlineSize();
-		GameObject headline = CreateHeadline(headlineSize, param.Headline, PopupConfiguration.NotificationsIcon(), new Vector4(0.68235294117f, 0.85490196078f, 1f, 1f), FONT_SIZE_TEXT);
-		headline.transform.parent = container.transform;
-		headline.transform.localPosition = new Vector3(size.x * 0.5f, size.y - headlineSize.y - border * 0.15f, -0.075f);
-
-		StretchBox back = new StretchBox(size.x, size.y, border, PopupConfiguration.SettingsBackgroundBack(), PopupConfiguration.PopupBackgroundMaterial(), false);
-		back.gameObject.transform.parent = container.transform;
-		StretchBox front = new StretchBox(size.x, size.y, border, PopupConfiguration.SettingsBackgroundFront(), PopupConfiguration.PopupBackgroundMaterial(), false);
-		front.gameObject.transform.parent = container.transform;
-		front.gameObject.transform.localPosition = new Vector3(0f, 0f, -0.02f);
-		front.SetColor(new Color(0.94117647058f, 0.93333333333f, 0.74509803921f, 1f));
-		popup.customInputPreventer = back.gameObject.GetComponent<Renderer>();
+		float border;
+		PopupNotifications popup = CreatePage<PopupNotifications>("Popup_Notifications", size, param.ShouldPause, param.CallbackClose, param.Target,
+			param.Headline, PopupConfiguration.NotificationsHeadlineSize(), PopupConfiguration.NotificationsIcon(), new Vector4(0.68235294117f, 0.85490196078f, 1f, 1f), out border);
+		popup.mReopenSettings = true;
+		GameObject container = popup.gameObject;
 
 		Vector2 toggleBoxSize = new Vector2(size.x * 0.8f, size.y * 0.225f);
 		GameObject toggleBox = popup.CreateToggleBox(toggleBoxSize, new Vector2(0.5f, toggleBoxSize.y * 0.5f), FONT_SIZE_TEXT);
@@ -64,22 +37,11 @@ public class PopupNotifications : Popup
 
 		GameObject ok = new GameObject("Ok");
 		ok.transform.SetParent(container.transform);
-		BasicButton.CreateButton("ok", PopupConfiguration.ButtonAccept(), popup.OnOkButton, ok.transform, 12000f, true);
+		BasicButton.CreateButton("ok", PopupConfiguration.ButtonAccept(), popup.OnCloseButton, ok.transform, 12000f, true);
 		ok.transform.localScale = Vector3.one * 0.275f;
 		ok.transform.localPosition = new Vector3(size.x * 0.5f, 0.225f, -2f);
 
-		Vector3 popupWorldPosition = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3(Screen.width * 0.5f,
-			(Screen.height - (isMainMenu ? 0f : Config.GetAdHeight(true))) * 0.5f, 1f));
-		popupWorldPosition.x -= size.x * 0.5f * popupScale;
-		popupWorldPosition.y -= size.y * 0.5f * popupScale;
-		container.transform.position = popupWorldPosition;
-		container.transform.localScale = Vector3.one * popupScale;
-
-		foreach (Transform t in container.GetComponentsInChildren<Transform>())
-		{
-			t.gameObject.layer = layer;
-		}
-		GoogleAnalyticsHandler.LogView("NOTIFICATIONS_POPUP");
+		popup.FinishPage(size, "NOTIFICATIONS_POPUP");
 		return popup;
 	}
 
@@ -160,34 +122,5 @@ public class PopupNotifications : Popup
 	{
 		Config.AllowNotifications = value;
 		UpdateLabels(value);
-	}
-
-	protected override Vector3 GetPositionForRootObject()
-	{
-		return mScreenPosition;
-	}
-
-	private void OnOkButton()
-	{
-		if (CanProcessInputs())
-		{
-			ClosePopup();
-		}
-	}
-
-	public override void ClosePopup()
-	{
-		if (mClosed)
-		{
-			return;
-		}
-		Action callback = mCloseCallback;
-		mCloseCallback = null;
-		if (callback != null)
-		{
-			callback();
-		}
-		GlobalGameObjects.MainMenuController.OpenSettingsMenu(mIsMainMenu, true);
-		RemovePopup(mRoot != null ? mRoot : gameObject);
 	}
 }

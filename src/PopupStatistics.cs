@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,60 +7,22 @@ using UnityEngine;
 /// scroll area with a scrollbar. Closing (button, back, tap outside) runs CallbackClose and, like
 /// the other pages of the settings, reopens the settings.
 /// </summary>
-public class PopupStatistics : Popup
+public class PopupStatistics : PopupSettingsPage
 {
 	private const float ROW_HEIGHT = 0.16f;
 
-	private Action mCloseCallback;
-	private Vector3 mScreenPosition;
-	private bool mIsMainMenu;
-
 	public static Popup Create(PopupQueue.PopupStatisticsParameters param)
 	{
-		if (param.ShouldPause)
-		{
-			StopTimeScale();
-		}
 		Vector2 size = new Vector2(2f, 1.6f);
-		float border = size.y * 0.09f;
-		int layer = LayerMask.NameToLayer("UI");
-		bool isMainMenu = GlobalGameObjects.StateHandler.GetState() == StateHandler.State.Menu;
-		float popupScale = isMainMenu ? ScreenData.densityScale : Config.GetAvailableScreenHeight(true) * ScreenData.densityScale;
-
-		GameObject container = new GameObject("Popup_Statistics");
-		PopupStatistics popup = container.AddComponent<PopupStatistics>();
-		popup.mPauseGame = param.ShouldPause;
-		popup.mCloseCallback = param.CallbackClose;
-		popup.mIsMainMenu = isMainMenu;
-		popup.mScreenPosition = param.Target != null ? param.Target.transform.position : Vector3.zero;
-
 		Vector2 headlineSize = PopupConfiguration.StatisticsHeadlineSize();
-		GameObject headline = CreateHeadline(headlineSize, param.Headline, PopupConfiguration.StatisticsIcon(), new Vector4(0.8f, 0.7f, 1f, 1f), FONT_SIZE_TEXT);
-		headline.transform.parent = container.transform;
-		headline.transform.localPosition = new Vector3(size.x * 0.5f, size.y - headlineSize.y - border * 0.15f, -0.075f);
+		float border;
+		PopupStatistics popup = CreatePage<PopupStatistics>("Popup_Statistics", size, param.ShouldPause, param.CallbackClose, param.Target,
+			param.Headline, headlineSize, PopupConfiguration.StatisticsIcon(), new Vector4(0.8f, 0.7f, 1f, 1f), out border);
+		popup.mReopenSettings = true;
 
-		StretchBox back = new StretchBox(size.x, size.y, border, PopupConfiguration.SettingsBackgroundBack(), PopupConfiguration.PopupBackgroundMaterial(), false);
-		back.gameObject.transform.parent = container.transform;
-		StretchBox front = new StretchBox(size.x, size.y, border, PopupConfiguration.SettingsBackgroundFront(), PopupConfiguration.PopupBackgroundMaterial(), false);
-		front.gameObject.transform.parent = container.transform;
-		front.gameObject.transform.localPosition = new Vector3(0f, 0f, -0.02f);
-		front.SetColor(new Color(0.94117647058f, 0.93333333333f, 0.74509803921f, 1f));
-		popup.customInputPreventer = back.gameObject.GetComponent<Renderer>();
-
-		float scrollbarWidth = 0.06f;
-		Vector2 listSize = new Vector2(size.x - 2f * border - scrollbarWidth - 0.02f, size.y - headlineSize.y - 2f * border);
-
-		GameObject scrollArea = new GameObject("ScrollArea");
-		scrollArea.transform.parent = container.transform;
-		scrollArea.transform.localPosition = new Vector3(border, border, -0.06f);
-		BoxCollider scrollCollider = scrollArea.AddComponent<BoxCollider>();
-		scrollCollider.size = new Vector3(listSize.x, listSize.y, 0.1f);
-		scrollCollider.center = new Vector3(listSize.x * 0.5f, listSize.y * 0.5f, 0f);
-		scrollArea.AddComponent<ModularInputHandler>();
-
-		GameObject scrollRoot = new GameObject("ScrollRoot");
-		scrollRoot.transform.parent = scrollArea.transform;
-		scrollRoot.transform.localPosition = Vector3.zero;
+		Vector2 listSize = new Vector2(size.x - 2f * border - SCROLLBAR_WIDTH - 0.02f, size.y - headlineSize.y - 2f * border);
+		ModularInputHandler scrollInputHandler;
+		GameObject scrollRoot = popup.CreateScrollArea(listSize, border, out scrollInputHandler);
 
 		List<StatisticsManager.StatisticsToken> tokens = GlobalGameObjects.StatisticsManager != null
 			? GlobalGameObjects.StatisticsManager.GetStatisticsTokens()
@@ -72,39 +33,10 @@ public class PopupStatistics : Popup
 			row.transform.parent = scrollRoot.transform;
 			row.transform.localPosition = new Vector3(0f, listSize.y - (i + 1) * ROW_HEIGHT, -0.01f);
 		}
+		popup.AddScrollbar(scrollRoot, size, border, listSize.y, Mathf.Max(0f, tokens.Count * ROW_HEIGHT - listSize.y));
 
-		float overflow = Mathf.Max(0f, tokens.Count * ROW_HEIGHT - listSize.y);
-		if (overflow > 0f)
-		{
-			GameObject scrollbar = new GameObject("Scrollbar");
-			scrollbar.transform.parent = container.transform;
-			scrollbar.transform.localPosition = new Vector3(size.x - border - scrollbarWidth, border, -0.06f);
-			Scrollbar bar = scrollbar.AddComponent<Scrollbar>();
-			ScrollAreaModule scrollModule = scrollArea.AddComponent<ScrollAreaModule>();
-			bar.Init(new Vector2(scrollbarWidth, listSize.y), overflow, 12000f, scrollbarWidth * 0.3f,
-				PopupConfiguration.StatisticsScrollbarBack(), new Vector4(0.76862745098f, 0.76862745098f, 0.56078431372f, 1f),
-				PopupConfiguration.StatisticsScollbarFront(), Vector4.one,
-				PopupConfiguration.SettingsProgressbarMaterial(), scrollModule.ForcePosition);
-			scrollModule.Init(scrollRoot.transform, ScrollAreaModule.ScrollDirection.kScrollVertical, 0.5f, overflow, scrollbar, true);
-		}
-
-		GameObject closeButton = CreateCloseButton(PopupConfiguration.CloseButtonPurple(), popup.OnCloseButton, container.transform);
-		closeButton.transform.localPosition = new Vector3(size.x - border * 0.25f, size.y - border * 0.25f, -0.1f);
-		closeButton.transform.localScale = Vector3.one * (border / 0.4f) * 0.35f;
-		popup.defaultInputHandler = closeButton.GetComponent<InputHandler>();
-
-		Vector3 popupWorldPosition = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3(Screen.width * 0.5f,
-			(Screen.height - (isMainMenu ? 0f : Config.GetAdHeight(true))) * 0.5f, 1f));
-		popupWorldPosition.x -= size.x * 0.5f * popupScale;
-		popupWorldPosition.y -= size.y * 0.5f * popupScale;
-		container.transform.position = popupWorldPosition;
-		container.transform.localScale = Vector3.one * popupScale;
-
-		foreach (Transform t in container.GetComponentsInChildren<Transform>())
-		{
-			t.gameObject.layer = layer;
-		}
-		GoogleAnalyticsHandler.LogView("STATISTICS_POPUP");
+		popup.defaultInputHandler = popup.CreatePageCloseButton(PopupConfiguration.CloseButtonPurple(), size, border).GetComponent<InputHandler>();
+		popup.FinishPage(size, "STATISTICS_POPUP");
 		return popup;
 	}
 
@@ -158,34 +90,5 @@ public class PopupStatistics : Popup
 			input = gameObject.AddComponent<StatisticsInputhandler>();
 		}
 		return input;
-	}
-
-	protected override Vector3 GetPositionForRootObject()
-	{
-		return mScreenPosition;
-	}
-
-	private void OnCloseButton()
-	{
-		if (CanProcessInputs())
-		{
-			ClosePopup();
-		}
-	}
-
-	public override void ClosePopup()
-	{
-		if (mClosed)
-		{
-			return;
-		}
-		Action callback = mCloseCallback;
-		mCloseCallback = null;
-		if (callback != null)
-		{
-			callback();
-		}
-		GlobalGameObjects.MainMenuController.OpenSettingsMenu(mIsMainMenu, true);
-		RemovePopup(mRoot != null ? mRoot : gameObject);
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +9,15 @@ public class PopupYesNoPrice : PopupYesNo
 {
 	public static Popup Create(PopupQueue.PopupYesNoPriceParameters param)
 	{
+		return Build<PopupYesNoPrice>(param, null, "YES_NO_PRICE_POPUP");
+	}
+
+	/// <summary>
+	/// Builds a price popup of type T, stacked downwards: the title, the part that middle makes
+	/// (none when null), the price tag between the No and Yes buttons, and the background.
+	/// </summary>
+	protected static T Build<T>(PopupQueue.PopupYesNoPriceParameters param, Func<T, Vector2, GameObject> middle, string view) where T : PopupYesNoPrice
+	{
 		if (param.ShouldPause)
 		{
 			StopTimeScale();
@@ -16,7 +26,7 @@ public class PopupYesNoPrice : PopupYesNo
 		int layer = LayerMask.NameToLayer("UI");
 		float currentHeight = DEFAULT_PADDING;
 		GameObject root = new GameObject("PopupRoot");
-		PopupYesNoPrice popup = root.AddComponent<PopupYesNoPrice>();
+		T popup = root.AddComponent<T>();
 		popup.mPauseGame = param.ShouldPause;
 
 		float height;
@@ -24,6 +34,15 @@ public class PopupYesNoPrice : PopupYesNo
 		title.transform.parent = root.transform;
 		title.transform.localPosition = new Vector3(0f, -currentHeight - height * 0.5f, -1f);
 		currentHeight += height + DEFAULT_PADDING * DEFAULT_BORDER_VALUE_WITH_CLOSE_BUTTON;
+
+		GameObject content = middle != null ? middle(popup, size) : null;
+		if (content != null)
+		{
+			content.transform.parent = root.transform;
+			height = content.GetComponentInChildren<Renderer>().bounds.size.y;
+			content.transform.localPosition = new Vector3(0f, -currentHeight - height * 0.5f, -1f);
+			currentHeight += height + DEFAULT_PADDING;
+		}
 
 		float priceTagHeight;
 		GameObject priceTag = popup.CreatePriceTag(param.Prices, out priceTagHeight);
@@ -42,9 +61,9 @@ public class PopupYesNoPrice : PopupYesNo
 		background.transform.localPosition = new Vector3(-size.x * 0.5f, -currentHeight, 0f);
 		popup.customInputPreventer = background.GetComponent<Renderer>();
 
-		popup.FinishLayout(root, currentHeight, layer, title, priceTag, buttons, background);
+		popup.FinishLayout(root, currentHeight, layer, title, content, priceTag, buttons, background);
 		popup.backbuttonCallback += param.CallbackCancel;
-		GoogleAnalyticsHandler.LogView("YES_NO_PRICE_POPUP");
+		GoogleAnalyticsHandler.LogView(view);
 		return popup;
 	}
 

@@ -390,30 +390,23 @@ public class ResourceManager : MonoBehaviour, ISavegameSerializeable
 	}
 
 	/// <summary>
-	/// Offers a larger storage for the resource: queues the storage popup, unless the resource has
-	/// no storage, the storage is at its largest, or the popup is already queued or open.
+	/// Offers a larger storage for the resource: opens the resource's shop, whose storage upgrade
+	/// tile sells the next size (greyed out at the largest), unless the resource has no storage.
 	/// </summary>
 	public void RequestStorageIncrease(Resource resource, bool shouldPause)
 	{
-		if (IsResourceUnlimited(resource) || IsResourceStorageMaxed(resource))
+		if (IsResourceUnlimited(resource))
 		{
 			return;
 		}
 
-		PopupQueue.PopupStorageIncreaseParameters parameters = new PopupQueue.PopupStorageIncreaseParameters();
+		PopupQueue.PopupResourceShopParameters parameters = new PopupQueue.PopupResourceShopParameters();
+		parameters.Resource = resource;
 		parameters.ShouldPause = shouldPause;
-		parameters.resourceType = resource;
-		parameters.ShopVisibility = PopupQueue.Visibility.kShow;
-
-		if (PopupQueue.PopupAlreadyInQueue(parameters))
-		{
-			return;
-		}
-		if (PopupQueue.currentlyOpenPopupParameters != null && PopupQueue.currentlyOpenPopupParameters.GetType() == parameters.GetType())
-		{
-			return;
-		}
-		PopupQueue.CreatePopup<PopupStorageIncrease>(parameters);
+		parameters.AddBackgroundPlane = true;
+		parameters.ShopVisibility = PopupQueue.Visibility.kHide;
+		parameters.ResourceDisplayVisibility = PopupQueue.Visibility.kOpen;
+		PopupQueue.CreatePopup<PopupResourceShop>(parameters);
 	}
 
 	/// <summary>

@@ -95,8 +95,8 @@ public class StateUseTrampoline : ISheepState
             return;
         }
 
-        // Coming down onto the mat.
-        if (mMover.direction.y < 0f && transform.position.y <= mMatHeight)
+        // Coming down onto the mat (or onto the ground under a low mat, which stops the fall).
+        if (mMover.direction.y <= 0f && transform.position.y <= mMatHeight)
         {
             Vector3 position = transform.position;
             position.y = mMatHeight;

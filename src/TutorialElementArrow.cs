@@ -134,6 +134,13 @@ public class TutorialElementArrow : TutorialElement, IActivatableOnTap
 
 	public bool OnTapBegan(Vector3 screenPosition, ActivateOnTap.ActivatedByInputMethod inputMethod)
 	{
+		// A pickup is taken by the press itself (its CollectableInputHandler claims it, so no tap
+		// follows): the arrow on it ends with the press.
+		CollectableInputHandler collectable = mShownTarget != null ? mShownTarget.GetComponent<CollectableInputHandler>() : null;
+		if (IsShown && collectable != null && collectable.WantsToClaim())
+		{
+			OnTargetTapped();
+		}
 		return false;
 	}
 

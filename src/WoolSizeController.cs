@@ -4,7 +4,7 @@ using UnityEngine;
 /// The wool of a sheep in steps from none to maximum; each step shows its own wool sprites
 /// (SheepWoolSprite with that size) and keeps the sheep warmer (HeatSheepValue.heatByWoolsize).
 /// </summary>
-public class WoolSizeController : MonoBehaviour
+public class WoolSizeController : MonoBehaviour, Highlightable
 {
 	public enum WoolSize
 	{
@@ -42,6 +42,15 @@ public class WoolSizeController : MonoBehaviour
 	public WoolSize GetWoolSize()
 	{
 		return woolSize;
+	}
+
+	/// <summary>
+	/// An adult or a baby sheep by its age; with wool to shear also a sheep with hair.
+	/// </summary>
+	public int GetHighlightMask()
+	{
+		int mask = GetComponent<BaseAnimationController>().isBaby ? HighlightProperties.HIGHLIGHT_SHEEP_BABY : HighlightProperties.HIGHLIGHT_SHEEP_ADULT;
+		return woolSize != WoolSize.kUnderLimit ? mask | HighlightProperties.HIGHLIGHT_SHEEP_WITH_HAIR : mask;
 	}
 
 	/// <summary>

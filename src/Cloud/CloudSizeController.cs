@@ -11,7 +11,7 @@ namespace Cloud
 	/// (CloudMaster) unless it is being dragged, and a cloud leaving the sky on one side comes
 	/// back on the other. Its look (sprite, scale, shadow) follows its size.
 	/// </summary>
-	public class CloudSizeController : MonoBehaviour, IPoolable
+	public class CloudSizeController : MonoBehaviour, IPoolable, Highlightable
 	{
 		public const int RAIN_CLOUD_SIZE = 16;
 		public const int THUNDER_CLOUD_SIZE = 32;
@@ -53,6 +53,11 @@ namespace Cloud
 			if (size >= (int)SizeCategory.kMedium) return SizeCategory.kMedium;
 			if (size >= (int)SizeCategory.kSmall) return SizeCategory.kSmall;
 			return SizeCategory.kNone;
+		}
+
+		public int GetHighlightMask()
+		{
+			return HighlightProperties.HIGHLIGHT_CLOUD;
 		}
 
 		public bool IsRainCloud()
@@ -166,6 +171,7 @@ namespace Cloud
 			}
 
 			target.SetSize(target.mSize + mSize);
+			TutorialSystem.GetInstance().FinishTutorial<TutorialMergeClouds>(0, false, target.transform.position);
 			ObjectPool.GetInstance().PoolObject(gameObject, ObjectPool.ObjectType.kCloudCloud);
 			return target;
 		}

@@ -5,8 +5,9 @@ namespace Cloud
 	/// <summary>
 	/// The rain of a cloud. While its cloud is a rain or thunder cloud, every
 	/// TIME_BETWEEN_RAIN_ON_TARGETS seconds it wets each rain target under the cloud (a sheep, a
-	/// campfire, a puddle) by rainPerSecond for that time. After rainDuration seconds of rain the
-	/// cloud has rained itself out and shrinks to rainedOutSize.
+	/// campfire, a puddle) by rainPerSecond for that time, and makes a puddle where none is under
+	/// it. After rainDuration seconds of rain the cloud has rained itself out and shrinks to
+	/// rainedOutSize.
 	/// </summary>
 	[RequireComponent(typeof(CloudSizeController))]
 	public class RainController : MonoBehaviour
@@ -57,19 +58,26 @@ namespace Cloud
 		}
 
 		/// <summary>
-		/// Wets every active rain target under the cloud by amount; returns how many were hit.
+		/// Wets every active rain target under the cloud by amount; returns how many were hit. Rain
+		/// that finds no puddle under the cloud gathers into a new one on the ground there.
 		/// </summary>
 		public int RainOnTargets(float amount)
 		{
 			int hits = 0;
+			bool puddle = false;
 			RainTarget[] targets = Object.FindObjectsOfType<RainTarget>();
 			for (int i = 0; i < targets.Length; i++)
 			{
 				if (targets[i].isActiveAndEnabled && mCloud.IsAbove(targets[i].transform.position))
 				{
 					targets[i].HitByRain(amount);
+					puddle |= targets[i] is PuddleWaterController;
 					hits++;
 				}
+			}
+			if (!puddle && GlobalGameObjects.WorldGenerator != null)
+			{
+				GlobalGameObjects.WorldGenerator.SpawnPuddle(transform.position);
 			}
 			return hits;
 		}

@@ -34,15 +34,11 @@ namespace galrerel {
 			AdConnector.CallbackMethods methodIdentifier = (AdConnector.CallbackMethods)messageIdentifier;
 			switch (methodIdentifier) {
 			case AdConnector.CallbackMethods.CALLBACK_FIRE_ON_AD_RECEIVED:
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnAdReceived(moduleIdentifier);
-				}
+				delegates.ForEach(d => d.OnAdReceived(moduleIdentifier));
 				break;
 
 			case AdConnector.CallbackMethods.CALLBACK_FIRE_ON_FAILED_TO_RECEIVE_AD:
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnFailedToReceiveAd(moduleIdentifier);
-				}
+				delegates.ForEach(d => d.OnFailedToReceiveAd(moduleIdentifier));
 				break;
 			}
 		}

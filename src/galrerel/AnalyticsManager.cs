@@ -18,24 +18,14 @@ namespace galrerel {
 		 * Reports that a screen or popup is shown.
 		 */
 		public void LogView(string viewName, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				AnalyticsConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.LogView(viewName);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.LogView(viewName));
 		}
 
 		/**
 		 * Reports an event: its category, the action that caused it and a value.
 		 */
 		public void LogEvent(string category, string action, int value, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				AnalyticsConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.LogEvent(category, action, value);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.LogEvent(category, action, value));
 		}
 
 		public static void RegisterPlugin() {

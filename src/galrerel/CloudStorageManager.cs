@@ -50,38 +50,22 @@ namespace galrerel {
 		}
 
 		public void LoadSnapshots(bool forceReload, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				CloudStorageConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.LoadSnapshots(forceReload);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.LoadSnapshots(forceReload));
 		}
 
 		public void CreateSnapshot(string snapshotIdentifier, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				CloudStorageConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.CreateSnapshot(snapshotIdentifier);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.CreateSnapshot(snapshotIdentifier));
 		}
 
 		public void OpenSnapshot(CloudStorageSnapshot snapshot, string moduleIdentifier = null) {
-			if (IsInitialized && snapshot != null) {
-				CloudStorageConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.OpenSnapshot(snapshot.SnapshotIdentifier);
-				}
+			if (snapshot != null) {
+				CallModule(moduleIdentifier, module => module.OpenSnapshot(snapshot.SnapshotIdentifier));
 			}
 		}
 
 		public void SaveSnapshot(CloudStorageSnapshot snapshot, string moduleIdentifier = null) {
-			if (IsInitialized && snapshot != null) {
-				CloudStorageConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.SaveSnapshot(snapshot.SnapshotIdentifier, snapshot.Data);
-				}
+			if (snapshot != null) {
+				CallModule(moduleIdentifier, module => module.SaveSnapshot(snapshot.SnapshotIdentifier, snapshot.Data));
 			}
 		}
 
@@ -90,21 +74,15 @@ namespace galrerel {
 		 * the version kept.
 		 */
 		public void ResolveSnapshotConflict(CloudStorageSnapshot snapshot, string moduleIdentifier = null) {
-			if (IsInitialized && snapshot != null) {
-				CloudStorageConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					string conflictIdentifier = snapshot.ConflictData != null ? snapshot.ConflictData.ConflictIdentifier : null;
-					module.ResolveSnapshotConflict(snapshot.SnapshotIdentifier, conflictIdentifier, snapshot.Data);
-				}
+			if (snapshot != null) {
+				string conflictIdentifier = snapshot.ConflictData != null ? snapshot.ConflictData.ConflictIdentifier : null;
+				CallModule(moduleIdentifier, module => module.ResolveSnapshotConflict(snapshot.SnapshotIdentifier, conflictIdentifier, snapshot.Data));
 			}
 		}
 
 		public void DeleteSnapshot(CloudStorageSnapshot snapshot, string moduleIdentifier = null) {
-			if (IsInitialized && snapshot != null) {
-				CloudStorageConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.DeleteSnapshot(snapshot.SnapshotIdentifier);
-				}
+			if (snapshot != null) {
+				CallModule(moduleIdentifier, module => module.DeleteSnapshot(snapshot.SnapshotIdentifier));
 			}
 		}
 
@@ -112,12 +90,7 @@ namespace galrerel {
 		 * Shows the backend's own list of the player's snapshots under the given title.
 		 */
 		public void ShowSnapshots(string title, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				CloudStorageConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.ShowSnapshots(title);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.ShowSnapshots(title));
 		}
 
 		public static void RegisterPlugin() {
@@ -142,9 +115,7 @@ namespace galrerel {
 						snapshots.AddRange(module.ReceivedSnapshots);
 						module.ReceivedSnapshots.Clear();
 					}
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnReceivedSnapshots(moduleIdentifier, snapshots);
-					}
+					delegates.ForEach(d => d.OnReceivedSnapshots(moduleIdentifier, snapshots));
 				}
 				break;
 
@@ -152,25 +123,19 @@ namespace galrerel {
 				if (module != null) {
 					module.ReceivedSnapshots.Clear();
 				}
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnFailedToReceiveSnapshots(moduleIdentifier);
-				}
+				delegates.ForEach(d => d.OnFailedToReceiveSnapshots(moduleIdentifier));
 				break;
 
 			case CloudStorageConnector.CallbackMethods.CALLBACK_FIRE_ON_SNAPSHOT_OPENED: {
 					CloudStorageSnapshot snapshot = new CloudStorageSnapshot(messageArguments[0]);
 					snapshot.Data = binaryData ?? new byte[0];
 					bool isNewSnapshot = int.Parse(messageArguments[1]) != 0;
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnSnapshotOpened(moduleIdentifier, snapshot, isNewSnapshot);
-					}
+					delegates.ForEach(d => d.OnSnapshotOpened(moduleIdentifier, snapshot, isNewSnapshot));
 				}
 				break;
 
 			case CloudStorageConnector.CallbackMethods.CALLBACK_FIRE_ON_FAILED_TO_OPEN_SNAPSHOT:
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnFailedToOpenSnapshot(moduleIdentifier, messageArguments[0]);
-				}
+				delegates.ForEach(d => d.OnFailedToOpenSnapshot(moduleIdentifier, messageArguments[0]));
 				break;
 
 			case CloudStorageConnector.CallbackMethods.CALLBACK_FIRE_ON_SNAPSHOT_OPEN_CONFLICT: {
@@ -189,52 +154,38 @@ namespace galrerel {
 					conflictData.setRemoteData(messageArguments[5], long.Parse(messageArguments[6]), long.Parse(messageArguments[7]), remoteData);
 					snapshot.ConflictData = conflictData;
 					snapshot.Data = remoteData;
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnSnapshotOpenConflict(moduleIdentifier, snapshot);
-					}
+					delegates.ForEach(d => d.OnSnapshotOpenConflict(moduleIdentifier, snapshot));
 				}
 				break;
 
 			case CloudStorageConnector.CallbackMethods.CALLBACK_FIRE_ON_SNAPSHOT_SAVED: {
 					CloudStorageSnapshot snapshot = new CloudStorageSnapshot(messageArguments[0]);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnSnapshotSaved(moduleIdentifier, snapshot);
-					}
+					delegates.ForEach(d => d.OnSnapshotSaved(moduleIdentifier, snapshot));
 				}
 				break;
 
 			case CloudStorageConnector.CallbackMethods.CALLBACK_FIRE_ON_FAILED_TO_SAVE_SNAPSHOT:
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnFailedToSaveSnapshot(moduleIdentifier, messageArguments[0]);
-				}
+				delegates.ForEach(d => d.OnFailedToSaveSnapshot(moduleIdentifier, messageArguments[0]));
 				break;
 
 			case CloudStorageConnector.CallbackMethods.CALLBACK_FIRE_ON_SNAPSHOT_DELETED: {
 					CloudStorageSnapshot snapshot = new CloudStorageSnapshot(messageArguments[0]);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnSnapshotDeleted(moduleIdentifier, snapshot);
-					}
+					delegates.ForEach(d => d.OnSnapshotDeleted(moduleIdentifier, snapshot));
 				}
 				break;
 
 			case CloudStorageConnector.CallbackMethods.CALLBACK_FIRE_ON_FAILED_TO_DELETE_SNAPSHOT:
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnFailedToDeleteSnapshot(moduleIdentifier, messageArguments[0]);
-				}
+				delegates.ForEach(d => d.OnFailedToDeleteSnapshot(moduleIdentifier, messageArguments[0]));
 				break;
 
 			case CloudStorageConnector.CallbackMethods.CALLBACK_FIRE_ON_SNAPSHOT_SELECTED: {
 					CloudStorageSnapshot snapshot = new CloudStorageSnapshot(messageArguments[0]);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnSnapshotSelected(moduleIdentifier, snapshot);
-					}
+					delegates.ForEach(d => d.OnSnapshotSelected(moduleIdentifier, snapshot));
 				}
 				break;
 
 			case CloudStorageConnector.CallbackMethods.CALLBACK_FIRE_ON_UI_CLOSED:
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnUIClosed(moduleIdentifier);
-				}
+				delegates.ForEach(d => d.OnUIClosed(moduleIdentifier));
 				break;
 			}
 		}

@@ -39,12 +39,7 @@ namespace galrerel {
 		 * Reports the button the player pressed in the dialog (0: the positive one).
 		 */
 		public void SendDialogButtonPressed(int buttonIndex, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				DialogConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.SendDialogButtonPressed(buttonIndex);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.SendDialogButtonPressed(buttonIndex));
 		}
 
 		public static void RegisterPlugin() {

@@ -19,12 +19,7 @@ namespace galrerel {
 		}
 
 		public void CheckForExpansionFiles(string moduleIdentifier = null) {
-			if (IsInitialized) {
-				ExpansionFileConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.CheckForExpansionFiles();
-				}
-			}
+			CallModule(moduleIdentifier, module => module.CheckForExpansionFiles());
 		}
 
 		public static void RegisterPlugin() {
@@ -37,9 +32,7 @@ namespace galrerel {
 			switch (methodIdentifier) {
 			case ExpansionFileConnector.CallbackMethods.CALLBACK_FIRE_ON_EXPANSION_FILE_AVAILABLE: {
 					List<Delegate> delegates = GetDelegates(moduleIdentifier);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnExpansionFileAvailable(moduleIdentifier);
-					}
+					delegates.ForEach(d => d.OnExpansionFileAvailable(moduleIdentifier));
 				}
 				break;
 			}

@@ -65,12 +65,7 @@ namespace galrerel {
 		 * Drops the double-daily interstitial still being shown or about to be shown.
 		 */
 		public void AbortDoubleDailyInterstitial() {
-			if (IsInitialized) {
-				InterstitialConnector module;
-				if ((module = GetModule(DOUBLE_DAILY_MODULE_IDENTIFIER)) != null) {
-					module.AbortInterstitial();
-				}
-			}
+			CallModule(DOUBLE_DAILY_MODULE_IDENTIFIER, module => module.AbortInterstitial());
 		}
 
 		public static void RegisterPlugin() {
@@ -87,24 +82,18 @@ namespace galrerel {
 				if (module != null) {
 					module.IsReady = true;
 				}
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnInterstitialReceived(moduleIdentifier);
-				}
+				delegates.ForEach(d => d.OnInterstitialReceived(moduleIdentifier));
 				break;
 
 			case InterstitialConnector.CallbackMethods.CALLBACK_FIRE_ON_FAILED_TO_RECEIVE_INTERSTITIAL:
 				if (module != null) {
 					module.IsReady = false;
 				}
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnFailedToReceiveInterstitial(moduleIdentifier);
-				}
+				delegates.ForEach(d => d.OnFailedToReceiveInterstitial(moduleIdentifier));
 				break;
 
 			case InterstitialConnector.CallbackMethods.CALLBACK_FIRE_ON_INTERSTITIAL_CLOSED:
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnInterstitialClosed(moduleIdentifier);
-				}
+				delegates.ForEach(d => d.OnInterstitialClosed(moduleIdentifier));
 				if (module != null) {
 					module.RequestInterstitial(); // ready for the next one
 				}

@@ -20,12 +20,7 @@ namespace galrerel {
 		}
 
 		public void DisplayMoreGames(string moduleIdentifier = null) {
-			if (IsInitialized) {
-				MoreGamesConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.DisplayMoreGames();
-				}
-			}
+			CallModule(moduleIdentifier, module => module.DisplayMoreGames());
 		}
 
 		public static void RegisterPlugin() {
@@ -38,9 +33,7 @@ namespace galrerel {
 			switch (methodIdentifier) {
 			case MoreGamesConnector.CallbackMethods.CALLBACK_FIRE_ON_PLAY_BUTTON_CLICKED: {
 					List<Delegate> delegates = GetDelegates(moduleIdentifier);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnPlayButtonClicked(moduleIdentifier);
-					}
+					delegates.ForEach(d => d.OnPlayButtonClicked(moduleIdentifier));
 				}
 				break;
 			}

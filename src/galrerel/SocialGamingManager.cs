@@ -153,83 +153,42 @@ namespace galrerel {
 		}
 
 		public void Login(string moduleIdentifier = null) {
-			if (IsInitialized) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.Login();
-				}
-			}
+			CallModule(moduleIdentifier, module => module.Login());
 		}
 
 		public void ShowQuests(string moduleIdentifier = null) {
-			if (IsInitialized) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.ShowQuests();
-				}
-			}
+			CallModule(moduleIdentifier, module => module.ShowQuests());
 		}
 
 		public void LoadQuests(string moduleIdentifier = null) {
-			if (IsInitialized) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.LoadQuests();
-				}
-			}
+			CallModule(moduleIdentifier, module => module.LoadQuests());
 		}
 
 		public void AcceptQuest(string questIdentifier, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.AcceptQuest(questIdentifier);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.AcceptQuest(questIdentifier));
 		}
 
 		public void ClaimQuest(string questIdentifier, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.ClaimQuest(questIdentifier);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.ClaimQuest(questIdentifier));
 		}
 
 		public void SendQuestEvent(string eventIdentifier, int value, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.SendQuestEvent(eventIdentifier, value);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.SendQuestEvent(eventIdentifier, value));
 		}
 
 		public void SendQuestEvent(string eventIdentifier, string value, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.SendQuestEvent(eventIdentifier, value);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.SendQuestEvent(eventIdentifier, value));
 		}
 
 		public void RequestQuestIcon(Quest quest, string moduleIdentifier = null) {
-			if (IsInitialized && quest != null) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.RequestQuestIcon(quest.QuestIdentifier);
-				}
+			if (quest != null) {
+				CallModule(moduleIdentifier, module => module.RequestQuestIcon(quest.QuestIdentifier));
 			}
 		}
 
 		public void RequestPlayerAvatar(PlayerProfile player, string moduleIdentifier = null) {
-			if (IsInitialized && player != null) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.RequestPlayerAvatar(player.PlayerIdentifier);
-				}
+			if (player != null) {
+				CallModule(moduleIdentifier, module => module.RequestPlayerAvatar(player.PlayerIdentifier));
 			}
 		}
 
@@ -237,39 +196,19 @@ namespace galrerel {
 		 * Sends a request to the player's friends; icon is a PNG shown with it.
 		 */
 		public void SendRequest(RequestType requestType, byte[] data, byte[] icon, string message, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.SendRequest(requestType, data, icon, message);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.SendRequest(requestType, data, icon, message));
 		}
 
 		public void LoadRequests(bool forceReload, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.LoadRequests(forceReload);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.LoadRequests(forceReload));
 		}
 
 		public void AcceptRequest(string requestIdentifier, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.AcceptRequest(requestIdentifier);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.AcceptRequest(requestIdentifier));
 		}
 
 		public void DismissRequest(string requestIdentifier, string moduleIdentifier = null) {
-			if (IsInitialized) {
-				SocialGamingConnector module;
-				if ((module = GetModule(moduleIdentifier)) != null) {
-					module.DismissRequest(requestIdentifier);
-				}
-			}
+			CallModule(moduleIdentifier, module => module.DismissRequest(requestIdentifier));
 		}
 
 		public static void RegisterPlugin() {
@@ -288,46 +227,34 @@ namespace galrerel {
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_LOGIN: {
 					PlayerProfile player = module.GetPlayer(messageArguments[0], messageArguments[1]);
 					module.ActivePlayer = player;
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnLogin(moduleIdentifier, player);
-					}
+					delegates.ForEach(d => d.OnLogin(moduleIdentifier, player));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_LOGIN_FAILED:
 				module.ActivePlayer = null;
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnLoginFailed(moduleIdentifier);
-				}
+				delegates.ForEach(d => d.OnLoginFailed(moduleIdentifier));
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_LOGOUT:
 				module.ActivePlayer = null;
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnLogout(moduleIdentifier);
-				}
+				delegates.ForEach(d => d.OnLogout(moduleIdentifier));
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_PLAYER_AVATAR_RECEIVED: {
 					PlayerProfile player = module.GetPlayer(messageArguments[0], messageArguments[1]);
 					Texture2D texture = CreateTexture(binaryData);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnPlayerAvatarReceived(moduleIdentifier, player, texture);
-					}
+					delegates.ForEach(d => d.OnPlayerAvatarReceived(moduleIdentifier, player, texture));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_REQUEST_SENT:
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnRequestSent(moduleIdentifier);
-				}
+				delegates.ForEach(d => d.OnRequestSent(moduleIdentifier));
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_FAILED_TO_SEND_REQUEST: {
 					bool userCancelled = int.Parse(messageArguments[0]) != 0;
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnFailedToSendRequest(moduleIdentifier, userCancelled);
-					}
+					delegates.ForEach(d => d.OnFailedToSendRequest(moduleIdentifier, userCancelled));
 				}
 				break;
 
@@ -338,32 +265,24 @@ namespace galrerel {
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_RECEIVED_REQUESTS_FINISHED: {
 					List<Request> requestList = new List<Request>(module.ReceivedRequests);
 					module.ReceivedRequests.Clear();
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnReceivedRequests(moduleIdentifier, requestList);
-					}
+					delegates.ForEach(d => d.OnReceivedRequests(moduleIdentifier, requestList));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_FAILED_TO_RECEIVE_REQUESTS:
 				module.ReceivedRequests.Clear();
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnFailedToReceiveRequests(moduleIdentifier);
-				}
+				delegates.ForEach(d => d.OnFailedToReceiveRequests(moduleIdentifier));
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_REQUEST_RECEIVED: {
 					Request request = ReadRequest(module, messageArguments, binaryData);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnRequestReceived(moduleIdentifier, request);
-					}
+					delegates.ForEach(d => d.OnRequestReceived(moduleIdentifier, request));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_REQUEST_REMOVED: {
 					Request request = ReadRequest(module, messageArguments, binaryData);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnRequestRemoved(moduleIdentifier, request);
-					}
+					delegates.ForEach(d => d.OnRequestRemoved(moduleIdentifier, request));
 				}
 				break;
 
@@ -374,41 +293,31 @@ namespace galrerel {
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_SELECTED_REQUESTS_FINISHED: {
 					List<Request> requestList = new List<Request>(module.ReceivedRequests);
 					module.ReceivedRequests.Clear();
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnRequestsSelected(moduleIdentifier, requestList);
-					}
+					delegates.ForEach(d => d.OnRequestsSelected(moduleIdentifier, requestList));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_REQUEST_ACCEPTED: {
 					Request request = ReadRequest(module, messageArguments, binaryData);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnRequestAccepted(moduleIdentifier, request);
-					}
+					delegates.ForEach(d => d.OnRequestAccepted(moduleIdentifier, request));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_FAILED_TO_ACCEPT_REQUEST: {
 					Request request = ReadRequest(module, messageArguments, binaryData);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnFailedToAcceptRequest(moduleIdentifier, request);
-					}
+					delegates.ForEach(d => d.OnFailedToAcceptRequest(moduleIdentifier, request));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_REQUEST_DISMISSED: {
 					Request request = ReadRequest(module, messageArguments, binaryData);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnRequestDismissed(moduleIdentifier, request);
-					}
+					delegates.ForEach(d => d.OnRequestDismissed(moduleIdentifier, request));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_FAILED_TO_DISMISS_REQUEST: {
 					Request request = ReadRequest(module, messageArguments, binaryData);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnFailedToDismissRequest(moduleIdentifier, request);
-					}
+					delegates.ForEach(d => d.OnFailedToDismissRequest(moduleIdentifier, request));
 				}
 				break;
 
@@ -419,70 +328,52 @@ namespace galrerel {
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_RECEIVED_QUESTS_FINISHED: {
 					List<Quest> questList = new List<Quest>(module.ReceivedQuests);
 					module.ReceivedQuests.Clear();
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnQuestsLoaded(moduleIdentifier, questList);
-					}
+					delegates.ForEach(d => d.OnQuestsLoaded(moduleIdentifier, questList));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_FAILED_TO_LOAD_QUESTS:
 				module.ReceivedQuests.Clear();
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnFailedToLoadQuests(moduleIdentifier);
-				}
+				delegates.ForEach(d => d.OnFailedToLoadQuests(moduleIdentifier));
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_QUEST_ACCEPTED: {
 					Quest quest = ReadQuest(module, messageArguments);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnQuestAccepted(moduleIdentifier, quest);
-					}
+					delegates.ForEach(d => d.OnQuestAccepted(moduleIdentifier, quest));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_FAILED_TO_ACCEPT_QUEST:
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnFailedToAcceptQuest(moduleIdentifier, messageArguments[0]);
-				}
+				delegates.ForEach(d => d.OnFailedToAcceptQuest(moduleIdentifier, messageArguments[0]));
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_QUEST_COMPLETED: {
 					Quest quest = ReadQuest(module, messageArguments);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnQuestCompleted(moduleIdentifier, quest);
-					}
+					delegates.ForEach(d => d.OnQuestCompleted(moduleIdentifier, quest));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_QUEST_CLAIMED: {
 					Quest quest = ReadQuest(module, messageArguments);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnQuestClaimed(moduleIdentifier, quest);
-					}
+					delegates.ForEach(d => d.OnQuestClaimed(moduleIdentifier, quest));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_FAILED_TO_CLAIM_QUEST:
-				for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-					(delegates[i]).OnFailedToClaimQuest(moduleIdentifier, messageArguments[0]);
-				}
+				delegates.ForEach(d => d.OnFailedToClaimQuest(moduleIdentifier, messageArguments[0]));
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_QUEST_ICON_RECEIVED: {
 					Quest quest = ReadQuest(module, messageArguments);
 					Texture2D icon = CreateTexture(binaryData);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnQuestIconReceived(moduleIdentifier, quest, icon);
-					}
+					delegates.ForEach(d => d.OnQuestIconReceived(moduleIdentifier, quest, icon));
 				}
 				break;
 
 			case SocialGamingConnector.CallbackMethods.CALLBACK_FIRE_ON_QUEST_BANNER_RECEIVED: {
 					Quest quest = ReadQuest(module, messageArguments);
 					Texture2D banner = CreateTexture(binaryData);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnQuestBannerReceived(moduleIdentifier, quest, banner);
-					}
+					delegates.ForEach(d => d.OnQuestBannerReceived(moduleIdentifier, quest, banner));
 				}
 				break;
 			}

@@ -30,9 +30,7 @@ namespace galrerel {
 			case VirtualCurrencyConnector.CallbackMethods.CALLBACK_FIRE_ON_VIRTUAL_CURRENCY_RECEIVED: {
 					int amount = int.Parse(messageArguments[0]);
 					List<Delegate> delegates = GetDelegates(moduleIdentifier);
-					for (int i = 0, cnt = delegates.Count; i < cnt; ++i) {
-						(delegates[i]).OnVirtualCurrencyReceived(moduleIdentifier, amount);
-					}
+					delegates.ForEach(d => d.OnVirtualCurrencyReceived(moduleIdentifier, amount));
 				}
 				break;
 			}

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -21,16 +22,38 @@ namespace miberen {
 
 		public string ModuleClass { get; private set; }
 
+		private JavaManagerClass mJavaClass = null;
+		private Func<string, Dictionary<string, string>> mBackendData = null;
+
+		/// <summary>
+		/// Makes this a connector to the native side: Create, Init and Dispose reach the manager
+		/// class there, which is configured with the receiver id of the C# manager and gets the
+		/// manager's backend data of the module.
+		/// </summary>
+		protected void UseJavaClass(JavaManagerClass javaClass, int receiverId, Func<string, Dictionary<string, string>> backendData) {
+			javaClass.Configure(receiverId);
+			mJavaClass = javaClass;
+			mBackendData = backendData;
+		}
+
 		/// <summary>
 		/// Creates the backend; false when it cannot serve the module.
 		/// </summary>
 		public virtual bool Create() {
-			return true;
+			if (mJavaClass == null) {
+				return true;
+			}
+			return mJavaClass.CallStatic<bool>("create", new object[] { ModuleIdentifier, ModuleClass, convertDictionary(mBackendData(ModuleIdentifier)) });
 		}
 
-		public abstract void Init();
+		public virtual void Init() {
+			mJavaClass.CallStatic("init", ModuleIdentifier);
+		}
 
-		public abstract void Dispose();
+		public virtual void Dispose() {
+			mJavaClass.CallStatic("dispose", ModuleIdentifier);
+			mJavaClass.Release();
+		}
 
 		/// <summary>
 		/// The module's backend data as a native map, to hand it to a native call.

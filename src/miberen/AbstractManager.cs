@@ -110,6 +110,18 @@ namespace miberen {
 		}
 
 		/// <summary>
+		/// Calls the module once the manager is initialized; nothing when there is no such module.
+		/// </summary>
+		protected void CallModule(string moduleIdentifier, Action<TConnector> call) {
+			if (IsInitialized) {
+				TConnector module = GetModule(moduleIdentifier);
+				if (module != null) {
+					call(module);
+				}
+			}
+		}
+
+		/// <summary>
 		/// The type of the module; before Init, the type it is going to get.
 		/// </summary>
 		public string GetModuleType(string moduleIdentifier) {

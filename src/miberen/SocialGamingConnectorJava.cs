@@ -1,51 +1,11 @@
-using UnityEngine;
-
 namespace miberen {
 	internal class SocialGamingConnectorJava : SocialGamingConnector {
+		static JavaManagerClass sManagerClass = new JavaManagerClass("SocialGamingManager");
+
 		public SocialGamingConnectorJava(string moduleIdentifier, string moduleType, string moduleClass)
 			: base(moduleIdentifier, moduleType, moduleClass)
 		{
-			ConfigureStaticData();
-		}
-
-		//
-		// settings managment
-		// -------------------------------------------------------------------
-		static AndroidJavaClass sManagerClass = null;
-		static int sConnectorCount = 0;
-
-		public static void ConfigureStaticData()
-		{
-			if (sManagerClass == null) {
-				sManagerClass = new AndroidJavaClass("SocialGamingManager");
-			}
-			// call configure only on the first native java connector is created
-			if (sConnectorCount == 0) {
-				sManagerClass.CallStatic("configure", galrerel.SocialGamingManager.Instance.GetReceiverId());
-			}
-			sConnectorCount++;
-		}
-
-		public static void DisposeStaticData()
-		{
-			sConnectorCount--;
-		}
-
-		//
-		// SocialGamingConnector functions
-		// -------------------------------------------------------------------
-		public override bool Create() {
-			return sManagerClass.CallStatic<bool>("create", new object[] { ModuleIdentifier, ModuleClass, convertDictionary(galrerel.SocialGamingManager.Instance.GetBackendData(ModuleIdentifier)) });
-		}
-
-		public override void Init() {
-			sManagerClass.CallStatic("init", ModuleIdentifier);
-		}
-
-		public override void Dispose()
-		{
-			sManagerClass.CallStatic("dispose", ModuleIdentifier);
-			DisposeStaticData();
+			UseJavaClass(sManagerClass, galrerel.SocialGamingManager.Instance.GetReceiverId(), galrerel.SocialGamingManager.Instance.GetBackendData);
 		}
 
 		public override void Login()

@@ -3,8 +3,11 @@
 // players are files in the folder "AndroidSide/requests" under Application.persistentDataPath, one
 // "<id>.request" per request (type, sender, recipients, the players who consumed it, data), so that
 // wishes and gifts run for real: a friend's request is a file with that friend as sender
-// (SendRequestFromFriend writes one), and granting a friend's wish sends him a gift file. The
-// service has no quests and no pictures of players or quests.
+// (SendRequestFromFriend writes one), and granting a friend's wish sends him a gift file. Quests
+// are files in "AndroidSide/quests", one "<id>.quest" per quest (name, the event it counts, its
+// target, progress and state): the service offers one when a test calls OfferQuest, counts the
+// events the game sends for accepted quests and completes a quest at its target. A quest's icon is
+// a blank picture; players have none.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,13 +28,22 @@ namespace AndroidSide
         private const int CALLBACK_FIRE_ON_FAILED_TO_ACCEPT_REQUEST = 14;
         private const int CALLBACK_FIRE_ON_REQUEST_DISMISSED = 15;
         private const int CALLBACK_FIRE_ON_FAILED_TO_DISMISS_REQUEST = 16;
+        private const int CALLBACK_FIRE_ON_RECEIVED_QUEST = 17;
         private const int CALLBACK_FIRE_ON_RECEIVED_QUESTS_FINISHED = 18;
+        private const int CALLBACK_FIRE_ON_QUEST_ACCEPTED = 20;
         private const int CALLBACK_FIRE_ON_FAILED_TO_ACCEPT_QUEST = 21;
+        private const int CALLBACK_FIRE_ON_QUEST_COMPLETED = 22;
+        private const int CALLBACK_FIRE_ON_QUEST_CLAIMED = 23;
         private const int CALLBACK_FIRE_ON_FAILED_TO_CLAIM_QUEST = 24;
         private const int CALLBACK_FIRE_ON_QUEST_ICON_RECEIVED = 25;
 
         private const int TYPE_GIFT = 0;
         private const int TYPE_WISH = 1;
+
+        // quest states as the framework's SocialGamingManager.Quest.State
+        private const int STATE_OPEN = 0;
+        private const int STATE_ACCEPTED = 1;
+        private const int STATE_COMPLETED = 2;
 
         /// <summary>The identifier of the local player.</summary>
         public const string LocalPlayerId = "local-player";
@@ -87,30 +99,80 @@ namespace AndroidSide
             NativeCallbacks.Fire(sReceiverId, CALLBACK_FIRE_ON_LOGIN, moduleIdentifier, new string[] { LocalPlayerId, LocalPlayerName });
         }
 
-        // ---- quests: the service has none ----
+        // ---- quests ----
+        private class QuestFile
+        {
+            public string id;
+            public string name;
+            public string eventId;
+            public int target;
+            public int progress;
+            public int state;
+            public bool claimed;
+        }
+
+        /// <summary>Stand-in only: the service offers the player a quest that counts an event up to a target.</summary>
+        public static void OfferQuest(string questId, string name, string eventId, int target)
+        {
+            WriteQuest(new QuestFile { id = questId, name = name, eventId = eventId, target = target, state = STATE_OPEN });
+        }
+
+        /// <summary>Stand-in only: whether the player has claimed the reward of a completed quest.</summary>
+        public static bool IsQuestClaimed(string questId)
+        {
+            QuestFile quest = ReadQuest(questId);
+            return quest != null && quest.claimed;
+        }
+
         public static void showQuests(string moduleIdentifier)
         {
-            NativeCallbacks.Log("Games", "quest list: no quests");
+            NativeCallbacks.Log("Games", "quest list: " + string.Join(", ", ReadAllQuests().Select(q => q.name + " " + q.progress + "/" + q.target)));
         }
 
         public static void loadQuests(string moduleIdentifier)
         {
+            foreach (QuestFile quest in ReadAllQuests())
+                NativeCallbacks.Fire(sReceiverId, CALLBACK_FIRE_ON_RECEIVED_QUEST, moduleIdentifier, QuestArguments(quest));
             NativeCallbacks.Fire(sReceiverId, CALLBACK_FIRE_ON_RECEIVED_QUESTS_FINISHED, moduleIdentifier);
         }
 
         public static void acceptQuest(string moduleIdentifier, string questIdentifier)
         {
-            NativeCallbacks.Fire(sReceiverId, CALLBACK_FIRE_ON_FAILED_TO_ACCEPT_QUEST, moduleIdentifier, new string[] { questIdentifier });
+            QuestFile quest = ReadQuest(questIdentifier);
+            if (quest == null || quest.state != STATE_OPEN)
+            {
+                NativeCallbacks.Fire(sReceiverId, CALLBACK_FIRE_ON_FAILED_TO_ACCEPT_QUEST, moduleIdentifier, new string[] { questIdentifier });
+                return;
+            }
+            quest.state = STATE_ACCEPTED;
+            WriteQuest(quest);
+            NativeCallbacks.Fire(sReceiverId, CALLBACK_FIRE_ON_QUEST_ACCEPTED, moduleIdentifier, QuestArguments(quest));
         }
 
         public static void claimQuest(string moduleIdentifier, string questIdentifier)
         {
-            NativeCallbacks.Fire(sReceiverId, CALLBACK_FIRE_ON_FAILED_TO_CLAIM_QUEST, moduleIdentifier, new string[] { questIdentifier });
+            QuestFile quest = ReadQuest(questIdentifier);
+            if (quest == null || quest.state != STATE_COMPLETED || quest.claimed)
+            {
+                NativeCallbacks.Fire(sReceiverId, CALLBACK_FIRE_ON_FAILED_TO_CLAIM_QUEST, moduleIdentifier, new string[] { questIdentifier });
+                return;
+            }
+            quest.claimed = true;
+            WriteQuest(quest);
+            NativeCallbacks.Fire(sReceiverId, CALLBACK_FIRE_ON_QUEST_CLAIMED, moduleIdentifier, QuestArguments(quest));
         }
 
         public static void sendQuestEvent(string moduleIdentifier, string eventIdentifier, int value)
         {
             QuestEvents.Add(eventIdentifier + " " + value);
+            foreach (QuestFile quest in ReadAllQuests().Where(q => q.eventId == eventIdentifier && q.state == STATE_ACCEPTED))
+            {
+                quest.progress += value;
+                if (quest.progress >= quest.target) quest.state = STATE_COMPLETED;
+                WriteQuest(quest);
+                if (quest.state == STATE_COMPLETED)
+                    NativeCallbacks.Fire(sReceiverId, CALLBACK_FIRE_ON_QUEST_COMPLETED, moduleIdentifier, QuestArguments(quest));
+            }
         }
 
         public static void sendQuestEvent(string moduleIdentifier, string eventIdentifier, string value)
@@ -120,7 +182,47 @@ namespace AndroidSide
 
         public static void requestQuestIcon(string moduleIdentifier, string questIdentifier)
         {
-            NativeCallbacks.Fire(sReceiverId, CALLBACK_FIRE_ON_QUEST_ICON_RECEIVED, moduleIdentifier, new string[] { questIdentifier });
+            QuestFile quest = ReadQuest(questIdentifier);
+            NativeCallbacks.Fire(sReceiverId, CALLBACK_FIRE_ON_QUEST_ICON_RECEIVED, moduleIdentifier,
+                quest != null ? QuestArguments(quest) : new string[] { questIdentifier }, new UnityEngine.Texture2D(64, 64).EncodeToPNG());
+        }
+
+        // identifier, name, state
+        private static string[] QuestArguments(QuestFile quest)
+        {
+            return new string[] { quest.id, quest.name, quest.state.ToString() };
+        }
+
+        private static string QuestPath(string questIdentifier)
+        {
+            return Path.Combine(NativeCallbacks.DataFolder("quests"), NativeCallbacks.SafeFileName(questIdentifier) + ".quest");
+        }
+
+        private static void WriteQuest(QuestFile quest)
+        {
+            System.IO.File.WriteAllLines(QuestPath(quest.id), new string[] { "id=" + quest.id, "name=" + quest.name, "event=" + quest.eventId,
+                "target=" + quest.target, "progress=" + quest.progress, "state=" + quest.state, "claimed=" + quest.claimed });
+        }
+
+        private static QuestFile ReadQuest(string questIdentifier)
+        {
+            string path = QuestPath(questIdentifier);
+            return System.IO.File.Exists(path) ? ParseQuest(path) : null;
+        }
+
+        private static List<QuestFile> ReadAllQuests()
+        {
+            string[] files = Directory.GetFiles(NativeCallbacks.DataFolder("quests"), "*.quest");
+            Array.Sort(files, StringComparer.Ordinal);
+            return files.Select(ParseQuest).ToList();
+        }
+
+        private static QuestFile ParseQuest(string path)
+        {
+            Dictionary<string, string> values = System.IO.File.ReadAllLines(path).Where(l => l.Contains('='))
+                .ToDictionary(l => l.Substring(0, l.IndexOf('=')), l => l.Substring(l.IndexOf('=') + 1));
+            return new QuestFile { id = values["id"], name = values["name"], eventId = values["event"], target = int.Parse(values["target"]),
+                progress = int.Parse(values["progress"]), state = int.Parse(values["state"]), claimed = bool.Parse(values["claimed"]) };
         }
 
         public static void requestPlayerAvatar(string moduleIdentifier, string playerIdentifier)

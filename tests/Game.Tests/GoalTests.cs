@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class GoalTests : GameTest
+public partial class GoalTests : GameTest
 {
 	private ChallengeController mChallenges;
 
@@ -62,10 +62,10 @@ public class GoalTests : GameTest
 	}
 
 	/// <summary>A challenge record as the save game holds it (Challenge.SaveToString's order).</summary>
-	private static string Record(string type, int current, int target, int reward, int xp)
+	private static string Record(string type, int current, int target, int reward, int xp, DateTime? activated = null)
 	{
 		return string.Join("; ", type, current, 1, target, reward, xp, "null", SaveGameValueSerializer.ToSaveGameValue(Vector3.up),
-			"PlaceHolder", 0, SaveGameValueSerializer.ToSaveGameValue(DateTime.Now));
+			"PlaceHolder", 0, SaveGameValueSerializer.ToSaveGameValue(activated ?? DateTime.Now));
 	}
 
 	/// <summary>The whole game from its first scene into the Game state, with the shop items the
@@ -100,6 +100,24 @@ public class GoalTests : GameTest
 		StandIn.Step(0.02f);
 		Assert.False(sheep.hasChallenge);
 		Assert.True(PopupQueue.PopupAlreadyInQueue(new PopupQueue.PopupChallengeParameters()));
+	}
+
+	[Fact]
+	public void TheOfferSkipsARecentTypeAndTakesItsTargetAndExperienceFromTheLevel()
+	{
+		BuildPasture();
+		GlobalGameObjects.PlayerStats.Level = 3;
+		// all types but two are running, and of the two collecting wool was offered last
+		mChallenges.saveCurrentChallenges = string.Join("||", typeof(Challenge).Assembly.GetTypes()
+			.Where(t => t.IsSubclassOf(typeof(Challenge)) && !t.IsAbstract && t != typeof(ChallengeSheepEat) && t != typeof(ChallengeCollectWool))
+			.Select(t => Record(t.Name, 0, 1, 1, 3)));
+		mChallenges.saveSortedChallenges = "ChallengeCollectWool";
+
+		mChallenges.ActivateChallengeForSheep(new GameObject("Sheep"));
+		Assert.Null(mChallenges.GetChallenge(typeof(ChallengeCollectWool)));
+		Challenge eat = mChallenges.GetChallenge(typeof(ChallengeSheepEat));
+		Assert.Equal(3, eat.targetAmount); // the level, up to 10
+		Assert.Equal(3 * eat.rewardAmount, eat.experience);
 	}
 
 	[Fact]
@@ -207,6 +225,7 @@ public class GoalTests : GameTest
 		challenges.OnChallengeProgress<ChallengeSheepEat>();
 		challenges.timeToNextChallenge = 77f;
 		int target = eat.targetAmount;
+		Assert.Equal(1f / target, UnityEngine.Object.FindObjectOfType<ChallengeBalloon>().progress, 3); // the count on the balloon
 		Vector3 place = UnityEngine.Object.FindObjectOfType<ChallengeBalloon>().transform.position;
 		GlobalGameObjects.SaveGameManager.Save(SaveGameManager.SaveEventType.kTriggeredByUser, true);
 

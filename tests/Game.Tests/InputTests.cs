@@ -162,26 +162,23 @@ public partial class InputTests : GameTest
 		Assert.Equal(new[] { "High" }, taps);
 
 		// A 9000 right under the finger beats a 9999 whose colliders lie far off ...
-		taps.Clear();
-		StandIn.Reset();
-		BuildScene(() =>
-		{
-			Button("Near", Vector3.zero, 9000f, taps);
-			Far(Button("Far", new Vector3(0f, 0f, 1f), 9999f, taps));
-		});
-		Tap(Center);
-		Assert.Equal(new[] { "Near" }, taps);
-
+		Assert.Equal("Near", NearOrFar(9999f));
 		// ... but a far one of 10000 wins anyway.
-		taps.Clear();
+		Assert.Equal("Far", NearOrFar(10000f));
+	}
+
+	/// <summary>In a new scene, which of a 9000 under the finger and a far one of that priority a tap reaches.</summary>
+	private string NearOrFar(float farPriority)
+	{
+		List<string> taps = new List<string>();
 		StandIn.Reset();
 		BuildScene(() =>
 		{
 			Button("Near", Vector3.zero, 9000f, taps);
-			Far(Button("Far", new Vector3(0f, 0f, 1f), 10000f, taps));
+			Far(Button("Far", new Vector3(0f, 0f, 1f), farPriority, taps));
 		});
 		Tap(Center);
-		Assert.Equal(new[] { "Far" }, taps);
+		return Assert.Single(taps);
 	}
 
 	private static void Far(GameObject button)

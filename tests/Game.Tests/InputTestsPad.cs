@@ -24,13 +24,17 @@ public partial class InputTests
 			Vector2 to = (Vector2)Camera.main.WorldToScreenPoint(target.transform.position) - (Vector2)pad.GetCursorScreenPosition(true);
 			if (to.magnitude < pixels) break;
 			to = to.normalized * 0.5f;
-			mPad.SetControl(InputControlType.LeftStickX, to.x);
-			mPad.SetControl(InputControlType.LeftStickY, to.y);
-			Frames(1);
+			Hold(to.x, to.y, 1);
 		}
-		mPad.SetControl(InputControlType.LeftStickX, 0f);
-		mPad.SetControl(InputControlType.LeftStickY, 0f);
-		Frames(2);
+		Hold(0f, 0f, 2);
+	}
+
+	/// <summary>Holds the left stick at x, y for some frames.</summary>
+	private void Hold(float x, float y, int frames)
+	{
+		mPad.SetControl(InputControlType.LeftStickX, x);
+		mPad.SetControl(InputControlType.LeftStickY, y);
+		Frames(frames);
 	}
 
 	[Fact]
@@ -92,12 +96,8 @@ public partial class InputTests
 {
 	private void Stick(float x, float y)
 	{
-		mPad.SetControl(InputControlType.LeftStickX, x);
-		mPad.SetControl(InputControlType.LeftStickY, y);
-		Frames(1);
-		mPad.SetControl(InputControlType.LeftStickX, 0f);
-		mPad.SetControl(InputControlType.LeftStickY, 0f);
-		Frames(3);
+		Hold(x, y, 1);
+		Hold(0f, 0f, 3);
 	}
 
 	[Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,11 +9,7 @@ public partial class PopupTests
 	[Fact]
 	public void PauseButtonOpensSettingsHidingTheHudAndTheirButtonsOpenInfoStatisticsNotificationsHelpAndHome()
 	{
-		Boot.Start();
-		// the help board's slide animation, which the host's scene does not hold yet
-		typeof(PopupConfiguration).GetField("tutorialAnimationPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
-			.SetValue(UnityEngine.Object.FindObjectOfType<PopupConfiguration>(), Prefab("TutorialAnimation", typeof(Animator)));
-		Boot.TapToGame();
+		StartGame();
 		BootTap(GlobalGameObjects.PauseButtonController.gameObject);
 		StandIn.Run(1f);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopupSettings>());
@@ -34,10 +29,7 @@ public partial class PopupTests
 				StandIn.Run(1f);
 				Assert.Contains("2/25", ActiveTexts());
 			}
-			StandIn.PressKey(KeyCode.Escape);
-			StandIn.Step(StandIn.DefaultFrame);
-			StandIn.ReleaseKey(KeyCode.Escape);
-			StandIn.Run(1f);
+			PressBack();
 			Assert.True(UnityEngine.Object.FindObjectOfType(button.Value) == null, button.Key);
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopupSettings>());
 		}
@@ -96,10 +88,7 @@ public partial class PopupTests
 	[Fact]
 	public void HudXpBarFillsFlockCountFollowsTheFlockAndTheScreenshotButtonSavesAScreenshot()
 	{
-		Boot.Start();
-		Boot.TapToGame();
-		// the XP bubble's animated value at rest (its idle clip, which the host's prefab lacks): -1 leaves the bar alone
-		GlobalGameObjects.ExperienceDisplay.GetComponentInChildren<ExperienceDisplayAnimation>().progressBarValue = -1f;
+		StartGame();
 		PlayerStats stats = GlobalGameObjects.PlayerStats;
 		stats.Experience = 0;
 		StandIn.Run(0.5f);

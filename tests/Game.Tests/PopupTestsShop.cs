@@ -9,8 +9,7 @@ public partial class PopupTests
 	[Fact]
 	public void GemCounterOpensTheGemShopWhereAnUnpaidPurchaseFailsWithAnImportantBanner()
 	{
-		Boot.Start();
-		Boot.TapToGame();
+		StartGame();
 		GameObject gems = UnityEngine.Object.FindObjectsOfType<ResourceDisplayInputHandler>().First(h => h.resource == Resource.Gem).gameObject;
 		BootTap(gems);
 		StandIn.Run(1f);
@@ -28,8 +27,7 @@ public partial class PopupTests
 	[Fact]
 	public void ReachingAnItemsLevelUnlocksItWithTheItemUnlockMessage()
 	{
-		Boot.Start();
-		Boot.TapToGame();
+		StartGame();
 		PlayerStats stats = GlobalGameObjects.PlayerStats;
 		ShopItemHolder holder = GlobalGameObjects.ShopItemHolder;
 		// the sex change unlocks at level 4

@@ -235,12 +235,16 @@ public partial class SheepTests : GameTest
 		return Spawn(Vector3.zero);
 	}
 
-	/// <summary>The tutorials as a save game of a player who has done them all restores them.</summary>
+	/// <summary>
+	/// The tutorials as a save game of a player who has done them all restores them; the sheep
+	/// already out lose their need limits, as a solved lesson lifts them.
+	/// </summary>
 	private static void TutorialsDone()
 	{
 		TutorialSystem tutorials = TutorialSystem.GetInstance();
 		tutorials.tutorialStates = string.Concat(tutorials.tutorialStates.Split(new[] { ";\n" }, StringSplitOptions.RemoveEmptyEntries)
 			.Select(r => r.Split(',')[0] + ",kStateDone;\n"));
+		GlobalGameObjects.FlockManager.mSheeps.ForEach(s => s.ConstrainValues());
 	}
 
 	private static ThoughtBubble Bubble()

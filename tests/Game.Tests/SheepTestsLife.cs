@@ -38,7 +38,8 @@ public partial class SheepTests
 		Assert.True(lamb.IsBaby());
 		string name = lamb.Name;
 
-		StandIn.Run(FlockSheep.BABY_TIME_UNTIL_GROW_UP + 30f, 0.25f);
+		lamb.SetLifeTime(FlockSheep.BABY_TIME_UNTIL_GROW_UP - 10f); // near its grow-up, before it would starve untended
+		StandIn.Run(30f, 0.25f);
 		Assert.Equal(2, GlobalGameObjects.FlockManager.GetSheepCount());
 		FlockSheep adult = GlobalGameObjects.FlockManager.mSheeps.Single(s => s != first);
 		Assert.False(adult.IsBaby());

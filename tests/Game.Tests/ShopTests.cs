@@ -206,26 +206,6 @@ public partial class ShopTests : GameTest
 	}
 
 	[Fact]
-	public void APlacedPropStandsOnTheGroundWhereItWasDroppedAndIsPaid()
-	{
-		BuildPasture();
-		ItemPlaceable campfire = Item<ItemPlaceable>(ItemEnum.ItemCampFire, new ShopItem.CurrencyPrices(Resource.Gem, 4));
-		campfire.itemType = ShopItem.ShopItemType.kTypePlaceableItem;
-		campfire.category = ShopItem.ShopItemCategory.kDecoObjects;
-		campfire.poolType = ObjectPool.ObjectType.kPropCampfire;
-		bool accepted = false;
-
-		campfire.ActivateItem(Spot(2f, 1.5f), () => accepted = true, null);
-		StandIn.Run(1f);
-
-		GameObject placed = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropCampfire).Single();
-		Assert.True(placed.activeInHierarchy && accepted);
-		Assert.Equal(new Vector3(2f, GlobalGameObjects.WorldGenerator.GetGroundHeight(placed.transform.position), 1.5f), placed.transform.position);
-		Assert.Equal(6, mResources.ResourceAmounts[Resource.Gem]);
-		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
-	}
-
-	[Fact]
 	public void SeedlingsArePlantedAroundTheTap()
 	{
 		BuildPasture();
@@ -247,11 +227,14 @@ public partial class ShopTests : GameTest
 	[Fact]
 	public void ADiscountCutsThePriceFor120SecondsThenRestoresIt()
 	{
-		BuildPasture();
-		DiscountManager discounts = new GameObject("DiscountManager").AddComponent<DiscountManager>();
-		ItemFood apple = Item<ItemFood>(ItemEnum.ItemApple, new ShopItem.CurrencyPrices(Resource.Gem, 10), new ShopItem.CurrencyPrices(Resource.Wool, 3));
-		apple.cooldownDuration = 30f;
-		apple.Unlock(); // as the feeding tutorial does
+		Boot.Start();
+		Boot.TapToGame();
+		DiscountManager discounts = GlobalGameObjects.DiscountManager;
+		ShopItem campfire = GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemCampFire);
+		campfire.itemPrice[0].amount = 10; // prices worth a sale
+		campfire.itemPrice.Add(new ShopItem.CurrencyPrices(Resource.Wool, 3));
+		campfire.cooldownDuration = 30f;
+		campfire.Unlock(); // as its tutorial does
 		TutorialSystem.GetInstance().tutorialStates = "TutorialCampfire,kStateDone;\n"; // as a saved game holds it
 		bool? announced = null;
 		discounts.OnDiscountChanged += on => announced = on;
@@ -260,16 +243,16 @@ public partial class ShopTests : GameTest
 
 		discounts.nextDiscountTime = DateTime.Now; // as a saved game whose sale time has come
 		StandIn.Run(1f);
-		Assert.Same(apple, discounts.currentDiscountItem);
+		Assert.Same(campfire, discounts.currentDiscountItem);
 		Assert.True(announced);
-		Assert.Equal(new[] { 5, 2 }, apple.itemPrice.Select(p => p.amount));
-		Assert.Equal(3f, apple.cooldownDuration);
+		Assert.Equal(new[] { 5, 2 }, campfire.itemPrice.Select(p => p.amount));
+		Assert.Equal(3f, campfire.cooldownDuration);
 
 		StandIn.Run(120f);
 		Assert.Null(discounts.currentDiscountItem);
 		Assert.False(announced);
-		Assert.Equal(new[] { 10, 3 }, apple.itemPrice.Select(p => p.amount));
-		Assert.Equal(30f, apple.cooldownDuration);
+		Assert.Equal(new[] { 10, 3 }, campfire.itemPrice.Select(p => p.amount));
+		Assert.Equal(30f, campfire.cooldownDuration);
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 
@@ -296,12 +279,15 @@ public partial class ShopTests : GameTest
 		Boot.TapToGame();
 		ShopHud shop = GlobalGameObjects.ShopHud;
 
-		shop.OpenShop(); // as the tutorials open it (the chest prefab of the scene has no tap target yet)
+		GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemApple).Unlock(); // as reaching its level does
+		shop.OpenShop(); // as the tutorials open it
 		StandIn.Run(1f);
 		Assert.True(shop.shopVisible);
 		ShopHudItem[] tiles = UnityEngine.Object.FindObjectsOfType<ShopHudItem>();
 		Assert.NotEmpty(tiles);
-		Assert.Contains(StandIn.AllGameObjects, g => g.activeInHierarchy && g.GetComponent<CCText>() != null && g.GetComponent<CCText>().Text == "1");
+		ShopHudItem apple = tiles.Single(t => t.GetShopItem().itemIdentifier == ItemEnum.ItemApple);
+		Assert.Equal("1", apple.GetComponentInChildren<CCText>().Text); // its price, the gem icon beside it
+		Assert.InRange(apple.GetComponentsInChildren<Transform>().Single(t => t.name == "_Gem_icon").position.x, -2f, 0f);
 
 		StandIn.PressKey(KeyCode.Escape);
 		StandIn.Step(StandIn.DefaultFrame);

@@ -46,13 +46,14 @@ public partial class ShopTests
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 
-	/// <summary>A finger (and mouse) down at a screen point, moved along to another, then lifted.</summary>
-	private static void Drag(Vector2 from, Vector2 to)
+	/// <summary>A finger (and mouse) down at a screen point, held there hold seconds, moved along to another, then lifted.</summary>
+	private static void Drag(Vector2 from, Vector2 to, float hold = 0f)
 	{
 		StandIn.SetMousePosition(from);
 		StandIn.FeedTouch(0, from, TouchPhase.Began);
 		StandIn.PressMouse(0);
 		StandIn.Step(StandIn.DefaultFrame);
+		StandIn.Run(hold);
 		for (int i = 1; i <= 10; i++)
 		{
 			Vector2 p = Vector2.Lerp(from, to, i / 10f);
@@ -69,8 +70,6 @@ public partial class ShopTests
 	public void ALongPressOnALockedItemTellsItsUnmetLevelWithoutItsName()
 	{
 		OpenShop();
-		GameObject band = new GameObject("band_back_sprite"); // the chest prefab's band, which the host's chest lacks
-		band.transform.SetParent(UnityEngine.Object.FindObjectOfType<ShopChestController>().transform, false);
 		Drag(new Vector2(40f, 60f), new Vector2(40f, 610f)); // scrolls the list to its last items
 		Drag(new Vector2(40f, 60f), new Vector2(40f, 610f));
 		Vector2 point = new Vector2(40f, 300f);

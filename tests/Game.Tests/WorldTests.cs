@@ -46,6 +46,7 @@ public partial class WorldTests : GameTest
 			game.AddComponent<Cloud.CloudDensityController>();
 			game.AddComponent<Cloud.CloudSpriteProvider>();
 			game.AddComponent<LightningController>();
+			game.AddComponent<TutorialSystem>();
 			EnvironmentsManager environments = new GameObject("EnvironmentsManager").AddComponent<EnvironmentsManager>();
 			environments.startEnvironment = Environments.kFarm;
 			environments.environments = new[] { new EnvironmentData("kFarm") { environmentType = Environments.kFarm, unlockedFromStart = true,
@@ -172,19 +173,30 @@ public partial class WorldTests : GameTest
 	}
 
 	[Fact]
-	public void Pasture_fence_sets_the_flock_maximum_and_paying_for_a_larger_pasture_enlarges_it()
+	public void Pasture_fence_sets_the_flock_maximum_and_paying_at_the_sign_for_a_larger_pasture_enlarges_it()
 	{
 		Boot.Start();
 		Boot.TapToGame();
 		PastureLimitter limitter = GlobalGameObjects.PastureLimitter;
-		WorldConstraints world = GlobalGameObjects.WorldConstraints;
 		Assert.Equal(limitter.maxFlockSizeOnStart, GlobalGameObjects.FlockManager.maxSheep);
 		Assert.NotEmpty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropPastureLimitter));
+		// A player who has had the pasture lesson: the signs stand at the fence from the next start.
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		tutorials.tutorialStates = System.Text.RegularExpressions.Regex.Replace(tutorials.tutorialStates, "TutorialIncreasePasture,\\w+", "TutorialIncreasePasture,kStateDone");
+		Application.Quit();
+		NewPlayer();
+		Log.Clear(); // the first run's teardown (its resource bar's OnDestroy faults: another area's)
+		Boot.Start();
+		Boot.TapToGame();
+		limitter = GlobalGameObjects.PastureLimitter;
+		WorldConstraints world = GlobalGameObjects.WorldConstraints;
 		float right = world.worldMax.x;
 		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
+		Assert.True(limitter.signsVisible);
+		GameObject sign = System.Linq.Enumerable.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropIncreasePastureSign),
+			s => s.GetComponent<PastureIncreaseHandler>().side == PastureLimitter.PastureSide.kSideRight);
 
-		// What the right sign's tap opens (PastureIncreaseHandler): the offer for its price, accepted.
-		limitter.OpenPastureIncreasePopup(PastureLimitter.PastureSide.kSideRight);
+		Boot.Tap(Camera.main.WorldToScreenPoint(sign.GetComponent<Collider>().bounds.center));
 		StandIn.Run(1f);
 		TapButton("ButtonYes");
 		StandIn.Run(3f);
@@ -230,6 +242,10 @@ public partial class WorldTests : GameTest
 		StandIn.Run(1f);
 		Assert.True(controller.fireIsActive);
 		Assert.Equal(FireController.FIRE_HEAT, fire.GetComponentInChildren<LightZone>().heat);
+		FlockSheep sheep = Sheep(0.6f); // a cold sheep by the fire warms up
+		sheep.heat.value = -50f;
+		StandIn.Run(3f);
+		Assert.True(sheep.heat.value > -50f);
 
 		Cloud.CloudMaster master = GlobalGameObjects.CloudMaster;
 		float height = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(0f);
@@ -251,7 +267,6 @@ public partial class WorldTests : GameTest
 		EnvironmentsManager manager = GlobalGameObjects.EnvironmentsManager;
 		EnvironmentData winter = manager.GetEnvironmentData(Environments.kWinter);
 		Assert.Equal(EnvironmentData.State.kStateLocked, winter.GetState());
-		winter.priceToBuy = 40; // the environment's price (the host's data has none yet)
 		winter.Unlock();
 		Assert.Equal(EnvironmentData.State.kStateBuyable, winter.GetState());
 		ResourceManager resources = GlobalGameObjects.ResourceManager;
@@ -274,12 +289,6 @@ public partial class WorldTests : GameTest
 	[Fact]
 	public void Wear_a_burning_campfire_wears_out_breaks_and_a_tap_rebuilds_it()
 	{
-		// The rebuild's hammer and saw and its star bling (the project's art; the host has none yet).
-		Prefab("Prefabs/Props/prefBuildFXBling", typeof(MeshFilter), typeof(ParticleEmitter));
-		GameObject tools = StandIn.CreatePrefab("tools");
-		StandIn.CreatePrefab("saw_transform").transform.parent = tools.transform;
-		StandIn.CreatePrefab("hammer_transform").transform.parent = tools.transform;
-		tools.transform.parent = Prefab("Prefabs/Props/prefBuildFX", typeof(Animator), typeof(MeshFilter), typeof(ParticleEmitter)).transform;
 		Boot.Start();
 		Boot.TapToGame();
 		GameObject fire = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropCampfire);

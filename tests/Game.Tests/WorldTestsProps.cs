@@ -8,16 +8,6 @@ using Xunit;
 /// </summary>
 public partial class WorldTests
 {
-	/// <summary>A tappable object as the props hold it: collider on the RaycastOnly layer, input and tap dispatch.</summary>
-	private static GameObject Tappable(GameObject go)
-	{
-		go.layer = LayerMask.NameToLayer("RaycastOnly");
-		go.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.4f);
-		go.AddComponent<ModularInputHandler>();
-		go.AddComponent<ActivateOnTap>();
-		return go;
-	}
-
 	private static void Set(object target, string field, object value)
 	{
 		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
@@ -29,48 +19,19 @@ public partial class WorldTests
 		return amounts[Resource.HappyStars] + amounts[Resource.Petal] + amounts[Resource.Wood] + amounts[Resource.Wool] + amounts[Resource.Gem];
 	}
 
-	/// <summary>The egg and its burst as the project's prefabs hold them (the host has none yet); answers its crack count.</summary>
-	private int EggPrefab()
+	/// <summary>The crack stages of the host's egg prefab.</summary>
+	private static int EggCracks()
 	{
-		GameObject eggPrefab = Tappable(StandIn.CreatePrefab("prefEasterEgg"));
-		eggPrefab.AddComponent<PhysicObject>();
-		eggPrefab.AddComponent<EventDispatcherThunderTarget>();
-		EasterEgg eggPrefabEgg = eggPrefab.AddComponent<EasterEgg>();
-		GameObject[] cracks = { StandIn.CreatePrefab("crack1"), StandIn.CreatePrefab("crack2") };
-		foreach (GameObject crack in cracks) crack.transform.parent = eggPrefab.transform;
-		System.Type colorType = typeof(EasterEgg).GetNestedType("EggColor", System.Reflection.BindingFlags.NonPublic);
-		System.Array colors = System.Array.CreateInstance(colorType, 1);
-		colors.SetValue(System.Activator.CreateInstance(colorType), 0);
-		Set(eggPrefabEgg, "cracks", cracks);
-		Set(eggPrefabEgg, "patterns", new Sprite[0]);
-		Set(eggPrefabEgg, "eggColors", colors);
-		Set(eggPrefabEgg, "primaryColorRenderer", new SpriteRenderer[0]);
-		Set(eggPrefabEgg, "crackImpactVelocity", new[] { 4f, 8f });
-		StandIn.AddAsset("Prefabs/prefEasterEgg", eggPrefab);
-		Prefab("Prefabs/EggBreakParticle");
-		return cracks.Length;
+		return ((GameObject[])typeof(EasterEgg).GetField("cracks", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.GetValue(Resources.Load<GameObject>("Prefabs/prefEasterEgg").GetComponent<EasterEgg>())).Length;
 	}
 
 	[Fact]
 	public void Easter_eggs_a_hidden_egg_is_revealed_by_a_tap_cracks_on_taps_and_bursts_into_a_resource()
 	{
-		int cracks = EggPrefab();
-		Boot.Start();
-		Boot.TapToGame();
-
-		// A hollow tree on the pasture with one hiding spot; the hunt hides an egg in it.
-		EasterEggSpawner spawner = null;
-		StandIn.Compose(() =>
-		{
-			GameObject tree = Tappable(new GameObject("HollowTree"));
-			tree.transform.position = new Vector3(2f, GlobalGameObjects.WorldGenerator.GetGroundHeight(2f, 0f) + 0.3f, 0f);
-			GameObject spot = new GameObject("EggSpot");
-			spot.transform.parent = tree.transform;
-			spot.transform.localPosition = new Vector3(0f, 1.5f, 0f); // up in the crown
-			spawner = tree.AddComponent<EasterEggSpawner>();
-			spawner.spawnData = new[] { new EasterEggSpawner.SpawnData(spot) };
-		});
-		spawner.OnActivated();
+		// A hollow tree on the pasture with one hiding spot up in its crown; the hunt hides an egg in it.
+		EasterEggSpawner spawner = InGame(ObjectPool.ObjectType.kPropBunnyTree, 2f).GetComponent<EasterEggSpawner>();
+		int cracks = EggCracks();
 		EasterEggManager hunt = GlobalGameObjects.EasterEggManager;
 		hunt.secondsBetweenEggs = 1f;
 		StandIn.Run(1.5f);
@@ -99,7 +60,6 @@ public partial class WorldTests
 	[Fact]
 	public void Thunder_two_rain_clouds_merged_over_an_egg_make_a_thunder_cloud_whose_lightning_bursts_it()
 	{
-		EggPrefab();
 		Boot.Start();
 		Boot.TapToGame();
 		float x = 0.5f;
@@ -119,46 +79,16 @@ public partial class WorldTests
 		NoFaults();
 	}
 
-	private static StoveDecayHandler.StageParams Stage(StoveDecayHandler.Stage stage, float seconds, StoveDecayHandler.Stage exit, float light)
-	{
-		StoveDecayHandler.StageParams p = new StoveDecayHandler.StageParams();
-		Set(p, "mStage", stage);
-		Set(p, "mIsTimed", seconds > 0f);
-		Set(p, "mStageMinTime", seconds);
-		Set(p, "mStageMaxTime", seconds);
-		Set(p, "mStageExitTrigger", "To" + exit);
-		Set(p, "mExitStage", exit);
-		Set(p, "mLightMeshSize", light);
-		return p;
-	}
-
 	[Fact]
 	public void Winter_stove_burns_down_through_its_stages_and_relighting_costs_wood()
 	{
-		Boot.Start();
-		Boot.TapToGame();
-		StoveDecayHandler stove = null;
-		StandIn.Compose(() =>
-		{
-			GameObject go = Tappable(new GameObject("Stove"));
-			go.transform.position = new Vector3(1f, GlobalGameObjects.WorldGenerator.GetGroundHeight(1f, 0f) + 0.3f, 0f);
-			go.AddComponent<SphereCollider>().isTrigger = true;
-			go.AddComponent<Animator>();
-			go.AddComponent<LightMeshGenerator>().shadowMaterial = new Material(Shader.Find("Sprites/Default"));
-			go.AddComponent<LightZone>();
-			stove = go.AddComponent<StoveDecayHandler>();
-			Set(stove, "mRebuildTimes", 2);
-			Set(stove, "mStages", new List<StoveDecayHandler.StageParams> {
-				Stage(StoveDecayHandler.Stage.BIG, 2f, StoveDecayHandler.Stage.SMALL, 3f),
-				Stage(StoveDecayHandler.Stage.SMALL, 2f, StoveDecayHandler.Stage.EMBER, 2f),
-				Stage(StoveDecayHandler.Stage.EMBER, 2f, StoveDecayHandler.Stage.OFF, 1f),
-				Stage(StoveDecayHandler.Stage.OFF, 0f, StoveDecayHandler.Stage.SMALL, 0f),
-				Stage(StoveDecayHandler.Stage.BROKEN, 0f, StoveDecayHandler.Stage.NONE, 0f) });
-		});
-		// As the pool hands it out (IPoolable).
-		stove.OnCreated();
-		stove.OnActivated();
-		StandIn.Run(1f);
+		StoveDecayHandler stove = InGame(ObjectPool.ObjectType.kPropStove, 1f).GetComponent<StoveDecayHandler>();
+		// Two seconds a stage instead of minutes.
+		foreach (StoveDecayHandler.StageParams stage in (List<StoveDecayHandler.StageParams>)typeof(StoveDecayHandler)
+			.GetField("mStages", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(stove))
+			if (stage.isTimed) { Set(stage, "mStageMinTime", 2f); Set(stage, "mStageMaxTime", 2f); }
+		stove.mCurrentStageTimeLeft = 1.5f;
+		StandIn.Run(0.5f);
 		Assert.Equal(StoveDecayHandler.Stage.BIG, stove.mCurrentStage);
 		Assert.Equal(2f, stove.GetComponent<LightZone>().heat);
 		StandIn.Run(2f);

@@ -49,12 +49,13 @@ namespace calrivan.WeatherEngine
 
         /// <summary>
         /// Places the layout at data.center, lets the derived layout build itself, then creates
-        /// every module of Modules in its cell.
+        /// every module of Modules in its cell. The layout is the content of its popup object (its
+        /// parent), so that object is moved there and the layout stays at its origin.
         /// </summary>
         public void Initialize(FlexGridLayoutData data)
         {
             mData = data;
-            transform.position = data.center;
+            (transform.parent != null ? transform.parent : transform).position = data.center;
 
             CalculateSize();
             InternalInit(data);

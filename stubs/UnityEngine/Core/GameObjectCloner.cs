@@ -76,34 +76,85 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.DeclaringType == typeof(MonoBehaviour)) continue;
-                    object value = f.GetValue(c);
-                    if (value is Array && !(value is Object)) value = ((Array)value).Clone();
-                    else if (value is IList && value.GetType().IsGenericType) value = Activator.CreateInstance(value.GetType(), value);
-                    f.SetValue(copy, value);
+                    f.SetValue(copy, CloneValue(f.GetValue(c), 0));
                 }
             }
             return copy;
         }
 
+        private static readonly MethodInfo sMemberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>
+        /// A field's value in the copy: arrays and lists are new ones, and a plain class of the
+        /// game's marked [Serializable] is copied by value (to Unity's depth of 10), as Unity's
+        /// serialization gives each copy its own; engine objects and other values stay shared.
+        /// </summary>
+        private static object CloneValue(object value, int depth)
+        {
+            if (value == null || value is Object || depth > 10) return value;
+            Type type = value.GetType();
+            Array array = value as Array;
+            if (array != null)
+            {
+                array = (Array)array.Clone();
+                for (int i = 0; i < array.Length && array.Rank == 1; i++) array.SetValue(CloneValue(array.GetValue(i), depth + 1), i);
+                return array;
+            }
+            if (value is IList && type.IsGenericType)
+            {
+                IList list = (IList)Activator.CreateInstance(type, value);
+                for (int i = 0; i < list.Count && !list.IsReadOnly; i++) list[i] = CloneValue(list[i], depth + 1);
+                return list;
+            }
+            if (!IsCopiedByValue(type)) return value;
+            object copy = sMemberwiseClone.Invoke(value, null);
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(copy, CloneValue(f.GetValue(copy), depth + 1));
+            return copy;
+        }
+
+        private static bool IsCopiedByValue(Type type)
+        {
+            return type.IsClass && type.Assembly != typeof(object).Assembly && Attribute.IsDefined(type, typeof(SerializableAttribute), false);
+        }
+
         private static void Remap(Component copy, Dictionary<Object, Object> map)
         {
             for (Type t = copy.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
-            {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    object value = f.GetValue(copy);
-                    Object o = value as Object;
-                    Object mapped;
-                    if (o != null && map.TryGetValue(o, out mapped)) { f.SetValue(copy, mapped); continue; }
-                    IList list = value as IList;
-                    if (list == null || list.IsReadOnly && !(list is Array)) continue;
-                    for (int i = 0; i < list.Count; i++)
-                    {
-                        Object item = list[i] as Object;
-                        if (item != null && map.TryGetValue(item, out mapped)) list[i] = mapped;
-                    }
-                }
+                    RemapField(f, copy, map, 0);
+        }
+
+        /// <summary>
+        /// A reference to an object inside the copied tree points at its copy, also in the copy's
+        /// lists and in the plain classes it got by value (as Unity remaps them).
+        /// </summary>
+        private static object RemapValue(object value, Dictionary<Object, Object> map, int depth)
+        {
+            Object o = value as Object;
+            Object mapped;
+            if (o != null) return map.TryGetValue(o, out mapped) ? mapped : value;
+            if (value == null || depth > 10) return value;
+            IList list = value as IList;
+            if (list != null)
+            {
+                if (!list.IsReadOnly || list is Array)
+                    for (int i = 0; i < list.Count; i++) list[i] = RemapValue(list[i], map, depth + 1);
+                return value;
             }
+            if (IsCopiedByValue(value.GetType()))
+                for (Type t = value.GetType(); t != null && t != typeof(object); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        RemapField(f, value, map, depth + 1);
+            return value;
+        }
+
+        private static void RemapField(FieldInfo f, object owner, Dictionary<Object, Object> map, int depth)
+        {
+            object value = f.GetValue(owner);
+            object mapped = RemapValue(value, map, depth);
+            if (!ReferenceEquals(mapped, value)) f.SetValue(owner, mapped);
         }
 
         private sealed class ReferenceComparer : IEqualityComparer<Object>

@@ -1,0 +1,204 @@
+// The world's further prefabs of the Pasture (see Scenes.cs): the puddle, the toys (swing, seesaw,
+// trampoline, sledge) and the hit feedback of a push, the winter sheep's snowball, the easter egg
+// with its burst and the hollow tree that hides it, the winter stove, and the rebuild's hammer and
+// saw. Data only: objects, components, serialized values and blank placeholder art, as the prefabs
+// hold them.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static partial void WorldPrefabs()
+	{
+		PuddlePrefab();
+		ToyPrefabs();
+		EasterPrefabs();
+		StovePrefab();
+		BuildFXPrefabs();
+		// The hit feedback of a well or badly timed push on a toy.
+		StandIn.AddAsset("Prefabs/prefabFeedbackParticle", PrefabObject("prefabFeedbackParticle", typeof(ParticleSystem)));
+		StandIn.AddAsset("Prefabs/prefabFeedbackNegativeParticle", PrefabObject("prefabFeedbackNegativeParticle", typeof(ParticleSystem)));
+	}
+
+	// ---- the puddle: its mesh over the ground, its water as a drinkable consumable, and what it grows ----
+	private static void PuddlePrefab()
+	{
+		GameObject puddle = PrefabObject("prefPuddle");
+		puddle.layer = Layer("Items");
+		puddle.AddComponent<BoxCollider>().size = new Vector3(1f, 0.05f, 0.6f);
+		Add<ModularInputHandler>(puddle);
+		PuddleMeshGenerator mesh = Add<PuddleMeshGenerator>(puddle);
+		mesh.shadowMaterial = new Material(Shader.Find("Sprites/Default"));
+		mesh.shadowSize = new Vector2(1f, 0.6f);
+		mesh.normalPuddleSprites = PuddleSprites("PuddleNormal");
+		mesh.transparentPuddleSprites = PuddleSprites("PuddleTransparent");
+		mesh.grassSprites = new[] { Art<UnityEngine.Sprite>("Art/PuddleSeedling") };
+		mesh.minSeedlings = 2;
+		mesh.maxSeedlings = 4;
+		PuddleController controller = Add<PuddleController>(puddle);
+		controller.minTimeToSpawnObject = 30f;
+		controller.maxTimeToSpawnObject = 60f;
+		controller.flowerSpawnProbability = 0.3f;
+		PuddleWaterController water = Add<PuddleWaterController>(puddle);
+		water.minStartWater = 40f;
+		water.maxStartWater = 80f;
+		PuddleConsumable consumable = Add<PuddleConsumable>(puddle);
+		consumable.poolType = ObjectPool.ObjectType.kPuddlePuddle;
+		consumable.consumableTypeName = "Puddle";
+		consumable.maxConsumeValue = 100f;
+		consumable.waterFactor = 1f;
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefPuddle", puddle);
+	}
+
+	/// <summary>Four summer and four winter puddle sprites (SetRandomSpriteIndex picks 0..3 or 4..).</summary>
+	private static UnityEngine.Sprite[] PuddleSprites(string name)
+	{
+		UnityEngine.Sprite[] sprites = new UnityEngine.Sprite[8];
+		for (int i = 0; i < sprites.Length; i++) sprites[i] = Art<UnityEngine.Sprite>("Art/" + name + i);
+		return sprites;
+	}
+
+	// ---- the toys: a tap target on the pasture that wears with use; a sheep dropped on it plays its state ----
+	private static void ToyPrefabs()
+	{
+		GameObject swing = Toy<SwingController>("prefSwingDecay", typeof(StateUseSwing), typeof(SwingInputModule), typeof(LongPressable));
+		Transform anchors = PrefabChild("Swing", PrefabChild("SwingRoot", PrefabChild("Root", swing)), typeof(SpriteRenderer)).transform;
+		foreach (string anchor in new[] { "SheepAnchorLeft", "SheepAnchorRight", "SheepAnchorBaby" })
+			PrefabChild(anchor, anchors.gameObject).transform.localPosition = new Vector3(0f, -0.6f, 0f);
+		anchors.parent.localPosition = new Vector3(0f, 1.5f, 0f);
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefSwingDecay", swing);
+
+		GameObject seesaw = Toy<SeeSawController>("prefSeeSawDecay", typeof(StateUseSeeSaw), typeof(SeeSawInputModule));
+		seesaw.GetComponent<SeeSawController>().board = PrefabChild("Board", seesaw, typeof(SpriteRenderer)).transform;
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefSeeSawDecay", seesaw);
+
+		GameObject trampoline = Toy<TrampolineController>("prefTrampolineDecay", null);
+		GameObject mat = PrefabChild("Mat", trampoline, typeof(SpriteRenderer), typeof(BoxCollider), typeof(ItemCollider));
+		mat.layer = Layer("CollisionObject3D"); // what a falling sheep lands on
+		mat.GetComponent<BoxCollider>().size = new Vector3(1f, 0.4f, 0.4f);
+		mat.GetComponent<ItemCollider>().item = trampoline.GetComponent<TrampolineController>();
+		trampoline.GetComponent<TrampolineController>().mat = mat.transform;
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefTrampolineDecay", trampoline);
+
+		GameObject sledge = Toy<SledgeController>("pref_sledge", typeof(StateUseSledge), typeof(SledgeInputModule), typeof(PhysicObject));
+		PrefabChild("SheepAnchor", PrefabChild("rotation", PrefabChild("Complete", sledge))).transform.localPosition = new Vector3(0f, 0.3f, 0f);
+		StandIn.AddAsset("Prefabs/Props/WinterObjects/pref_sledge", sledge);
+		SnowballPrefabs();
+	}
+
+	// ---- the winter sheep's snowball (a rolling sheep becomes one; two stack into a snowman), and its snow ----
+	private static void SnowballPrefabs()
+	{
+		StandIn.AddAsset("Prefabs/snow_roll_particle", PrefabObject("snow_roll_particle", typeof(ActivateParticlesByValue)));
+		StandIn.AddAsset("Prefabs/Snow_fx_01", PrefabObject("Snow_fx_01", typeof(ParticleSystem), typeof(ParticleSystemHandler)));
+		foreach (string size in new[] { "big", "small" })
+		{
+			GameObject ball = PrefabObject("prefab_snowball_" + size, typeof(SpriteRenderer));
+			ball.tag = "Snowball";
+			TapTarget(ball, new Vector3(0.6f, 0.6f, 0.4f));
+			foreach (Type t in new[] { typeof(PhysicObject), typeof(BounceOnTap), typeof(ShadowMeshGenerator), typeof(ColorizableObject),
+				typeof(SnowballInputModule), typeof(SnowballController) })
+				Serialized(ball.AddComponent(t), t.Name, 0);
+			ball.GetComponent<SnowballInputModule>().highlightMask = HighlightProperties.HIGHLIGHT_SNOWBALL; // what it stacks on
+			SnowballController snowball = ball.GetComponent<SnowballController>();
+			snowball.targetScale = Vector3.one * (size == "big" ? 1.5f : 1.2f);
+			snowball.stackAnchor = PrefabChild("StackAnchor", ball).transform;
+			snowball.stackAnchor.localPosition = new Vector3(0f, 0.5f, 0f);
+			SnowballController.SnowmanVariation snowman = new SnowballController.SnowmanVariation { name = "Snowman" };
+			snowman.partsTop.Add(PrefabChild("Hat", ball, typeof(SpriteRenderer)));
+			snowman.partsBottom.Add(PrefabChild("Buttons", ball, typeof(SpriteRenderer)));
+			snowman.partsTop[0].SetActive(false);
+			snowman.partsBottom[0].SetActive(false);
+			snowball.snowmanVariations.Add(snowman);
+			StandIn.AddAsset("Prefabs/Sheep/prefab_snowball_" + size, ball);
+		}
+	}
+
+	/// <summary>A toy as its prefab holds it; useState names the state a sheep dropped on it plays (PlanTarget.defaultState).</summary>
+	private static GameObject Toy<T>(string name, Type useState, params Type[] more) where T : Toy
+	{
+		GameObject toy = PrefabObject(name, typeof(SpriteRenderer));
+		TapTarget(toy, new Vector3(1f, 1f, 0.4f));
+		foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(ShadowMeshGenerator), typeof(ToyDecayHandler), typeof(T) })
+			Serialized(toy.AddComponent(t), t.Name, 0);
+		foreach (Type t in more) Serialized(toy.AddComponent(t), t.Name, 0);
+		ToyDecayHandler decay = toy.GetComponent<ToyDecayHandler>();
+		decay.minutesToDecay = 60f;
+		decay.minutesToBeRemoved = 10f;
+		decay.durabilityUsePerActivation = 0.05f;
+		if (useState != null) toy.GetComponent<T>().defaultState = new TextAsset(string.Empty) { name = useState.Name };
+		return toy;
+	}
+
+	// ---- the easter egg, its burst, and the hollow tree that hides eggs ----
+	private static void EasterPrefabs()
+	{
+		GameObject egg = PrefabObject("prefEasterEgg", typeof(SpriteRenderer));
+		TapTarget(egg, new Vector3(0.6f, 0.6f, 0.4f));
+		foreach (Type t in new[] { typeof(PhysicObject), typeof(EventDispatcherThunderTarget), typeof(EasterEgg) })
+			Serialized(egg.AddComponent(t), t.Name, 0);
+		EasterEgg easterEgg = egg.GetComponent<EasterEgg>();
+		Set(easterEgg, "cracks", new[] { PrefabChild("crack1", egg, typeof(SpriteRenderer)), PrefabChild("crack2", egg, typeof(SpriteRenderer)) });
+		Type colorType = typeof(EasterEgg).GetNestedType("EggColor", System.Reflection.BindingFlags.NonPublic);
+		Array colors = Array.CreateInstance(colorType, 1);
+		colors.SetValue(Activator.CreateInstance(colorType), 0);
+		Set(easterEgg, "eggColors", colors);
+		Set(easterEgg, "crackImpactVelocity", new[] { 4f, 8f });
+		StandIn.AddAsset("Prefabs/prefEasterEgg", egg);
+		StandIn.AddAsset("Prefabs/EggBreakParticle", PrefabObject("EggBreakParticle", typeof(ParticleSystem)));
+
+		GameObject tree = PrefabObject("pref_tree_bunny", typeof(SpriteRenderer));
+		TapTarget(tree, new Vector3(1f, 2f, 0.4f));
+		foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(ShadowMeshGenerator), typeof(EasterEggSpawner) })
+			Serialized(tree.AddComponent(t), t.Name, 0);
+		GameObject spot = PrefabChild("EggSpot", tree);
+		spot.transform.localPosition = new Vector3(0f, 1.5f, 0f); // up in the crown
+		tree.GetComponent<EasterEggSpawner>().spawnData = new[] { new EasterEggSpawner.SpawnData(spot) };
+		StandIn.AddAsset("Prefabs/Props/EasterObjects/pref_tree_bunny", tree);
+	}
+
+	// ---- the winter stove: burns down through its stages, relit for wood ----
+	private static void StovePrefab()
+	{
+		GameObject stove = PrefabObject("pref_stove", typeof(SpriteRenderer), typeof(Animator));
+		TapTarget(stove, new Vector3(0.6f, 0.6f, 0.4f));
+		stove.AddComponent<SphereCollider>().isTrigger = true;
+		foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(LightMeshGenerator), typeof(LightZone), typeof(StoveDecayHandler) })
+			Serialized(stove.AddComponent(t), t.Name, 0);
+		stove.GetComponent<LightMeshGenerator>().shadowMaterial = new Material(Shader.Find("Sprites/Default"));
+		StoveDecayHandler handler = stove.GetComponent<StoveDecayHandler>();
+		Set(handler, "mRebuildTimes", 2);
+		Set(handler, "mStages", new List<StoveDecayHandler.StageParams> {
+			Stage(StoveDecayHandler.Stage.BIG, 120f, StoveDecayHandler.Stage.SMALL, 3f),
+			Stage(StoveDecayHandler.Stage.SMALL, 120f, StoveDecayHandler.Stage.EMBER, 2f),
+			Stage(StoveDecayHandler.Stage.EMBER, 60f, StoveDecayHandler.Stage.OFF, 1f),
+			Stage(StoveDecayHandler.Stage.OFF, 0f, StoveDecayHandler.Stage.SMALL, 0f),
+			Stage(StoveDecayHandler.Stage.BROKEN, 0f, StoveDecayHandler.Stage.NONE, 0f) });
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/pref_stove", stove);
+	}
+
+	private static StoveDecayHandler.StageParams Stage(StoveDecayHandler.Stage stage, float seconds, StoveDecayHandler.Stage exit, float light)
+	{
+		StoveDecayHandler.StageParams p = new StoveDecayHandler.StageParams();
+		Set(p, "mStage", stage);
+		Set(p, "mIsTimed", seconds > 0f);
+		Set(p, "mStageMinTime", seconds);
+		Set(p, "mStageMaxTime", seconds);
+		Set(p, "mStageExitTrigger", "To" + exit);
+		Set(p, "mExitStage", exit);
+		Set(p, "mLightMeshSize", light);
+		return p;
+	}
+
+	// ---- the rebuild's hammer and saw (child 0 holds them) and its star bling ----
+	private static void BuildFXPrefabs()
+	{
+		GameObject fx = PrefabObject("prefBuildFX", typeof(Animator), typeof(MeshFilter), typeof(ParticleEmitter));
+		GameObject tools = PrefabChild("tools", fx);
+		PrefabChild("saw_transform", tools, typeof(SpriteRenderer));
+		PrefabChild("hammer_transform", tools, typeof(SpriteRenderer));
+		StandIn.AddAsset("Prefabs/Props/prefBuildFX", fx);
+		StandIn.AddAsset("Prefabs/Props/prefBuildFXBling", PrefabObject("prefBuildFXBling", typeof(MeshFilter), typeof(ParticleEmitter)));
+	}
+}

@@ -1,0 +1,141 @@
+// Tests of the goals area against the play-service stand-in (play-service quests, friends' gifts
+// and wishes), and of the challenges' expiry.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public partial class GoalTests
+{
+	/// <summary>The play services start once per process (LibraryDelegate): this test's player signs in again, as the settings' buttons do.</summary>
+	private static void SignIn()
+	{
+		galrerel.SocialGamingManager.Instance.Login();
+		StandIn.Run(1f);
+	}
+
+	[Fact]
+	public void AnAcceptedQuestShowsItsBalloonAndSolvingAChallengeSendsItsEvent()
+	{
+		string solveAQuest = new SocialQuestManager.SolveAQuestEvent().Identifier;
+		AndroidSide.SocialGamingManager.QuestEvents.Clear();
+		AndroidSide.SocialGamingManager.OfferQuest("quest-1", "Solve a challenge", solveAQuest, 1);
+		StartGame();
+		SignIn();
+		Assert.True(Boot.RunUntil(() => GameObject.Find("SocialQuestBalloon quest-1") != null, 10f));
+		Assert.Contains(SocialQuestManager.AcceptedQuests, q => q.QuestIdentifier == "quest-1");
+
+		Challenge eat = OfferAndTap("ButtonConfirm");
+		GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeSheepEat>(eat.targetAmount);
+		Assert.True(Boot.RunUntil(() => StandIn.AllGameObjects.Any(g => g.GetComponent<QuestSolvedMessage>() != null), 5f));
+		Assert.True(Boot.RunUntil(() => AndroidSide.SocialGamingManager.IsQuestClaimed("quest-1"), 10f));
+		Assert.Equal(new[] { solveAQuest + " 1" }, AndroidSide.SocialGamingManager.QuestEvents);
+	}
+
+	/// <summary>The open system dialog whose text holds these words; its id.</summary>
+	private static int Dialog(string words)
+	{
+		Assert.True(Boot.RunUntil(() => AndroidSide.Framework.OpenDialogs.Any(d => d.Value.Contains(words)), 10f));
+		return AndroidSide.Framework.OpenDialogs.First(d => d.Value.Contains(words)).Key;
+	}
+
+	[Fact]
+	public void AFriendsGiftAcceptedInItsDialogAddsItsResources()
+	{
+		StartGame();
+		int wool = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool];
+		int petals = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Petal];
+		AndroidSide.SocialGamingManager.SendRequestFromFriend("friend-1", "Anna", 0, new Request(0, 3, 0, 2).Bytes);
+		AndroidSide.Framework.PressDialogButton(Dialog("Anna sent you a gift"), 0);
+		StandIn.Run(1f);
+		Assert.Equal(wool + 3, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool]);
+		Assert.Equal(petals + 2, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Petal]);
+	}
+
+	/// <summary>Taps the gift button and presses the accept button of the overview's first request.</summary>
+	private static void AcceptInTheOverview()
+	{
+		GameObject giftButton = GameObject.Find("GiftButton");
+		Assert.True(Boot.RunUntil(() => giftButton.GetComponent<Collider>().enabled, 5f));
+		Boot.Tap(Boot.ScreenPoint(giftButton));
+		Assert.True(Boot.RunUntil(() => PopupQueue.GetCurrentPopup() is PopupGoogleGiftOverview, 10f));
+		GameObject accept = StandIn.AllGameObjects.First(g => g.name == "button" && g.GetComponentsInChildren<CCText>().Any(t => t.Text == galrerel.Language.Get("T_GIFT_ACCEPT")));
+		accept.GetComponent<ButtonInputHandler>().OnInputEnd();
+		StandIn.Run(1f);
+	}
+
+	[Fact]
+	public void TheGiftButtonCountsOpenRequestsAndAWishGrantedInTheOverviewTakesItsResources()
+	{
+		StartGame();
+		GameObject counter = GameObject.Find("GiftButton").transform.Find("Counter").gameObject;
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wood, 10, false);
+		int wood = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood];
+		AndroidSide.SocialGamingManager.SendRequestFromFriend("friend-1", "Anna", 1, new Request(0, 0, 4, 0).Bytes);
+		StandIn.Run(1f);
+		Assert.False(counter.activeSelf); // one open request: no count
+		AndroidSide.SocialGamingManager.SendRequestFromFriend("friend-2", "Ben", 1, new Request(0, 0, 1, 0).Bytes);
+		StandIn.Run(1f);
+		Assert.True(counter.activeSelf);
+		Assert.Equal("2", counter.GetComponentInChildren<CCText>().Text);
+
+		AcceptInTheOverview();
+		Assert.Equal(wood - 4, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood]);
+		Assert.False(counter.activeSelf); // one left
+		// the stand-in sent Anna the wood as a gift
+		Assert.Contains(Directory.GetFiles(Path.Combine(DataDir, "AndroidSide", "requests")).Select(File.ReadAllLines),
+			lines => lines.Contains("type=0") && lines.Contains("recipient=friend-1"));
+	}
+
+	[Fact]
+	public void AskingFriendsForResourcesSendsAWish()
+	{
+		StartGame();
+		RequestManager.ShowResourcePopup(new PopupQueue.PopupSocialRequestParameters { ShouldPause = true }); // the resource shop's gift tile
+		Assert.True(Boot.RunUntil(() => PopupQueue.GetCurrentPopup() is PopupSocialRequest, 10f));
+		Action<string> press = name => StandIn.AllGameObjects.First(g => g.name == name && g.activeInHierarchy
+			&& (g.transform.parent.parent.name == "Wool" || name == "ok")).GetComponent<ButtonInputHandler>().OnInputEnd();
+		press("increase");
+		press("increase");
+		press("ok");
+		StandIn.Run(1f);
+		string[] wish = File.ReadAllLines(Assert.Single(Directory.GetFiles(Path.Combine(DataDir, "AndroidSide", "requests"))));
+		Assert.Contains("type=1", wish);
+		Assert.Contains("data=" + Convert.ToBase64String(new Request(0, 2, 0, 0).Bytes), wish);
+	}
+
+	/// <summary>A challenge of the test with a time limit, run by the game's challenge rules.</summary>
+	public class TimedChallenge : Challenge
+	{
+		public override int GetDuration() { return 60; }
+
+		protected override int GetRewardAmount(float difficulty) { return 1; }
+	}
+
+	[Fact]
+	public void ATimedChallengeLeftUndoneIsRemovedWhenItsTimeRunsOut()
+	{
+		BuildPasture();
+		mChallenges.saveCurrentChallenges = Record(typeof(TimedChallenge).AssemblyQualifiedName, 0, 2, 1, 3, DateTime.Now.AddSeconds(-59));
+		StandIn.Step(0.02f);
+		Assert.NotNull(mChallenges.GetChallenge(typeof(TimedChallenge)));
+		System.Threading.Thread.Sleep(1200); // its last second, on the clock the challenges read
+		StandIn.Step(0.02f);
+		Assert.Null(mChallenges.GetChallenge(typeof(TimedChallenge)));
+	}
+
+	[Fact]
+	public void AGemQuestMissedInItsWindowGoes()
+	{
+		SkipAllAndComeBack();
+		Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.First(g => g.name == "ButtonConfirm" && g.activeInHierarchy)));
+		StandIn.Run(1f);
+		ChallengeController challenges = GlobalGameObjects.ChallengeController;
+		Type type = typeof(Challenge).Assembly.GetType(Assert.Single(UnityEngine.Object.FindObjectsOfType<ChallengeGemBalloon>()).identifier);
+		challenges.gemQuestEndTimes = new[] { DateTime.Now.AddSeconds(-1), challenges.gemQuestEndTimes[1] };
+		StandIn.Run(2f);
+		Assert.Null(challenges.GetChallenge(type));
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChallengeGemBalloon>());
+	}
+}

@@ -1,0 +1,52 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A shop item dragged out of the open shop onto a highlighted sheep in the running game (issue 7).</summary>
+public partial class ShopTests
+{
+	[Fact]
+	public void FoodDraggedFromTheShopOntoAHungrySheepFeedsItAndTakesThePrice()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		ItemFood apple = (ItemFood)GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemApple);
+		apple.Unlock(); // as reaching its level does
+		ShopHud shop = GlobalGameObjects.ShopHud;
+		shop.OpenShop();
+		StandIn.Run(1f);
+		Drag(new Vector2(40f, 60f), new Vector2(40f, 560f)); // scrolls the list to its last items, the food
+		FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps.First(s => !s.IsBaby());
+		sheep.food.value = -30f;
+		float before = sheep.food.value;
+		int gems = Gems;
+
+		ShopHudItem tile = Object.FindObjectsOfType<ShopHudItem>().Single(t => t.gameObject.activeInHierarchy && t.GetShopItem() == apple);
+		float y = GlobalGameObjects.UICamera.WorldToScreenPoint(tile.GetComponentInChildren<SpriteRenderer>().bounds.center).y;
+		Drag(new Vector2(40f, y), Camera.main.WorldToScreenPoint(sheep.transform.position));
+
+		Assert.Equal(gems - 1, Gems);
+		Assert.True(sheep.food.value > before + 25f, before + " -> " + sheep.food.value);
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
+	}
+}
+
+/// <summary>The pad's cursor on a sheep in the running game (issue 6).</summary>
+public partial class InputTests
+{
+	[Fact]
+	public void PadCursorNearASheepHighlightsIt_AGivesItThePad()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		ConnectPad();
+		GamePad pad = GamePadController.GetGamePad(0);
+		FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps.First();
+		Steer(pad, sheep, 100f);
+		Assert.Same(sheep.GetComponent<InputHandler>(), GlobalGameObjects.ObjectHighlightHandler.GetHighlightedObject(pad.GetCursorInputHandler()));
+		mPad.SetControl(InControl.InputControlType.Action1, 1f);
+		Frames(1);
+		Assert.Same(sheep.GetComponent<InputHandler>(), pad.GetClaimee());
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
+	}
+}

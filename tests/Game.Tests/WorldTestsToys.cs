@@ -1,0 +1,259 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The world's toys, puddles and snowballs (issue 9) through the host's prefabs in the running game,
+/// and the rules of rain and day time. The scene builders and input helpers are in WorldTests.cs.
+/// </summary>
+public partial class WorldTests
+{
+	/// <summary>The game started and played; a pooled object of that type placed on the ground at x.</summary>
+	private static GameObject InGame(ObjectPool.ObjectType type, float x)
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		GameObject go = ObjectPool.GetInstance().GetObject(type, 0, false, true, new Vector3(x, GlobalGameObjects.WorldGenerator.GetGroundHeight(x, 0f), 0f));
+		StandIn.Run(0.5f);
+		return go;
+	}
+
+	/// <summary>A grown sheep out of the pool, standing at x.</summary>
+	private static FlockSheep Sheep(float x)
+	{
+		GameObject sheep = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kSheepAdult, 0, false, true,
+			new Vector3(x, GlobalGameObjects.WorldGenerator.GetGroundHeight(x, 0f), 0f));
+		StandIn.Step(0.02f);
+		return sheep.GetComponent<FlockSheep>();
+	}
+
+	/// <summary>What a drop of the sheep on the toy starts (SheepInputHandler): the plan with the toy's use state.</summary>
+	private static void DropOn(FlockSheep sheep, Toy toy)
+	{
+		Assert.True(toy.CanBeUsed(sheep.transform.position));
+		sheep.GetComponent<PlanController>().StartNewPlanWithState(toy.UseAction, new TargetedItem<Item>(toy));
+	}
+
+	private static ISheepState StateOf(FlockSheep sheep)
+	{
+		return sheep.GetComponent<SheepStateMachine>().GetCurrentState();
+	}
+
+	[Fact]
+	public void Swing_a_sheep_rides_it_a_tap_pushes_it_and_the_ride_ends_with_a_jump_and_wear()
+	{
+		SwingController swing = InGame(ObjectPool.ObjectType.kPropSwing, 1f).GetComponent<SwingController>();
+		FlockSheep sheep = Sheep(-1f);
+		sheep.playValue.value = -60f;
+		DropOn(sheep, swing);
+		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateUseSwing, 10f));
+		Assert.False(swing.CanBeUsed(sheep.transform.position));
+		StandIn.Run(0.5f);
+		Transform seat = swing.transform.Find("Root/SwingRoot");
+		Assert.NotEqual(0f, seat.localRotation.eulerAngles.z); // it swings
+		Boot.Tap(Camera.main.WorldToScreenPoint(swing.GetComponent<Collider>().bounds.center));
+		Assert.True(Boot.RunUntil(() => !(StateOf(sheep) is StateUseSwing), 15f));
+		NoFaults();
+		Assert.True(sheep.playValue.value > -60f);
+		Assert.True(swing.GetComponent<ToyDecayHandler>().decayValue < 1f);
+		Assert.True(Boot.RunUntil(() => swing.CanBeUsed(sheep.transform.position), 5f));
+	}
+
+	[Fact]
+	public void Trampoline_a_sheep_dropped_on_it_bounces_and_is_thrown_off()
+	{
+		TrampolineController trampoline = InGame(ObjectPool.ObjectType.kPropTrampoline, 1f).GetComponent<TrampolineController>();
+		FlockSheep sheep = Sheep(1f);
+		sheep.transform.position = trampoline.transform.position + new Vector3(-0.1f, 2f, 0f);
+		// Let go over it, as a drop of the sheep from the finger (SheepInputHandler).
+		StateFalling fall = sheep.gameObject.AddComponent<StateFalling>();
+		fall.force = new Vector3(0f, -1f, 0f);
+		sheep.GetComponent<SheepStateMachine>().ForceState(fall);
+		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateUseTrampoline, 5f));
+		float play = sheep.playValue.value;
+		Assert.True(Boot.RunUntil(() => !(StateOf(sheep) is StateUseTrampoline), 10f));
+		NoFaults();
+		Assert.True(sheep.playValue.value > play);
+		Assert.True(trampoline.GetComponent<ToyDecayHandler>().decayValue < 1f);
+	}
+
+	private static bool Pooled(GameObject go, ObjectPool.ObjectType type)
+	{
+		return !ObjectPool.GetInstance().GetObjectsInPasture(type).Contains(go);
+	}
+
+	[Fact]
+	public void Puddles_rain_makes_a_puddle_and_fills_it_to_a_big_one_which_dries_away()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		Cloud.CloudMaster master = GlobalGameObjects.CloudMaster;
+		master.maxWindForce = 0f; // a calm day: the cloud stays where it rains
+		master.cloudMinSpeed = 0f;
+		Cloud.CloudSizeController cloud = master.CreateCloud(new Vector3(0.5f, GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(0f), 0f),
+			Cloud.CloudSizeController.RAIN_CLOUD_SIZE);
+		Assert.True(Boot.RunUntil(() => ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle).Count > 0, 2f));
+		GameObject puddle = Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
+		Assert.Equal(0.5f, puddle.transform.position.x, 3);
+		PuddleMeshGenerator mesh = puddle.GetComponent<PuddleMeshGenerator>();
+		Assert.True(Boot.RunUntil(() => mesh.isBigPuddle, 20f));
+		cloud.SetSize(1);
+
+		Consumable water = puddle.GetComponent<Consumable>();
+		puddle.GetComponent<PuddleWaterController>().consumeValueLossPerMinute = 60f * water.maxConsumeValue; // a hot day
+		Assert.True(Boot.RunUntil(() => Pooled(puddle, ObjectPool.ObjectType.kPuddlePuddle), 5f));
+		NoFaults();
+	}
+
+	[Fact]
+	public void Puddles_a_small_puddle_grows_grass_and_shrinks_away()
+	{
+		GameObject puddle = InGame(ObjectPool.ObjectType.kPuddlePuddle, 0.5f);
+		int grass = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Count;
+		Assert.True(Boot.RunUntil(() => Pooled(puddle, ObjectPool.ObjectType.kPuddlePuddle), puddle.GetComponent<PuddleController>().maxTimeToSpawnObject + 5f));
+		NoFaults();
+		Assert.True(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Count > grass);
+	}
+
+	[Fact]
+	public void Puddles_a_thirsty_sheep_drinks_from_one()
+	{
+		GameObject puddle = InGame(ObjectPool.ObjectType.kPuddlePuddle, 0.5f);
+		puddle.GetComponent<PuddleController>().ForbidSpawn(); // it stays a puddle (grows nothing) meanwhile
+		Consumable water = puddle.GetComponent<Consumable>();
+		FlockSheep sheep = Sheep(-1.5f);
+		sheep.water.value = -40f;
+		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateDrinking, 90f));
+		float before = water.consumeValue;
+		StandIn.Run(2f);
+		NoFaults();
+		Assert.True(water.consumeValue < before);
+		Assert.True(sheep.water.value > -40f);
+	}
+
+	/// <summary>The game started and played on the winter pasture (unlocked, bought and switched to).</summary>
+	private void Winter()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		EnvironmentsManager environments = GlobalGameObjects.EnvironmentsManager;
+		environments.GetEnvironmentData(Environments.kWinter).Unlock();
+		environments.GetEnvironmentData(Environments.kWinter).Buy();
+		environments.SetEnvironment(Environments.kWinter);
+		Assert.True(Boot.RunUntil(() => environments.CurrentEnvironment == Environments.kWinter && Boot.State == StateHandler.State.Game, 30f));
+		StandIn.Run(3f);
+		TapButton("ButtonOK"); // the first visit's message
+	}
+
+	[Fact]
+	public void Sledge_a_sheep_rides_it_and_is_thrown_off_when_it_slows()
+	{
+		Winter(); // the sledge is a winter toy: the pool holds it once the winter pasture is active
+		SledgeController sledge = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropSledge, 0, false, true,
+			new Vector3(1f, GlobalGameObjects.WorldGenerator.GetGroundHeight(1f, 0f), 0f)).GetComponent<SledgeController>();
+		StandIn.Run(0.5f);
+		FlockSheep sheep = Sheep(-1f);
+		DropOn(sheep, sledge);
+		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateUseSledge, 10f));
+		float x = sledge.transform.position.x;
+		Assert.True(Boot.RunUntil(() => !(StateOf(sheep) is StateUseSledge), 15f));
+		NoFaults();
+		Assert.NotEqual(x, sledge.transform.position.x);
+		Assert.True(sledge.GetComponent<ToyDecayHandler>().decayValue < 1f);
+	}
+
+	[Fact]
+	public void Seesaw_a_sheep_takes_a_seat_and_a_tap_tips_the_board_and_throws_it_off()
+	{
+		SeeSawController seesaw = InGame(ObjectPool.ObjectType.kPropSeesaw, 1f).GetComponent<SeeSawController>();
+		FlockSheep sheep = Sheep(-1f);
+		DropOn(sheep, seesaw);
+		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateUseSeeSaw, 10f));
+		Assert.True(seesaw.IsRider(sheep.gameObject));
+		// The first tap tips its left end down (a sheep coming from the left sits there), the next throws it up.
+		Vector2 board = Camera.main.WorldToScreenPoint(seesaw.GetComponent<Collider>().bounds.center);
+		Boot.Tap(board);
+		StandIn.Run(0.5f);
+		Assert.True(seesaw.IsRider(sheep.gameObject));
+		Boot.Tap(board);
+		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateFalling, 2f));
+		NoFaults();
+		Assert.False(seesaw.IsRider(sheep.gameObject));
+		Assert.True(seesaw.GetComponent<ToyDecayHandler>().decayValue < 1f);
+	}
+
+	private static SnowballController[] Snowballs()
+	{
+		return ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kSheepSnowball).ConvertAll(b => b.GetComponent<SnowballController>()).ToArray();
+	}
+
+	/// <summary>A sheep rolled as a pull of its tail rolls it (PullTail), until it has become a snowball.</summary>
+	private static SnowballController Roll(FlockSheep sheep, float force)
+	{
+		int before = Snowballs().Length;
+		StateRoll roll = sheep.gameObject.AddComponent<StateRoll>();
+		roll.force = new Vector3(force, 0f, 0f);
+		sheep.GetComponent<SheepStateMachine>().ForceState(roll);
+		Assert.True(Boot.RunUntil(() => Snowballs().Length > before, 10f));
+		return Snowballs()[before];
+	}
+
+	[Fact]
+	public void Snowball_a_rolling_winter_sheep_becomes_a_snowball_that_grows_and_pops_it_out()
+	{
+		Winter();
+		FlockSheep sheep = Sheep(-3f);
+		string name = sheep.Name;
+		SnowballController ball = Roll(sheep, 2f);
+		Assert.DoesNotContain(sheep, GlobalGameObjects.FlockManager.mSheeps);
+		Vector3 size = ball.transform.localScale;
+		Assert.True(Boot.RunUntil(() => ball.transform.localScale.x > size.x, 5f));
+		Assert.True(Boot.RunUntil(() => Snowballs().Length == 0, ball.timeToPopOutUnstacked + 10f));
+		NoFaults();
+		Assert.Contains(GlobalGameObjects.FlockManager.mSheeps, s => s.Name == name && s.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void Snowman_a_snowball_dragged_onto_another_stacks_into_a_snowman()
+	{
+		Winter();
+		SnowballController bottom = Roll(Sheep(-4f), 2f);
+		SnowballController top = Roll(Sheep(1f), 2f);
+		Assert.True(Boot.RunUntil(() => bottom.GetComponent<PhysicObject>().isSleeping && top.GetComponent<PhysicObject>().isSleeping, 5f));
+		Drag(top.GetComponent<Collider>().bounds.center, bottom.GetComponent<Collider>().bounds.center);
+		NoFaults();
+		Assert.Equal(SnowballController.StackState.kStateStackedBottom, bottom.stackState);
+		Assert.Equal(SnowballController.StackState.kStateStackedTop, top.stackState);
+		Assert.Equal(bottom.stackAnchor.position, top.transform.position);
+	}
+
+	[Fact]
+	public void Rain_thresholds_a_target_is_drenched_above_half_full_and_dries_only_at_a_quarter()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		SheepRainTarget sheep = Sheep(0f).GetComponent<SheepRainTarget>(); // holds 100, loses 5 a second
+		Assert.Equal(40f, sheep.HitByRain(40f));
+		Assert.False(sheep.isDrenched);
+		sheep.HitByRain(20f);
+		Assert.True(sheep.isDrenched);
+		Assert.Equal(40f, sheep.HitByRain(80f)); // full at its maximum
+		StandIn.Run(14f); // 100 down to 30: still drenched
+		Assert.True(sheep.isDrenched);
+		StandIn.Run(2f);
+		Assert.False(sheep.isDrenched);
+	}
+
+	[Fact]
+	public void Day_time_curve_it_is_night_while_the_sun_is_low()
+	{
+		World();
+		DayController day = new GameObject("Day").AddComponent<DayController>();
+		day.sunPosition = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+		day.timeValue = 0.5f; // noon
+		Assert.False(day.IsNight());
+		day.timeValue = 0.02f; // midnight
+		Assert.True(day.IsNight());
+		day.timeValue = 0.97f;
+		Assert.True(day.IsNight());
+	}
+}
