@@ -1,6 +1,7 @@
 // What the tutorials need of the Pasture's prefabs (see Scenes.cs): the swing stands beyond the
 // pasture's limits until the pasture grows over it (PastureLimitCheck), which unlocks it and starts
-// its lesson (SwingController). Data only, as the prefab would hold it.
+// its lesson (SwingController). A flower glitters now and then and, tapped, gives petals
+// (ItemSpawner), which the flower lesson teaches. Data only, as the prefab would hold it.
 using UnityEngine;
 
 public static partial class Scenes
@@ -8,5 +9,20 @@ public static partial class Scenes
 	static partial void TutorialPrefabs()
 	{
 		Add<PastureLimitCheck>(Resources.Load<GameObject>("AssetBundles/prefabs.hd_default/prefSwingDecay"));
+		for (int i = 1; i <= 2; i++)
+		{
+			GameObject flower = Resources.Load<GameObject>("AssetBundles/prefabs.hd_default/prefFlower_0" + i);
+			GameObject tap = PrefabChild("InputCollider", flower, typeof(BoxCollider), typeof(InputCollider));
+			tap.layer = LayerMask.NameToLayer("RaycastOnly");
+			tap.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.4f);
+			tap.GetComponent<InputCollider>().handler = Add<ModularInputHandler>(flower);
+			ItemSpawner petals = Add<ItemSpawner>(flower);
+			petals.itemType = ObjectPool.ObjectType.kDefaultResourcePetal;
+			petals.itemsPerCharge = 2;
+			petals.initialAmount = 1;
+			petals.minHarvestInterval = 60f;
+			petals.maxHarvestInterval = 120f;
+			petals.dustParticleSystem = PrefabObject("Dust");
+		}
 	}
 }

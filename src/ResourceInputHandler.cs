@@ -168,6 +168,7 @@ public class ResourceInputHandler : CollectableInputHandler, Highlightable, ISav
                     GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeCollectHappystarSingle>(5, true, ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_SHEEP);
 	                break;
 	            case Resource.Petal:
+	                TutorialSystem.GetInstance().FinishTutorial<TutorialPickFlowers>(0, false, transform.position + Checkmark.OFFSET_SHEEP);
 	                GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeCollectPetals>(1, true, ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_SHEEP);
                     GlobalGameObjects.ChallengeController.OnChallengeProgress<GemChallengeCollectPetals>(1, true, ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_SHEEP);
 	                break;

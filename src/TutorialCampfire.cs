@@ -41,10 +41,12 @@ public class TutorialCampfire : Tutorial
 
     /// <summary>
     /// Challenges wait for this lesson (ChallengeController), so the first one is offered now.
+    /// The thunder cloud lesson follows.
     /// </summary>
     public override void OnSolved()
     {
         base.OnSolved();
         GlobalGameObjects.ChallengeController.SkipWaitTime();
+        TutorialSystem.GetInstance().EnqueueTutorial<TutorialThunderCloud>(3f);
     }
 }

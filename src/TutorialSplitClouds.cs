@@ -1,5 +1,5 @@
 /// <summary>
-/// Lesson on splitting clouds; until it is done every sheep value stays constrained (FlockSheep.ConstrainValues) and wool does not grow.
+/// Lesson on splitting clouds; until it is done every sheep value stays constrained (FlockSheep.ConstrainValues) and wool does not grow. Chains to the pick flowers lesson.
 /// </summary>
 public class TutorialSplitClouds : Tutorial
 {
@@ -22,5 +22,12 @@ public class TutorialSplitClouds : Tutorial
         }
 
         return false;
+    }
+
+    public override void OnSolved()
+    {
+        base.OnSolved();
+
+        TutorialSystem.GetInstance().EnqueueTutorial<TutorialPickFlowers>(3f);
     }
 }

@@ -172,6 +172,10 @@ namespace Cloud
 
 			target.SetSize(target.mSize + mSize);
 			TutorialSystem.GetInstance().FinishTutorial<TutorialMergeClouds>(0, false, target.transform.position);
+			if (target.IsThunderCloud())
+			{
+				TutorialSystem.GetInstance().FinishTutorial<TutorialThunderCloud>(0, false, target.transform.position);
+			}
 			ObjectPool.GetInstance().PoolObject(gameObject, ObjectPool.ObjectType.kCloudCloud);
 			return target;
 		}

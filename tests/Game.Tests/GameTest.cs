@@ -48,6 +48,7 @@ public abstract class GameTest : IDisposable
 		AssetBundleManager.instance.UnloadBundles();
 		SaveGameManager.loadedFromSavegame = false;
 		Config.applicationHasQuit = false;
+		LongPressable.SetLongpressActive(true); // a speech bubble left open switches it off
 		GamePadController.Reset();
 		InControl.InputManager.ResetStandIn();
 	}

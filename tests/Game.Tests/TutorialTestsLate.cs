@@ -1,0 +1,103 @@
+// Tests of the end of the onboarding chain: the lessons after splitting clouds, up to the night
+// that waits for the campfire lesson.
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TutorialTestsLate : GameTest
+{
+	private static TutorialSystem Tutorials { get { return TutorialSystem.GetInstance(); } }
+
+	/// <summary>Taps the sheep under the lesson's arrow and each speech bubble until the lesson waits for its event or is done.</summary>
+	private static void Read<T>(GameObject sheep) where T : Tutorial
+	{
+		Assert.True(Boot.RunUntil(() => Tutorials.GetTutorialState<T>() == Tutorial.TutorialState.kStateHighlight, 30f), typeof(T) + " did not start");
+		for (int i = 0; i < 10; i++)
+		{
+			PopupSpeechbubble bubble = UnityEngine.Object.FindObjectOfType<PopupSpeechbubble>();
+			if (bubble != null)
+				Boot.Tap(Boot.ScreenPoint(bubble.GetComponentInChildren<ButtonInputHandler>().gameObject));
+			else if (Tutorials.GetTutorialState<T>() == Tutorial.TutorialState.kStateHighlight)
+			{
+				IntoView(sheep);
+				TapWorld(sheep);
+			}
+			else
+				break;
+			StandIn.Run(1f);
+		}
+	}
+
+	/// <summary>Puts the object on the ground in view, at that part of the screen's width.</summary>
+	private static void IntoView(GameObject go, float across = 0.5f)
+	{
+		Ray middle = Camera.main.ScreenPointToRay(new Vector3(Screen.width * across, Screen.height / 3f, 0f));
+		go.transform.position = middle.GetPoint((go.transform.position.y - middle.origin.y) / middle.direction.y);
+	}
+
+	private static void TapWorld(GameObject target)
+	{
+		StandIn.SetMousePosition(Camera.main.WorldToScreenPoint(target.GetComponentInChildren<Collider>().bounds.center));
+		StandIn.PressMouse(0);
+		StandIn.ReleaseMouse(0);
+		StandIn.Run(0.5f);
+	}
+
+	private static bool Queued<T>() where T : Tutorial
+	{
+		return Tutorials.tutorialStates.Contains(typeof(T) + ",kStateAvailable,True");
+	}
+
+	/// <summary>A player back in the game with every lesson done but these: the first queued, the others still to come.</summary>
+	private static GameObject StartWith(params string[] late)
+	{
+		Boot.Start();
+		Tutorials.tutorialStates = string.Concat(Tutorials.tutorialStates.Split(new[] { ";\n" }, StringSplitOptions.RemoveEmptyEntries).Select(r => r.Split(',')[0])
+			.Select(t => t + (t == late[0] ? ",kStateAvailable,True" : late.Contains(t) ? ",kStateAvailable,False" : ",kStateDone") + ";\n"));
+		Boot.TapToGame();
+		return GlobalGameObjects.FlockManager.mSheeps[0].gameObject;
+	}
+
+	[Fact]
+	public void SplitCloudsLeadsToFlowersTreeAndCampfireAndThenNightComes()
+	{
+		GameObject sheep = StartWith("TutorialSplitClouds", "TutorialPickFlowers", "TutorialTree", "TutorialCampfire", "TutorialThunderCloud"); // back after the puddle lessons
+		DayController day = GlobalGameObjects.DayController;
+		day.timeValue = day.maxTutorialDayTime;
+		StandIn.Run(1f);
+		Assert.Equal(day.maxTutorialDayTime, day.timeValue); // the day is held before the campfire lesson
+
+		Read<TutorialSplitClouds>(sheep);
+		Assert.True(Tutorials.IsTutorialFinished<TutorialSplitClouds>());
+		Assert.True(Queued<TutorialPickFlowers>());
+
+		// Flowers: the flower the lesson points at is tapped until its petals are collected.
+		Read<TutorialPickFlowers>(sheep);
+		ItemSpawner flower = Enumerable.Range(0, 4).Select(Tutorials.GetTutorialDisplay().GetHighlight).First(h => h != null && h.target.GetComponentInChildren<ItemSpawner>() != null).target.GetComponentInChildren<ItemSpawner>();
+		IntoView(flower.gameObject, 0.25f);
+		for (int i = 0; i < 5 && !Tutorials.IsTutorialFinished<TutorialPickFlowers>(); i++)
+			TapWorld(flower.gameObject);
+		Assert.True(Boot.RunUntil(() => Tutorials.IsTutorialFinished<TutorialPickFlowers>(), 10f));
+		Assert.True(Queued<TutorialTree>()); // rate-me, queued too, was answered before
+
+		Read<TutorialTree>(sheep);
+		Read<TutorialCampfire>(sheep);
+		Assert.True(Tutorials.IsTutorialFinished<TutorialCampfire>());
+		Assert.True(Queued<TutorialThunderCloud>());
+		StandIn.Run(1f);
+		Assert.True(day.timeValue > day.maxTutorialDayTime); // night comes
+	}
+
+	[Fact]
+	public void RainCloudsMergedIntoAThunderCloudFinishItsLessonAndQueueTheMushroom()
+	{
+		GameObject sheep = StartWith("TutorialThunderCloud", "TutorialMushroom"); // back after the campfire lesson
+		Read<TutorialThunderCloud>(sheep);
+		float x = Camera.main.transform.position.x, height = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(x);
+		GlobalGameObjects.CloudMaster.CreateCloud(new Vector3(x, height, 0f), Cloud.CloudSizeController.RAIN_CLOUD_SIZE);
+		Assert.True(GlobalGameObjects.CloudMaster.CreateCloud(new Vector3(x, height, 0f), Cloud.CloudSizeController.RAIN_CLOUD_SIZE).TryMerge().IsThunderCloud()); // dropped onto the other
+		Assert.True(Tutorials.IsTutorialFinished<TutorialThunderCloud>());
+		Assert.True(Queued<TutorialMushroom>());
+	}
+}
