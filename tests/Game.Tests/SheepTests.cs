@@ -349,17 +349,25 @@ public partial class SheepTests : GameTest
 		Assert.False(stone.enabled); // the stone went back to the pool
 	}
 
+	/// <summary>A full consumable (100) on the Items layer, as the sheep look for food and water.</summary>
+	private static GrowingConsumable Consumable(string name, Vector3 position)
+	{
+		GameObject go = new GameObject(name);
+		go.layer = LayerMask.NameToLayer("Items");
+		go.transform.position = position;
+		go.AddComponent<BoxCollider>();
+		GrowingConsumable consumable = go.AddComponent<GrowingConsumable>();
+		consumable.maxConsumeValue = 100f;
+		consumable.consumeValue = 100f;
+		return consumable;
+	}
+
 	[Fact]
 	public void AHungrySheepWalksToFoodAndEatsIt()
 	{
 		FlockSheep sheep = OneSheep();
-		GameObject grass = new GameObject("grass");
-		grass.layer = LayerMask.NameToLayer("Items");
-		grass.transform.position = new Vector3(2f, 0f, 0f);
-		grass.AddComponent<BoxCollider>();
-		GrowingConsumable food = grass.AddComponent<GrowingConsumable>();
-		food.maxConsumeValue = 100f;
-		food.consumeValue = 100f;
+		GrowingConsumable food = Consumable("grass", new Vector3(2f, 0f, 0f));
+		GameObject grass = food.gameObject;
 		food.foodFactor = 1f;
 		sheep.food.value = -40f;
 

@@ -161,13 +161,7 @@ public partial class SheepTests
 		StandIn.Run(150f, 0.25f, () => { if (float.IsNaN(wokeWith) && !(states.GetCurrentState() is StateSleeping)) wokeWith = sheep.energy.value; });
 		Assert.True(wokeWith >= SheepValue.LIMIT_SATISFIED - 1f); // it slept until rested
 
-		GameObject puddle = new GameObject("water");
-		puddle.layer = LayerMask.NameToLayer("Items");
-		puddle.transform.position = sheep.transform.position + new Vector3(-2f, 0f, 0f);
-		puddle.AddComponent<BoxCollider>();
-		GrowingConsumable water = puddle.AddComponent<GrowingConsumable>();
-		water.maxConsumeValue = 100f;
-		water.consumeValue = 100f;
+		GrowingConsumable water = Consumable("water", sheep.transform.position + new Vector3(-2f, 0f, 0f));
 		water.waterFactor = 1f;
 		sheep.water.value = -40f;
 		StandIn.Run(60f, 0.1f);

@@ -230,13 +230,20 @@ public partial class WorldTests : GameTest
 		Assert.Equal(mGenerator.GetGroundHeight(prop.transform.position), prop.transform.position.y, 3);
 	}
 
-	[Fact]
-	public void Campfire_burns_with_heat_and_rain_from_a_merged_cloud_puts_it_out()
+	/// <summary>The started game with a campfire from the pool on the ground at x = 0.</summary>
+	private static GameObject StartWithCampfire()
 	{
 		Boot.Start();
 		Boot.TapToGame();
 		GameObject fire = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropCampfire);
 		fire.transform.position = new Vector3(0f, GlobalGameObjects.WorldGenerator.GetGroundHeight(0f, 0f), 0f);
+		return fire;
+	}
+
+	[Fact]
+	public void Campfire_burns_with_heat_and_rain_from_a_merged_cloud_puts_it_out()
+	{
+		GameObject fire = StartWithCampfire();
 		FireController controller = fire.GetComponent<FireController>();
 		controller.ActivateFire();
 		StandIn.Run(1f);
@@ -289,10 +296,7 @@ public partial class WorldTests : GameTest
 	[Fact]
 	public void Wear_a_burning_campfire_wears_out_breaks_and_a_tap_rebuilds_it()
 	{
-		Boot.Start();
-		Boot.TapToGame();
-		GameObject fire = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropCampfire);
-		fire.transform.position = new Vector3(0f, GlobalGameObjects.WorldGenerator.GetGroundHeight(0f, 0f), 0f);
+		GameObject fire = StartWithCampfire();
 		FireDecayHandler decay = fire.GetComponent<FireDecayHandler>();
 		decay.minutesToDecay = 0.1f; // six seconds of burning instead of an hour
 		decay.minutesToBeRemoved = 1f;
