@@ -1,6 +1,6 @@
-// What the tutorials need of the Pasture's prefabs (see Scenes.cs): the swing stands beyond the
-// pasture's limits until the pasture grows over it (PastureLimitCheck), which unlocks it and starts
-// its lesson (SwingController). A flower glitters now and then and, tapped, gives petals
+// What the tutorials need of the Pasture's prefabs (see Scenes.cs): a toy (swing, seesaw,
+// trampoline) stands beyond the pasture's limits until the pasture grows over it
+// (PastureLimitCheck), which unlocks it and starts its lesson. A flower glitters now and then and, tapped, gives petals
 // (ItemSpawner), which the flower lesson teaches. Data only, as the prefab would hold it.
 using UnityEngine;
 
@@ -8,7 +8,8 @@ public static partial class Scenes
 {
 	static partial void TutorialPrefabs()
 	{
-		Add<PastureLimitCheck>(Resources.Load<GameObject>("AssetBundles/prefabs.hd_default/prefSwingDecay"));
+		foreach (string toy in new[] { "prefSwingDecay", "prefSeeSawDecay", "prefTrampolineDecay" })
+			Add<PastureLimitCheck>(Resources.Load<GameObject>("AssetBundles/prefabs.hd_default/" + toy));
 		for (int i = 1; i <= 2; i++)
 		{
 			GameObject flower = Resources.Load<GameObject>("AssetBundles/prefabs.hd_default/prefFlower_0" + i);

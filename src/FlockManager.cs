@@ -168,6 +168,7 @@ public class FlockManager : MonoBehaviour
 		parameters.Text = galrerel.Language.Get("T_POPUP_FLOCK_SIZE_MAX_TEXT");
 		parameters.FlockSizeVisibility = PopupQueue.Visibility.kShow;
 		PopupQueue.CreatePopup<PopupOKText>(parameters);
+		TutorialSystem.GetInstance().EnqueueTutorial<TutorialIncreasePasture>();
 	}
 
 	private void OnFlockChanged()

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// The lightning of thunder clouds. Every thunder cloud strikes once every
 /// minTimeBetweenStrikes..maxTimeBetweenStrikes seconds: the active thunder target under it
-/// nearest to its centre is struck (a sheep, an egg, a campfire). Each strike has its own
+/// nearest to its centre is struck (a sheep, an egg, a campfire, a mushroom). Each strike has its own
 /// identifier. A sheep that is struck reports the strike (InformSheepStrike) and its end
 /// (InformSheepStrikeEnd); while a sheep strike is going on no other sheep is struck.
 /// </summary>
@@ -105,9 +105,14 @@ public class LightningController : MonoBehaviour
 				best = target;
 			}
 		}
-		if (best != null)
+		if (best != null && best.Strike(mNextIdentifier++))
 		{
-			best.Strike(mNextIdentifier++);
+			// A mushroom struck by lightning is what the mushroom lesson teaches.
+			ObjectConsumable consumable = best.GetComponent<ObjectConsumable>();
+			if (consumable != null && consumable.poolType == ObjectPool.ObjectType.kConsumableMushroom)
+			{
+				TutorialSystem.GetInstance().FinishTutorial<TutorialMushroom>(0, false, best.transform.position);
+			}
 		}
 		return best;
 	}

@@ -1161,6 +1161,7 @@ public class PlaceablePropInputHandler : PlaceableObjectInputHandler, IBackButto
       // callback, not by this object.
       ObjectPool.GetInstance().PoolObject(this.gameObject, mItem.poolType, mItem.poolVariation);
       mIsPooled = true;
+      TutorialSystem.GetInstance().EnqueueTutorial<TutorialMoveObjects>();
     }
 
     FinishDrag();

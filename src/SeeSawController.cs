@@ -27,6 +27,11 @@ public class SeeSawController : Toy
 	private float mAngle;
 	private IEnumerator mTiltAction;
 
+	private void Awake()
+	{
+		ShowTutorialOnUnlock<TutorialSeesaw>();
+	}
+
 	public override bool CanBeUsed(Vector3 position)
 	{
 		return base.CanBeUsed(position) && (mLeftRider == null || mRightRider == null);
@@ -105,6 +110,7 @@ public class SeeSawController : Toy
 		{
 			RemoveRider(thrown);
 			Throw(thrown, target > 0f ? 1f : -1f);
+			TutorialSystem.GetInstance().FinishTutorial<TutorialSeesaw>(0, true, thrown.transform.position + Checkmark.OFFSET_SHEEP);
 			if (mDecayHandler != null)
 			{
 				mDecayHandler.OnObjectUse();

@@ -39,6 +39,19 @@ public abstract class Toy : Item
 		get { return GetDefaultAction(false); }
 	}
 
+	/// <summary>
+	/// Starts the toy's lesson once the pasture grows over the toy (PastureLimitCheck), as the
+	/// swing does.
+	/// </summary>
+	protected void ShowTutorialOnUnlock<T>() where T : Tutorial
+	{
+		PastureLimitCheck pastureLimit = GetComponent<PastureLimitCheck>();
+		if (pastureLimit != null)
+		{
+			pastureLimit.OnUnlock += () => TutorialSystem.GetInstance().ShowTutorial<T>(gameObject);
+		}
+	}
+
 	protected virtual void Start()
 	{
 		if (mDecayHandler == null)

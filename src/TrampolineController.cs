@@ -19,8 +19,14 @@ public class TrampolineController : Toy
 	private Vector3 mMatScale = Vector3.zero;
 	private IEnumerator mBounceAction;
 
+	private void Awake()
+	{
+		ShowTutorialOnUnlock<TutorialTrampoline>();
+	}
+
 	public void StartBounce()
 	{
+		TutorialSystem.GetInstance().FinishTutorial<TutorialTrampoline>(0, true, transform.position + Checkmark.OFFSET_SHEEP);
 		Transform target = mat != null ? mat : transform;
 		if (mBounceAction != null)
 		{

@@ -1,5 +1,6 @@
 /// <summary>
-/// Lesson on making the pasture bigger; finished by PastureLimitter when the pasture is increased.
+/// Lesson on making the pasture bigger, due when a full pasture turns a new sheep away (FlockManager);
+/// its signs appear once it is active, and PastureLimitter finishes it when the pasture is increased.
 /// </summary>
 public class TutorialIncreasePasture : Tutorial
 {
@@ -15,7 +16,9 @@ public class TutorialIncreasePasture : Tutorial
             hintType = HintType.kHintIncreasePasture;
             mTutorialElements.Enqueue(new TutorialElementArrow(this, "T_TUTORIAL_POKE_SHEEP_03", TutorialElementArrow.Direction.kDown, null));
             mTutorialElements.Enqueue(new TutorialElementSpeechBubble(this, "T_TUTORIAL_PASTURE_01"));
-            mTutorialElements.Enqueue(new TutorialElementBoard(this, "T_TUTORIAL_PASTURE_02", string.Empty, 3));
+            TutorialElement board = new TutorialElementBoard(this, "T_TUTORIAL_PASTURE_02", string.Empty, 3);
+            board.SetCallback(GlobalGameObjects.PastureLimitter.SpawnSigns);
+            mTutorialElements.Enqueue(board);
             return true;
         }
 

@@ -1,5 +1,6 @@
 /// <summary>
-/// Lesson on moving placed objects by long pressing them; finished by PlaceablePropInputHandler when an object is moved.
+/// Lesson on moving placed objects by long pressing them; queued and finished by PlaceablePropInputHandler,
+/// when a bought object is placed and when a placed one is moved.
 /// </summary>
 public class TutorialMoveObjects : Tutorial
 {

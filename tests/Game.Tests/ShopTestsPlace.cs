@@ -8,7 +8,7 @@ public partial class ShopTests
 {
 	/// <summary>The campfire unlocked (as its tutorial does) and dragged out of the open shop's deco
 	/// tiles onto the pasture, its accept and cancel buttons up.</summary>
-	private static PlaceablePropInputHandler DragCampfireOutOfTheShop()
+	internal static PlaceablePropInputHandler DragCampfireOutOfTheShop()
 	{
 		GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemCampFire).Unlock();
 		GlobalGameObjects.ShopHud.OpenShop();
@@ -23,7 +23,7 @@ public partial class ShopTests
 		return PlaceablePropInputHandler.currentlyPlaced.GetComponent<PlaceablePropInputHandler>();
 	}
 
-	private static void TapButton(PlaceablePropInputHandler prop, string name)
+	internal static void TapButton(PlaceablePropInputHandler prop, string name)
 	{
 		Boot.Tap(Boot.ScreenPoint(prop.transform.Find(name).gameObject));
 		StandIn.Run(1f);
@@ -36,7 +36,7 @@ public partial class ShopTests
 
 	private static int Gems { get { return GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]; } }
 
-	private static GameObject[] Campfires()
+	internal static GameObject[] Campfires()
 	{
 		return ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropCampfire).ToArray();
 	}
@@ -123,7 +123,7 @@ public partial class ShopTests
 
 	/// <summary>A placed prop taken up again by a long press on it (TutorialMoveObjects) and dragged on
 	/// to another spot: no shop item, nothing to pay.</summary>
-	private static PlaceablePropInputHandler MoveAgain(GameObject placed)
+	internal static PlaceablePropInputHandler MoveAgain(GameObject placed)
 	{
 		Drag(Camera.main.WorldToScreenPoint(placed.GetComponent<Collider>().bounds.center), new Vector2(900f, 300f), 1f);
 		return placed.GetComponent<PlaceablePropInputHandler>();

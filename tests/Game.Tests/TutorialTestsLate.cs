@@ -2,6 +2,7 @@
 // that waits for the campfire lesson.
 using System;
 using System.Linq;
+using Cloud;
 using UnityEngine;
 using Xunit;
 
@@ -49,7 +50,7 @@ public class TutorialTestsLate : GameTest
 		return Tutorials.tutorialStates.Contains(typeof(T) + ",kStateAvailable,True");
 	}
 
-	/// <summary>A player back in the game with every lesson done but these: the first queued, the others still to come.</summary>
+	/// <summary>A player back in the game with every lesson done but these: the first queued (none when null), the others still to come.</summary>
 	private static GameObject StartWith(params string[] late)
 	{
 		Boot.Start();
@@ -95,9 +96,61 @@ public class TutorialTestsLate : GameTest
 		GameObject sheep = StartWith("TutorialThunderCloud", "TutorialMushroom"); // back after the campfire lesson
 		Read<TutorialThunderCloud>(sheep);
 		float x = Camera.main.transform.position.x, height = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(x);
-		GlobalGameObjects.CloudMaster.CreateCloud(new Vector3(x, height, 0f), Cloud.CloudSizeController.RAIN_CLOUD_SIZE);
-		Assert.True(GlobalGameObjects.CloudMaster.CreateCloud(new Vector3(x, height, 0f), Cloud.CloudSizeController.RAIN_CLOUD_SIZE).TryMerge().IsThunderCloud()); // dropped onto the other
+		GlobalGameObjects.CloudMaster.CreateCloud(new Vector3(x, height, 0f), CloudSizeController.RAIN_CLOUD_SIZE);
+		Assert.True(GlobalGameObjects.CloudMaster.CreateCloud(new Vector3(x, height, 0f), CloudSizeController.RAIN_CLOUD_SIZE).TryMerge().IsThunderCloud()); // dropped onto the other
 		Assert.True(Tutorials.IsTutorialFinished<TutorialThunderCloud>());
 		Assert.True(Queued<TutorialMushroom>());
+	}
+
+	[Fact]
+	public void LightningStrikingTheLessonsMushroomFinishesItAndOpensGemQuests()
+	{
+		GameObject sheep = StartWith("TutorialMushroom");
+		Read<TutorialMushroom>(sheep); // the board's end spawns the mushroom
+		GameObject mushroom = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableMushroom).Single();
+		Vector3 above = mushroom.transform.position;
+		CloudSizeController cloud = GlobalGameObjects.CloudMaster.CreateCloud(new Vector3(above.x, GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(above.z), above.z), CloudSizeController.THUNDER_CLOUD_SIZE);
+		sheep.transform.position = above + Vector3.right * 20f; // out from under the cloud
+		Assert.Equal(mushroom, GlobalGameObjects.LightningController.Strike(cloud).gameObject);
+		Assert.True(Tutorials.IsTutorialFinished<TutorialMushroom>());
+		Assert.True(GlobalGameObjects.ChallengeController.allowGemQuests);
+	}
+
+	[Fact]
+	public void AFullPastureTurningANewSheepAwayQueuesThePastureLessonWhoseSignsEnlargeItAndFinishIt()
+	{
+		GameObject sheep = StartWith(null, "TutorialIncreasePasture");
+		FlockManager flock = GlobalGameObjects.FlockManager;
+		flock.maxSheep = flock.GetSheepCount();
+		ItemBuySheep buy = (ItemBuySheep)ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemBuySheep);
+		buy.isLocked = false;
+		Assert.False(buy.CanBeBought()); // the flock-full message
+		StandIn.Run(1f);
+		Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.Single(g => g.name == "ButtonOK" && g.activeInHierarchy)));
+		Assert.True(Queued<TutorialIncreasePasture>());
+		Assert.Empty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropIncreasePastureSign));
+
+		Read<TutorialIncreasePasture>(sheep);
+		StandIn.Run(1f);
+		GameObject sign = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropIncreasePastureSign)
+			.Single(s => s.GetComponent<PastureIncreaseHandler>().side == PastureLimitter.PastureSide.kSideRight);
+		Boot.Tap(Camera.main.WorldToScreenPoint(sign.GetComponent<Collider>().bounds.center));
+		StandIn.Run(1f);
+		Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.Single(g => g.name == "ButtonYes" && g.activeInHierarchy)));
+		StandIn.Run(3f);
+		Assert.True(Tutorials.IsTutorialFinished<TutorialIncreasePasture>());
+		Assert.True(flock.IsNewSheepAllowed());
+	}
+
+	[Fact]
+	public void APropPlacedFromTheShopQueuesTheLessonOnMovingItAndMovingItFinishesIt()
+	{
+		GameObject sheep = StartWith(null, "TutorialMoveObjects");
+		ShopTests.TapButton(ShopTests.DragCampfireOutOfTheShop(), "Button_Accept");
+		Assert.True(Queued<TutorialMoveObjects>());
+		GlobalGameObjects.ShopHud.CloseShop();
+		Read<TutorialMoveObjects>(sheep);
+		ShopTests.TapButton(ShopTests.MoveAgain(ShopTests.Campfires().Single()), "Button_Accept");
+		Assert.True(Tutorials.IsTutorialFinished<TutorialMoveObjects>());
 	}
 }

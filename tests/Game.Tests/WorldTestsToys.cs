@@ -76,6 +76,56 @@ public partial class WorldTests
 		Assert.True(trampoline.GetComponent<ToyDecayHandler>().decayValue < 1f);
 	}
 
+	/// <summary>The toy stood beyond the fence, and the pasture grew over it; its lesson's arrow tapped.</summary>
+	private static void UnlockAndTap(GameObject toy)
+	{
+		Vector3 spot = toy.transform.position;
+		toy.transform.position = new Vector3(1000f, 0f, 0f);
+		GlobalGameObjects.PastureLimitter.OnLimitsChanged();
+		toy.transform.position = spot;
+		GlobalGameObjects.PastureLimitter.OnLimitsChanged();
+		Assert.True(TutorialSystem.GetInstance().IsTutorialTarget(toy));
+		Boot.Tap(Camera.main.WorldToScreenPoint(toy.GetComponent<Collider>().bounds.center));
+		StandIn.Run(1f);
+	}
+
+	[Fact]
+	public void Toy_lessons_a_trampoline_or_seesaw_the_pasture_grows_over_starts_its_lesson_and_three_uses_finish_it()
+	{
+		TrampolineController trampoline = InGame(ObjectPool.ObjectType.kPropTrampoline, 1f).GetComponent<TrampolineController>();
+		SeeSawController seesaw = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropSeesaw, 0, false, true,
+			new Vector3(-3f, GlobalGameObjects.WorldGenerator.GetGroundHeight(-3f, 0f), 0f)).GetComponent<SeeSawController>();
+		StandIn.Run(0.5f);
+		UnlockAndTap(trampoline.gameObject);
+		UnlockAndTap(seesaw.gameObject);
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		Assert.True(tutorials.IsTutorialActive<TutorialTrampoline>());
+		Assert.True(tutorials.IsTutorialActive<TutorialSeesaw>());
+
+		FlockSheep sheep = Sheep(1f);
+		sheep.transform.position = trampoline.transform.position + new Vector3(-0.1f, 2f, 0f);
+		StateFalling fall = sheep.gameObject.AddComponent<StateFalling>();
+		fall.force = new Vector3(0f, -1f, 0f);
+		sheep.GetComponent<SheepStateMachine>().ForceState(fall); // three bounces
+		Assert.True(Boot.RunUntil(() => tutorials.IsTutorialFinished<TutorialTrampoline>(), 10f));
+		Assert.True(Boot.RunUntil(() => !(StateOf(sheep) is StateUseTrampoline), 10f));
+
+		Vector2 board = Camera.main.WorldToScreenPoint(seesaw.GetComponent<Collider>().bounds.center);
+		for (int ride = 0; ride < 3; ride++)
+		{
+			sheep.transform.position = seesaw.transform.position + Vector3.left;
+			Assert.True(Boot.RunUntil(() => !(StateOf(sheep) is StateFalling), 10f));
+			DropOn(sheep, seesaw);
+			Assert.True(Boot.RunUntil(() => seesaw.IsRider(sheep.gameObject), 10f));
+			while (seesaw.IsRider(sheep.gameObject))
+			{
+				Boot.Tap(board);
+				StandIn.Run(0.5f);
+			}
+		}
+		Assert.True(tutorials.IsTutorialFinished<TutorialSeesaw>());
+	}
+
 	private static bool Pooled(GameObject go, ObjectPool.ObjectType type)
 	{
 		return !ObjectPool.GetInstance().GetObjectsInPasture(type).Contains(go);
