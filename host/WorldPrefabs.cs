@@ -62,7 +62,8 @@ public static partial class Scenes
 	// ---- the toys: a tap target on the pasture that wears with use; a sheep dropped on it plays its state ----
 	private static void ToyPrefabs()
 	{
-		GameObject swing = Toy<SwingController>("prefSwingDecay", typeof(StateUseSwing), typeof(SwingInputModule), typeof(LongPressable));
+		GameObject swing = Toy<SwingController>("prefSwingDecay", typeof(StateUseSwing), typeof(SwingInputModule), typeof(LongPressable), typeof(Prop));
+		swing.GetComponent<Prop>().poolType = ObjectPool.ObjectType.kPropSwing; // a long press picks it up to move it again
 		Transform anchors = PrefabChild("Swing", PrefabChild("SwingRoot", PrefabChild("Root", swing)), typeof(SpriteRenderer)).transform;
 		foreach (string anchor in new[] { "SheepAnchorLeft", "SheepAnchorRight", "SheepAnchorBaby" })
 			PrefabChild(anchor, anchors.gameObject).transform.localPosition = new Vector3(0f, -0.6f, 0f);
