@@ -43,14 +43,7 @@ public class SwingController : Toy, Highlightable, IResetable {
     private IEnumerator mSwingAction;
 
     private void Awake() {
-        PastureLimitCheck pastureLimit = GetComponent<PastureLimitCheck>();
-        if (pastureLimit != null) {
-            pastureLimit.OnUnlock += OnUnlock;
-        }
-    }
-
-    private void OnUnlock() {
-        TutorialSystem.GetInstance().ShowTutorial<TutorialSwing>(gameObject);
+        ShowTutorialOnUnlock<TutorialSwing>();
     }
 
     protected override void Start() {

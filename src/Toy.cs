@@ -40,8 +40,8 @@ public abstract class Toy : Item
 	}
 
 	/// <summary>
-	/// Starts the toy's lesson once the pasture grows over the toy (PastureLimitCheck), as the
-	/// swing does.
+	/// Starts the toy's lesson (swing, seesaw, trampoline) once the pasture grows over the toy
+	/// (PastureLimitCheck).
 	/// </summary>
 	protected void ShowTutorialOnUnlock<T>() where T : Tutorial
 	{
