@@ -58,6 +58,15 @@ public static class Boot
 		if (State != StateHandler.State.Game || PopupOpen) throw new TimeoutException("the game did not start: " + State);
 	}
 
+	/// <summary>Waits for the button of that name to come up (a popup opening), lets it settle, taps it and runs a second.</summary>
+	public static void TapButton(string name)
+	{
+		if (!RunUntil(() => Button(name) != null, 10f)) throw new TimeoutException("no button " + name);
+		StandIn.Run(1f);
+		Tap(ScreenPoint(Button(name)));
+		StandIn.Run(1f);
+	}
+
 	private static bool PopupOpen { get { return UnityEngine.Object.FindObjectsOfType<Popup>().Length > 0; } }
 
 	/// <summary>An active button of that name that can be hit (its collider on, its size not zero).</summary>

@@ -129,8 +129,7 @@ public partial class GoalTests
 	public void AGemQuestMissedInItsWindowGoes()
 	{
 		SkipAllAndComeBack();
-		Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.First(g => g.name == "ButtonConfirm" && g.activeInHierarchy)));
-		StandIn.Run(1f);
+		Boot.TapButton("ButtonConfirm");
 		ChallengeController challenges = GlobalGameObjects.ChallengeController;
 		Type type = typeof(Challenge).Assembly.GetType(Assert.Single(UnityEngine.Object.FindObjectsOfType<ChallengeGemBalloon>()).identifier);
 		challenges.gemQuestEndTimes = new[] { DateTime.Now.AddSeconds(-1), challenges.gemQuestEndTimes[1] };

@@ -115,8 +115,7 @@ public partial class ShopTests
 
 		TapButton(MoveAgain(campfire), "Button_DustBin");
 		Assert.Single(Campfires()); // only asked so far
-		Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.Single(g => g.name == "ButtonYes" && g.activeInHierarchy)));
-		StandIn.Run(1f);
+		Boot.TapButton("ButtonYes");
 		Assert.Empty(Campfires());
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}

@@ -132,7 +132,7 @@ public class TutorialTests : GameTest
 
 		// Play: its task is a challenge the player accepts; throws and rolls of the sheep solve it.
 		ReadLesson<TutorialPlay>(sheep.gameObject);
-		TapButton("ButtonConfirm");
+		Boot.TapButton("ButtonConfirm");
 		Challenge play = GlobalGameObjects.ChallengeController.GetChallenge(typeof(ChallengeCollectHappystarSingle));
 		Assert.Equal(typeof(TutorialPlay), play.tutorialType);
 		for (int i = 0; i < 10 && !Tutorials.IsTutorialFinished<TutorialPlay>(); i++)
@@ -210,15 +210,6 @@ public class TutorialTests : GameTest
 	}
 
 	/// <summary>Taps the active button of that name.</summary>
-	private static void TapButton(string name)
-	{
-		Func<GameObject> find = () => StandIn.AllGameObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy && g.GetComponent<Collider>() != null);
-		Assert.True(Boot.RunUntil(() => find() != null, 10f), name);
-		StandIn.Run(1f);
-		Boot.Tap(Boot.ScreenPoint(find()));
-		StandIn.Run(1f);
-	}
-
 	[Fact]
 	public void AStarTappedAtTheStorageLimitAndASwingThePastureGrowsOverStartTheirLessons()
 	{
@@ -272,7 +263,7 @@ public class TutorialTests : GameTest
 		Tutorials.OnLoad(null);
 		ReadLesson<TutorialRateMe>(other.gameObject);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopupYesNoText>());
-		TapButton(button);
+		Boot.TapButton(button);
 	}
 
 	[Fact]

@@ -125,8 +125,7 @@ public class TutorialTestsLate : GameTest
 		ItemBuySheep buy = (ItemBuySheep)ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemBuySheep);
 		buy.isLocked = false;
 		Assert.False(buy.CanBeBought()); // the flock-full message
-		StandIn.Run(1f);
-		Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.Single(g => g.name == "ButtonOK" && g.activeInHierarchy)));
+		Boot.TapButton("ButtonOK");
 		Assert.True(Queued<TutorialIncreasePasture>());
 		Assert.Empty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropIncreasePastureSign));
 
@@ -135,9 +134,8 @@ public class TutorialTestsLate : GameTest
 		GameObject sign = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropIncreasePastureSign)
 			.Single(s => s.GetComponent<PastureIncreaseHandler>().side == PastureLimitter.PastureSide.kSideRight);
 		Boot.Tap(Camera.main.WorldToScreenPoint(sign.GetComponent<Collider>().bounds.center));
-		StandIn.Run(1f);
-		Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.Single(g => g.name == "ButtonYes" && g.activeInHierarchy)));
-		StandIn.Run(3f);
+		Boot.TapButton("ButtonYes");
+		StandIn.Run(2f);
 		Assert.True(Tutorials.IsTutorialFinished<TutorialIncreasePasture>());
 		Assert.True(flock.IsNewSheepAllowed());
 	}

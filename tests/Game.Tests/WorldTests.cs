@@ -165,13 +165,6 @@ public partial class WorldTests : GameTest
 	}
 
 	/// <summary>Taps the active button of that name as a user would.</summary>
-	private static void TapButton(string name)
-	{
-		GameObject button = System.Linq.Enumerable.First(StandIn.AllGameObjects, g => g.name == name && g.activeInHierarchy && g.GetComponent<Collider>() != null);
-		Boot.Tap(Boot.ScreenPoint(button));
-		StandIn.Run(1f);
-	}
-
 	[Fact]
 	public void Pasture_fence_sets_the_flock_maximum_and_paying_at_the_sign_for_a_larger_pasture_enlarges_it()
 	{
@@ -198,7 +191,7 @@ public partial class WorldTests : GameTest
 
 		Boot.Tap(Camera.main.WorldToScreenPoint(sign.GetComponent<Collider>().bounds.center));
 		StandIn.Run(1f);
-		TapButton("ButtonYes");
+		Boot.TapButton("ButtonYes");
 		StandIn.Run(3f);
 		NoFaults();
 		Assert.Equal(right + limitter.limitsRight[0].pastureIncrease, world.worldMax.x, 3);
@@ -310,7 +303,7 @@ public partial class WorldTests : GameTest
 
 		Boot.Tap(Camera.main.WorldToScreenPoint(fire.GetComponent<Collider>().bounds.center));
 		StandIn.Run(1f);
-		TapButton("ButtonYes");
+		Boot.TapButton("ButtonYes");
 		StandIn.Run(4f);
 		NoFaults();
 		// Restored to full and lit again, so it has burnt a little since.

@@ -105,7 +105,7 @@ public partial class WorldTests
 		int wood = resources.ResourceAmounts[Resource.Wood];
 		Boot.Tap(Camera.main.WorldToScreenPoint(stove.transform.position));
 		StandIn.Run(1f);
-		TapButton("ButtonYes");
+		Boot.TapButton("ButtonYes");
 		NoFaults();
 		Assert.Equal(wood - 5, resources.ResourceAmounts[Resource.Wood]);
 		Assert.Equal(StoveDecayHandler.Stage.SMALL, stove.mCurrentStage);

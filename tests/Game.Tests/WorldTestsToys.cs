@@ -33,6 +33,15 @@ public partial class WorldTests
 		sheep.GetComponent<PlanController>().StartNewPlanWithState(toy.UseAction, new TargetedItem<Item>(toy));
 	}
 
+	/// <summary>The sheep let go over the trampoline, as a drop of the sheep from the finger (SheepInputHandler).</summary>
+	private static void LetGoOver(FlockSheep sheep, TrampolineController trampoline)
+	{
+		sheep.transform.position = trampoline.transform.position + new Vector3(-0.1f, 2f, 0f);
+		StateFalling fall = sheep.gameObject.AddComponent<StateFalling>();
+		fall.force = new Vector3(0f, -1f, 0f);
+		sheep.GetComponent<SheepStateMachine>().ForceState(fall);
+	}
+
 	private static ISheepState StateOf(FlockSheep sheep)
 	{
 		return sheep.GetComponent<SheepStateMachine>().GetCurrentState();
@@ -63,11 +72,7 @@ public partial class WorldTests
 	{
 		TrampolineController trampoline = InGame(ObjectPool.ObjectType.kPropTrampoline, 1f).GetComponent<TrampolineController>();
 		FlockSheep sheep = Sheep(1f);
-		sheep.transform.position = trampoline.transform.position + new Vector3(-0.1f, 2f, 0f);
-		// Let go over it, as a drop of the sheep from the finger (SheepInputHandler).
-		StateFalling fall = sheep.gameObject.AddComponent<StateFalling>();
-		fall.force = new Vector3(0f, -1f, 0f);
-		sheep.GetComponent<SheepStateMachine>().ForceState(fall);
+		LetGoOver(sheep, trampoline);
 		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateUseTrampoline, 5f));
 		float play = sheep.playValue.value;
 		Assert.True(Boot.RunUntil(() => !(StateOf(sheep) is StateUseTrampoline), 10f));
@@ -103,10 +108,7 @@ public partial class WorldTests
 		Assert.True(tutorials.IsTutorialActive<TutorialSeesaw>());
 
 		FlockSheep sheep = Sheep(1f);
-		sheep.transform.position = trampoline.transform.position + new Vector3(-0.1f, 2f, 0f);
-		StateFalling fall = sheep.gameObject.AddComponent<StateFalling>();
-		fall.force = new Vector3(0f, -1f, 0f);
-		sheep.GetComponent<SheepStateMachine>().ForceState(fall); // three bounces
+		LetGoOver(sheep, trampoline); // three bounces
 		Assert.True(Boot.RunUntil(() => tutorials.IsTutorialFinished<TutorialTrampoline>(), 10f));
 		Assert.True(Boot.RunUntil(() => !(StateOf(sheep) is StateUseTrampoline), 10f));
 
@@ -191,7 +193,7 @@ public partial class WorldTests
 		environments.SetEnvironment(Environments.kWinter);
 		Assert.True(Boot.RunUntil(() => environments.CurrentEnvironment == Environments.kWinter && Boot.State == StateHandler.State.Game, 30f));
 		StandIn.Run(3f);
-		TapButton("ButtonOK"); // the first visit's message
+		Boot.TapButton("ButtonOK"); // the first visit's message
 	}
 
 	[Fact]
