@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +10,9 @@ public class ItemPrefabTests : GameTest
 	public void ATapOnTheChestOpensTheShop_ConsumablesSpawn_PickupsFlyToTheBar()
 	{
 		Boot.Start();
+		// A player back with every lesson done: before their lessons only grass grows (WorldGenerator.Spawn*).
+		TutorialSystem tutorials = TutorialSystem.GetInstance();
+		tutorials.tutorialStates = Regex.Replace(tutorials.tutorialStates, ",kState\\w+", ",kStateDone");
 		Boot.TapToGame();
 		ShopHud shop = GlobalGameObjects.ShopHud;
 		shop.EnableShop(); // as the shop tutorial does
@@ -22,8 +26,10 @@ public class ItemPrefabTests : GameTest
 		StandIn.Run(1f);
 		Assert.False(shop.shopVisible);
 
-		StandIn.Run(70f);
-		Assert.NotEmpty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass));
+		StandIn.Run(70f); // each kind grows on its timer, up to its cap
+		ConsumablesSpawnManager spawner = GlobalGameObjects.ConsumablesSpawnManager;
+		foreach (ConsumablesSpawnManager.ConsumableSpawnData data in new[] { spawner.grass, spawner.flowers, spawner.herbs, spawner.mushrooms, spawner.clovers })
+			Assert.InRange(ObjectPool.GetInstance().GetObjectCount(data.objectType), 1, data.maxObjects);
 
 		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
 		ResourceManager.SpawnResources(Resource.Gem, 2, new Vector3(0f, 0f, 1f), 0.5f);
