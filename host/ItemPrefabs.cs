@@ -182,10 +182,10 @@ public static partial class Scenes
 			Serialized(Child(window.Name, game.transform, Vector3.zero).AddComponent(window), window.Name, 0);
 	}
 
-	// ---- the resource shop popups' layouts: the grid root with its ResourceShopLayout ----
+	// ---- the resource shop popups' layouts and the gem shop's (PopupGems): the grid root with its ResourceShopLayout ----
 	private static void ResourceShopLayouts()
 	{
-		foreach (string name in new[] { "ResourceShop", "ResourceShopGem" })
+		foreach (string name in new[] { "ResourceShop", "ResourceShopGem", "GemShop" })
 		{
 			GameObject layout = PrefabObject(name, typeof(ResourceShopLayout));
 			StandIn.AddAsset("Prefabs/PopupLayouts/" + name, layout);

@@ -38,7 +38,8 @@ public static partial class Scenes
 			StandIn.AddAsset("AssetBundles/prefabs.hd_default/pref_tombstone_special_0" + i, TombstonePrefab("pref_tombstone_special_0" + i));
 		}
 
-		GameObject beam = PrefabObject("pref_ResurrectionBeam", typeof(Animator), typeof(ResurrectionBeam));
+		// The beam's light on the ground and the zone beside it, whose forceDefault the beam reads before it lights the sheep.
+		GameObject beam = PrefabObject("pref_ResurrectionBeam", typeof(Animator), typeof(LightMeshGenerator), typeof(LightZone), typeof(ResurrectionBeam));
 		PrefabChild("beam", beam, typeof(SpriteRenderer));
 		StandIn.AddAsset("Prefabs/tombstone/pref_ResurrectionBeam", beam);
 

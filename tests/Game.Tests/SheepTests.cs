@@ -321,32 +321,37 @@ public partial class SheepTests : GameTest
 	}
 
 	[Fact]
-	public void ADeadSheepLeavesATombstoneAndPayingGemsRevivesIt()
+	public void ADeadSheepLeavesATombstoneWhoseReviveSendsAPlayerShortOfGemsToTheGemShopAndPaidShowsItsBeam()
 	{
-		FlockSheep sheep = OneSheep();
-		sheep.transform.position = new Vector3(1f, 0f, 0f);
+		Boot.Start();
+		Boot.TapToGame();
+		TutorialsDone(); // the lessons keep a sheep alive
+		FlockSheep sheep = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
 		string name = sheep.Name;
 		sheep.GetComponent<BaseAnimationController>().SetSheepColor(SheepColor.kBlack, true);
 		sheep.health.value = -85f;
 		StandIn.Run(10f);
-		Assert.False(sheep.enabled); // back in the pool
 		Assert.Equal(0, GlobalGameObjects.FlockManager.GetSheepCount());
 		Tombstone stone = UnityEngine.Object.FindObjectOfType<Tombstone>();
 		Assert.Equal(name, stone.sheepName);
 
-		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
-		Tap(stone.transform.position);
-		PopupQueue.PopupYesNoPriceTextParameters offer = (PopupQueue.PopupYesNoPriceTextParameters)PopupQueue.currentlyOpenPopupParameters;
-		Assert.Equal(TombstoneManager.GEM_COST_FOR_REVIVE_MIN, offer.Prices[0].amount);
-		StandIn.Run(1f); // the popup fades in
-		Tap(GameObject.Find("ButtonYes").GetComponent<Collider>().bounds.center, GlobalGameObjects.UICamera);
+		ResourceManager resources = GlobalGameObjects.ResourceManager;
+		resources.UseResource(Resource.Gem, resources.ResourceAmounts[Resource.Gem]); // a player short of gems
+		Boot.Tap(Camera.main.WorldToScreenPoint(stone.GetComponent<Collider>().bounds.center));
+		Boot.TapButton("ButtonYes");
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopupGems>().GetComponentInChildren<ResourceShopLayout>());
+		Boot.TapButton("Back-Button"); // back to the offer
+		resources.AddResource(Resource.Gem, 10, false);
+		Boot.TapButton("ButtonYes");
+		Assert.True(UnityEngine.Object.FindObjectOfType<ResurrectionBeam>().gameObject.activeInHierarchy);
 		StandIn.Run(8f);
-		Assert.Equal(gems - TombstoneManager.GEM_COST_FOR_REVIVE_MIN, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+		Assert.Equal(10 - TombstoneManager.GEM_COST_FOR_REVIVE_MIN, resources.ResourceAmounts[Resource.Gem]);
 		FlockSheep back = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
 		Assert.Equal(name, back.Name);
 		Assert.Equal(SheepColor.kBlack, back.GetComponent<BaseAnimationController>().GetWoolColorType());
 		Assert.Equal(1, back.reviveCount);
 		Assert.False(stone.enabled); // the stone went back to the pool
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 
 	/// <summary>A full consumable (100) on the Items layer, as the sheep look for food and water.</summary>
