@@ -206,7 +206,11 @@ public static partial class Scenes
 			Serialized(fire.AddComponent(t), t.Name, 0);
 		fire.GetComponent<CampFireController>().logLightRenderer = PrefabChild("logLight", fire, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 		fire.GetComponent<CampFireController>().logShadows = PrefabChild("logShadows", fire, typeof(SpriteRenderer));
-		PrefabChild("LightZone", fire, typeof(LightZone));
+		GameObject zone = PrefabChild("LightZone", fire, typeof(LightZone)); // warms what stands within its trigger
+		zone.layer = Layer("ColorZone");
+		SphereCollider warmth = zone.AddComponent<SphereCollider>();
+		warmth.isTrigger = true;
+		warmth.radius = 1f;
 		fire.GetComponent<FireDecayHandler>().minutesToDecay = 60f; // an hour of burning wears it out
 		fire.AddComponent<FireRainTarget>(); // rain puts it out
 		GameObject complete = PrefabChild("Complete_Root", fire);

@@ -242,10 +242,10 @@ public partial class WorldTests : GameTest
 		StandIn.Run(1f);
 		Assert.True(controller.fireIsActive);
 		Assert.Equal(FireController.FIRE_HEAT, fire.GetComponentInChildren<LightZone>().heat);
-		FlockSheep sheep = Sheep(0.6f); // a cold sheep by the fire warms up
-		sheep.heat.value = -50f;
+		FlockSheep sheep = Sheep(0.6f), away = Sheep(4f); // a cold sheep by the fire warms up faster than one away from it
+		sheep.heat.value = away.heat.value = -50f;
 		StandIn.Run(3f);
-		Assert.True(sheep.heat.value > -50f);
+		Assert.True(sheep.heat.value > away.heat.value + 1f);
 
 		Cloud.CloudMaster master = GlobalGameObjects.CloudMaster;
 		float height = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(0f);
