@@ -147,9 +147,13 @@ public static partial class Scenes
 		StandIn.AddAsset("Prefabs/Balloons/" + name, balloon);
 	}
 
-	// ---- the challenge controller's inspector data: an icon per challenge type, and the rewards paid in other resources ----
+	// ---- the challenge controller's inspector data: the countdown's bounds (seconds), an icon per challenge type, and the
+	// rewards paid in other resources ----
 	private static void ChallengeValues(ChallengeController challenges)
 	{
+		Set(challenges, "MIN_TIME_BETWEEN_CHALLENGES", 60f);
+		Set(challenges, "DEFAULT_TIME_BETWEEN_CHALLENGES", 180f);
+		Set(challenges, "MAX_TIME_BETWEEN_CHALLENGES", 600f);
 		challenges.ChallengeIcons = typeof(Challenge).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Challenge)) && !t.IsAbstract)
 			.OrderBy(t => t.Name).Select(t => new ChallengeController.ChallengeIcon { TypeName = t.Name,
 				Icon = Art<UnityEngine.Sprite>("Art/" + t.Name), OverlayIcon = Art<UnityEngine.Sprite>("Art/" + t.Name + "Overlay"), OverlayColor = Color.white }).ToArray();

@@ -205,14 +205,18 @@ public partial class GoalTests : GameTest
 	public void TheChallengePopupsConfirmStartsItWithABalloonAndItsSkipDropsIt()
 	{
 		StartGame();
+		TutorialSystem.GetInstance().SkipTutorial(); // past the lessons, the countdown to the next "!" runs
 		ChallengeController challenges = GlobalGameObjects.ChallengeController;
+		Func<bool> marked = () => UnityEngine.Object.FindObjectsOfType<SheepChallengeHandler>().Any(s => s.hasChallenge);
 		OfferAndTap("ButtonRemove", "ButtonYes");
 		Assert.Null(challenges.GetChallenge(typeof(ChallengeSheepEat)));
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<ChallengeBalloon>());
+		Assert.False(marked()); // the next "!" comes after its countdown, not at once
 
 		OfferAndTap("ButtonConfirm");
 		Assert.NotNull(challenges.GetChallenge(typeof(ChallengeSheepEat)));
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<ChallengeBalloon>());
+		Assert.False(marked());
 	}
 
 	[Fact]
