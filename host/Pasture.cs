@@ -80,8 +80,12 @@ public static partial class Scenes
 		});
 		EnvironmentsManager environments = Manager<EnvironmentsManager>(managers, "EnvironmentsManager");
 		environments.startEnvironment = Environments.kFarm;
-		environments.environments = new[] { Environment(Environments.kFarm, true), Environment(Environments.kWinter, false),
-			Environment(Environments.kPirate, false), Environment(Environments.kWildWest, false) };
+		// Each environment's sky (DayController): its top and bottom colour by day, then by night.
+		environments.environments = new[] {
+			Environment(Environments.kFarm, true, new Color(0.35f, 0.65f, 1f), new Color(0.8f, 0.92f, 1f), new Color(0.03f, 0.05f, 0.2f), new Color(0.12f, 0.16f, 0.35f)),
+			Environment(Environments.kWinter, false, new Color(0.6f, 0.75f, 0.9f), new Color(0.93f, 0.96f, 1f), new Color(0.06f, 0.08f, 0.25f), new Color(0.25f, 0.3f, 0.45f)),
+			Environment(Environments.kPirate, false, new Color(0.15f, 0.55f, 0.95f), new Color(0.7f, 0.9f, 0.95f), new Color(0.02f, 0.05f, 0.18f), new Color(0.08f, 0.2f, 0.35f)),
+			Environment(Environments.kWildWest, false, new Color(0.45f, 0.65f, 0.9f), new Color(1f, 0.85f, 0.6f), new Color(0.1f, 0.05f, 0.2f), new Color(0.35f, 0.2f, 0.3f)) };
 		Manager<CloudStorageManager>(managers, "CloudStorageManager");
 		Manager<DailyRewardManager>(managers, "DailyRewardManager");
 		Manager<AchievementManager>(managers, "AchievementManager");
@@ -114,7 +118,8 @@ public static partial class Scenes
 		PrefabChild("band_front_sprite", PrefabChild("band_front", PrefabChild("chest_big", shop.chestPrefab)), typeof(SpriteRenderer));
 		ExperienceDisplay experience = Add<ExperienceDisplay>(Child("ExperienceDisplay", hud, Vector3.zero));
 		experience.bubblePrefab = PrefabObject("ExpBubble", typeof(Animator), typeof(ExperienceDisplayAnimation));
-		PrefabChild("ExpBubbleFront", experience.bubblePrefab, typeof(SpriteRenderer));
+		// The bubble's front, 0.15 of the UI camera's two units high (the environment popup steps down by its height).
+		PrefabChild("ExpBubbleFront", experience.bubblePrefab, typeof(SpriteRenderer)).transform.localScale = Vector3.one * 0.15f;
 		PrefabChild("LevelText", experience.bubblePrefab, typeof(CCText));
 		Add<FlockSizeDisplay>(Child("FlockSizeDisplay", hud, Vector3.zero));
 		GameObject pause = Child("PauseButton", hud, Vector3.zero);
@@ -188,15 +193,24 @@ public static partial class Scenes
 		return Add<T>(go);
 	}
 
-	private static EnvironmentData Environment(Environments type, bool unlocked)
+	private static EnvironmentData Environment(Environments type, bool unlocked, Color dayTop, Color dayBottom, Color nightTop, Color nightBottom)
 	{
 		EnvironmentData data = Data<EnvironmentData>();
+		Set(data, "mEnumIdentifier", type.ToString()); // its card in the selection popup goes by it
 		data.environmentType = type;
 		data.unlockedFromStart = unlocked;
 		data.priceToBuy = unlocked ? 0 : 40; // happy stars
-		data.skyGradientTop = new Gradient();
-		data.skyGradientBottom = new Gradient();
+		data.skyGradientTop = Sky(dayTop, nightTop);
+		data.skyGradientBottom = Sky(dayBottom, nightBottom);
 		return data;
+	}
+
+	/// <summary>A sky gradient as DayController reads it: the day colour at 0, the night colour at 1.</summary>
+	private static Gradient Sky(Color day, Color night)
+	{
+		Gradient sky = new Gradient();
+		sky.SetKeys(new[] { new GradientColorKey(day, 0f), new GradientColorKey(night, 1f) }, new[] { new GradientAlphaKey(1f, 0f) });
+		return sky;
 	}
 
 	// ---- the main menu: logo, sheep, ground and the button bar, drawn by the UI camera ----

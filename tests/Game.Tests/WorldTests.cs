@@ -155,8 +155,11 @@ public partial class WorldTests : GameTest
 			scaler.transforms = new[] { lamp };
 		});
 		float start = day.timeValue;
+		Color noon = day.skyMaterial.GetColor("_PrimaryColor");
 		StandIn.Run(30f);
 		NoFaults();
+		Assert.True(noon.b > noon.r); // a blue sky at noon, darkening towards the evening
+		Assert.True(day.skyMaterial.GetColor("_PrimaryColor").b < noon.b);
 		Assert.Equal(start + 30f / day.dayDuration, day.timeValue, 2);
 		float sun = day.sunPosition.Evaluate(day.timeValue);
 		Assert.Equal(sun, DayController.dayTimeValue, 3);
@@ -276,7 +279,9 @@ public partial class WorldTests : GameTest
 		StandIn.Run(1f);
 		GameObject card = System.Linq.Enumerable.First(StandIn.AllGameObjects, g => g.activeInHierarchy
 			&& g.name == winter.GetEnumIdentifier() + "_Root" && g.GetComponent<Collider>() != null);
-		Boot.Tap(Boot.ScreenPoint(card));
+		Vector2 point = Boot.ScreenPoint(card);
+		Assert.True(point.x > 0f && point.x < Screen.width && point.y > 0f && point.y < Screen.height, "the card is off the screen at " + point);
+		Boot.Tap(point);
 		Assert.True(Boot.RunUntil(() => manager.CurrentEnvironment == Environments.kWinter && manager.AllowSaveGame()
 			&& Boot.State == StateHandler.State.Game, 30f));
 		NoFaults();
