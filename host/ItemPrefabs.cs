@@ -147,9 +147,13 @@ public static partial class Scenes
 		StandIn.AddAsset("Prefabs/Balloons/" + name, balloon);
 	}
 
-	// ---- the challenge controller's inspector data: an icon per challenge type, and the rewards paid in other resources ----
+	// ---- the challenge controller's inspector data: the countdown's bounds (seconds), an icon per challenge type, and the
+	// rewards paid in other resources ----
 	private static void ChallengeValues(ChallengeController challenges)
 	{
+		Set(challenges, "MIN_TIME_BETWEEN_CHALLENGES", 60f);
+		Set(challenges, "DEFAULT_TIME_BETWEEN_CHALLENGES", 180f);
+		Set(challenges, "MAX_TIME_BETWEEN_CHALLENGES", 600f);
 		challenges.ChallengeIcons = typeof(Challenge).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Challenge)) && !t.IsAbstract)
 			.OrderBy(t => t.Name).Select(t => new ChallengeController.ChallengeIcon { TypeName = t.Name,
 				Icon = Art<UnityEngine.Sprite>("Art/" + t.Name), OverlayIcon = Art<UnityEngine.Sprite>("Art/" + t.Name + "Overlay"), OverlayColor = Color.white }).ToArray();
@@ -182,10 +186,10 @@ public static partial class Scenes
 			Serialized(Child(window.Name, game.transform, Vector3.zero).AddComponent(window), window.Name, 0);
 	}
 
-	// ---- the resource shop popups' layouts: the grid root with its ResourceShopLayout ----
+	// ---- the resource shop popups' layouts and the gem shop's (PopupGems): the grid root with its ResourceShopLayout ----
 	private static void ResourceShopLayouts()
 	{
-		foreach (string name in new[] { "ResourceShop", "ResourceShopGem" })
+		foreach (string name in new[] { "ResourceShop", "ResourceShopGem", "GemShop" })
 		{
 			GameObject layout = PrefabObject(name, typeof(ResourceShopLayout));
 			StandIn.AddAsset("Prefabs/PopupLayouts/" + name, layout);
@@ -206,7 +210,11 @@ public static partial class Scenes
 			Serialized(fire.AddComponent(t), t.Name, 0);
 		fire.GetComponent<CampFireController>().logLightRenderer = PrefabChild("logLight", fire, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 		fire.GetComponent<CampFireController>().logShadows = PrefabChild("logShadows", fire, typeof(SpriteRenderer));
-		PrefabChild("LightZone", fire, typeof(LightZone));
+		GameObject zone = PrefabChild("LightZone", fire, typeof(LightZone)); // warms what stands within its trigger
+		zone.layer = Layer("ColorZone");
+		SphereCollider warmth = zone.AddComponent<SphereCollider>();
+		warmth.isTrigger = true;
+		warmth.radius = 1f;
 		fire.GetComponent<FireDecayHandler>().minutesToDecay = 60f; // an hour of burning wears it out
 		fire.AddComponent<FireRainTarget>(); // rain puts it out
 		GameObject complete = PrefabChild("Complete_Root", fire);
