@@ -1,6 +1,6 @@
 // What the tutorials need of the Pasture's prefabs (see Scenes.cs): a toy (swing, seesaw,
-// trampoline) stands beyond the pasture's limits until the pasture grows over it
-// (PastureLimitCheck), which unlocks it and starts its lesson. A flower glitters now and then and, tapped, gives petals
+// trampoline) stands beyond the pasture's limits (where the farm's default save puts it) until the
+// pasture grows over it (PastureLimitCheck), which unlocks it and starts its lesson. A flower glitters now and then and, tapped, gives petals
 // (ItemSpawner), which the flower lesson teaches. Data only, as the prefab would hold it.
 using UnityEngine;
 
@@ -17,13 +17,7 @@ public static partial class Scenes
 			tap.layer = LayerMask.NameToLayer("RaycastOnly");
 			tap.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.4f);
 			tap.GetComponent<InputCollider>().handler = Add<ModularInputHandler>(flower);
-			ItemSpawner petals = Add<ItemSpawner>(flower);
-			petals.itemType = ObjectPool.ObjectType.kDefaultResourcePetal;
-			petals.itemsPerCharge = 2;
-			petals.initialAmount = 1;
-			petals.minHarvestInterval = 60f;
-			petals.maxHarvestInterval = 120f;
-			petals.dustParticleSystem = PrefabObject("Dust");
+			Spawner(flower, ObjectPool.ObjectType.kDefaultResourcePetal, 1, 1);
 		}
 	}
 }

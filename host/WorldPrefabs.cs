@@ -1,5 +1,5 @@
-// The world's further prefabs of the Pasture (see Scenes.cs): the puddle, the toys (swing, seesaw,
-// trampoline, sledge) and the hit feedback of a push, the winter sheep's snowball, the easter egg
+// The world's further prefabs of the Pasture (see Scenes.cs): the puddle, the trees and the apple tree
+// with its apple, the toys (swing, seesaw, trampoline, sledge) and the hit feedback of a push, the winter sheep's snowball, the easter egg
 // with its burst and the hollow tree that hides it, the winter stove, and the rebuild's hammer and
 // saw. Data only: objects, components, serialized values and blank placeholder art, as the prefabs
 // hold them.
@@ -12,6 +12,7 @@ public static partial class Scenes
 	static partial void WorldPrefabs()
 	{
 		PuddlePrefab();
+		TreePrefabs();
 		ToyPrefabs();
 		EasterPrefabs();
 		StovePrefab();
@@ -59,6 +60,62 @@ public static partial class Scenes
 		return sprites;
 	}
 
+	// ---- the trees: they glitter now and then, and taps make them drop wood (ItemSpawner); the apple tree
+	// grows apples one by one, and a tap picks a grown one (FruitTree), which falls as food for the sheep ----
+	private static void TreePrefabs()
+	{
+		for (int i = 1; i <= 5; i++) Tree("prefTreeDecay_00" + i);
+		FruitTree tree = Add<FruitTree>(Tree("prefTreeDecay_appletree"));
+		tree.poolType = ObjectPool.ObjectType.kFruitApple;
+		tree.timeToGrowFruit = 20f;
+		tree.regrowFruit = true;
+		tree.randomSpawnForceMin = new Vector3(-1f, 1f, 0f);
+		tree.randomSpawnForceMax = new Vector3(1f, 2f, 0f);
+		tree.fruits = new Fruit[3];
+		for (int i = 0; i < tree.fruits.Length; i++)
+		{
+			tree.fruits[i] = Data<Fruit>();
+			GameObject apple = PrefabChild("Apple" + i, tree.gameObject, typeof(SpriteRenderer));
+			apple.transform.localPosition = new Vector3(0.3f * i - 0.3f, 1.4f + 0.2f * (i % 2), 0f); // in the crown
+			Set(tree.fruits[i], "spriteRenderer", apple.GetComponent<SpriteRenderer>());
+		}
+
+		GameObject fruit = PrefabObject("prefApple", typeof(SpriteRenderer));
+		fruit.layer = Layer("Items");
+		fruit.AddComponent<SphereCollider>().radius = 0.15f;
+		Add<PhysicObject>(fruit);
+		GrowingConsumable food = Add<GrowingConsumable>(fruit);
+		food.poolType = ObjectPool.ObjectType.kFruitApple;
+		food.maxConsumeValue = 30f;
+		food.foodFactor = 1f;
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefApple", fruit);
+	}
+
+	private static GameObject Tree(string name)
+	{
+		GameObject tree = PrefabObject(name, typeof(SpriteRenderer));
+		TapTarget(tree, new Vector3(1f, 2f, 0.4f));
+		foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(TreeDecayHandler) })
+			Serialized(tree.AddComponent(t), t.Name, 0);
+		Spawner(tree, ObjectPool.ObjectType.kDefaultResourceWood, 3, 3);
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/" + name, tree);
+		return tree;
+	}
+
+	/// <summary>A plant's spawner: it glitters a minute or two after its last harvest, and each tapsPerEmission taps
+	/// drop two items, charges times.</summary>
+	private static void Spawner(GameObject plant, ObjectPool.ObjectType item, int tapsPerEmission, int charges)
+	{
+		ItemSpawner spawner = Add<ItemSpawner>(plant);
+		spawner.itemType = item;
+		spawner.itemsPerCharge = 2;
+		spawner.tapsPerEmission = tapsPerEmission;
+		spawner.initialAmount = charges;
+		spawner.minHarvestInterval = 60f;
+		spawner.maxHarvestInterval = 120f;
+		spawner.dustParticleSystem = PrefabObject("Dust");
+	}
+
 	// ---- the toys: a tap target on the pasture that wears with use; a sheep dropped on it plays its state ----
 	private static void ToyPrefabs()
 	{
@@ -83,7 +140,7 @@ public static partial class Scenes
 		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefTrampolineDecay", trampoline);
 
 		GameObject sledge = Toy<SledgeController>("pref_sledge", typeof(StateUseSledge), typeof(SledgeInputModule), typeof(PhysicObject));
-		PrefabChild("SheepAnchor", PrefabChild("rotation", PrefabChild("Complete", sledge))).transform.localPosition = new Vector3(0f, 0.3f, 0f);
+		PrefabChild("SheepAnchor", PrefabChild("rotation", sledge.GetComponent<ToyDecayHandler>().completeObject)).transform.localPosition = new Vector3(0f, 0.3f, 0f);
 		StandIn.AddAsset("Prefabs/Props/WinterObjects/pref_sledge", sledge);
 		SnowballPrefabs();
 	}
@@ -128,6 +185,7 @@ public static partial class Scenes
 		decay.minutesToDecay = 60f;
 		decay.minutesToBeRemoved = 10f;
 		decay.durabilityUsePerActivation = 0.05f;
+		decay.completeObject = PrefabChild("Complete", toy); // what the rebuild shows and bounces
 		if (useState != null) toy.GetComponent<T>().defaultState = new TextAsset(string.Empty) { name = useState.Name };
 		return toy;
 	}

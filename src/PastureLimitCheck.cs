@@ -50,18 +50,23 @@ public class PastureLimitCheck : MonoBehaviour
 
         float x = transform.position.x;
         bool outside = x < worldConstraints.worldMin.x || x > worldConstraints.worldMax.x;
+        SaveGameObjectPool poolObject = GetComponent<SaveGameObjectPool>();
 
         if (outside)
         {
             isOutsidePasture = true;
             mAddedToPasture = false;
+            // e.g. a toy of the save game, which the pool hands out into the pasture
+            if (poolObject != null && ObjectPool.isInitialized)
+            {
+                ObjectPool.GetInstance().GetObjectsInPasture(poolObject.type).Remove(gameObject);
+            }
             return;
         }
 
         bool wasOutside = isOutsidePasture;
         isOutsidePasture = false;
 
-        SaveGameObjectPool poolObject = GetComponent<SaveGameObjectPool>();
         if (poolObject != null && ObjectPool.isInitialized && !mAddedToPasture)
         {
             mAddedToPasture = true;

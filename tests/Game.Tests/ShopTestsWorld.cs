@@ -64,13 +64,12 @@ public partial class ShopTests
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 
-	/// <summary>A prop the player can tap, as its prefab in the "prefabs" bundle holds it.</summary>
-	private static GameObject TappableProp(string name, params Type[] components)
+	/// <summary>The started game's tree of that type, where the farm's default save plants it.</summary>
+	private static GameObject FarmTree(ObjectPool.ObjectType type)
 	{
-		GameObject prop = BundlePrefab(name, typeof(BoxCollider), typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(TreeDecayHandler));
-		foreach (Type t in components) Filled(prop.AddComponent(t));
-		prop.layer = LayerMask.NameToLayer("RaycastOnly"); // the layer taps are picked on
-		return prop;
+		Boot.Start();
+		Boot.TapToGame();
+		return ObjectPool.GetInstance().GetObjectsInPasture(type).Single();
 	}
 
 	/// <summary>Places a pooled prop on the running game's pasture and taps it on the screen.</summary>
@@ -89,67 +88,38 @@ public partial class ShopTests
 	[Fact]
 	public void AnAppleTreeGrowsAnAppleAndATapHarvestsIt()
 	{
-		FruitTree tree = TappableProp("prefTreeDecay_appletree", typeof(ItemSpawner), typeof(FruitTree)).GetComponent<FruitTree>();
-		Fruit apple = new Fruit();
-		var field = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-		typeof(Fruit).GetField("spriteRenderer", field).SetValue(apple, Child(tree.gameObject, "Apple").AddComponent<SpriteRenderer>());
-		tree.fruits = new[] { apple };
-		tree.poolType = ObjectPool.ObjectType.kFruitApple;
-		tree.timeToGrowFruit = 5f;
-		BundlePrefab("prefApple", typeof(SphereCollider), typeof(GrowingConsumable)).GetComponent<GrowingConsumable>().maxConsumeValue = 10f;
-		Boot.Start();
-		Boot.TapToGame();
-
-		tree = Place(ObjectPool.ObjectType.kPropAppleTree).GetComponent<FruitTree>();
+		FruitTree tree = FarmTree(ObjectPool.ObjectType.kPropAppleTree).GetComponent<FruitTree>();
+		Assert.All(tree.fruits, f => Assert.Equal(Fruit.FruitState.kGrowing, f.GetState()));
 		TapOn(tree.gameObject);
 		Assert.Empty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kFruitApple)); // nothing grown yet
-		StandIn.Run(5f);
-		Assert.Equal(Fruit.FruitState.kGrown, tree.fruits[0].GetState());
+		StandIn.Run(tree.timeToGrowFruit);
+		Fruit apple = tree.fruits.Single(f => f.GetState() == Fruit.FruitState.kGrown);
 
 		TapOn(tree.gameObject);
 		StandIn.Run(1f);
-		Assert.Equal(Fruit.FruitState.kHarvested, tree.fruits[0].GetState());
-		GameObject picked = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kFruitApple).Single();
-		Assert.Equal(10f, picked.GetComponent<GrowingConsumable>().consumeValue);
+		Assert.Equal(Fruit.FruitState.kGrowing, apple.GetState()); // picked, it grows again
+		GrowingConsumable picked = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kFruitApple).Single().GetComponent<GrowingConsumable>();
+		Assert.Equal(picked.maxConsumeValue, picked.consumeValue);
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 
-	private static GameObject Child(GameObject parent, string name)
-	{
-		GameObject child = StandIn.CreatePrefab(name);
-		child.transform.parent = parent.transform;
-		return child;
-	}
-
 	[Fact]
-	public void ATreeGlittersAfterItsWaitAndItsTapsEmitWood()
+	public void ATreeGlittersAndItsTapsEmitWoodTillItsChargesAreSpent()
 	{
-		ItemSpawner spawner = TappableProp("prefTreeDecay_001", typeof(ItemSpawner)).GetComponent<ItemSpawner>();
-		spawner.itemType = ObjectPool.ObjectType.kDefaultResourceWood;
-		spawner.itemsPerCharge = 2;
-		spawner.tapsPerEmission = 3;
-		spawner.minHarvestInterval = spawner.maxHarvestInterval = 10f;
-		spawner.dustParticleSystem = StandIn.CreatePrefab("prefDust");
-		Boot.Start();
-		Boot.TapToGame();
+		ItemSpawner spawner = FarmTree(ObjectPool.ObjectType.kPropTree).GetComponent<ItemSpawner>();
 		ResourceManager resources = GlobalGameObjects.ResourceManager;
 		int before = resources.ResourceAmounts.ContainsKey(Resource.Wood) ? resources.ResourceAmounts[Resource.Wood] : 0;
-
-		spawner = Place(ObjectPool.ObjectType.kPropTree).GetComponent<ItemSpawner>();
-		for (int i = 0; i < 3; i++) TapOn(spawner.gameObject);
-		StandIn.Run(3f);
-		Assert.False(spawner.canBeHarvested);
-		Assert.Empty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultResourceWood)); // no glitter, nothing
-
-		StandIn.Run(8f);
-		Assert.True(spawner.canBeHarvested); // it glitters
-		TapOn(spawner.gameObject);
-		TapOn(spawner.gameObject);
-		Assert.Empty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultResourceWood));
-		TapOn(spawner.gameObject);
-		Assert.Equal(2, ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultResourceWood).Count);
-		StandIn.Run(5f);
-		Assert.Equal(before + 2, resources.ResourceAmounts[Resource.Wood]); // both hopped out and flew to the bar
+		Assert.True(spawner.canBeHarvested); // it glitters from the start
+		for (int charge = 0; charge < spawner.initialAmount; charge++)
+		{
+			for (int i = 1; i < spawner.tapsPerEmission; i++) TapOn(spawner.gameObject);
+			Assert.Empty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultResourceWood));
+			TapOn(spawner.gameObject);
+			Assert.Equal(spawner.itemsPerCharge, ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultResourceWood).Count);
+			StandIn.Run(5f); // they hop out and fly to the bar
+		}
+		Assert.Equal(before + spawner.initialAmount * spawner.itemsPerCharge, resources.ResourceAmounts[Resource.Wood]);
+		Assert.False(spawner.canBeHarvested); // it waits to glitter again
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 }

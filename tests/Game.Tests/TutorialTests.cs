@@ -211,7 +211,7 @@ public class TutorialTests : GameTest
 
 	/// <summary>Taps the active button of that name.</summary>
 	[Fact]
-	public void AStarTappedAtTheStorageLimitAndASwingThePastureGrowsOverStartTheirLessons()
+	public void AStarTappedAtTheStorageLimitStartsItsLesson()
 	{
 		Boot.Start();
 		Boot.TapToGame();
@@ -223,14 +223,6 @@ public class TutorialTests : GameTest
 		TapWorld(star);
 		Assert.Equal(Tutorial.TutorialState.kStateActive, Tutorials.GetTutorialState<TutorialIncreaseStorage>());
 		Assert.True(Tutorials.IsTutorialTarget(GlobalGameObjects.ResourceDisplay.GetResourceDisplay(Resource.HappyStars)));
-
-		GameObject swing = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropSwing, 0, false, true, new Vector3(1000f, 0f, 0f));
-		StandIn.Run(0.5f);
-		GlobalGameObjects.PastureLimitter.OnLimitsChanged(); // beyond the fence
-		swing.transform.position = new Vector3(0f, GlobalGameObjects.WorldGenerator.GetGroundHeight(0f, 0f), 0f);
-		GlobalGameObjects.PastureLimitter.OnLimitsChanged();
-		Assert.NotEqual(Tutorial.TutorialState.kStateAvailable, Tutorials.GetTutorialState<TutorialSwing>());
-		Assert.True(Tutorials.IsTutorialTarget(swing));
 	}
 
 	[Fact]

@@ -164,16 +164,11 @@ public partial class WorldTests : GameTest
 		Assert.Equal(sun, lamp.localScale.x, 3);
 	}
 
-	/// <summary>Taps the active button of that name as a user would.</summary>
-	[Fact]
-	public void Pasture_fence_sets_the_flock_maximum_and_paying_at_the_sign_for_a_larger_pasture_enlarges_it()
+	/// <summary>A player back in the game after the pasture lesson: the signs stand at the fence from this start.</summary>
+	private void StartWithSigns()
 	{
 		Boot.Start();
 		Boot.TapToGame();
-		PastureLimitter limitter = GlobalGameObjects.PastureLimitter;
-		Assert.Equal(limitter.maxFlockSizeOnStart, GlobalGameObjects.FlockManager.maxSheep);
-		Assert.NotEmpty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropPastureLimitter));
-		// A player who has had the pasture lesson: the signs stand at the fence from the next start.
 		TutorialSystem tutorials = TutorialSystem.GetInstance();
 		tutorials.tutorialStates = System.Text.RegularExpressions.Regex.Replace(tutorials.tutorialStates, "TutorialIncreasePasture,\\w+", "TutorialIncreasePasture,kStateDone");
 		Application.Quit();
@@ -181,18 +176,32 @@ public partial class WorldTests : GameTest
 		Log.Clear(); // the first run's teardown (its resource bar's OnDestroy faults: another area's)
 		Boot.Start();
 		Boot.TapToGame();
-		limitter = GlobalGameObjects.PastureLimitter;
-		WorldConstraints world = GlobalGameObjects.WorldConstraints;
-		float right = world.worldMax.x;
-		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
-		Assert.True(limitter.signsVisible);
-		GameObject sign = System.Linq.Enumerable.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropIncreasePastureSign),
-			s => s.GetComponent<PastureIncreaseHandler>().side == PastureLimitter.PastureSide.kSideRight);
+	}
 
+	/// <summary>Taps the sign on that side of the fence and pays for the larger pasture.</summary>
+	private static void PayAtSign(PastureLimitter.PastureSide side)
+	{
+		GameObject sign = System.Linq.Enumerable.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropIncreasePastureSign),
+			s => s.GetComponent<PastureIncreaseHandler>().side == side);
 		Boot.Tap(Camera.main.WorldToScreenPoint(sign.GetComponent<Collider>().bounds.center));
 		StandIn.Run(1f);
 		Boot.TapButton("ButtonYes");
 		StandIn.Run(3f);
+	}
+
+	[Fact]
+	public void Pasture_fence_sets_the_flock_maximum_and_paying_at_the_sign_for_a_larger_pasture_enlarges_it()
+	{
+		StartWithSigns();
+		PastureLimitter limitter = GlobalGameObjects.PastureLimitter;
+		Assert.Equal(limitter.maxFlockSizeOnStart, GlobalGameObjects.FlockManager.maxSheep);
+		Assert.NotEmpty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropPastureLimitter));
+		WorldConstraints world = GlobalGameObjects.WorldConstraints;
+		float right = world.worldMax.x;
+		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
+		Assert.True(limitter.signsVisible);
+
+		PayAtSign(PastureLimitter.PastureSide.kSideRight);
 		NoFaults();
 		Assert.Equal(right + limitter.limitsRight[0].pastureIncrease, world.worldMax.x, 3);
 		Assert.Equal(limitter.maxFlockSizeOnStart + limitter.limitsRight[0].flockIncrease, GlobalGameObjects.FlockManager.maxSheep);

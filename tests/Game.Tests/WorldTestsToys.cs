@@ -48,9 +48,11 @@ public partial class WorldTests
 	}
 
 	[Fact]
-	public void Swing_a_sheep_rides_it_a_tap_pushes_it_and_the_ride_ends_with_a_jump_and_wear()
+	public void Swing_a_sheep_rides_it_a_tap_pushes_it_the_ride_ends_with_a_jump_and_wears_it_out_and_a_gem_rebuilds_it()
 	{
 		SwingController swing = InGame(ObjectPool.ObjectType.kPropSwing, 1f).GetComponent<SwingController>();
+		ToyDecayHandler decay = swing.GetComponent<ToyDecayHandler>();
+		decay.durabilityUsePerActivation = 30f; // a ride of a second wears it out
 		FlockSheep sheep = Sheep(-1f);
 		sheep.playValue.value = -60f;
 		DropOn(sheep, swing);
@@ -63,7 +65,17 @@ public partial class WorldTests
 		Assert.True(Boot.RunUntil(() => !(StateOf(sheep) is StateUseSwing), 15f));
 		NoFaults();
 		Assert.True(sheep.playValue.value > -60f);
-		Assert.True(swing.GetComponent<ToyDecayHandler>().decayValue < 1f);
+		Assert.True(Boot.RunUntil(() => decay.isDecayed, 5f));
+		Assert.False(swing.CanBeUsed(sheep.transform.position));
+
+		StandIn.Run(2f);
+		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
+		Boot.Tap(Camera.main.WorldToScreenPoint(swing.GetComponent<Collider>().bounds.max - new Vector3(0.1f, 0.1f, 0f))); // off the sheep: a gem rebuilds it
+		Boot.TapButton("ButtonYes");
+		StandIn.Run(4f);
+		NoFaults();
+		Assert.Equal(gems - 1, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+		Assert.Equal(1f, decay.decayValue);
 		Assert.True(Boot.RunUntil(() => swing.CanBeUsed(sheep.transform.position), 5f));
 	}
 
@@ -81,38 +93,32 @@ public partial class WorldTests
 		Assert.True(trampoline.GetComponent<ToyDecayHandler>().decayValue < 1f);
 	}
 
-	/// <summary>The toy stood beyond the fence, and the pasture grew over it; its lesson's arrow tapped.</summary>
-	private static void UnlockAndTap(GameObject toy)
+	/// <summary>The pasture grown over the farm's toy on that side, which stood beyond the fence; its lesson's arrow tapped.</summary>
+	private static void GrowOver(Toy toy, PastureLimitter.PastureSide side)
 	{
-		Vector3 spot = toy.transform.position;
-		toy.transform.position = new Vector3(1000f, 0f, 0f);
-		GlobalGameObjects.PastureLimitter.OnLimitsChanged();
-		toy.transform.position = spot;
-		GlobalGameObjects.PastureLimitter.OnLimitsChanged();
-		Assert.True(TutorialSystem.GetInstance().IsTutorialTarget(toy));
+		Assert.DoesNotContain(toy.gameObject, ObjectPool.GetInstance().GetObjectsInPasture(toy.GetComponent<SaveGameObjectPool>().type));
+		PayAtSign(side);
+		Assert.Contains(toy.gameObject, ObjectPool.GetInstance().GetObjectsInPasture(toy.GetComponent<SaveGameObjectPool>().type));
+		Assert.True(TutorialSystem.GetInstance().IsTutorialTarget(toy.gameObject));
 		Boot.Tap(Camera.main.WorldToScreenPoint(toy.GetComponent<Collider>().bounds.center));
 		StandIn.Run(1f);
 	}
 
 	[Fact]
-	public void Toy_lessons_a_trampoline_or_seesaw_the_pasture_grows_over_starts_its_lesson_and_three_uses_finish_it()
+	public void Toy_lessons_the_pasture_paid_to_grow_over_the_farms_toys_starts_their_lessons_and_three_uses_finish_them()
 	{
-		TrampolineController trampoline = InGame(ObjectPool.ObjectType.kPropTrampoline, 1f).GetComponent<TrampolineController>();
-		SeeSawController seesaw = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropSeesaw, 0, false, true,
-			new Vector3(-3f, GlobalGameObjects.WorldGenerator.GetGroundHeight(-3f, 0f), 0f)).GetComponent<SeeSawController>();
-		StandIn.Run(0.5f);
-		UnlockAndTap(trampoline.gameObject);
-		UnlockAndTap(seesaw.gameObject);
+		StartWithSigns();
+		GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem] = 40; // the price of three pasture increases
+		SwingController swing = Object.FindObjectOfType<SwingController>();
+		TrampolineController trampoline = Object.FindObjectOfType<TrampolineController>();
+		SeeSawController seesaw = Object.FindObjectOfType<SeeSawController>();
+		GrowOver(swing, PastureLimitter.PastureSide.kSideRight);
+		GrowOver(seesaw, PastureLimitter.PastureSide.kSideLeft);
 		TutorialSystem tutorials = TutorialSystem.GetInstance();
-		Assert.True(tutorials.IsTutorialActive<TutorialTrampoline>());
+		Assert.True(tutorials.IsTutorialActive<TutorialSwing>());
 		Assert.True(tutorials.IsTutorialActive<TutorialSeesaw>());
 
-		FlockSheep sheep = Sheep(1f);
-		LetGoOver(sheep, trampoline); // three bounces
-		Assert.True(Boot.RunUntil(() => tutorials.IsTutorialFinished<TutorialTrampoline>(), 10f));
-		Assert.True(Boot.RunUntil(() => !(StateOf(sheep) is StateUseTrampoline), 10f));
-
-		Vector2 board = Camera.main.WorldToScreenPoint(seesaw.GetComponent<Collider>().bounds.center);
+		FlockSheep sheep = Sheep(seesaw.transform.position.x + 1f);
 		for (int ride = 0; ride < 3; ride++)
 		{
 			sheep.transform.position = seesaw.transform.position + Vector3.left;
@@ -121,11 +127,16 @@ public partial class WorldTests
 			Assert.True(Boot.RunUntil(() => seesaw.IsRider(sheep.gameObject), 10f));
 			while (seesaw.IsRider(sheep.gameObject))
 			{
-				Boot.Tap(board);
+				Boot.Tap(Camera.main.WorldToScreenPoint(seesaw.GetComponent<Collider>().bounds.center));
 				StandIn.Run(0.5f);
 			}
 		}
 		Assert.True(tutorials.IsTutorialFinished<TutorialSeesaw>());
+
+		GrowOver(trampoline, PastureLimitter.PastureSide.kSideRight); // the second increase on the right
+		Assert.True(tutorials.IsTutorialActive<TutorialTrampoline>());
+		LetGoOver(sheep, trampoline); // three bounces
+		Assert.True(Boot.RunUntil(() => tutorials.IsTutorialFinished<TutorialTrampoline>(), 10f));
 	}
 
 	private static bool Pooled(GameObject go, ObjectPool.ObjectType type)
