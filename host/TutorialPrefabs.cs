@@ -1,7 +1,8 @@
 // What the tutorials need of the Pasture's prefabs (see Scenes.cs): a toy (swing, seesaw,
 // trampoline) stands beyond the pasture's limits (where the farm's default save puts it) until the
-// pasture grows over it (PastureLimitCheck), which unlocks it and starts its lesson. A flower glitters now and then and, tapped, gives petals
-// (ItemSpawner), which the flower lesson teaches. Data only, as the prefab would hold it.
+// pasture grows over it (PastureLimitCheck), which unlocks it and starts its lesson. A flower
+// glitters now and then and, tapped, gives petals (ItemSpawner), which the flower lesson teaches.
+// Data only, as the prefab would hold it.
 using UnityEngine;
 
 public static partial class Scenes

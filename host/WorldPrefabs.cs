@@ -1,8 +1,8 @@
-// The world's further prefabs of the Pasture (see Scenes.cs): the puddle, the trees and the apple tree
-// with its apple, the toys (swing, seesaw, trampoline, sledge) and the hit feedback of a push, the winter sheep's snowball, the easter egg
-// with its burst and the hollow tree that hides it, the winter stove, and the rebuild's hammer and
-// saw. Data only: objects, components, serialized values and blank placeholder art, as the prefabs
-// hold them.
+// The world's further prefabs of the Pasture (see Scenes.cs): the puddle, the trees and the apple
+// tree with its apple, the toys (swing, seesaw, trampoline, sledge) and the hit feedback of a push,
+// the winter sheep's snowball, the easter egg with its burst and the hollow tree that hides it, the
+// winter stove, and the rebuild's hammer and saw. Data only: objects, components, serialized values
+// and blank placeholder art, as the prefabs hold them.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
