@@ -66,11 +66,15 @@ public class StateUserInputRoll : ISheepState
     }
 
     /// <summary>
-    /// Moves the tail by offset (world units from its rest place), limited to the maximum drag
-    /// length; returns the offset that was applied.
+    /// Moves the tail to where it is pulled, limited to the maximum drag length; returns the offset
+    /// (world units from its rest place) that was applied. A touch or mouse pull (PullTail) gives
+    /// the world point, the pointer less the tail's offset from the sheep, so the offset is measured
+    /// from the sheep; a gamepad's pull gives the offset itself.
     /// </summary>
-    public Vector3 SetTailPosition(Vector3 offset)
+    public Vector3 SetTailPosition(Vector3 position)
     {
+        ModularInputHandler input = GetComponent<ModularInputHandler>();
+        Vector3 offset = (input != null && input.GetClaimedControllerInputs().Count == 0) ? position - transform.position : position;
         mRequestedOffset = offset;
         mTailOffset = (offset.magnitude > MAX_DRAG_LENGTH) ? offset.normalized * MAX_DRAG_LENGTH : offset;
 

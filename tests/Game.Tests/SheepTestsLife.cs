@@ -125,7 +125,10 @@ public partial class SheepTests
 	[Fact]
 	public void PullingTheTailRollsTheSheep()
 	{
-		FlockSheep sheep = OneSheep();
+		Boot.Start();
+		Boot.TapToGame();
+		FlockSheep sheep = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kSheepAdult, 0, false, true,
+			new Vector3(4f, GlobalGameObjects.WorldGenerator.GetGroundHeight(4f, 0f), 0f)).GetComponent<FlockSheep>(); // away from the middle
 		SheepStateMachine states = sheep.GetComponent<SheepStateMachine>();
 		List<Type> seen = new List<Type>();
 		Action watch = () => { if (states.GetCurrentState() != null && !seen.Contains(states.GetCurrentState().GetType())) seen.Add(states.GetCurrentState().GetType()); };
