@@ -3,7 +3,9 @@ using UnityEngine;
 /// <summary>
 /// Input module that lets an object (e.g. a light) be dragged over the pasture: it follows the
 /// finger, the mouse or the gamepad stick along the ground at its own height, kept inside the
-/// world's bounds. When a drag that moved the object ends, draggingSuccessfulCallback runs, so
+/// world's bounds. A cloud is dragged along the sky's cloud layer instead, which rises with depth
+/// (CloudSizeController.DragTo), so a cloud let go over another on the screen is over it in the
+/// sky too. When a drag that moved the object ends, draggingSuccessfulCallback runs, so
 /// things attached to the object can follow it to its new place.
 /// </summary>
 public class Dragable : IInputModule
@@ -95,7 +97,7 @@ public class Dragable : IInputModule
 	private bool BeginDrag(Vector3 screenPosition)
 	{
 		Vector3 groundPoint;
-		if (!GetPointAtHeight(screenPosition, transform.position.y, out groundPoint))
+		if (!GetDragPoint(screenPosition, out groundPoint))
 		{
 			return false;
 		}
@@ -113,7 +115,7 @@ public class Dragable : IInputModule
 			return false;
 		}
 		Vector3 groundPoint;
-		if (!GetPointAtHeight(screenPosition, transform.position.y, out groundPoint))
+		if (!GetDragPoint(screenPosition, out groundPoint))
 		{
 			return true;
 		}
@@ -130,6 +132,11 @@ public class Dragable : IInputModule
 		{
 			transform.position = target;
 			mHasMoved = true;
+			Cloud.CloudSizeController cloud = GetComponent<Cloud.CloudSizeController>();
+			if (cloud != null)
+			{
+				cloud.DragTo(target);
+			}
 		}
 		return true;
 	}
@@ -149,9 +156,10 @@ public class Dragable : IInputModule
 	}
 
 	/// <summary>
-	/// Where the ray through the screen position meets the horizontal plane at the height.
+	/// Where the ray through the screen position meets the horizontal plane at the object's
+	/// height, or for a cloud the cloud layer, whose height rises by cloudLayerRisePerDepth.
 	/// </summary>
-	private static bool GetPointAtHeight(Vector3 screenPosition, float height, out Vector3 point)
+	private bool GetDragPoint(Vector3 screenPosition, out Vector3 point)
 	{
 		point = Vector3.zero;
 		Camera camera = Camera.main;
@@ -160,11 +168,15 @@ public class Dragable : IInputModule
 			return false;
 		}
 		Ray ray = camera.ScreenPointToRay(screenPosition);
-		if (Mathf.Abs(ray.direction.y) < 0.0001f)
+		WorldConstraints constraints = GlobalGameObjects.WorldConstraints;
+		bool cloud = constraints != null && GetComponent<Cloud.CloudSizeController>() != null;
+		float rise = cloud ? constraints.cloudLayerRisePerDepth : 0f;
+		float height = cloud ? constraints.cloudLayerHeight + (ray.origin.z - constraints.worldMin.y) * rise : transform.position.y;
+		if (Mathf.Abs(ray.direction.y - ray.direction.z * rise) < 0.0001f)
 		{
 			return false;
 		}
-		float distance = (height - ray.origin.y) / ray.direction.y;
+		float distance = (height - ray.origin.y) / (ray.direction.y - ray.direction.z * rise);
 		if (distance < 0.0f)
 		{
 			return false;

@@ -1,14 +1,14 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Cloud
 {
 	/// <summary>
-	/// Keeps the sky near cloudTargetAmount small clouds in all (a merged cloud counts by its
-	/// size, so merging does not bring new clouds). While the game is played it checks every
-	/// secondsBetweenChecks and, when the sky holds fewer, lets a small cloud enter on the side the
-	/// wind comes from, at a random depth over the pasture. Tutorials raise the amount for a lesson
-	/// and put it back to DEFAULT_CLOUD_AMOUNT.
+	/// Keeps the sky near cloudTargetAmount clouds (a merged cloud counts once, so merging makes
+	/// room for new ones). While the game is played it checks every secondsBetweenChecks and, when
+	/// the sky holds fewer, lets a cloud of a random size class (1, 2, 4 or 8 small clouds, as the
+	/// menu's sky draws them) enter on the side the wind comes from, at a random depth over the
+	/// pasture. So a player can gather a rain and a thunder cloud at the default amount; the
+	/// lessons raise the amount, for more clouds to merge, and put it back to DEFAULT_CLOUD_AMOUNT.
 	/// </summary>
 	public class CloudDensityController : MonoBehaviour
 	{
@@ -21,13 +21,7 @@ namespace Cloud
 
 		public int GetCloudAmount()
 		{
-			int amount = 0;
-			List<CloudSizeController> clouds = CloudSizeController.GetActiveClouds();
-			for (int i = 0; i < clouds.Count; i++)
-			{
-				amount += clouds[i].GetSize();
-			}
-			return amount;
+			return CloudSizeController.GetActiveClouds().Count;
 		}
 
 		private void Update()
@@ -50,7 +44,7 @@ namespace Cloud
 		}
 
 		/// <summary>
-		/// Lets one small cloud enter the sky; returns it, or null when the world is not set up.
+		/// Lets one cloud enter the sky; returns it, or null when the world is not set up.
 		/// </summary>
 		public CloudSizeController SpawnCloud()
 		{
@@ -63,7 +57,7 @@ namespace Cloud
 			float z = Random.Range(constraints.worldMin.y, constraints.worldMax.y);
 			float x = master.windForce >= 0f ? master.GetLeftBoundForDepth(z) : master.GetRightBoundForDepth(z);
 			Vector3 position = new Vector3(x, constraints.GetCloudLayerHeight(z), z);
-			return master.CreateCloud(position, 1);
+			return master.CreateCloud(position, 1 << Random.Range(0, 4));
 		}
 	}
 }

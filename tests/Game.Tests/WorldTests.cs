@@ -118,25 +118,43 @@ public partial class WorldTests : GameTest
 		StandIn.Step(0.02f);
 	}
 
-	[Fact]
-	public void Weather_clouds_drift_and_two_dragged_together_merge_into_a_rain_cloud()
+	/// <summary>The clouds the wind has brought into the game camera's view, the biggest first.</summary>
+	private static List<Cloud.CloudSizeController> CloudsInView()
 	{
-		World();
-		StandIn.Step(0.02f);
-		Cloud.CloudMaster master = GlobalGameObjects.CloudMaster;
-		Cloud.CloudSizeController left = master.CreateCloud(new Vector3(-3f, mConstraints.GetCloudLayerHeight(0f), 0f), 8);
-		Cloud.CloudSizeController right = master.CreateCloud(new Vector3(3f, mConstraints.GetCloudLayerHeight(0f), 0f), 8);
-		Vector3 before = left.transform.position;
-		StandIn.Run(2f);
-		Assert.NotEqual(before.x, left.transform.position.x);
-		Assert.False(left.IsRaining());
+		List<Cloud.CloudSizeController> clouds = Cloud.CloudSizeController.GetActiveClouds().FindAll(c =>
+		{
+			Vector3 point = Camera.main.WorldToScreenPoint(c.transform.position);
+			return point.z > 0f && point.x > 50f && point.x < Screen.width - 50f && point.y < Screen.height - 50f;
+		});
+		clouds.Sort((a, b) => b.GetSize() - a.GetSize());
+		return clouds;
+	}
 
-		Drag(left.transform.position, right.transform.position);
+	[Fact]
+	public void Weather_clouds_drift_in_and_dragged_onto_each_other_merge_into_a_rain_then_a_thunder_cloud()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		Cloud.CloudSizeController cloud = null;
+		bool rained = false;
+		while (cloud == null || !cloud.IsThunderCloud())
+		{
+			List<Cloud.CloudSizeController> clouds = CloudsInView();
+			if (clouds.Count < 2)
+			{
+				Assert.True(Time.time < 600f, "no clouds to merge");
+				StandIn.Run(1f, 0.25f);
+				continue;
+			}
+			int size = clouds[0].GetSize() + clouds[1].GetSize();
+			Drag(clouds[1].transform.position, clouds[0].transform.position); // the next biggest onto the biggest
+			cloud = Cloud.CloudSizeController.GetActiveClouds().Find(c => c.GetSize() == size);
+			Assert.NotNull(cloud);
+			rained |= cloud.IsRainCloud() && cloud.IsRaining();
+		}
 		NoFaults();
-		Assert.Equal(16, right.GetSize());
-		Assert.DoesNotContain(left, Cloud.CloudSizeController.GetActiveClouds());
-		Assert.True(right.IsRaining());
-
+		Assert.True(rained);
+		Assert.True(Cloud.CloudSizeController.GetActiveClouds().Count >= 2); // the rest of the sky
 	}
 
 	[Fact]
