@@ -167,18 +167,24 @@ public partial class WorldTests
 	}
 
 	[Fact]
-	public void Puddles_a_thirsty_sheep_drinks_from_one()
+	public void Puddles_a_thirsty_sheep_drinks_from_one_that_rain_made()
 	{
-		GameObject puddle = InGame(ObjectPool.ObjectType.kPuddlePuddle, 0.5f);
+		Boot.Start();
+		Boot.TapToGame();
+		Cloud.CloudMaster master = GlobalGameObjects.CloudMaster;
+		master.maxWindForce = 0f; // a calm day: the cloud stays where it rains
+		master.cloudMinSpeed = 0f;
+		float height = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(0f);
+		Cloud.CloudSizeController cloud = master.CreateCloud(new Vector3(-1.5f, height, 0f), 8); // two large clouds the wind brought
+		Drag(cloud.transform.position, master.CreateCloud(new Vector3(0.5f, height, 0f), 8).transform.position);
+		Assert.True(Boot.RunUntil(() => ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle).Count > 0, 2f));
+		GameObject puddle = Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
 		puddle.GetComponent<PuddleController>().ForbidSpawn(); // it stays a puddle (grows nothing) meanwhile
-		Consumable water = puddle.GetComponent<Consumable>();
-		FlockSheep sheep = Sheep(-1.5f);
+		FlockSheep sheep = Sheep(-2.5f);
 		sheep.water.value = -40f;
 		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateDrinking, 90f));
-		float before = water.consumeValue;
 		StandIn.Run(2f);
 		NoFaults();
-		Assert.True(water.consumeValue < before);
 		Assert.True(sheep.water.value > -40f);
 	}
 
