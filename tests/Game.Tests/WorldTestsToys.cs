@@ -133,18 +133,30 @@ public partial class WorldTests
 		return !ObjectPool.GetInstance().GetObjectsInPasture(type).Contains(go);
 	}
 
-	[Fact]
-	public void Puddles_rain_makes_a_puddle_and_fills_it_to_a_big_one_which_dries_away()
+	/// <summary>
+	/// The game started on a calm day (a cloud stays where it rains): two large clouds the wind
+	/// brought, dragged together over x 0.5 into a rain cloud; the puddle its rain makes there.
+	/// </summary>
+	private static GameObject RainedPuddle(out Cloud.CloudSizeController cloud)
 	{
 		Boot.Start();
 		Boot.TapToGame();
 		Cloud.CloudMaster master = GlobalGameObjects.CloudMaster;
-		master.maxWindForce = 0f; // a calm day: the cloud stays where it rains
+		master.maxWindForce = 0f;
 		master.cloudMinSpeed = 0f;
-		Cloud.CloudSizeController cloud = master.CreateCloud(new Vector3(0.5f, GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(0f), 0f),
-			Cloud.CloudSizeController.RAIN_CLOUD_SIZE);
+		float height = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(0f);
+		cloud = master.CreateCloud(new Vector3(0.5f, height, 0f), 8);
+		Drag(master.CreateCloud(new Vector3(-1.5f, height, 0f), 8).transform.position, cloud.transform.position);
+		Assert.True(cloud.IsRainCloud());
 		Assert.True(Boot.RunUntil(() => ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle).Count > 0, 2f));
-		GameObject puddle = Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
+		return Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
+	}
+
+	[Fact]
+	public void Puddles_rain_makes_a_puddle_and_fills_it_to_a_big_one_which_dries_away()
+	{
+		Cloud.CloudSizeController cloud;
+		GameObject puddle = RainedPuddle(out cloud);
 		Assert.Equal(0.5f, puddle.transform.position.x, 3);
 		PuddleMeshGenerator mesh = puddle.GetComponent<PuddleMeshGenerator>();
 		Assert.True(Boot.RunUntil(() => mesh.isBigPuddle, 20f));
@@ -169,16 +181,7 @@ public partial class WorldTests
 	[Fact]
 	public void Puddles_a_thirsty_sheep_drinks_from_one_that_rain_made()
 	{
-		Boot.Start();
-		Boot.TapToGame();
-		Cloud.CloudMaster master = GlobalGameObjects.CloudMaster;
-		master.maxWindForce = 0f; // a calm day: the cloud stays where it rains
-		master.cloudMinSpeed = 0f;
-		float height = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(0f);
-		Cloud.CloudSizeController cloud = master.CreateCloud(new Vector3(-1.5f, height, 0f), 8); // two large clouds the wind brought
-		Drag(cloud.transform.position, master.CreateCloud(new Vector3(0.5f, height, 0f), 8).transform.position);
-		Assert.True(Boot.RunUntil(() => ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle).Count > 0, 2f));
-		GameObject puddle = Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle));
+		GameObject puddle = RainedPuddle(out _);
 		puddle.GetComponent<PuddleController>().ForbidSpawn(); // it stays a puddle (grows nothing) meanwhile
 		FlockSheep sheep = Sheep(-2.5f);
 		sheep.water.value = -40f;
