@@ -78,8 +78,7 @@ public class ActivateOnTap : IInputModule
 
 	public override bool MouseUpdate(int btnId, Vector3 movement)
 	{
-		mTapMovement += movement;
-		return false;
+		return TrackTap(movement);
 	}
 
 	public override bool MouseEnded(int mouseBtn, bool justCleanUp)
@@ -99,8 +98,7 @@ public class ActivateOnTap : IInputModule
 
 	public override bool TouchUpdate(int fingerId, Vector3 movement, Touch touch)
 	{
-		mTapMovement += movement;
-		return false;
+		return TrackTap(movement);
 	}
 
 	public override bool TouchEnded(int fingerId, Touch t, bool justCleanUp)
@@ -200,6 +198,17 @@ public class ActivateOnTap : IInputModule
 			}
 		}
 		return mTapConsumed;
+	}
+
+	/// <summary>
+	/// A press that has not moved further than a tap may is held back from the modules after this
+	/// one (e.g. the drag of a sheep, which would lift it off the ground a tap turns it on).
+	/// </summary>
+	private bool TrackTap(Vector3 movement)
+	{
+		mTapMovement += movement;
+		float tolerance = LongPressable.maxMovementDelta;
+		return mTapRunning && mTapMovement.sqrMagnitude <= tolerance * tolerance;
 	}
 
 	/// <summary>

@@ -16,14 +16,10 @@ public class TutorialTests : GameTest
 		return Tutorials.GetTutorialState<T>() == state;
 	}
 
-	/// <summary>A quick tap (pressed and released within a frame) on a world object where the game camera shows it.</summary>
+	/// <summary>A finger's tap (pressed in one frame, released in the next) on a world object where the game camera shows it.</summary>
 	private static void TapWorld(GameObject target)
 	{
-		StandIn.SetMousePosition(Camera.main.WorldToScreenPoint(target.GetComponentInChildren<Collider>().bounds.center));
-		StandIn.PressMouse(0);
-		StandIn.ReleaseMouse(0);
-		StandIn.Step(0.05f);
-		StandIn.Step(0.05f);
+		Boot.Tap(Camera.main.WorldToScreenPoint(target.GetComponentInChildren<Collider>().bounds.center));
 	}
 
 	/// <summary>

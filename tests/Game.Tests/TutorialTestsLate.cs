@@ -39,9 +39,7 @@ public class TutorialTestsLate : GameTest
 
 	private static void TapWorld(GameObject target)
 	{
-		StandIn.SetMousePosition(Camera.main.WorldToScreenPoint(target.GetComponentInChildren<Collider>().bounds.center));
-		StandIn.PressMouse(0);
-		StandIn.ReleaseMouse(0);
+		Boot.Tap(Camera.main.WorldToScreenPoint(target.GetComponentInChildren<Collider>().bounds.center));
 		StandIn.Run(0.5f);
 	}
 
