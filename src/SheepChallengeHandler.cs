@@ -166,8 +166,8 @@ public class SheepChallengeHandler : MonoBehaviour, ISavegameSerializeable, IAct
 
 	public bool OnTapBegan(Vector3 screenPosition, ActivateOnTap.ActivatedByInputMethod inputMethod)
 	{
-		// Claims the press only while the mark is shown, so the sheep does not turn on that tap.
-		return mExclamationMark != null;
+		// The press goes on to the sheep; the tap itself is taken here ahead of the turn (GetPriority).
+		return false;
 	}
 
 	public bool OnTapSuccess(Vector3 screenPosition, bool justCleanUp, ActivateOnTap.ActivatedByInputMethod inputMethod)

@@ -49,4 +49,13 @@ public class TutorialCampfire : Tutorial
         GlobalGameObjects.ChallengeController.SkipWaitTime();
         TutorialSystem.GetInstance().EnqueueTutorial<TutorialThunderCloud>(3f);
     }
+
+    /// <summary>
+    /// A skipped lesson lets the challenges start as a solved one does.
+    /// </summary>
+    public override void OnSkip()
+    {
+        base.OnSkip();
+        GlobalGameObjects.ChallengeController.SkipWaitTime();
+    }
 }

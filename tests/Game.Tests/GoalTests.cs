@@ -85,21 +85,27 @@ public partial class GoalTests : GameTest
 	}
 
 	[Fact]
-	public void CountdownMarksASheepAndItsTapOffersAChallenge()
+	public void AfterTheTesterMenusSkipTutorialTheCountdownMarksASheepWhoseTapOffersAChallenge()
 	{
-		BuildPasture();
-		mChallenges.timeToNextChallenge = 1f;
-		SheepChallengeHandler sheep = new GameObject("Sheep").AddComponent<SheepChallengeHandler>();
-		StandIn.Run(0.5f);
-		Assert.False(sheep.hasChallenge);
-		StandIn.Run(1f);
-		Assert.True(sheep.hasChallenge);
-		Assert.NotNull(sheep.transform.Find("ExclamationMark"));
+		StandIn.DebugBuild = true; // the tester menu
+		try
+		{
+			StartGame();
+			foreach (string button in new[] { "PauseButton", "button_cheats", "Button_Skip Tutorial", "Button_Close" })
+			{
+				Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.First(g => g.name == button && g.activeInHierarchy && g.GetComponent<Collider>() != null)));
+				StandIn.Run(1f);
+			}
+		}
+		finally { StandIn.DebugBuild = false; }
+		FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps[0];
+		SheepChallengeHandler marked = sheep.GetComponent<SheepChallengeHandler>();
+		Assert.True(Boot.RunUntil(() => marked.hasChallenge, 10f));
 
-		Assert.True(sheep.OnTapSuccess(Vector3.zero, false, ActivateOnTap.ActivatedByInputMethod.kTouch));
-		StandIn.Step(0.02f);
-		Assert.False(sheep.hasChallenge);
-		Assert.True(PopupQueue.PopupAlreadyInQueue(new PopupQueue.PopupChallengeParameters()));
+		Boot.Tap(Camera.main.WorldToScreenPoint(sheep.GetComponentInChildren<Collider>().bounds.center));
+		StandIn.Run(1f);
+		Assert.False(marked.hasChallenge);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopupChallengeBase>()); // a gem quest while its window is open
 	}
 
 	[Fact]
