@@ -101,15 +101,19 @@ public partial class InputTests
 	}
 
 	[Fact]
-	public void PadBOpensTheSettings_TheStickWalksItsButtons_APressesOne()
+	public void PadBOpensTheSettingsWhoseHintsShow_TheStickWalksItsButtons_APressesOne()
 	{
 		Boot.Start();
 		Boot.TapToGame();
 		ConnectPad();
+		Func<bool> sheepHints = () => GlobalGameObjects.GamePadHints.GetHints().Any(h => h.CombiDescription == "T_GAMEPAD_HINT_SHEEP_TOGGLE_HEIGHT");
+		Steer(GamePadController.GetGamePad(0), GlobalGameObjects.FlockManager.mSheeps[0], 40f);
+		Assert.True(sheepHints());
 		Press(InputControlType.Action2);
 		StandIn.Run(2f);
 		PopupInputhandler popup = Assert.Single(Open<PopupSettings>()).GetComponent<PopupInputhandler>();
 		Assert.Same(popup, GamePadController.GetGamePad(0).GetClaimee());
+		Assert.False(sheepHints()); // the hints follow the popup that holds the pad
 
 		Stick(1f, 0f);
 		Assert.Equal("button_info", popup.GetHighlightedInputHandler().name);
