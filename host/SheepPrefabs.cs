@@ -70,6 +70,7 @@ public static partial class Scenes
 		flock.energy = Need<EnergySheepValue>(60f, 0f);
 		flock.playValue = Need<PlaySheepValue>(0f, 0f);
 
+		sheep.GetComponent<SheepNeedHandler>().solutions = new[] { new SheepNeedSolution { solution = SheepNeedSolution.Solution.kGrass, need = FlockSheep.Needs.kEat, name = "T_ITEM_NAME_GRASS" } }; // what a long press names
 		sheep.GetComponent<SheepAnimationController>().isBaby = baby;
 		GameObject rain = PrefabObject("rain_cloud", typeof(ParticleSystem));
 		sheep.GetComponent<SheepRainTarget>().rainPrefab = rain;

@@ -180,6 +180,13 @@ public class LongPressable : IInputModule
 
 	public override bool GamePadBegin(int index)
 	{
+		// A pad handed back with A still held (by a closing popup, e.g. the need bubble a long
+		// press opened) is no new press.
+		GamePad gamePad = GamePadController.GetGamePad(index);
+		if (gamePad != null && !gamePad.GetButtonDown(GamePadButton.kButtonA))
+		{
+			return false;
+		}
 		BeginPress();
 		mGamePadIndex = index;
 		UpdateScreenPosition();

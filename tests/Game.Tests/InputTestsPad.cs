@@ -53,6 +53,23 @@ public partial class InputTests
 	}
 
 	[Fact]
+	public void PadAHeldOnAHungrySheepShowsOneNeedBubble()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		ConnectPad();
+		FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps[0];
+		sheep.food.value = -60f;
+		Steer(GamePadController.GetGamePad(0), sheep, 40f);
+		mPad.SetControl(InputControlType.Action1, 1f);
+		Frames(30);
+		Assert.Single(Open<PopupSpeechbubble>());
+		Press(InputControlType.Action2); // closes it while A is still held
+		StandIn.Run(2f);
+		Assert.Empty(Open<PopupSpeechbubble>());
+	}
+
+	[Fact]
 	public void PadCursorCollectsThePickupUnderIt()
 	{
 		Boot.Start();
