@@ -147,7 +147,13 @@ public static partial class Scenes
 		StandIn.AddAsset("AssetBundles/prefabs.hd_default/IncreasePastureSign", sign);
 	}
 
-	// ---- the shop catalogue: the holder prefab and one prefab per item under Prefabs/Shop/ShopItems ----
+	// ---- the shop catalogue: the holder prefab and one prefab per ItemEnum member under Prefabs/Shop/ShopItems,
+	// listed in the shop in the order below (sortingOrder). Prices: food, perfume and seedlings in petals, drinks
+	// and colours in wool (ItemSetColor counts the wool paid), warmth and props in wood and happy stars, hats,
+	// scissors and the injection in happy stars, the other changes of a sheep in gems; a sheep in coins and the
+	// goblet in gems, whose amounts ItemBuySheep and ItemGoblet set from the flock ----
+	private static int sSortingOrder;
+
 	private static void BuildShopPrefabs()
 	{
 		GameObject holder = PrefabObject("prefabShopItemHolder", typeof(ShopItemHolder));
@@ -155,28 +161,117 @@ public static partial class Scenes
 			holder.GetComponent<ShopItemHolder>().categoryIcons.Add(new ShopItemHolder.CategoryIcon(category, Art<UnityEngine.Sprite>("Art/Category" + category),
 				Art<UnityEngine.Sprite>("Art/CategoryBack" + category), "T_SHOP_CATEGORY", "T_SHOP_CATEGORY", Environments.kUndefined));
 		StandIn.AddAsset("Prefabs/prefabShopItemHolder", holder);
-		ShopItemPrefab<ItemFood>(ItemEnum.ItemApple, ShopItem.ShopItemCategory.kSheepItem).foodValue = 30f;
-		ShopItemPrefab<ItemSetColor>(ItemEnum.ItemColorBlue, ShopItem.ShopItemCategory.kSheepColor);
-		ShopItemPrefab<ItemSetHat>(ItemEnum.ItemHatBasecap, ShopItem.ShopItemCategory.kSheepHat);
-		// The campfire and the swing are dragged out of the shop and placed: the pool's props.
-		PlaceableItem(ItemEnum.ItemCampFire, ObjectPool.ObjectType.kPropCampfire);
-		PlaceableItem(ItemEnum.ItemSwing, ObjectPool.ObjectType.kPropSwing);
+		const ShopItem.ShopItemCategory sheep = ShopItem.ShopItemCategory.kSheepItem, deco = ShopItem.ShopItemCategory.kDecoObjects;
+		sSortingOrder = 0;
+
+		// Used on a sheep: food with its food value, then the care and change items with the values their classes read.
+		foreach (var (item, food, petals) in new[] { (ItemEnum.ItemApple, 30f, 4), (ItemEnum.ItemBanana, 40f, 5), (ItemEnum.ItemBlackberry, 25f, 4) })
+			ShopItemPrefab<ItemFood>(item, sheep, Resource.Petal, petals).foodValue = food;
+		ShopItemPrefab<ItemMilkBottle>(ItemEnum.ItemMilkBottle, sheep, Resource.Wool, 4).waterValue = 40f;
+		ItemCoffee coffee = ShopItemPrefab<ItemCoffee>(ItemEnum.ItemCoffee, sheep, Resource.Wool, 5);
+		coffee.caffeinValue = 40f;
+		coffee.waterValue = 10f;
+		coffee.heatValue = 10f;
+		ShopItemPrefab<ItemHotWaterBottle>(ItemEnum.ItemHotWaterBottle, sheep, Resource.Wood, 4).heatValue = 40f;
+		ShopItemPrefab<ItemPerfume>(ItemEnum.ItemPerfume, sheep, Resource.Petal, 6).loveValue = 40f;
+		foreach (var (item, type, resource, amount) in new[] {
+			(ItemEnum.ItemScissors, typeof(ItemScissor), Resource.HappyStars, 2), (ItemEnum.ItemInjection, typeof(ItemInjection), Resource.HappyStars, 5),
+			(ItemEnum.ItemGoblet, typeof(ItemGoblet), Resource.Gem, 3), (ItemEnum.ItemAlpecin, typeof(ItemAlpecin), Resource.Gem, 4),
+			(ItemEnum.ItemPuberty, typeof(ItemPuberty), Resource.Gem, 4), (ItemEnum.ItemSexChange, typeof(ItemSexChange), Resource.Gem, 5),
+			(ItemEnum.ItemAddHappyStar, typeof(ItemAddHappyStar), Resource.Gem, 6) })
+			ShopItemPrefab(type, item, sheep, resource, amount);
+		// A sheep is dragged out of the shop as the pool's shop sheep and dropped on the pasture.
+		Placeable(ShopItemPrefab<ItemBuySheep>(ItemEnum.ItemBuySheep, sheep, Resource.Coin, 1), ObjectPool.ObjectType.kSheepShop, "Prefabs/Sheep/prefBuySheep");
+
+		// Colours and hats: the colour and the hat follow the item's name; ear muffs, fur hat and woolen cap cover the ears.
+		foreach (ItemEnum item in Enum.GetValues(typeof(ItemEnum)))
+			if (item.ToString().StartsWith("ItemColor"))
+				ShopItemPrefab<ItemSetColor>(item, ShopItem.ShopItemCategory.kSheepColor, Resource.Wool, 8).color = Enum.Parse<SheepColor>("k" + item.ToString().Substring(9));
+		foreach (ItemEnum item in Enum.GetValues(typeof(ItemEnum)))
+			if (item.ToString().StartsWith("ItemHat"))
+			{
+				ItemSetHat hat = ShopItemPrefab<ItemSetHat>(item, ShopItem.ShopItemCategory.kSheepHat, Resource.HappyStars, 6);
+				hat.hat = Enum.Parse<HatSpriteProvider.Hat>("k" + item.ToString().Substring(4));
+				hat.type = item == ItemEnum.ItemHatEarMuffs || item == ItemEnum.ItemHatFur || item == ItemEnum.ItemHatWoolenCap
+					? AnimatedSprite.HatType.kCoverEars : AnimatedSprite.HatType.kDefault;
+			}
+
+		// Seedlings: dragged out as the pool's bag of seeds (Prefabs/Seedlings/Bags/pref<name>Bag), they plant
+		// that many of what grows from them around the drop.
+		foreach (var (item, bag, plant, amount, petals) in new[] {
+			(ItemEnum.ItemFlowerSeedling, ObjectPool.ObjectType.kPropFlowerBag, ObjectPool.ObjectType.kConsumableFlowerSeedling, 3, 4),
+			(ItemEnum.ItemGrassSeedling, ObjectPool.ObjectType.kPropGrassBag, ObjectPool.ObjectType.kConsumableGrassSeedling, 3, 2),
+			(ItemEnum.ItemHerbSeedling, ObjectPool.ObjectType.kPropHerbBag, ObjectPool.ObjectType.kConsumableHerbSeedling, 2, 4),
+			(ItemEnum.ItemTreeSeedling, ObjectPool.ObjectType.kPropTreeBag, ObjectPool.ObjectType.kPropTreeSeedling, 1, 5),
+			(ItemEnum.ItemAppleTreeSeedling, ObjectPool.ObjectType.kPropAppleTreeBag, ObjectPool.ObjectType.kPropAppleTreeSeedling, 1, 6),
+			(ItemEnum.ItemBananaTreeSeedling, ObjectPool.ObjectType.kPropBananaTreeBag, ObjectPool.ObjectType.kPropBananaTreeSeedling, 1, 6),
+			(ItemEnum.ItemBlackberryBushSeedling, ObjectPool.ObjectType.kPropBlackberryBushBag, ObjectPool.ObjectType.kPropBlackberryBushSeedling, 1, 6),
+			(ItemEnum.ItemConiferSeedling, ObjectPool.ObjectType.kPropConiferBag, ObjectPool.ObjectType.kPropConiferSeedling, 1, 6),
+			(ItemEnum.ItemCactus, ObjectPool.ObjectType.kPropCactusSeedlingBag, ObjectPool.ObjectType.kPropCactusSeedling, 1, 6) })
+		{
+			ItemSeedling seedling = ShopItemPrefab<ItemSeedling>(item, deco, Resource.Petal, petals);
+			seedling.targetType = plant;
+			seedling.amount = amount;
+			Placeable(seedling, bag, "Prefabs/Seedlings/Bags/pref" + item.ToString().Substring(4).Replace("Seedling", string.Empty) + "Bag");
+		}
+
+		// Props: the pool's prop each places, for wood and happy stars; the water bucket and the well water the flock.
+		foreach (var (item, prop, wood, stars) in new[] {
+			(ItemEnum.ItemCampFire, ObjectPool.ObjectType.kPropCampfire, 4, 0), (ItemEnum.ItemWater, ObjectPool.ObjectType.kDefaultWaterBucket, 4, 0),
+			(ItemEnum.ItemWell, ObjectPool.ObjectType.kPropWell, 15, 5), (ItemEnum.ItemWateringCan, ObjectPool.ObjectType.kConsumableWateringCan, 3, 2),
+			(ItemEnum.ItemStove, ObjectPool.ObjectType.kPropStove, 10, 0), (ItemEnum.ItemSwing, ObjectPool.ObjectType.kPropSwing, 8, 2),
+			(ItemEnum.ItemSeeSaw, ObjectPool.ObjectType.kPropSeesaw, 8, 2), (ItemEnum.ItemTrampoline, ObjectPool.ObjectType.kPropTrampoline, 10, 3),
+			(ItemEnum.ItemRamp, ObjectPool.ObjectType.kPropRamp, 8, 2), (ItemEnum.ItemSledge, ObjectPool.ObjectType.kPropSledge, 6, 2),
+			(ItemEnum.ItemBarrow, ObjectPool.ObjectType.kPropBarrow, 5, 2), (ItemEnum.ItemBirdhouse, ObjectPool.ObjectType.kPropBirdhouse, 5, 2),
+			(ItemEnum.ItemBrokenBarrel, ObjectPool.ObjectType.kPropBrokenBarrel, 4, 1), (ItemEnum.ItemBrokenWheel, ObjectPool.ObjectType.kPropBrokenWheel, 4, 1),
+			(ItemEnum.ItemHeylevers, ObjectPool.ObjectType.kPropHeylevers, 5, 2), (ItemEnum.ItemPinwheel, ObjectPool.ObjectType.kPropPinwheel, 4, 2),
+			(ItemEnum.ItemScareCrow, ObjectPool.ObjectType.kPropScarecrow, 6, 3), (ItemEnum.ItemAnchor, ObjectPool.ObjectType.kPropAnchor, 6, 3),
+			(ItemEnum.ItemBarrel, ObjectPool.ObjectType.kPropBarrel, 5, 2), (ItemEnum.ItemBottle, ObjectPool.ObjectType.kPropBottle, 3, 2),
+			(ItemEnum.ItemBottleShip, ObjectPool.ObjectType.kPropBottleShip, 6, 4), (ItemEnum.ItemFigurehead, ObjectPool.ObjectType.kPropFigurehead, 8, 4),
+			(ItemEnum.ItemFishTrap, ObjectPool.ObjectType.kPropFishTrap, 5, 2), (ItemEnum.ItemParrot, ObjectPool.ObjectType.kPropParrot, 4, 4),
+			(ItemEnum.ItemReeling, ObjectPool.ObjectType.kPropReeling, 5, 2), (ItemEnum.ItemSaber, ObjectPool.ObjectType.kPropSaber, 4, 2),
+			(ItemEnum.ItemSteeringWheel, ObjectPool.ObjectType.kPropSteeringWheel, 6, 3), (ItemEnum.ItemTreasure, ObjectPool.ObjectType.kPropTreasure, 6, 6),
+			(ItemEnum.ItemAxe, ObjectPool.ObjectType.kPropAxe, 4, 2), (ItemEnum.ItemBottles, ObjectPool.ObjectType.kPropBottles, 3, 2),
+			(ItemEnum.ItemGold, ObjectPool.ObjectType.kPropGold, 4, 6), (ItemEnum.ItemLamp, ObjectPool.ObjectType.kPropLamp, 4, 2),
+			(ItemEnum.ItemLeather, ObjectPool.ObjectType.kPropLeather, 4, 2), (ItemEnum.ItemSaddle, ObjectPool.ObjectType.kPropSaddle, 5, 2),
+			(ItemEnum.ItemSkeleton, ObjectPool.ObjectType.kPropSkeleton, 5, 3), (ItemEnum.ItemSkull, ObjectPool.ObjectType.kPropSkull, 4, 2),
+			(ItemEnum.ItemStake, ObjectPool.ObjectType.kPropStake, 4, 1), (ItemEnum.ItemIceSculpture, ObjectPool.ObjectType.kPropIceSculpture, 6, 4),
+			(ItemEnum.ItemIlluminatedSheep, ObjectPool.ObjectType.kPropIlluminatedSheep, 5, 4), (ItemEnum.ItemSingingSanta, ObjectPool.ObjectType.kPropSingingSanta, 6, 4),
+			(ItemEnum.ItemSki, ObjectPool.ObjectType.kPropSki, 4, 2), (ItemEnum.ItemStreetLight, ObjectPool.ObjectType.kPropStreetLight, 6, 3),
+			(ItemEnum.ItemBunnyTree, ObjectPool.ObjectType.kPropBunnyTree, 8, 4), (ItemEnum.ItemEasterBasket, ObjectPool.ObjectType.kPropEasterBasket, 4, 3),
+			(ItemEnum.ItemEasterIslandStatue, ObjectPool.ObjectType.kPropEasterIslandStatue, 10, 5), (ItemEnum.ItemFabergeEgg, ObjectPool.ObjectType.kPropFabergeEgg, 3, 8) })
+		{
+			ItemPlaceable placeable = ShopItemPrefab<ItemPlaceable>(item, deco, Resource.Wood, wood);
+			if (stars > 0) placeable.itemPrice.Add(new ShopItem.CurrencyPrices(Resource.HappyStars, stars));
+			Placeable(placeable, prop, null);
+		}
 	}
 
-	private static void PlaceableItem(ItemEnum item, ObjectPool.ObjectType poolType)
+	/// <summary>A shop item placed on the pasture as an object of the pool; bagPath names the prefab the
+	/// catalogue holds for that pool type (the seed bags, the shop sheep), null where the world's props have their own.</summary>
+	private static void Placeable(ShopItem item, ObjectPool.ObjectType poolType, string bagPath)
 	{
-		ItemPlaceable placeable = ShopItemPrefab<ItemPlaceable>(item, ShopItem.ShopItemCategory.kDecoObjects);
-		placeable.itemType = ShopItem.ShopItemType.kTypePlaceableItem;
-		placeable.poolType = poolType;
+		item.itemType = ShopItem.ShopItemType.kTypePlaceableItem;
+		item.poolType = poolType;
+		if (bagPath == null) return;
+		GameObject bag = PrefabObject(bagPath.Substring(bagPath.LastIndexOf('/') + 1), typeof(SpriteRenderer), typeof(PlaceableObjectData), typeof(Prop));
+		bag.GetComponent<Prop>().poolType = poolType; // its shop item is found by it (PlaceableObjectData.GetShopItem)
+		StandIn.AddAsset(bagPath, bag);
 	}
 
-	private static T ShopItemPrefab<T>(ItemEnum item, ShopItem.ShopItemCategory category) where T : ShopItem
+	private static T ShopItemPrefab<T>(ItemEnum item, ShopItem.ShopItemCategory category, Resource resource, int amount) where T : ShopItem
 	{
-		GameObject prefab = PrefabObject(item.ToString(), typeof(T));
-		T shopItem = prefab.GetComponent<T>();
+		return (T)ShopItemPrefab(typeof(T), item, category, resource, amount);
+	}
+
+	private static ShopItem ShopItemPrefab(Type type, ItemEnum item, ShopItem.ShopItemCategory category, Resource resource, int amount)
+	{
+		GameObject prefab = PrefabObject(item.ToString(), type);
+		ShopItem shopItem = (ShopItem)prefab.GetComponent(type);
 		shopItem.itemIdentifier = item;
 		shopItem.category = category;
-		shopItem.itemPrice.Add(new ShopItem.CurrencyPrices(Resource.Gem, 1));
+		shopItem.sortingOrder = sSortingOrder++;
+		shopItem.itemPrice.Add(new ShopItem.CurrencyPrices(resource, amount));
 		StandIn.AddAsset("Prefabs/Shop/ShopItems/" + item, prefab);
 		return shopItem;
 	}

@@ -1,7 +1,7 @@
 // The sheep's prefabs (see Scenes.cs): the grown sheep and the lamb the object pool makes, with
 // every component, part, collider and the need drift rates its scripts read, and the prefabs that
 // go with a sheep: roll, birth cloud, flash, thought bubble, tombstones, resurrection beam, rain
-// cloud, and the shop items used on a sheep. Data only, as the prefabs would hold it.
+// cloud (the shop's sheep items are in the catalogue, Pasture.cs). Data only, as the prefabs would hold it.
 using System;
 using UnityEngine;
 
@@ -42,9 +42,6 @@ public static partial class Scenes
 		PrefabChild("beam", beam, typeof(SpriteRenderer));
 		StandIn.AddAsset("Prefabs/tombstone/pref_ResurrectionBeam", beam);
 
-		SheepShopItem<ItemScissor>(ItemEnum.ItemScissors);
-		SheepShopItem<ItemSexChange>(ItemEnum.ItemSexChange);
-		SheepShopItem<ItemBuySheep>(ItemEnum.ItemBuySheep).itemType = ShopItem.ShopItemType.kTypePlaceableItem;
 	}
 
 	/// <summary>A grown sheep (or a lamb) as its prefab holds it: components, needs and parts.</summary>
@@ -109,16 +106,5 @@ public static partial class Scenes
 		PrefabChild("death.png", stone, typeof(SpriteRenderer));
 		PrefabChild("sheep.png", stone, typeof(SpriteRenderer));
 		return stone;
-	}
-
-	private static T SheepShopItem<T>(ItemEnum item) where T : ShopItem
-	{
-		GameObject prefab = PrefabObject(item.ToString(), typeof(T));
-		T shopItem = prefab.GetComponent<T>();
-		shopItem.itemIdentifier = item;
-		shopItem.category = ShopItem.ShopItemCategory.kSheepItem;
-		shopItem.itemPrice.Add(new ShopItem.CurrencyPrices(Resource.Gem, 1));
-		StandIn.AddAsset("Prefabs/Shop/ShopItems/" + item, prefab);
-		return shopItem;
 	}
 }

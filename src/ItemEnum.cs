@@ -7,6 +7,8 @@ public enum ItemEnum
 {
 	PlaceHolder = 0,
 
+	ItemAddHappyStar,
+	ItemAlpecin,
 	ItemAnchor,
 	ItemApple,
 	ItemAppleTreeSeedling,
@@ -86,6 +88,7 @@ public enum ItemEnum
 	ItemParrot,
 	ItemPerfume,
 	ItemPinwheel,
+	ItemPuberty,
 	ItemRamp,
 	ItemReeling,
 	ItemSaber,
