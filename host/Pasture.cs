@@ -154,7 +154,8 @@ public static partial class Scenes
 	// goblet in gems, whose amounts ItemBuySheep and ItemGoblet set from the flock ----
 	private static int sSortingOrder;
 
-	private static void BuildShopPrefabs()
+	/// <summary>The catalogue; public, as the tests that build a pasture of their own take it from here.</summary>
+	public static void BuildShopPrefabs()
 	{
 		GameObject holder = PrefabObject("prefabShopItemHolder", typeof(ShopItemHolder));
 		foreach (ShopItem.ShopItemCategory category in Enum.GetValues(typeof(ShopItem.ShopItemCategory)))
@@ -180,6 +181,9 @@ public static partial class Scenes
 			(ItemEnum.ItemPuberty, typeof(ItemPuberty), Resource.Gem, 4), (ItemEnum.ItemSexChange, typeof(ItemSexChange), Resource.Gem, 5),
 			(ItemEnum.ItemAddHappyStar, typeof(ItemAddHappyStar), Resource.Gem, 6) })
 			ShopItemPrefab(type, item, sheep, resource, amount);
+		// The goblet's use takes its rising cup and a sparkle for each sheep from the pool.
+		StandIn.AddAsset("Prefabs/Props/pref_goblet", PrefabObject("pref_goblet", typeof(SpriteRenderer)));
+		StandIn.AddAsset("Prefabs/prefabSheepGobletParticle", PrefabObject("prefabSheepGobletParticle", typeof(ParticleSystem)));
 		// A sheep is dragged out of the shop as the pool's shop sheep and dropped on the pasture.
 		Placeable(ShopItemPrefab<ItemBuySheep>(ItemEnum.ItemBuySheep, sheep, Resource.Coin, 1), ObjectPool.ObjectType.kSheepShop, "Prefabs/Sheep/prefBuySheep");
 
@@ -195,25 +199,6 @@ public static partial class Scenes
 				hat.type = item == ItemEnum.ItemHatEarMuffs || item == ItemEnum.ItemHatFur || item == ItemEnum.ItemHatWoolenCap
 					? AnimatedSprite.HatType.kCoverEars : AnimatedSprite.HatType.kDefault;
 			}
-
-		// Seedlings: dragged out as the pool's bag of seeds (Prefabs/Seedlings/Bags/pref<name>Bag), they plant
-		// that many of what grows from them around the drop.
-		foreach (var (item, bag, plant, amount, petals) in new[] {
-			(ItemEnum.ItemFlowerSeedling, ObjectPool.ObjectType.kPropFlowerBag, ObjectPool.ObjectType.kConsumableFlowerSeedling, 3, 4),
-			(ItemEnum.ItemGrassSeedling, ObjectPool.ObjectType.kPropGrassBag, ObjectPool.ObjectType.kConsumableGrassSeedling, 3, 2),
-			(ItemEnum.ItemHerbSeedling, ObjectPool.ObjectType.kPropHerbBag, ObjectPool.ObjectType.kConsumableHerbSeedling, 2, 4),
-			(ItemEnum.ItemTreeSeedling, ObjectPool.ObjectType.kPropTreeBag, ObjectPool.ObjectType.kPropTreeSeedling, 1, 5),
-			(ItemEnum.ItemAppleTreeSeedling, ObjectPool.ObjectType.kPropAppleTreeBag, ObjectPool.ObjectType.kPropAppleTreeSeedling, 1, 6),
-			(ItemEnum.ItemBananaTreeSeedling, ObjectPool.ObjectType.kPropBananaTreeBag, ObjectPool.ObjectType.kPropBananaTreeSeedling, 1, 6),
-			(ItemEnum.ItemBlackberryBushSeedling, ObjectPool.ObjectType.kPropBlackberryBushBag, ObjectPool.ObjectType.kPropBlackberryBushSeedling, 1, 6),
-			(ItemEnum.ItemConiferSeedling, ObjectPool.ObjectType.kPropConiferBag, ObjectPool.ObjectType.kPropConiferSeedling, 1, 6),
-			(ItemEnum.ItemCactus, ObjectPool.ObjectType.kPropCactusSeedlingBag, ObjectPool.ObjectType.kPropCactusSeedling, 1, 6) })
-		{
-			ItemSeedling seedling = ShopItemPrefab<ItemSeedling>(item, deco, Resource.Petal, petals);
-			seedling.targetType = plant;
-			seedling.amount = amount;
-			Placeable(seedling, bag, "Prefabs/Seedlings/Bags/pref" + item.ToString().Substring(4).Replace("Seedling", string.Empty) + "Bag");
-		}
 
 		// Props: the pool's prop each places, for wood and happy stars; the water bucket and the well water the flock.
 		foreach (var (item, prop, wood, stars) in new[] {
@@ -244,6 +229,57 @@ public static partial class Scenes
 			ItemPlaceable placeable = ShopItemPrefab<ItemPlaceable>(item, deco, Resource.Wood, wood);
 			if (stars > 0) placeable.itemPrice.Add(new ShopItem.CurrencyPrices(Resource.HappyStars, stars));
 			Placeable(placeable, prop, null);
+		}
+
+		// Seedlings: dragged out as the pool's bag of seeds (Prefabs/Seedlings/Bags/pref<name>Bag), they plant
+		// that many of what grows from them around the drop.
+		foreach (var (item, bag, plant, amount, petals) in new[] {
+			(ItemEnum.ItemFlowerSeedling, ObjectPool.ObjectType.kPropFlowerBag, ObjectPool.ObjectType.kConsumableFlowerSeedling, 3, 4),
+			(ItemEnum.ItemGrassSeedling, ObjectPool.ObjectType.kPropGrassBag, ObjectPool.ObjectType.kConsumableGrassSeedling, 3, 2),
+			(ItemEnum.ItemHerbSeedling, ObjectPool.ObjectType.kPropHerbBag, ObjectPool.ObjectType.kConsumableHerbSeedling, 2, 4),
+			(ItemEnum.ItemTreeSeedling, ObjectPool.ObjectType.kPropTreeBag, ObjectPool.ObjectType.kPropTreeSeedling, 1, 5),
+			(ItemEnum.ItemAppleTreeSeedling, ObjectPool.ObjectType.kPropAppleTreeBag, ObjectPool.ObjectType.kPropAppleTreeSeedling, 1, 6),
+			(ItemEnum.ItemBananaTreeSeedling, ObjectPool.ObjectType.kPropBananaTreeBag, ObjectPool.ObjectType.kPropBananaTreeSeedling, 1, 6),
+			(ItemEnum.ItemBlackberryBushSeedling, ObjectPool.ObjectType.kPropBlackberryBushBag, ObjectPool.ObjectType.kPropBlackberryBushSeedling, 1, 6),
+			(ItemEnum.ItemConiferSeedling, ObjectPool.ObjectType.kPropConiferBag, ObjectPool.ObjectType.kPropConiferSeedling, 1, 6),
+			(ItemEnum.ItemCactus, ObjectPool.ObjectType.kPropCactusSeedlingBag, ObjectPool.ObjectType.kPropCactusSeedling, 1, 6) })
+		{
+			ItemSeedling seedling = ShopItemPrefab<ItemSeedling>(item, deco, Resource.Petal, petals);
+			seedling.targetType = plant;
+			seedling.amount = amount;
+			Placeable(seedling, bag, "Prefabs/Seedlings/Bags/pref" + item.ToString().Substring(4).Replace("Seedling", string.Empty) + "Bag");
+		}
+
+		// The plain props the pool loads for the deco items: a sprite, a tap target and a place on the pasture; a long
+		// press picks one up to move it again.
+		const string farm = "Prefabs/Props/FarmObjects/", pirate = "Prefabs/Props/PirateObjects/", west = "Prefabs/Props/CowboyObjects/",
+			winter = "Prefabs/Props/WinterObjects/", easter = "Prefabs/Props/EasterObjects/";
+		foreach (var (prop, path) in new[] {
+			(ObjectPool.ObjectType.kPropBarrow, farm + "pref_barrow"), (ObjectPool.ObjectType.kPropBirdhouse, farm + "pref_birdhouse"),
+			(ObjectPool.ObjectType.kPropBrokenWheel, farm + "pref_brokenwheel"), (ObjectPool.ObjectType.kPropHeylevers, farm + "pref_heylevers"),
+			(ObjectPool.ObjectType.kPropPinwheel, farm + "pref_pinwheel"), (ObjectPool.ObjectType.kPropScarecrow, farm + "pref_scarecrow"),
+			(ObjectPool.ObjectType.kPropBrokenBarrel, "AssetBundles/prefabs.hd_default/prefBrokenBarrelComplete"),
+			(ObjectPool.ObjectType.kPropBottle, pirate + "bottle"), (ObjectPool.ObjectType.kPropSteeringWheel, pirate + "steering wheel"),
+			(ObjectPool.ObjectType.kPropFigurehead, pirate + "figurehead"), (ObjectPool.ObjectType.kPropBarrel, pirate + "BarrelComplete"),
+			(ObjectPool.ObjectType.kPropSaber, pirate + "SaberComplete"), (ObjectPool.ObjectType.kPropAnchor, pirate + "Anker"),
+			(ObjectPool.ObjectType.kPropTreasure, pirate + "pref_treasure"), (ObjectPool.ObjectType.kPropFishTrap, pirate + "pref_fishtrap"),
+			(ObjectPool.ObjectType.kPropBottleShip, pirate + "pref_bottleship"), (ObjectPool.ObjectType.kPropReeling, pirate + "pref_reeling_complete"),
+			(ObjectPool.ObjectType.kPropParrot, pirate + "pref_parrot"), (ObjectPool.ObjectType.kPropAxe, west + "pref_axe"),
+			(ObjectPool.ObjectType.kPropGold, west + "pref_gold"), (ObjectPool.ObjectType.kPropLamp, west + "pref_lamp"),
+			(ObjectPool.ObjectType.kPropStake, west + "pref_stake"), (ObjectPool.ObjectType.kPropSkeleton, west + "prefSkeletonComplete"),
+			(ObjectPool.ObjectType.kPropSkull, west + "prefSkullComplete"), (ObjectPool.ObjectType.kPropLeather, west + "prefLeatherComplete"),
+			(ObjectPool.ObjectType.kPropSaddle, west + "pref_saddle"), (ObjectPool.ObjectType.kPropBottles, west + "pref_bottles"),
+			(ObjectPool.ObjectType.kPropIceSculpture, winter + "pref_ice_sculptures"), (ObjectPool.ObjectType.kPropSki, winter + "pref_ski"),
+			(ObjectPool.ObjectType.kPropSingingSanta, winter + "pref_santa"), (ObjectPool.ObjectType.kPropStreetLight, winter + "pref_streetlights"),
+			(ObjectPool.ObjectType.kPropIlluminatedSheep, winter + "pref_lightdeko"), (ObjectPool.ObjectType.kPropEasterBasket, easter + "pref_basket_complete"),
+			(ObjectPool.ObjectType.kPropEasterIslandStatue, easter + "pref_statue_easter_island"), (ObjectPool.ObjectType.kPropFabergeEgg, easter + "pref_faberge") })
+		{
+			GameObject placed = PrefabObject(path.Substring(path.LastIndexOf('/') + 1), typeof(SpriteRenderer));
+			TapTarget(placed, new Vector3(0.6f, 0.8f, 0.4f));
+			foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(ShadowMeshGenerator), typeof(LongPressable), typeof(Prop) })
+				Serialized(placed.AddComponent(t), t.Name, 0);
+			placed.GetComponent<Prop>().poolType = prop;
+			StandIn.AddAsset(path, placed);
 		}
 	}
 

@@ -168,6 +168,7 @@ public static partial class Scenes
 		foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(LightMeshGenerator), typeof(LightZone), typeof(StoveDecayHandler) })
 			Serialized(stove.AddComponent(t), t.Name, 0);
 		stove.GetComponent<LightMeshGenerator>().shadowMaterial = new Material(Shader.Find("Sprites/Default"));
+		Add<Prop>(stove).poolType = ObjectPool.ObjectType.kPropStove; // the shop's stove is found by it when it is placed
 		StoveDecayHandler handler = stove.GetComponent<StoveDecayHandler>();
 		Set(handler, "mRebuildTimes", 2);
 		Set(handler, "mStages", new List<StoveDecayHandler.StageParams> {

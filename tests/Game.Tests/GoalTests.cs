@@ -68,18 +68,9 @@ public partial class GoalTests : GameTest
 			"PlaceHolder", 0, SaveGameValueSerializer.ToSaveGameValue(activated ?? DateTime.Now));
 	}
 
-	/// <summary>The whole game from its first scene into the Game state, with the shop items the
-	/// tutorials unlock (the host's catalogue lacks them).</summary>
+	/// <summary>The whole game from its first scene into the Game state.</summary>
 	private static void StartGame()
 	{
-		foreach (ItemEnum item in new[] { ItemEnum.ItemBuySheep, ItemEnum.ItemScissors, ItemEnum.ItemFlowerSeedling, ItemEnum.ItemHerbSeedling, ItemEnum.ItemHotWaterBottle, ItemEnum.ItemHatFemale05 })
-		{
-			GameObject prefab = StandIn.CreatePrefab(item.ToString());
-			ShopItem shopItem = prefab.AddComponent<ShopItem>();
-			shopItem.itemIdentifier = item;
-			shopItem.itemPrice.Add(new ShopItem.CurrencyPrices(Resource.HappyStars, 1));
-			StandIn.AddAsset("Prefabs/Shop/ShopItems/" + item, prefab);
-		}
 		Boot.Start();
 		Boot.TapToGame();
 	}

@@ -53,7 +53,7 @@ public partial class InputTests
 		Stick(0f, -1f);
 		Assert.Equal(new[] { "kSheepHat" }, Highlighted(shop));
 		Stick(0f, -1f);
-		Assert.Equal(new[] { "ItemFood" }, Highlighted(shop));
+		Assert.Equal(new[] { "ItemAlpecin" }, Highlighted(shop)); // the first item open from the start
 
 		// X again closes it and the pad's cursor has the pad back.
 		Press(InputControlType.Action4);
@@ -71,8 +71,9 @@ public partial class InputTests
 	public void HintsFollowTheHandlerHoldingThePad_APlacesACampfireFromTheShop()
 	{
 		ShopHud shop = OpenShopByPad();
-		GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemCampFire).Unlock(); // as its tutorial does
-		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
+		ShopItem campfire = GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemCampFire);
+		campfire.Unlock(); // as its tutorial does
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wood, campfire.itemPrice.Single().amount, false); // as felled trees give
 		Assert.Empty(Hints());
 		Press(InputControlType.RightBumper);
 		Stick(-1f, 0f);
@@ -87,7 +88,7 @@ public partial class InputTests
 		// A accepts: it is paid and stands, the shop has the pad back and hints nothing.
 		Press(InputControlType.Action1);
 		StandIn.Run(1f);
-		Assert.Equal(gems - 1, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+		Assert.Equal(0, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood]);
 		Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropCampfire));
 		Assert.Same(shop.GetGamePadInputHandler(), GamePadController.GetGamePad(0).GetClaimee());
 		Assert.Empty(Hints());

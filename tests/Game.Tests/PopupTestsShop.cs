@@ -40,7 +40,7 @@ public partial class PopupTests
 		Assert.True(holder.IsItemLocked(ItemEnum.ItemSexChange));
 
 		stats.Experience += stats.GetExperienceLeftForLevelUp();
-		Assert.True(Boot.RunUntil(() => UnityEngine.Object.FindObjectsOfType<LevelUpMessage>().Any(m => m.mIcons != null && m.mIcons.Count == 1), 20f));
+		Assert.True(Boot.RunUntil(() => UnityEngine.Object.FindObjectsOfType<LevelUpMessage>().Any(m => m.mIcons != null && m.mIcons.Count == 2), 20f)); // with the scarecrow
 		Assert.Equal(4, stats.Level);
 		Assert.False(holder.IsItemLocked(ItemEnum.ItemSexChange));
 		AssertNoExceptions();

@@ -94,12 +94,6 @@ public partial class SheepTests : GameTest
 		bubble.AddComponent<ThoughtBubble>();
 		Part<SpriteRenderer>(bubble, "icon");
 		StandIn.AddAsset("Prefabs/prefab_thoughtBubble", bubble);
-		GameObject holder = StandIn.CreatePrefab("prefabShopItemHolder");
-		ShopItemHolder items = holder.AddComponent<ShopItemHolder>();
-		items.categoryIcons = new List<ShopItemHolder.CategoryIcon>();
-		foreach (ShopItem.ShopItemCategory category in Enum.GetValues(typeof(ShopItem.ShopItemCategory)))
-			items.categoryIcons.Add(new ShopItemHolder.CategoryIcon(category, null, null, "", "", Environments.kUndefined));
-		StandIn.AddAsset("Prefabs/prefabShopItemHolder", holder);
 		for (int i = 1; i <= 5; i++)
 		{
 			if (i <= 4) StandIn.AddAsset("AssetBundles/prefabs.hd_default/pref_tombstone_normal_0" + i, TombstonePrefab());
@@ -110,13 +104,7 @@ public partial class SheepTests : GameTest
 		beam.AddComponent<ResurrectionBeam>();
 		Part<SpriteRenderer>(beam, "beam");
 		StandIn.AddAsset("Prefabs/tombstone/pref_ResurrectionBeam", beam);
-		ShopItemPrefab<ItemScissor>(ItemEnum.ItemScissors, ShopItem.ShopItemCategory.kSheepItem);
-		ShopItemPrefab<ItemSetColor>(ItemEnum.ItemColorBlue, ShopItem.ShopItemCategory.kSheepColor).color = SheepColor.kBlue;
-		ItemSetHat cap = ShopItemPrefab<ItemSetHat>(ItemEnum.ItemHatBasecap, ShopItem.ShopItemCategory.kSheepHat);
-		cap.hat = HatSpriteProvider.Hat.kHatBasecap;
-		cap.type = AnimatedSprite.HatType.kDefault;
-		ShopItemPrefab<ItemSexChange>(ItemEnum.ItemSexChange, ShopItem.ShopItemCategory.kSheepItem);
-		ShopItemPrefab<ItemBuySheep>(ItemEnum.ItemBuySheep, ShopItem.ShopItemCategory.kSheepItem).itemType = ShopItem.ShopItemType.kTypePlaceableItem;
+		Scenes.BuildShopPrefabs(); // the host's shop catalogue
 		AssetBundleManager.instance.UnloadBundles();
 		foreach (string bundle in new[] { "prefabs", "particles.hd_default" })
 			for (System.Collections.IEnumerator e = AssetBundleManager.instance.LoadBundle(bundle); e.MoveNext(); ) { }
@@ -157,17 +145,6 @@ public partial class SheepTests : GameTest
 		Part<SpriteRenderer>(stone, "death.png");
 		Part<SpriteRenderer>(stone, "sheep.png");
 		return stone;
-	}
-
-	private static T ShopItemPrefab<T>(ItemEnum item, ShopItem.ShopItemCategory category) where T : ShopItem
-	{
-		GameObject prefab = StandIn.CreatePrefab(item.ToString());
-		T shopItem = prefab.AddComponent<T>();
-		shopItem.itemIdentifier = item;
-		shopItem.category = category;
-		shopItem.itemPrice.Add(new ShopItem.CurrencyPrices(Resource.Gem, 1));
-		StandIn.AddAsset("Prefabs/Shop/ShopItems/" + item, prefab);
-		return shopItem;
 	}
 
 	private static T Value<T>(float value, float drift) where T : SheepValue, new()
@@ -288,12 +265,13 @@ public partial class SheepTests : GameTest
 		Assert.Equal(WoolSizeController.WoolSize.kSize1, wool.GetWoolSize()); // one step, and the counter starts again
 		Assert.True(sheep.wool < 5f);
 
-		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
+		ShopItem.CurrencyPrices price = ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemScissors).itemPrice.Single();
+		GlobalGameObjects.ResourceManager.AddResource(price.resource, price.amount, false); // what the scissors cost, as collected
 		ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemScissors).ActivateItem(sheep.GetInputHandler());
 		Assert.IsType<StateShearWool>(sheep.GetComponent<SheepStateMachine>().GetCurrentState());
 		StandIn.Run(5f);
 		Assert.Equal(WoolSizeController.WoolSize.kSizeNone, wool.GetWoolSize());
-		Assert.Equal(gems - 1, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+		Assert.Equal(0, GlobalGameObjects.ResourceManager.ResourceAmounts[price.resource]);
 		Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultResourceWool));
 	}
 

@@ -29,6 +29,7 @@ public partial class SheepTests
 		TutorialsDone();
 		ItemBuySheep buy = (ItemBuySheep)ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemBuySheep);
 		buy.isLocked = false; // as the save game of a player who has unlocked it restores it
+		buy.AddCharges(1); // a free one, as one flown into the shop gives
 		GameObject drop = new GameObject("drop");
 		drop.transform.position = new Vector3(-2f, 0f, 1f);
 		buy.ActivateItem(drop.AddComponent<ModularInputHandler>(), null, null);
@@ -52,18 +53,22 @@ public partial class SheepTests
 		FlockSheep sheep = OneSheep();
 		BaseAnimationController looks = sheep.GetComponent<BaseAnimationController>();
 		FlockSheep.SheepGender gender = sheep.gender;
-		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
-		foreach (ItemEnum item in new[] { ItemEnum.ItemColorBlue, ItemEnum.ItemHatBasecap, ItemEnum.ItemSexChange })
+		ResourceManager resources = GlobalGameObjects.ResourceManager;
+		ShopItem[] items = Array.ConvertAll(new[] { ItemEnum.ItemColorBlue, ItemEnum.ItemHatBasecap, ItemEnum.ItemSexChange }, ShopItemHolder.GetInstance().GetItem);
+		foreach (ShopItem item in items)
 		{
-			ShopItemHolder.GetInstance().GetItem(item).ActivateItem(sheep.GetInputHandler());
+			ShopItem.CurrencyPrices price = item.itemPrice.Single();
+			resources.AddResource(price.resource, price.amount, false); // as collected
+			int before = resources.ResourceAmounts[price.resource];
+			item.ActivateItem(sheep.GetInputHandler());
 			StandIn.Run(5f);
+			Assert.Equal(before - price.amount, resources.ResourceAmounts[price.resource]);
 		}
 		Assert.Equal(SheepColor.kBlue, looks.GetWoolColorType());
 		Assert.Equal(CustomColor.GetColor(SheepColor.kBlue), looks.GetWoolColor());
 		Assert.Equal(HatSpriteProvider.Hat.kHatBasecap, looks.GetHatSprite());
 		Assert.Equal(AnimatedSprite.HatType.kDefault, looks.GetHatType());
 		Assert.NotEqual(gender, sheep.gender);
-		Assert.Equal(gems - 3, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
 	}
 
 	[Fact]

@@ -74,153 +74,64 @@ public partial class ShopTests : GameTest
 		return c;
 	}
 
-	/// <summary>A shop item prefab under Prefabs/Shop/ShopItems, with its values.</summary>
-	private static void ItemPrefab<T>(ItemEnum id, Action<T> values, params ShopItem.CurrencyPrices[] prices) where T : ShopItem
+	private static ShopItem Item(ItemEnum id)
 	{
-		T item = StandIn.CreatePrefab(id.ToString()).AddComponent<T>();
-		item.itemIdentifier = id;
-		item.itemPrice.AddRange(prices);
-		if (values != null) values(item);
-		StandIn.AddAsset("Prefabs/Shop/ShopItems/" + id, item.gameObject);
+		return GlobalGameObjects.ShopItemHolder.GetItem(id);
 	}
 
-	/// <summary>The item as the shop's catalogue made it from its prefab (the catalogue is made
-	/// from the prefabs on first use).</summary>
-	private static T Shop<T>(ItemEnum id) where T : ShopItem
+	private static int Amount(Resource resource)
 	{
-		GameObject existing = Resources.Load("Prefabs/prefabShopItemHolder") as GameObject;
-		if (existing == null || existing.GetComponent<ShopItemHolder>() == null)
-		{
-			GameObject holder = StandIn.CreatePrefab("prefabShopItemHolder");
-			Filled(holder.AddComponent<ShopItemHolder>());
-			StandIn.AddAsset("Prefabs/prefabShopItemHolder", holder);
-		}
-		T item = (T)GlobalGameObjects.ShopItemHolder.GetItem(id);
-		StandIn.Step(0.02f);
-		return item;
-	}
-
-	private static T Item<T>(ItemEnum id, params ShopItem.CurrencyPrices[] prices) where T : ShopItem
-	{
-		ItemPrefab<T>(id, null, prices);
-		return Shop<T>(id);
+		return GlobalGameObjects.ResourceManager.ResourceAmounts[resource];
 	}
 
 	[Fact]
-	public void FoodFedToASheepRaisesItsFoodAndTakesThePrice()
+	public void ABoughtSheepDraggedFromTheShopJoinsTheFlockRaisesThePriceAndAFullPastureSaysSo()
 	{
-		BuildPasture();
-		GameObject sheep = Sheep();
-		ItemFood apple = Item<ItemFood>(ItemEnum.ItemApple, new ShopItem.CurrencyPrices(Resource.Gem, 3));
-		apple.foodValue = 0.5f;
-		float before = sheep.GetComponent<FlockSheep>().food.value;
-
-		apple.ActivateItem(sheep.GetComponent<ModularInputHandler>());
-		StandIn.Run(0.5f);
-
-		Assert.Equal(before + 0.5f, sheep.GetComponent<FlockSheep>().food.value, 3);
-		Assert.Equal(7, mResources.ResourceAmounts[Resource.Gem]);
-		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
-	}
-
-	[Fact]
-	public void AShortfallIsOfferedForGemsAndYesPaysItAndFeeds()
-	{
-		BuildPasture();
-		GameObject sheep = Sheep();
-		ItemFood apple = Item<ItemFood>(ItemEnum.ItemBanana, new ShopItem.CurrencyPrices(Resource.Wool, 4), new ShopItem.CurrencyPrices(Resource.Gem, 2));
-		apple.foodValue = 0.5f;
-		mResources.AddResource(Resource.Wool, 1, false);
-		float before = sheep.GetComponent<FlockSheep>().food.value;
-
-		apple.ActivateItem(sheep.GetComponent<ModularInputHandler>());
-		StandIn.Run(0.5f);
-
-		PopupQueue.PopupMissingResourcesParameters offer = PopupQueue.GetNextPopupParameters() as PopupQueue.PopupMissingResourcesParameters;
-		Assert.NotNull(offer);
-		Assert.Equal(before, sheep.GetComponent<FlockSheep>().food.value);
-		Assert.Equal("Wool 3, price Gem 3", offer.MissingResources.Single().resource + " " + offer.MissingResources.Single().amount
-			+ ", price " + offer.Prices.Single().resource + " " + offer.Prices.Single().amount);
-		offer.CallbackConfirm();
-		StandIn.Run(0.5f);
-
-		Assert.Equal(before + 0.5f, sheep.GetComponent<FlockSheep>().food.value, 3);
-		Assert.Equal(10 - 3 - 2, mResources.ResourceAmounts[Resource.Gem]);
-		Assert.Equal(0, mResources.ResourceAmounts[Resource.Wool]);
-		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
-	}
-
-	[Fact]
-	public void AHatIsPutOnAndScissorsShearTheWool()
-	{
-		BuildPasture();
-		GameObject sheep = Sheep();
-		InputHandler target = sheep.GetComponent<ModularInputHandler>();
-		ItemPrefab<ItemSetHat>(ItemEnum.ItemHatBasecap, h => h.hat = HatSpriteProvider.Hat.kHatBasecap, new ShopItem.CurrencyPrices(Resource.Gem, 1));
-		ItemScissor scissors = Item<ItemScissor>(ItemEnum.ItemScissors, new ShopItem.CurrencyPrices(Resource.Gem, 1));
-		ItemSetHat hat = Shop<ItemSetHat>(ItemEnum.ItemHatBasecap);
-		sheep.GetComponent<WoolSizeController>().woolSize = WoolSizeController.WoolSize.kSize3;
-
-		hat.ActivateItem(target);
-		StandIn.Run(3f);
-		scissors.ActivateItem(target);
-		StandIn.Run(5f);
-
-		Assert.Equal(HatSpriteProvider.Hat.kHatBasecap, sheep.GetComponent<BaseAnimationController>().GetHatSprite());
-		Assert.Equal(WoolSizeController.WoolSize.kSizeNone, sheep.GetComponent<WoolSizeController>().GetWoolSize());
-		Assert.Equal(8, mResources.ResourceAmounts[Resource.Gem]);
-		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
-	}
-
-	[Fact]
-	public void ABoughtSheepJoinsTheFlockRaisesThePriceAndTheFullPastureSaysSo()
-	{
-		BuildPasture();
-		ItemBuySheep buySheep = Item<ItemBuySheep>(ItemEnum.ItemBuySheep, new ShopItem.CurrencyPrices(Resource.Coin, 1));
-		buySheep.itemType = ShopItem.ShopItemType.kTypePlaceableItem;
+		Boot.Start();
+		Boot.TapToGame();
+		ItemBuySheep buySheep = (ItemBuySheep)Item(ItemEnum.ItemBuySheep);
 		buySheep.Unlock(); // as the shop tutorial does
-		mResources.AddResource(Resource.Coin, 100, false);
-		InputHandler spot = Spot(-2f, 1f);
-		StandIn.Step(0.02f);
+		ShopItem.CurrencyPrices coins = buySheep.itemPrice.Single(p => p.resource == Resource.Coin);
+		Assert.Equal(1, coins.amount);
+		int gems = Gems;
 
-		buySheep.ActivateItem(spot, null, null);
+		TapButton(DragOutOfTheShop(buySheep, new Vector2(700f, 250f)), "Button_Accept");
+		Boot.TapButton("ButtonYes"); // no coins yet: the shortfall is paid in gems
 		StandIn.Run(1f);
 		Assert.Equal(2, GlobalGameObjects.FlockManager.GetSheepCount());
-		Assert.Equal(99, mResources.ResourceAmounts[Resource.Coin]);
-		Assert.Equal(5, buySheep.itemPrice[0].amount);
-
-		GlobalGameObjects.FlockManager.maxSheep = 2;
-		buySheep.ActivateItem(spot, null, null);
-		StandIn.Run(1f);
-		Assert.Equal(2, GlobalGameObjects.FlockManager.GetSheepCount());
-		Assert.IsType<PopupQueue.PopupOKTextParameters>(PopupQueue.GetNextPopupParameters());
+		Assert.Equal(gems - 1, Gems);
+		Assert.Equal(5, coins.amount);
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
-	}
 
-	/// <summary>The spot on the pasture a placeable item is dropped on.</summary>
-	private static InputHandler Spot(float x, float z)
-	{
-		InputHandler spot = new GameObject("Spot").AddComponent<InputHandler>();
-		spot.transform.position = new Vector3(x, 0f, z);
-		return spot;
+		// The flock grown to what the largest pasture holds: the tile is grey, dragging it says the flock is full.
+		for (int i = GlobalGameObjects.FlockManager.GetSheepCount(); i < GlobalGameObjects.PastureLimitter.GetNumberOfMaxSheepForMaxPasture(); i++)
+			GlobalGameObjects.SheepSpawner.SpawnSheep(new Vector3(0f, 0f, 1f));
+		StandIn.Run(1f);
+		SpriteRenderer icon = Tile(buySheep).transform.Find("shopIconContainer/counterRotator/_iconSprite").GetComponent<SpriteRenderer>();
+		Assert.Same(Tile(buySheep).GetComponentInParent<ItemSelectionInputHandler>().materialGrayscaled, icon.sharedMaterial);
+		int flock = GlobalGameObjects.FlockManager.GetSheepCount();
+		Assert.Null(DragOutOfTheShop(buySheep, new Vector2(700f, 250f)));
+		Boot.TapButton("ButtonOK");
+		Assert.Equal(flock, GlobalGameObjects.FlockManager.GetSheepCount());
 	}
 
 	[Fact]
-	public void SeedlingsArePlantedAroundTheTap()
+	public void FlowerSeedsDraggedFromTheShopArePlantedAroundTheDropForTheirPetals()
 	{
-		BuildPasture();
-		ItemSeedling seedling = Item<ItemSeedling>(ItemEnum.ItemFlowerSeedling, new ShopItem.CurrencyPrices(Resource.Gem, 2));
-		seedling.itemType = ShopItem.ShopItemType.kTypePlaceableItem;
-		seedling.targetType = ObjectPool.ObjectType.kConsumableFlowerSeedling;
-		seedling.amount = 3;
+		Boot.Start();
+		Boot.TapToGame();
+		ItemSeedling seeds = (ItemSeedling)Item(ItemEnum.ItemFlowerSeedling);
+		seeds.Unlock(); // as its lesson does
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Petal, 10, false); // as picked flowers give
 
-		seedling.ActivateItem(Spot(-1f, 1f));
-		StandIn.Run(1f);
+		PlaceablePropInputHandler bag = DragOutOfTheShop(seeds, new Vector2(700f, 250f));
+		Vector3 spot = bag.transform.position;
+		TapButton(bag, "Button_Accept");
 
 		var planted = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableFlowerSeedling);
 		Assert.Equal(3, planted.Count);
-		Assert.All(planted, p => Assert.True(Vector3.Distance(p.transform.position, new Vector3(-1f, p.transform.position.y, 1f)) <= 1f));
-		Assert.Equal(8, mResources.ResourceAmounts[Resource.Gem]);
+		Assert.All(planted, p => Assert.True(Vector2.Distance(new Vector2(p.transform.position.x, p.transform.position.z), new Vector2(spot.x, spot.z)) <= 1f));
+		Assert.Equal(10 - 4, Amount(Resource.Petal));
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 
@@ -230,12 +141,8 @@ public partial class ShopTests : GameTest
 		Boot.Start();
 		Boot.TapToGame();
 		DiscountManager discounts = GlobalGameObjects.DiscountManager;
-		ShopItem campfire = GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemCampFire);
-		campfire.itemPrice[0].amount = 10; // prices worth a sale
-		campfire.itemPrice.Add(new ShopItem.CurrencyPrices(Resource.Wool, 3));
-		campfire.cooldownDuration = 30f;
-		campfire.Unlock(); // as its tutorial does
 		TutorialSystem.GetInstance().tutorialStates = "TutorialCampfire,kStateDone;\n"; // as a saved game holds it
+		var prices = GlobalGameObjects.ShopItemHolder.GetAllShopItems().ToDictionary(i => i, i => i.itemPrice.Select(p => p.amount).ToArray());
 		bool? announced = null;
 		discounts.OnDiscountChanged += on => announced = on;
 		StandIn.Run(5f);
@@ -243,33 +150,17 @@ public partial class ShopTests : GameTest
 
 		discounts.nextDiscountTime = DateTime.Now; // as a saved game whose sale time has come
 		StandIn.Run(1f);
-		Assert.Same(campfire, discounts.currentDiscountItem);
+		ShopItem sale = discounts.currentDiscountItem;
+		Assert.NotNull(sale);
 		Assert.True(announced);
-		Assert.Equal(new[] { 5, 2 }, campfire.itemPrice.Select(p => p.amount));
-		Assert.Equal(3f, campfire.cooldownDuration);
+		Assert.True(prices[sale].Sum() > 3 && sale.CanBeBought());
+		Assert.Equal(prices[sale].Select(a => Mathf.CeilToInt(a * (prices[sale].Sum() < 15 ? 0.5f : 2f / 3f))), sale.itemPrice.Select(p => p.amount));
 
 		StandIn.Run(120f);
 		Assert.Null(discounts.currentDiscountItem);
 		Assert.False(announced);
-		Assert.Equal(new[] { 10, 3 }, campfire.itemPrice.Select(p => p.amount));
-		Assert.Equal(30f, campfire.cooldownDuration);
+		Assert.Equal(prices[sale], sale.itemPrice.Select(p => p.amount));
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
-	}
-
-	[Fact]
-	public void ItemsUnlockWhenTheirLevelIsReached()
-	{
-		BuildPasture();
-		ItemPrefab<ItemInjection>(ItemEnum.ItemInjection, i => i.category = ShopItem.ShopItemCategory.kSheepItem, new ShopItem.CurrencyPrices(Resource.Gem, 2));
-		ItemInjection injection = Shop<ItemInjection>(ItemEnum.ItemInjection);
-		Assert.True(injection.IsLocked() && injection.ShowGreyscaledInShop() && !injection.CanBeBought());
-		Assert.Empty(GlobalGameObjects.ShopItemHolder.CheckUnlocks());
-
-		GlobalGameObjects.PlayerStats.Level = 2;
-		Assert.Equal(new IIconSupplier[] { injection }, GlobalGameObjects.ShopItemHolder.CheckUnlocks());
-		Assert.True(!injection.IsLocked() && injection.hasUnseenUnlock && injection.CanBeBought());
-		Assert.Contains(injection, GlobalGameObjects.ShopItemHolder.GetAvailableItemsForCategory(injection.category));
-		Assert.Empty(GlobalGameObjects.ShopItemHolder.CheckUnlocks());
 	}
 
 	[Fact]
@@ -278,16 +169,16 @@ public partial class ShopTests : GameTest
 		Boot.Start();
 		Boot.TapToGame();
 		ShopHud shop = GlobalGameObjects.ShopHud;
+		Assert.All(((ItemEnum[])Enum.GetValues(typeof(ItemEnum))).Skip(1), i => Assert.Equal(i, Item(i).itemIdentifier)); // the catalogue holds every item
+		Assert.True(Item(ItemEnum.ItemAnchor).IsLockedByEnvironment() && Item(ItemEnum.ItemAnchor).ShowGreyscaledInShop()); // a pirate's item
 
-		GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemApple).Unlock(); // as reaching its level does
+		Item(ItemEnum.ItemApple).Unlock(); // as reaching its level does
 		shop.OpenShop(); // as the tutorials open it
 		StandIn.Run(1f);
 		Assert.True(shop.shopVisible);
-		ShopHudItem[] tiles = UnityEngine.Object.FindObjectsOfType<ShopHudItem>();
-		Assert.NotEmpty(tiles);
-		ShopHudItem apple = tiles.Single(t => t.GetShopItem().itemIdentifier == ItemEnum.ItemApple);
-		Assert.Equal("1", apple.GetComponentInChildren<CCText>().Text); // its price, the gem icon beside it
-		Assert.InRange(apple.GetComponentsInChildren<Transform>().Single(t => t.name == "_Gem_icon").position.x, -2f, 0f);
+		ShopHudItem apple = Tile(Item(ItemEnum.ItemApple));
+		Assert.Equal("4", apple.GetComponentInChildren<CCText>().Text); // its price, the petal icon beside it
+		Assert.InRange(apple.GetComponentsInChildren<Transform>().Single(t => t.name == "_Petal_icon").position.x, -2f, 0f);
 
 		StandIn.PressKey(KeyCode.Escape);
 		StandIn.Step(StandIn.DefaultFrame);

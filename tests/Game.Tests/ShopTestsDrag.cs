@@ -6,26 +6,22 @@ using Xunit;
 public partial class ShopTests
 {
 	[Fact]
-	public void FoodDraggedFromTheShopOntoAHungrySheepFeedsItAndTakesThePrice()
+	public void FoodDraggedFromTheShopOntoAHungrySheepIsPaidInGemsForTheMissingPetalsAndFeedsIt()
 	{
 		Boot.Start();
 		Boot.TapToGame();
 		ItemFood apple = (ItemFood)GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemApple);
 		apple.Unlock(); // as reaching its level does
-		ShopHud shop = GlobalGameObjects.ShopHud;
-		shop.OpenShop();
-		StandIn.Run(1f);
-		Drag(new Vector2(40f, 60f), new Vector2(40f, 560f)); // scrolls the list to its last items, the food
 		FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps.First(s => !s.IsBaby());
 		sheep.food.value = -30f;
 		float before = sheep.food.value;
 		int gems = Gems;
 
-		ShopHudItem tile = Object.FindObjectsOfType<ShopHudItem>().Single(t => t.gameObject.activeInHierarchy && t.GetShopItem() == apple);
-		float y = GlobalGameObjects.UICamera.WorldToScreenPoint(tile.GetComponentInChildren<SpriteRenderer>().bounds.center).y;
-		Drag(new Vector2(40f, y), Camera.main.WorldToScreenPoint(sheep.transform.position));
+		Assert.Null(DragOutOfTheShop(apple, Camera.main.WorldToScreenPoint(sheep.transform.position)));
+		Assert.True(sheep.food.value <= before); // no petals: asked first
+		Boot.TapButton("ButtonYes");
 
-		Assert.Equal(gems - 1, Gems);
+		Assert.Equal(gems - apple.itemPrice.Single(p => p.resource == Resource.Petal).amount, Gems);
 		Assert.True(sheep.food.value > before + 25f, before + " -> " + sheep.food.value);
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}

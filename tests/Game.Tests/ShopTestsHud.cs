@@ -70,9 +70,7 @@ public partial class ShopTests
 	public void ALongPressOnALockedItemTellsItsUnmetLevelWithoutItsName()
 	{
 		OpenShop();
-		Drag(new Vector2(40f, 60f), new Vector2(40f, 610f)); // scrolls the list to its last items
-		Drag(new Vector2(40f, 60f), new Vector2(40f, 610f));
-		Vector2 point = new Vector2(40f, 300f);
+		Vector2 point = new Vector2(40f, TileY(GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemInjection))); // locked until level 2
 
 		StandIn.SetMousePosition(point);
 		StandIn.FeedTouch(0, point, TouchPhase.Began);

@@ -6,21 +6,52 @@ using Xunit;
 /// accepted or cancelled, and a placed prop moved again.</summary>
 public partial class ShopTests
 {
-	/// <summary>The campfire unlocked (as its tutorial does) and dragged out of the open shop's deco
-	/// tiles onto the pasture, its accept and cancel buttons up.</summary>
+	/// <summary>The campfire unlocked (as its tutorial does), wood for it in store (as felled trees give), and
+	/// dragged out of the open shop's deco tiles onto the pasture, its accept and cancel buttons up.</summary>
 	internal static PlaceablePropInputHandler DragCampfireOutOfTheShop()
 	{
-		GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemCampFire).Unlock();
-		GlobalGameObjects.ShopHud.OpenShop();
-		StandIn.Run(1f);
-		CategoryTab deco = Object.FindObjectsOfType<CategoryTab>().First(t => t.category == ShopItem.ShopItemCategory.kDecoObjects && !t.isBackButton);
-		Boot.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(deco.transform.position + new Vector3(0f, -0.01f, 0f)));
-		StandIn.Run(1f);
-		ShopHudItem tile = Object.FindObjectsOfType<ShopHudItem>().Single(t => t.gameObject.activeInHierarchy && t.GetShopItem().itemIdentifier == ItemEnum.ItemCampFire);
-		float y = GlobalGameObjects.UICamera.WorldToScreenPoint(tile.GetComponentInChildren<SpriteRenderer>().bounds.center).y;
+		ShopItem campfire = GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemCampFire);
+		campfire.Unlock();
+		GlobalGameObjects.ResourceManager.AddResource(Resource.Wood, campfire.itemPrice.Single().amount, false);
+		return DragOutOfTheShop(campfire, new Vector2(700f, 250f));
+	}
 
-		Drag(new Vector2(40f, y), new Vector2(700f, 250f));
-		return PlaceablePropInputHandler.currentlyPlaced.GetComponent<PlaceablePropInputHandler>();
+	/// <summary>The item's tile dragged out of the shop onto a screen point as a user does: the shop opened, the
+	/// item's tab tapped, its tile scrolled into view. The prop being placed, or null where none came out.</summary>
+	internal static PlaceablePropInputHandler DragOutOfTheShop(ShopItem item, Vector2 to)
+	{
+		ShopHud shop = GlobalGameObjects.ShopHud;
+		if (!shop.shopVisible) shop.OpenShop();
+		StandIn.Run(1f);
+		ShopItem.ShopItemCategory category = ShopItemCategoryRelations.GetParentCategoryFor(item.category);
+		category = category == ShopItem.ShopItemCategory.kNone ? item.category : category;
+		if (shop.GetCurrentlyShownCategory() != category)
+		{
+			CategoryTab tab = Object.FindObjectsOfType<CategoryTab>().First(t => t.category == category && !t.isBackButton);
+			Boot.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(tab.transform.position + new Vector3(0f, -0.01f, 0f)));
+			StandIn.Run(1f);
+		}
+		Drag(new Vector2(40f, TileY(item)), to);
+		return PlaceablePropInputHandler.currentlyPlaced == null ? null : PlaceablePropInputHandler.currentlyPlaced.GetComponent<PlaceablePropInputHandler>();
+	}
+
+	internal static ShopHudItem Tile(ShopItem item)
+	{
+		return Object.FindObjectsOfType<ShopHudItem>().Single(t => t.gameObject.activeInHierarchy && t.GetShopItem() == item);
+	}
+
+	/// <summary>The screen height of the item's tile in the open list, which is dragged until the tile is in view.</summary>
+	private static float TileY(ShopItem item)
+	{
+		float y = 0f;
+		for (int i = 0; i < 10; i++)
+		{
+			y = GlobalGameObjects.UICamera.WorldToScreenPoint(Tile(item).GetComponentInChildren<SpriteRenderer>().bounds.center).y;
+			if (y > 150f && y < 570f) break;
+			float by = Mathf.Clamp(360f - y, -500f, 500f);
+			Drag(new Vector2(40f, 360f - by / 2f), new Vector2(40f, 360f + by / 2f));
+		}
+		return y;
 	}
 
 	internal static void TapButton(PlaceablePropInputHandler prop, string name)
@@ -36,6 +67,8 @@ public partial class ShopTests
 
 	private static int Gems { get { return GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]; } }
 
+	private static int Wood { get { return GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood]; } }
+
 	internal static GameObject[] Campfires()
 	{
 		return ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropCampfire).ToArray();
@@ -46,15 +79,13 @@ public partial class ShopTests
 	{
 		Boot.Start();
 		Boot.TapToGame();
-		int gems = Gems;
 		PlaceablePropInputHandler prop = DragCampfireOutOfTheShop();
 		Vector3 spot = prop.transform.position;
 		spot.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(spot);
-		Assert.Equal(gems, Gems); // nothing paid while it is placed
 		Assert.False(GlobalGameObjects.ShopHud.IsShopOnScreen());
 
 		TapButton(prop, "Button_Accept");
-		Assert.Equal(gems - 1, Gems);
+		Assert.Equal(0, Wood); // its price, paid on accept
 		GameObject campfire = Campfires().Single();
 		Near(spot, campfire.transform.position); // on the ground where it was dropped
 		Assert.Null(campfire.GetComponent<PlaceablePropInputHandler>());
@@ -72,12 +103,12 @@ public partial class ShopTests
 	{
 		Boot.Start();
 		Boot.TapToGame();
-		int gems = Gems;
 		PlaceablePropInputHandler prop = DragCampfireOutOfTheShop();
+		int wood = Wood;
 
 		TapButton(prop, "Button_Cancel");
 		Assert.Empty(Campfires());
-		Assert.Equal(gems, Gems);
+		Assert.Equal(wood, Wood);
 		Assert.True(GlobalGameObjects.ShopHud.IsShopOnScreen());
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}

@@ -304,6 +304,7 @@ public partial class WorldTests : GameTest
 		Boot.Tap(Camera.main.WorldToScreenPoint(fire.GetComponent<Collider>().bounds.center));
 		StandIn.Run(1f);
 		Boot.TapButton("ButtonYes");
+		Boot.TapButton("ButtonYes"); // the campfire's wood is missing: paid in gems
 		StandIn.Run(4f);
 		NoFaults();
 		// Restored to full and lit again, so it has burnt a little since.
