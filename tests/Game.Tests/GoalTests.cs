@@ -169,8 +169,7 @@ public partial class GoalTests : GameTest
 
 		tutorials.SkipTutorial();
 		StandIn.Run(1f);
-		Assert.True(tutorials.IsTutorialFinished<TutorialFeedSheep>());
-		Assert.True(tutorials.IsTutorialFinished<TutorialCampfire>());
+		Assert.All(tutorials.tutorialStates.Split(new[] { ";\n" }, StringSplitOptions.RemoveEmptyEntries), t => Assert.EndsWith(",kStateDone", t));
 		Assert.False(tutorials.IsTutorialTarget(sheep));
 		Assert.False(ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemHerbSeedling).isLocked);
 		Assert.True(GlobalGameObjects.ChallengeController.allowGemQuests);
