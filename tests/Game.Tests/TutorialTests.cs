@@ -175,10 +175,7 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void ALongPressOnAShopItemAndTwoMergedCloudsFinishTheirLessons()
 	{
-		Boot.Start();
-		Tutorials.tutorialStates = string.Concat(Tutorials.tutorialStates.Split(new[] { ";\n" }, StringSplitOptions.RemoveEmptyEntries).Select(r => r.Split(',')[0])
-			.Select(t => t + (t == "TutorialLongpressItem" ? ",kStateAvailable,True" : t == "TutorialMergeClouds" ? ",kStateAvailable,False" : ",kStateDone") + ";\n")); // back after the level-up lesson
-		Boot.TapToGame();
+		TutorialTestsLate.StartWith("TutorialLongpressItem", "TutorialMergeClouds"); // back after the level-up lesson
 		GameObject chest = GlobalGameObjects.ShopHud.GetChest();
 		Assert.True(Boot.RunUntil(() => IsState<TutorialLongpressItem>(Tutorial.TutorialState.kStateHighlight), 30f));
 		Assert.True(Tutorials.IsTutorialTarget(chest));
@@ -205,7 +202,6 @@ public class TutorialTests : GameTest
 		Assert.True(Tutorials.IsTutorialFinished<TutorialMergeClouds>());
 	}
 
-	/// <summary>Taps the active button of that name.</summary>
 	[Fact]
 	public void AStarTappedAtTheStorageLimitStartsItsLesson()
 	{
@@ -224,10 +220,9 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void ALessonLeftUnsolvedForItsTimeShowsAHintOnASheep()
 	{
-		Boot.Start();
-		Boot.TapToGame();
+		TutorialTestsLate.StartWith("TutorialMergeClouds", "TutorialHint"); // a lesson only the player solves (a sheep eats by itself)
 		FlockSheep other = NewSheep(0f);
-		ReadLesson<TutorialFeedSheep>(Sheep.gameObject); // then left alone
+		ReadLesson<TutorialMergeClouds>(Sheep.gameObject); // then left alone
 		Assert.Equal(Tutorial.TutorialState.kStateAvailable, Tutorials.GetTutorialState<TutorialHint>());
 		StandIn.Run(120f, 0.1f);
 		Assert.Equal(Tutorial.TutorialState.kStateHighlight, Tutorials.GetTutorialState<TutorialHint>());
@@ -237,7 +232,7 @@ public class TutorialTests : GameTest
 		TapWorld(other.gameObject); // the dot gives way to the hint of the stuck lesson
 		StandIn.Run(1f);
 		PopupSpeechbubble bubble = UnityEngine.Object.FindObjectOfType<PopupSpeechbubble>();
-		Assert.Contains(bubble.GetComponentsInChildren<CCText>(), t => t.Text == galrerel.Language.Get("T_HINT_EAT"));
+		Assert.Contains(bubble.GetComponentsInChildren<CCText>(), t => t.Text == galrerel.Language.Get("T_HINT_MERGE_CLOUDS"));
 	}
 
 	/// <summary>A player back in the game after the flower lesson: the rate-me lesson, queued on

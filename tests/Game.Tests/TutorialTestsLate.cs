@@ -49,7 +49,7 @@ public class TutorialTestsLate : GameTest
 	}
 
 	/// <summary>A player back in the game with every lesson done but these: the first queued (none when null), the others still to come.</summary>
-	private static GameObject StartWith(params string[] late)
+	internal static GameObject StartWith(params string[] late)
 	{
 		Boot.Start();
 		Tutorials.tutorialStates = string.Concat(Tutorials.tutorialStates.Split(new[] { ";\n" }, StringSplitOptions.RemoveEmptyEntries).Select(r => r.Split(',')[0])

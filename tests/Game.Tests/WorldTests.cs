@@ -118,13 +118,15 @@ public partial class WorldTests : GameTest
 		StandIn.Step(0.02f);
 	}
 
-	/// <summary>The clouds the wind has brought into the game camera's view, the biggest first.</summary>
+	/// <summary>The clouds the wind has brought into the game camera's view over the pasture (a drag keeps
+	/// a cloud within its bounds), the biggest first.</summary>
 	private static List<Cloud.CloudSizeController> CloudsInView()
 	{
 		List<Cloud.CloudSizeController> clouds = Cloud.CloudSizeController.GetActiveClouds().FindAll(c =>
 		{
 			Vector3 point = Camera.main.WorldToScreenPoint(c.transform.position);
-			return point.z > 0f && point.x > 50f && point.x < Screen.width - 50f && point.y < Screen.height - 50f;
+			return point.z > 0f && point.x > 50f && point.x < Screen.width - 50f && point.y < Screen.height - 50f
+				&& GlobalGameObjects.WorldConstraints.IsInWorldBounds(c.transform.position);
 		});
 		clouds.Sort((a, b) => b.GetSize() - a.GetSize());
 		return clouds;
