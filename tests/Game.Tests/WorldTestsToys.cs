@@ -48,7 +48,7 @@ public partial class WorldTests
 	}
 
 	[Fact]
-	public void Swing_a_sheep_rides_it_a_tap_pushes_it_the_ride_ends_with_a_jump_and_wears_it_out_and_a_gem_rebuilds_it()
+	public void Swing_a_sheep_rides_it_a_tap_pushes_it_the_ride_ends_with_a_jump_and_wears_it_out_and_its_price_in_gems_rebuilds_it()
 	{
 		SwingController swing = InGame(ObjectPool.ObjectType.kPropSwing, 1f).GetComponent<SwingController>();
 		ToyDecayHandler decay = swing.GetComponent<ToyDecayHandler>();
@@ -70,11 +70,14 @@ public partial class WorldTests
 
 		StandIn.Run(2f);
 		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
-		Boot.Tap(Camera.main.WorldToScreenPoint(swing.GetComponent<Collider>().bounds.max - new Vector3(0.1f, 0.1f, 0f))); // off the sheep: a gem rebuilds it
+		int gemsNeeded = ResourceManager.GetGemCostForMissingResources(swing.GetComponent<PlaceableObjectData>().GetShopItem().itemPrice);
+		Boot.Tap(Camera.main.WorldToScreenPoint(swing.GetComponent<Collider>().bounds.max - new Vector3(0.1f, 0.1f, 0f))); // off the sheep: rebuild it at its price
 		Boot.TapButton("ButtonYes");
+		Boot.TapButton("ButtonYes"); // the wood and stars the player lacks, paid in gems
 		StandIn.Run(4f);
 		NoFaults();
-		Assert.Equal(gems - 1, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+		Assert.True(gemsNeeded > 0);
+		Assert.Equal(gems - gemsNeeded, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
 		Assert.Equal(1f, decay.decayValue);
 		Assert.True(Boot.RunUntil(() => swing.CanBeUsed(sheep.transform.position), 5f));
 	}
