@@ -222,6 +222,23 @@ public static partial class Scenes
 		fire.GetComponent<FireDecayHandler>().completeObject = complete; // what the rebuild shows and bounces
 		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefFireDecay", fire);
 
+		// The water placed from the shop: the bucket and the watering can are water a thirsty sheep finds and drinks
+		// (Consumable.FindWater, the Items layer); the well is a prop whose water stands in its child.
+		foreach (var (name, type, water) in new[] { ("prefBucket", ObjectPool.ObjectType.kDefaultWaterBucket, 100f),
+			("prefab_watercan_fx", ObjectPool.ObjectType.kConsumableWateringCan, 50f) })
+		{
+			GameObject prefab = PrefabObject(name, typeof(SpriteRenderer), typeof(PlaceableObjectData), typeof(PlaceableObject));
+			StandIn.AddAsset("AssetBundles/prefabs.hd_default/" + name, Water(prefab, type, water));
+		}
+		GameObject well = PrefabObject("prefWellDecay", typeof(SpriteRenderer));
+		TapTarget(well, new Vector3(0.8f, 1f, 0.4f));
+		Add<Prop>(well).poolType = ObjectPool.ObjectType.kPropWell;
+		Add<LongPressable>(well); // a long press picks it up to move it again (Prop)
+		foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(ShadowMeshGenerator), typeof(WellController) })
+			Serialized(well.AddComponent(t), t.Name, 0);
+		Water(PrefabChild("Water", well), ObjectPool.ObjectType.kPropWell, 500f);
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefWellDecay", well);
+
 		// The cloud: dragged on the Clouds layer, sized and raining.
 		GameObject cloud = PrefabObject("Cloud");
 		cloud.layer = Layer("Clouds");
@@ -231,6 +248,21 @@ public static partial class Scenes
 			Serialized(cloud.AddComponent(t), t.Name, 0);
 		PrefabChild("CloudSprite", cloud, typeof(SpriteRenderer));
 		StandIn.AddAsset("Prefabs/Cloud/Cloud", cloud);
+	}
+
+	/// <summary>Water on the Items layer: a consumable that gives only water, its surface sinking as it is drunk.</summary>
+	private static GameObject Water(GameObject go, ObjectPool.ObjectType type, float amount)
+	{
+		go.layer = Layer("Items");
+		go.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.4f, 0.4f);
+		ObjectConsumable water = Add<ObjectConsumable>(go);
+		water.poolType = type;
+		water.consumableTypeName = type.ToString().Substring(1);
+		water.maxConsumeValue = amount;
+		water.consumeValue = amount;
+		water.waterFactor = 1f;
+		water.visual = PrefabChild("visual", go, typeof(SpriteRenderer)).transform;
+		return go;
 	}
 
 	// ---- the shop holder prefab's category list: icon, back icon, headline and text of each category;

@@ -98,6 +98,29 @@ public partial class ShopTests
 		Near(spot, Campfires().Single().transform.position);
 	}
 
+	/// <summary>Water from the shop (issue 20): the bucket or the well unlocked, its price in store, dragged out and
+	/// accepted; a thirsty sheep goes to it and drinks.</summary>
+	[Theory]
+	[InlineData(ItemEnum.ItemWater, typeof(StateDrinkFromWaterbucket))]
+	[InlineData(ItemEnum.ItemWell, typeof(StateDrinking))]
+	public void WaterPlacedFromTheShopIsWaterAThirstySheepDrinks(ItemEnum item, System.Type drinking)
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		ShopItem water = GlobalGameObjects.ShopItemHolder.GetItem(item);
+		water.Unlock();
+		foreach (ShopItem.CurrencyPrices price in water.itemPrice) GlobalGameObjects.ResourceManager.AddResource(price.resource, price.amount, false);
+		TapButton(DragOutOfTheShop(water, new Vector2(700f, 250f)), "Button_Accept");
+		Consumable drunk = ObjectPool.GetInstance().GetObjectsInPasture(water.poolType).Single().GetComponentInChildren<Consumable>();
+		FlockSheep sheep = Object.FindObjectOfType<FlockSheep>();
+		sheep.water.value = -40f;
+		Assert.True(Boot.RunUntil(() => sheep.GetComponent<SheepStateMachine>().GetCurrentState().GetType() == drinking, 90f));
+		StandIn.Run(2f);
+		Assert.True(sheep.water.value > -40f);
+		Assert.True(drunk.consumeValue < drunk.maxConsumeValue);
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
+	}
+
 	[Fact]
 	public void ACancelledCampfireGoesBackAndNothingIsPaid()
 	{
