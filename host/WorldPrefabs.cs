@@ -119,7 +119,7 @@ public static partial class Scenes
 	// ---- the toys: a tap target on the pasture that wears with use; a sheep dropped on it plays its state ----
 	private static void ToyPrefabs()
 	{
-		GameObject swing = Toy<SwingController>("prefSwingDecay", typeof(StateUseSwing), typeof(SwingInputModule), typeof(LongPressable), typeof(Prop));
+		GameObject swing = Toy<SwingController>("prefSwingDecay", ObjectPool.ObjectType.kPropSwing, typeof(StateUseSwing), typeof(SwingInputModule), typeof(LongPressable), typeof(Prop));
 		swing.GetComponent<Prop>().poolType = ObjectPool.ObjectType.kPropSwing; // a long press picks it up to move it again
 		Transform anchors = PrefabChild("Swing", PrefabChild("SwingRoot", PrefabChild("Root", swing)), typeof(SpriteRenderer)).transform;
 		foreach (string anchor in new[] { "SheepAnchorLeft", "SheepAnchorRight", "SheepAnchorBaby" })
@@ -127,11 +127,11 @@ public static partial class Scenes
 		anchors.parent.localPosition = new Vector3(0f, 1.5f, 0f);
 		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefSwingDecay", swing);
 
-		GameObject seesaw = Toy<SeeSawController>("prefSeeSawDecay", typeof(StateUseSeeSaw), typeof(SeeSawInputModule));
+		GameObject seesaw = Toy<SeeSawController>("prefSeeSawDecay", ObjectPool.ObjectType.kPropSeesaw, typeof(StateUseSeeSaw), typeof(SeeSawInputModule));
 		seesaw.GetComponent<SeeSawController>().board = PrefabChild("Board", seesaw, typeof(SpriteRenderer)).transform;
 		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefSeeSawDecay", seesaw);
 
-		GameObject trampoline = Toy<TrampolineController>("prefTrampolineDecay", null);
+		GameObject trampoline = Toy<TrampolineController>("prefTrampolineDecay", ObjectPool.ObjectType.kPropTrampoline, null);
 		GameObject mat = PrefabChild("Mat", trampoline, typeof(SpriteRenderer), typeof(BoxCollider), typeof(ItemCollider));
 		mat.layer = Layer("CollisionObject3D"); // what a falling sheep lands on
 		mat.GetComponent<BoxCollider>().size = new Vector3(1f, 0.4f, 0.4f);
@@ -139,7 +139,7 @@ public static partial class Scenes
 		trampoline.GetComponent<TrampolineController>().mat = mat.transform;
 		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefTrampolineDecay", trampoline);
 
-		GameObject sledge = Toy<SledgeController>("pref_sledge", typeof(StateUseSledge), typeof(SledgeInputModule), typeof(PhysicObject));
+		GameObject sledge = Toy<SledgeController>("pref_sledge", ObjectPool.ObjectType.kPropSledge, typeof(StateUseSledge), typeof(SledgeInputModule), typeof(PhysicObject));
 		PrefabChild("SheepAnchor", PrefabChild("rotation", sledge.GetComponent<ToyDecayHandler>().completeObject)).transform.localPosition = new Vector3(0f, 0.3f, 0f);
 		StandIn.AddAsset("Prefabs/Props/WinterObjects/pref_sledge", sledge);
 		SnowballPrefabs();
@@ -173,8 +173,9 @@ public static partial class Scenes
 		}
 	}
 
-	/// <summary>A toy as its prefab holds it; useState names the state a sheep dropped on it plays (PlanTarget.defaultState).</summary>
-	private static GameObject Toy<T>(string name, Type useState, params Type[] more) where T : Toy
+	/// <summary>A toy as its prefab holds it: its pool type finds its shop item; useState names the state a sheep
+	/// dropped on it plays (PlanTarget.defaultState).</summary>
+	private static GameObject Toy<T>(string name, ObjectPool.ObjectType poolType, Type useState, params Type[] more) where T : Toy
 	{
 		GameObject toy = PrefabObject(name, typeof(SpriteRenderer));
 		TapTarget(toy, new Vector3(1f, 1f, 0.4f));
@@ -186,6 +187,7 @@ public static partial class Scenes
 		decay.minutesToBeRemoved = 10f;
 		decay.durabilityUsePerActivation = 0.05f;
 		decay.completeObject = PrefabChild("Complete", toy); // what the rebuild shows and bounces
+		toy.GetComponent<T>().poolType = poolType;
 		if (useState != null) toy.GetComponent<T>().defaultState = new TextAsset(string.Empty) { name = useState.Name };
 		return toy;
 	}
