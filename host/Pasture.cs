@@ -185,12 +185,14 @@ public static partial class Scenes
 			(ItemEnum.ItemGoblet, typeof(ItemGoblet), Resource.Gem, 3), (ItemEnum.ItemAlpecin, typeof(ItemAlpecin), Resource.Gem, 4),
 			(ItemEnum.ItemPuberty, typeof(ItemPuberty), Resource.Gem, 4), (ItemEnum.ItemSexChange, typeof(ItemSexChange), Resource.Gem, 5),
 			(ItemEnum.ItemAddHappyStar, typeof(ItemAddHappyStar), Resource.Gem, 6) })
-			ShopItemPrefab(type, item, sheep, resource, amount);
+			ShopItemPrefab(type, item, sheep, resource, amount).allowDiscount = item != ItemEnum.ItemGoblet; // its price follows the flock
 		// The goblet's use takes its rising cup and a sparkle for each sheep from the pool.
 		StandIn.AddAsset("Prefabs/Props/pref_goblet", PrefabObject("pref_goblet", typeof(SpriteRenderer)));
 		StandIn.AddAsset("Prefabs/prefabSheepGobletParticle", PrefabObject("prefabSheepGobletParticle", typeof(ParticleSystem)));
 		// A sheep is dragged out of the shop as the pool's shop sheep and dropped on the pasture.
-		Placeable(ShopItemPrefab<ItemBuySheep>(ItemEnum.ItemBuySheep, sheep, Resource.Coin, 1), ObjectPool.ObjectType.kSheepShop, "Prefabs/Sheep/prefBuySheep");
+		ItemBuySheep buySheep = ShopItemPrefab<ItemBuySheep>(ItemEnum.ItemBuySheep, sheep, Resource.Coin, 1);
+		buySheep.allowDiscount = false; // its price follows the flock
+		Placeable(buySheep, ObjectPool.ObjectType.kSheepShop, "Prefabs/Sheep/prefBuySheep");
 
 		// Colours and hats: the colour and the hat follow the item's name; ear muffs, fur hat and woolen cap cover the ears.
 		foreach (ItemEnum item in Enum.GetValues(typeof(ItemEnum)))

@@ -113,6 +113,13 @@ public partial class ShopTests : GameTest
 		Assert.Null(DragOutOfTheShop(buySheep, new Vector2(700f, 250f)));
 		Boot.TapButton("ButtonOK");
 		Assert.Equal(flock, GlobalGameObjects.FlockManager.GetSheepCount());
+
+		// A sale rolled on the full flock leaves the sheep out and says nothing of it (the sheep's price follows the flock).
+		TutorialSystem.GetInstance().tutorialStates = "TutorialCampfire,kStateDone;\n"; // as a saved game holds it
+		GlobalGameObjects.DiscountManager.nextDiscountTime = DateTime.Now;
+		StandIn.Run(1f);
+		Assert.NotNull(GlobalGameObjects.DiscountManager.currentDiscountItem);
+		Assert.False(GlobalGameObjects.PopupManager.IsPopupOpen());
 	}
 
 	[Fact]
