@@ -48,7 +48,7 @@ public partial class WorldTests
 	}
 
 	[Fact]
-	public void Swing_a_sheep_rides_it_a_tap_pushes_it_the_ride_ends_with_a_jump_and_wears_it_out_and_a_gem_rebuilds_it()
+	public void Swing_a_sheep_rides_it_a_tap_pushes_it_the_ride_ends_with_a_jump_and_wears_it_out_and_its_price_rebuilds_it()
 	{
 		SwingController swing = InGame(ObjectPool.ObjectType.kPropSwing, 1f).GetComponent<SwingController>();
 		ToyDecayHandler decay = swing.GetComponent<ToyDecayHandler>();
@@ -70,11 +70,13 @@ public partial class WorldTests
 
 		StandIn.Run(2f);
 		int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
-		Boot.Tap(Camera.main.WorldToScreenPoint(swing.GetComponent<Collider>().bounds.max - new Vector3(0.1f, 0.1f, 0f))); // off the sheep: a gem rebuilds it
+		int cost = ResourceManager.GetGemCostForMissingResources(GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemSwing).itemPrice);
+		Boot.Tap(Camera.main.WorldToScreenPoint(swing.GetComponent<Collider>().bounds.max - new Vector3(0.1f, 0.1f, 0f))); // off the sheep: its price rebuilds it
 		Boot.TapButton("ButtonYes");
+		Boot.TapButton("ButtonYes"); // no wood or stars yet: paid in gems
 		StandIn.Run(4f);
 		NoFaults();
-		Assert.Equal(gems - 1, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+		Assert.Equal(gems - cost, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
 		Assert.Equal(1f, decay.decayValue);
 		Assert.True(Boot.RunUntil(() => swing.CanBeUsed(sheep.transform.position), 5f));
 	}
