@@ -49,6 +49,18 @@ public static partial class Scenes
 		Add<ActivateOnTap>(go);
 	}
 
+	/// <summary>A prop placed on the pasture from the shop: a sprite, a tap target and a place on the pasture; its pool
+	/// type finds its shop item, and a long press picks it up to move it again.</summary>
+	private static GameObject PlacedProp(string name, ObjectPool.ObjectType poolType, Vector3 size)
+	{
+		GameObject prop = PrefabObject(name, typeof(SpriteRenderer));
+		TapTarget(prop, size);
+		foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(ShadowMeshGenerator), typeof(LongPressable), typeof(Prop) })
+			Serialized(prop.AddComponent(t), t.Name, 0);
+		prop.GetComponent<Prop>().poolType = poolType;
+		return prop;
+	}
+
 	// ---- the shop chest: a tap on it opens the shop (ShopChestController registers with its ActivateOnTap);
 	// the back band's sprite marks the shop's right edge (ShopHud.GetCurrentWidth); the big chest's
 	// front carries the discount sign (ShopHud.OnDiscountChanged) ----
@@ -230,12 +242,8 @@ public static partial class Scenes
 			GameObject prefab = PrefabObject(name, typeof(SpriteRenderer), typeof(PlaceableObjectData), typeof(PlaceableObject));
 			StandIn.AddAsset("AssetBundles/prefabs.hd_default/" + name, Water(prefab, type, water));
 		}
-		GameObject well = PrefabObject("prefWellDecay", typeof(SpriteRenderer));
-		TapTarget(well, new Vector3(0.8f, 1f, 0.4f));
-		Add<Prop>(well).poolType = ObjectPool.ObjectType.kPropWell;
-		Add<LongPressable>(well); // a long press picks it up to move it again (Prop)
-		foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(ShadowMeshGenerator), typeof(WellController) })
-			Serialized(well.AddComponent(t), t.Name, 0);
+		GameObject well = PlacedProp("prefWellDecay", ObjectPool.ObjectType.kPropWell, new Vector3(0.8f, 1f, 0.4f));
+		Add<WellController>(well);
 		Water(PrefabChild("Water", well), ObjectPool.ObjectType.kPropWell, 500f);
 		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefWellDecay", well);
 

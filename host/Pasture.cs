@@ -257,8 +257,7 @@ public static partial class Scenes
 			Placeable(seedling, bag, "Prefabs/Seedlings/Bags/pref" + item.ToString().Substring(4).Replace("Seedling", string.Empty) + "Bag");
 		}
 
-		// The plain props the pool loads for the deco items: a sprite, a tap target and a place on the pasture; a long
-		// press picks one up to move it again.
+		// The plain props the pool loads for the deco items (PlacedProp).
 		const string farm = "Prefabs/Props/FarmObjects/", pirate = "Prefabs/Props/PirateObjects/", west = "Prefabs/Props/CowboyObjects/",
 			winter = "Prefabs/Props/WinterObjects/", easter = "Prefabs/Props/EasterObjects/";
 		foreach (var (prop, path) in new[] {
@@ -280,14 +279,7 @@ public static partial class Scenes
 			(ObjectPool.ObjectType.kPropSingingSanta, winter + "pref_santa"), (ObjectPool.ObjectType.kPropStreetLight, winter + "pref_streetlights"),
 			(ObjectPool.ObjectType.kPropIlluminatedSheep, winter + "pref_lightdeko"), (ObjectPool.ObjectType.kPropEasterBasket, easter + "pref_basket_complete"),
 			(ObjectPool.ObjectType.kPropEasterIslandStatue, easter + "pref_statue_easter_island"), (ObjectPool.ObjectType.kPropFabergeEgg, easter + "pref_faberge") })
-		{
-			GameObject placed = PrefabObject(path.Substring(path.LastIndexOf('/') + 1), typeof(SpriteRenderer));
-			TapTarget(placed, new Vector3(0.6f, 0.8f, 0.4f));
-			foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(ShadowMeshGenerator), typeof(LongPressable), typeof(Prop) })
-				Serialized(placed.AddComponent(t), t.Name, 0);
-			placed.GetComponent<Prop>().poolType = prop;
-			StandIn.AddAsset(path, placed);
-		}
+			StandIn.AddAsset(path, PlacedProp(path.Substring(path.LastIndexOf('/') + 1), prop, new Vector3(0.6f, 0.8f, 0.4f)));
 	}
 
 	/// <summary>A shop item placed on the pasture as an object of the pool; bagPath names the prefab the

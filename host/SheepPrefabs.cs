@@ -42,7 +42,6 @@ public static partial class Scenes
 		GameObject beam = PrefabObject("pref_ResurrectionBeam", typeof(Animator), typeof(LightMeshGenerator), typeof(LightZone), typeof(ResurrectionBeam));
 		PrefabChild("beam", beam, typeof(SpriteRenderer));
 		StandIn.AddAsset("Prefabs/tombstone/pref_ResurrectionBeam", beam);
-
 	}
 
 	/// <summary>A grown sheep (or a lamb) as its prefab holds it: components, needs and parts.</summary>

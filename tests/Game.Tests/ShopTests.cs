@@ -93,13 +93,13 @@ public partial class ShopTests : GameTest
 		buySheep.Unlock(); // as the shop tutorial does
 		ShopItem.CurrencyPrices coins = buySheep.itemPrice.Single(p => p.resource == Resource.Coin);
 		Assert.Equal(1, coins.amount);
-		int gems = Gems;
+		int gems = Amount(Resource.Gem);
 
 		TapButton(DragOutOfTheShop(buySheep, new Vector2(700f, 250f)), "Button_Accept");
 		Boot.TapButton("ButtonYes"); // no coins yet: the shortfall is paid in gems
 		StandIn.Run(1f);
 		Assert.Equal(2, GlobalGameObjects.FlockManager.GetSheepCount());
-		Assert.Equal(gems - 1, Gems);
+		Assert.Equal(gems - 1, Amount(Resource.Gem));
 		Assert.Equal(5, coins.amount);
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 

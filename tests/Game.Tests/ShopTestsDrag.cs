@@ -15,13 +15,13 @@ public partial class ShopTests
 		FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps.First(s => !s.IsBaby());
 		sheep.food.value = -30f;
 		float before = sheep.food.value;
-		int gems = Gems;
+		int gems = Amount(Resource.Gem);
 
 		Assert.Null(DragOutOfTheShop(apple, Camera.main.WorldToScreenPoint(sheep.transform.position)));
 		Assert.True(sheep.food.value <= before); // no petals: asked first
 		Boot.TapButton("ButtonYes");
 
-		Assert.Equal(gems - apple.itemPrice.Single(p => p.resource == Resource.Petal).amount, Gems);
+		Assert.Equal(gems - apple.itemPrice.Single(p => p.resource == Resource.Petal).amount, Amount(Resource.Gem));
 		Assert.True(sheep.food.value > before + 25f, before + " -> " + sheep.food.value);
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}

@@ -65,10 +65,6 @@ public partial class ShopTests
 		Assert.True(Vector3.Distance(expected, actual) < 0.001f, expected + " expected, " + actual + " found");
 	}
 
-	private static int Gems { get { return GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]; } }
-
-	private static int Wood { get { return GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood]; } }
-
 	internal static GameObject[] Campfires()
 	{
 		return ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropCampfire).ToArray();
@@ -85,7 +81,7 @@ public partial class ShopTests
 		Assert.False(GlobalGameObjects.ShopHud.IsShopOnScreen());
 
 		TapButton(prop, "Button_Accept");
-		Assert.Equal(0, Wood); // its price, paid on accept
+		Assert.Equal(0, Amount(Resource.Wood)); // its price, paid on accept
 		GameObject campfire = Campfires().Single();
 		Near(spot, campfire.transform.position); // on the ground where it was dropped
 		Assert.Null(campfire.GetComponent<PlaceablePropInputHandler>());
@@ -127,11 +123,11 @@ public partial class ShopTests
 		Boot.Start();
 		Boot.TapToGame();
 		PlaceablePropInputHandler prop = DragCampfireOutOfTheShop();
-		int wood = Wood;
+		int wood = Amount(Resource.Wood);
 
 		TapButton(prop, "Button_Cancel");
 		Assert.Empty(Campfires());
-		Assert.Equal(wood, Wood);
+		Assert.Equal(wood, Amount(Resource.Wood));
 		Assert.True(GlobalGameObjects.ShopHud.IsShopOnScreen());
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
@@ -143,7 +139,7 @@ public partial class ShopTests
 		Boot.TapToGame();
 		GameObject campfire = Place(ObjectPool.ObjectType.kPropCampfire);
 		Vector3 start = campfire.transform.position;
-		int gems = Gems;
+		int gems = Amount(Resource.Gem);
 
 		PlaceablePropInputHandler prop = MoveAgain(campfire);
 		Assert.True(Vector3.Distance(start, campfire.transform.position) > 1f);
@@ -155,7 +151,7 @@ public partial class ShopTests
 		TapButton(prop, "Button_Accept");
 		Near(moved, Campfires().Single().transform.position);
 		Near(moved, campfire.GetComponent<PlaceableObject>().Position); // saved there
-		Assert.Equal(gems, Gems);
+		Assert.Equal(gems, Amount(Resource.Gem));
 		Assert.Null(campfire.GetComponent<PlaceablePropInputHandler>());
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
