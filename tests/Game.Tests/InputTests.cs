@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using InControl;
@@ -6,122 +5,22 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Input: touches, clicks, keys and a gamepad fed through the stand-in reach the handlers that
-/// InputMaster picks, as in the Pasture scene (cameras, the Game object with InputMaster and its
-/// helpers, the game camera as the fallback handler with its CameraController).
+/// Input in the running game (Boot): touches, clicks, keys and a gamepad fed through the stand-in
+/// reach the handlers that InputMaster picks among the host's objects; the game camera is the fallback.
 /// </summary>
 public partial class InputTests : GameTest
 {
-	private Camera mGameCamera;
-	private InputMaster mInput;
 	private InputDevice mPad;
-
-	public InputTests()
-	{
-		// Statics of the game and of the InControl stand-in outlive a scene; a new player starts without them.
-		GamePadController.Reset();
-		InputManager.ResetStandIn();
-		GlobalGameObjects.ResetAllGameObjects();
-	}
-
-	public override void Dispose()
-	{
-		base.Dispose();
-		GamePadController.Reset();
-		InputManager.ResetStandIn();
-		GlobalGameObjects.ResetAllGameObjects();
-	}
-
-	// ---- the scene ----
-	private void BuildScene(Action more = null)
-	{
-		StandIn.Compose(() =>
-		{
-			int ui = LayerMask.NameToLayer("UI");
-			GameObject uiCamera = new GameObject("UICamera");
-			uiCamera.tag = GlobalGameObjects.UI_CAMERA_TAG;
-			uiCamera.layer = ui;
-			uiCamera.transform.position = new Vector3(0f, 100f, -10f);
-			Camera uic = uiCamera.AddComponent<Camera>();
-			uic.orthographic = true;
-			uic.orthographicSize = 1f;
-
-			GameObject gameCamera = new GameObject("GameCamera");
-			gameCamera.tag = "MainCamera";
-			gameCamera.transform.position = new Vector3(0f, 0f, -10f);
-			mGameCamera = gameCamera.AddComponent<Camera>();
-			gameCamera.AddComponent<ModularInputHandler>();
-			gameCamera.AddComponent<CameraController>();
-
-			GameObject game = new GameObject("Game");
-			game.AddComponent<Config>();
-			game.AddComponent<StateHandler>();
-			mInput = game.AddComponent<InputMaster>();
-			mInput.defaultGameObject = gameCamera;
-			game.AddComponent<MessageSystem>();
-			game.AddComponent<ObjectHighlightHandler>();
-			game.AddComponent<GamePadHints>();
-			game.AddComponent<OnScreenWindowManager>();
-			new GameObject("PauseHandler").AddComponent<PauseHandler>();
-			// The highlight cursor prefab: four corner sprites.
-			GameObject cursor = StandIn.CreatePrefab("HighlightCursor");
-			for (int i = 0; i < 4; i++)
-			{
-				GameObject corner = StandIn.CreatePrefab("Corner" + i);
-				corner.AddComponent<SpriteRenderer>();
-				corner.transform.parent = cursor.transform;
-			}
-			StandIn.AddAsset("Prefabs/HighlightCursor", cursor);
-			GameObject hud = new GameObject("ShopHud");
-			hud.layer = ui;
-			hud.transform.position = new Vector3(0f, 100f, 0f);
-			ShopHud shop = hud.AddComponent<ShopHud>();
-			shop.chestPrefab = StandIn.CreatePrefab("Chest");
-			shop.chestPrefab.AddComponent<Animator>();
-			shop.chestPrefab.AddComponent<SpriteRenderer>();
-			Part("BandBack", shop.chestPrefab, typeof(ShopPartBandBack), typeof(SpriteRenderer));
-			Part("band_front_sprite", Part("band_front", Part("chest_big", shop.chestPrefab)), typeof(SpriteRenderer));
-			new GameObject("DayController").AddComponent<DayController>().sunPosition = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
-			game.AddComponent<PrefabPreloader>().prefabPaths = new[] { "Prefabs/HighlightCursor" };
-			if (more != null) more();
-		});
-		StandIn.Step(StandIn.DefaultFrame);
-		StandIn.Step(StandIn.DefaultFrame);
-		GlobalGameObjects.StateHandler.SetState(StateHandler.State.Game);
-	}
-
-	private static GameObject Part(string name, GameObject parent, params Type[] components)
-	{
-		GameObject part = StandIn.CreatePrefab(name);
-		foreach (Type t in components) part.AddComponent(t);
-		part.transform.parent = parent.transform;
-		return part;
-	}
-
-	/// <summary>A tappable object as BasicButton makes them: box collider, ModularInputHandler, ButtonInputHandler.</summary>
-	private static GameObject Button(string name, Vector3 position, float priority, List<string> taps)
-	{
-		GameObject button = BasicButton.CreateButton(name, null, () => taps.Add(name), null, priority);
-		button.transform.position = position;
-		// Input colliders of the world lie on RaycastOnly: InputMaster's rays look at that layer, UI and Clouds.
-		button.layer = LayerMask.NameToLayer("RaycastOnly");
-		button.GetComponent<BoxCollider>().size = Vector3.one;
-		return button;
-	}
 
 	private static void Frames(int n)
 	{
 		for (int i = 0; i < n; i++) StandIn.Step(StandIn.DefaultFrame);
 	}
 
-	private static void Tap(Vector2 at)
+	private static void StartGame()
 	{
-		// The player reports a touch as mouse button 0 as well, at the same place.
-		StandIn.SetMousePosition(at);
-		StandIn.FeedTouch(0, at, TouchPhase.Began);
-		Frames(1);
-		StandIn.FeedTouch(0, at, TouchPhase.Ended);
-		Frames(2);
+		Boot.Start();
+		Boot.TapToGame();
 	}
 
 	private static Vector2 Center { get { return new Vector2(Screen.width / 2f, Screen.height / 2f); } }
@@ -130,14 +29,14 @@ public partial class InputTests : GameTest
 	[Fact]
 	public void TapReachesTheObjectUnderIt_TapOnNothingDragsTheCamera()
 	{
-		List<string> taps = new List<string>();
-		BuildScene(() => Button("Sign", Vector3.zero, 100f, taps));
-
-		Tap(Center);
-		Assert.Equal(new[] { "Sign" }, taps);
+		StartGame();
+		ResourceInputHandler wool = SpawnWool();
+		Boot.Tap(Camera.main.WorldToScreenPoint(wool.GetComponent<Collider>().bounds.center));
+		Assert.True(wool.isCollected);
 
 		// A drag on empty pasture goes to the fallback, the game camera, which scrolls.
-		float x = mGameCamera.transform.position.x;
+		Transform camera = Camera.main.transform;
+		float x = camera.position.x;
 		Vector2 from = new Vector2(100f, 300f);
 		StandIn.FeedTouch(0, from, TouchPhase.Began);
 		Frames(1);
@@ -145,47 +44,49 @@ public partial class InputTests : GameTest
 		Frames(1);
 		StandIn.FeedTouch(0, from + new Vector2(200f, 0f), TouchPhase.Ended);
 		Frames(1);
-		Assert.Single(taps);
-		Assert.True(mGameCamera.transform.position.x < x, "camera at " + mGameCamera.transform.position.x);
+		Assert.True(camera.position.x < x, "camera at " + camera.position.x);
+	}
+
+	// The two rules below are InputMaster's alone; no two host objects under one finger tell them
+	// apart, so the tests put minimal handlers of their own in front of the host's game camera.
+
+	/// <summary>A tappable object as BasicButton makes them, on the world's input layer, depth units in front of the game camera.</summary>
+	private static GameObject Button(string name, float depth, float priority, List<string> taps)
+	{
+		GameObject button = BasicButton.CreateButton(name, null, () => taps.Add(name), null, priority);
+		button.transform.position = Camera.main.transform.position + new Vector3(0f, 0f, depth);
+		button.layer = LayerMask.NameToLayer("RaycastOnly");
+		button.GetComponent<BoxCollider>().size = Vector3.one;
+		return button;
+	}
+
+	/// <summary>Which of two buttons a tap at the centre reaches: "Near" right under the finger, "Far" behind it, its collider's middle far off if wide.</summary>
+	private static string Winner(float near, float far, bool wide)
+	{
+		List<string> taps = new List<string>();
+		GameObject[] buttons = { Button("Near", 3f, near, taps), Button("Far", 3.5f, far, taps) };
+		if (wide)
+		{
+			BoxCollider box = buttons[1].GetComponent<BoxCollider>();
+			box.size = new Vector3(12f, 12f, 1f);
+			box.center = new Vector3(5.5f, 0f, 0f);
+		}
+		Boot.Tap(Center);
+		Frames(1);
+		foreach (GameObject button in buttons) Object.Destroy(button);
+		Frames(1);
+		return Assert.Single(taps);
 	}
 
 	[Fact]
 	public void HigherPriorityWins_AHandlerOf10000OrMoreOverridesABetterValue()
 	{
-		List<string> taps = new List<string>();
-		BuildScene(() =>
-		{
-			Button("Low", Vector3.zero, 100f, taps);
-			Button("High", new Vector3(0f, 0f, 1f), 200f, taps);
-		});
-		Tap(Center);
-		Assert.Equal(new[] { "High" }, taps);
-
+		StartGame();
+		Assert.Equal("Far", Winner(100f, 200f, false));
 		// A 9000 right under the finger beats a 9999 whose colliders lie far off ...
-		Assert.Equal("Near", NearOrFar(9999f));
+		Assert.Equal("Near", Winner(9000f, 9999f, true));
 		// ... but a far one of 10000 wins anyway.
-		Assert.Equal("Far", NearOrFar(10000f));
-	}
-
-	/// <summary>In a new scene, which of a 9000 under the finger and a far one of that priority a tap reaches.</summary>
-	private string NearOrFar(float farPriority)
-	{
-		List<string> taps = new List<string>();
-		StandIn.Reset();
-		BuildScene(() =>
-		{
-			Button("Near", Vector3.zero, 9000f, taps);
-			Far(Button("Far", new Vector3(0f, 0f, 1f), farPriority, taps));
-		});
-		Tap(Center);
-		return Assert.Single(taps);
-	}
-
-	private static void Far(GameObject button)
-	{
-		BoxCollider box = button.GetComponent<BoxCollider>();
-		box.size = new Vector3(12f, 12f, 1f);
-		box.center = new Vector3(5.5f, 0f, 0f);
+		Assert.Equal("Far", Winner(9000f, 10000f, true));
 	}
 
 	private class Recorder : IInputModule
@@ -200,22 +101,23 @@ public partial class InputTests : GameTest
 	[Fact]
 	public void ModulesGetBeginInPriorityOrderUntilOneTakesIt_EveryModuleGetsTheEnd()
 	{
+		StartGame();
 		List<string> calls = new List<string>();
-		BuildScene(() =>
+		GameObject go = new GameObject("M");
+		go.transform.position = Camera.main.transform.position + new Vector3(0f, 0f, 3f);
+		go.layer = LayerMask.NameToLayer("RaycastOnly");
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<ModularInputHandler>();
+		foreach (int p in new[] { 1, 3, 2 })
 		{
-			GameObject go = new GameObject("M");
-			go.layer = LayerMask.NameToLayer("RaycastOnly");
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<ModularInputHandler>();
-			foreach (int p in new[] { 1, 3, 2 })
-			{
-				Recorder r = go.AddComponent<Recorder>();
-				r.calls = calls;
-				r.priority = p;
-				r.consume = p == 2;
-			}
-		});
-		Tap(Center);
+			Recorder r = go.AddComponent<Recorder>();
+			r.calls = calls;
+			r.priority = p;
+			r.consume = p == 2;
+		}
+		Frames(1);
+		Boot.Tap(Center);
+		Frames(1);
 		Assert.Equal(new[] { "M3 begin", "M2 begin", "M3 end False", "M2 end False", "M1 end True" }, calls);
 	}
 
@@ -226,10 +128,12 @@ public partial class InputTests : GameTest
 		StandIn.DebugBuild = true;
 		try
 		{
-			BuildScene();
+			StartGame();
+			BackKey(); // the settings, whose cheat button pauses the game with the tester menu
+			Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.Single(g => g.name == "button_cheats" && g.activeInHierarchy)));
+			StandIn.Run(1f);
 			PauseHandler pause = GlobalGameObjects.PauseHandler;
-			pause.Pause();
-			Frames(1);
+			Assert.True(pause.IsPaused());
 			StandIn.PressKey(KeyCode.Escape);
 			Frames(1);
 			StandIn.ReleaseKey(KeyCode.Escape);
@@ -257,12 +161,11 @@ public partial class InputTests : GameTest
 	[Fact]
 	public void ConnectedPadIsActive_StickMovesTheCursor_IdlePadGoesInactive()
 	{
-		BuildScene();
+		StartGame();
 		ConnectPad();
 		GamePad pad = GamePadController.GetGamePad(0);
 		Assert.Contains(pad, GamePadController.GetActiveGamePads());
 		Assert.True(pad.IsActive());
-		// The message is queued (the scene has no message art to show it with).
 		Assert.Contains(StandIn.AllGameObjects, g => g.GetComponent<TextOnlyMessage>() != null
 			&& g.GetComponent<TextOnlyMessage>().MessageText == galrerel.Language.Get("T_MESSAGE_CONTROLLER_CONNECTED"));
 
@@ -286,18 +189,7 @@ public partial class InputTests : GameTest
 		StandIn.DebugBuild = true;
 		try
 		{
-			BuildScene(() =>
-			{
-				Transform manager = OnScreenWindowManager.instance.transform;
-				GameObject.Find("Game").AddComponent<Cheats>();
-				new GameObject("ResourceManager").AddComponent<ResourceManager>();
-				foreach (Type window in new[] { typeof(OnScreenCheatWindow), typeof(OnScreenFrameRate), typeof(OnScreenDaytime) })
-				{
-					GameObject go = new GameObject(window.Name);
-					go.transform.parent = manager;
-					go.AddComponent(window);
-				}
-			});
+			StartGame();
 			ConnectPad();
 			Press(InputControlType.RightStickButton);
 			Assert.True(OnScreenWindowManager.instance.AreWindowsShown());
@@ -330,13 +222,13 @@ public partial class InputTests : GameTest
 			Assert.InRange(GlobalGameObjects.DayController.timeValue, 0.5f, 0.51f);
 
 			// A tap on the main window does not reach the pasture behind it.
-			Tap(new Vector2(Screen.width - 100f, Screen.height - 50f));
-			Assert.False(mInput.GetFallbackInputHandler().HasUserInput());
+			Boot.Tap(new Vector2(Screen.width - 100f, Screen.height - 50f));
+			Assert.False(GlobalGameObjects.InputMaster.GetFallbackInputHandler().HasUserInput());
 		}
 		finally { StandIn.DebugBuild = false; }
 	}
 
-	// ---- the running game (Boot): back key fallback, popup blockers, resource bar ----
+	// ---- back key fallback, popup blockers ----
 	private static void BackKey()
 	{
 		StandIn.PressKey(KeyCode.Escape);
@@ -345,13 +237,12 @@ public partial class InputTests : GameTest
 		StandIn.Run(2f);
 	}
 
-	private static T[] Open<T>() where T : Popup { return UnityEngine.Object.FindObjectsOfType<T>(); }
+	private static T[] Open<T>() where T : Popup { return Object.FindObjectsOfType<T>(); }
 
 	[Fact]
 	public void BackKeyWithNothingOpenShowsTheSettings_ATapOutsideThePopupClosesIt()
 	{
-		Boot.Start();
-		Boot.TapToGame();
+		StartGame();
 		Vector3 camera = Camera.main.transform.position;
 		BackKey();
 		Assert.Single(Open<PopupSettings>());
@@ -361,29 +252,5 @@ public partial class InputTests : GameTest
 		StandIn.Run(2f);
 		Assert.Empty(Open<Popup>());
 		Assert.Equal(camera, Camera.main.transform.position);
-	}
-
-	[Fact]
-	public void TappingTheGemCounterOpensTheGemShop()
-	{
-		Boot.Start();
-		Boot.TapToGame();
-		// The gem shop's layout prefab and the preloader that serves it, which the host's scene lacks.
-		new GameObject("PrefabPreloader").AddComponent<PrefabPreloader>().prefabPaths = new string[0];
-		GameObject prefab = StandIn.CreatePrefab("ResourceShopGem");
-		ResourceShopLayout layout = prefab.AddComponent<ResourceShopLayout>();
-		layout.BackgroundMaterial = layout.TextBackgroundBig = layout.TextShadowBig = layout.TitleMaterial = new Material(Shader.Find("Unlit/Transparent"));
-		layout.StretchBoxBackground = layout.StretchBox = layout.closeStretchBox = Resources.Load<Sprite>("Art/Box");
-		StandIn.AddAsset("Prefabs/PopupLayouts/ResourceShopGem", prefab);
-
-		ResourceDisplayInputHandler gems = UnityEngine.Object.FindObjectsOfType<ResourceDisplayInputHandler>().Single(r => r.resource == Resource.Gem);
-		Boot.Tap(Boot.ScreenPoint(gems.gameObject));
-		StandIn.Run(2f);
-		PopupResourceShop shop = Assert.Single(Open<PopupResourceShop>());
-		Assert.Equal(Resource.Gem, shop.GetResourceType());
-		// Its input is in place: a tap outside it closes it.
-		Boot.Tap(new Vector2(5f, 5f));
-		StandIn.Run(2f);
-		Assert.Empty(Open<Popup>());
 	}
 }

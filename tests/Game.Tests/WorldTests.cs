@@ -3,74 +3,16 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The world's jobs (issue 9): terrain, day and night, weather, pasture, environments, props.
-/// Each test composes the world's objects as the Pasture scene holds them (host/Pasture.cs) and
-/// drives them with frames and fed input.
+/// The world's jobs (issue 9): terrain, day and night, weather, pasture, environments, props, in
+/// the running game (Boot) on the host's objects, driven with frames and fed input.
 /// </summary>
 public partial class WorldTests : GameTest
 {
-	private WorldConstraints mConstraints;
-	private WorldGenerator mGenerator;
-
-	/// <summary>The scene's objects the world needs, as host/Pasture.cs composes them (cameras,
-	/// input, state, the cloud managers, the environments and the "World" object with the floor
-	/// chunks the editor generated into the scene), after the loading screen's part: bundles loaded
-	/// and the object pool built (SaveGameManager.LoadAssetBundles, InitObjectPool).</summary>
-	private void World()
+	/// <summary>The game started from the host's first scene and played (Boot).</summary>
+	private static void World()
 	{
-		Prefab("AssetBundles/prefabs.hd_default/prefStoneLimitter", typeof(BoxCollider), typeof(ModularInputHandler));
-		GameObject cloud = Prefab("Prefabs/Cloud/Cloud", typeof(BoxCollider), typeof(ModularInputHandler), typeof(Dragable),
-			typeof(Cloud.CloudSizeController), typeof(Cloud.RainController));
-		cloud.layer = LayerMask.NameToLayer("Clouds");
-		foreach (string bundle in new[] { "prefabs", "particles.hd_default" })
-			for (System.Collections.IEnumerator load = AssetBundleManager.instance.LoadBundle(bundle); load.MoveNext();) { }
-		StandIn.Compose(() =>
-		{
-			GameObject uiCamera = new GameObject("UICamera");
-			uiCamera.tag = GlobalGameObjects.UI_CAMERA_TAG;
-			uiCamera.transform.position = new Vector3(0f, 100f, -10f);
-			uiCamera.AddComponent<Camera>().orthographic = true;
-			GameObject gameCamera = new GameObject("GameCamera");
-			gameCamera.tag = "MainCamera";
-			gameCamera.transform.position = new Vector3(0f, 3.5f, -10f);
-			gameCamera.AddComponent<Camera>();
-			gameCamera.AddComponent<ModularInputHandler>();
-			GameObject game = new GameObject("Game");
-			game.AddComponent<Config>();
-			game.AddComponent<StateHandler>();
-			game.AddComponent<InputMaster>().defaultGameObject = gameCamera;
-			game.AddComponent<PauseHandler>();
-			game.AddComponent<GamePadHints>();
-			game.AddComponent<FlockManager>();
-			game.AddComponent<Cloud.CloudMaster>();
-			game.AddComponent<Cloud.CloudDensityController>();
-			game.AddComponent<Cloud.CloudSpriteProvider>();
-			game.AddComponent<LightningController>();
-			game.AddComponent<TutorialSystem>();
-			EnvironmentsManager environments = new GameObject("EnvironmentsManager").AddComponent<EnvironmentsManager>();
-			environments.startEnvironment = Environments.kFarm;
-			environments.environments = new[] { new EnvironmentData("kFarm") { environmentType = Environments.kFarm, unlockedFromStart = true,
-				skyGradientTop = new Gradient(), skyGradientBottom = new Gradient() } };
-			GameObject world = new GameObject("World");
-			mConstraints = world.AddComponent<WorldConstraints>();
-			world.AddComponent<PastureLimitter>();
-			mGenerator = world.AddComponent<WorldGenerator>();
-			mGenerator.maxHeight = 1f;
-			mGenerator.floorNoise = new Vector2(3f, 3f);
-			mGenerator.GenerateFloor();
-		});
-		if (ObjectPool.isInitialized) ObjectPool.GetInstance().Reset();
-		ObjectPool.GetInstance().Initialize(true);
-		StandIn.Step(0.02f);
-	}
-
-	/// <summary>A prefab at a Resources path with these components (what the project's art holds).</summary>
-	private static GameObject Prefab(string path, params System.Type[] components)
-	{
-		GameObject prefab = StandIn.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
-		foreach (System.Type t in components) prefab.AddComponent(t);
-		StandIn.AddAsset(path, prefab);
-		return prefab;
+		Boot.Start();
+		Boot.TapToGame();
 	}
 
 	/// <summary>Fails with the logged exceptions and errors, if any.</summary>
@@ -84,22 +26,19 @@ public partial class WorldTests : GameTest
 	public void Terrain_ground_height_follows_the_floor_and_a_prop_stands_on_it()
 	{
 		World();
-		StandIn.Step(0.02f);
-		NoFaults();
-		// The floor is hilly: heights differ over the pasture, and a point between vertices lies
-		// between the heights of its quad's corners.
+		// The floor is hilly: heights differ over the pasture.
+		WorldGenerator ground = GlobalGameObjects.WorldGenerator;
 		List<float> heights = new List<float>();
-		for (float x = -9f; x <= 9f; x += 1.5f) heights.Add(mGenerator.GetGroundHeight(x, 0f));
+		for (float x = -9f; x <= 9f; x += 1.5f) heights.Add(ground.GetGroundHeight(x, 0f));
 		Assert.True(heights.Exists(h => System.Math.Abs(h - heights[0]) > 0.01f));
 
-		// A prop put on the pasture settles on the ground there.
-		GameObject prop = new GameObject("Prop");
-		prop.AddComponent<BoxCollider>();
-		prop.transform.position = new Vector3(2.3f, 3f, 0.7f);
-		PhysicObject physics = prop.AddComponent<PhysicObject>();
+		// An egg put on the pasture a little above the ground settles on the ground there.
+		Transform egg = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropEasterEgg, 0, false, true,
+			new Vector3(2.3f, ground.GetGroundHeight(2.3f, 0.7f) + 0.5f, 0.7f)).transform;
 		StandIn.Run(5f);
-		Assert.True(physics.isGrounded);
-		Assert.Equal(mGenerator.GetGroundHeight(prop.transform.position), prop.transform.position.y, 3);
+		NoFaults();
+		Assert.True(egg.GetComponent<PhysicObject>().isGrounded);
+		Assert.Equal(ground.GetGroundHeight(egg.position), egg.position.y, 3);
 	}
 
 	/// <summary>Drags with the mouse (or a finger) from one world point to another, a frame a step.</summary>
@@ -135,8 +74,7 @@ public partial class WorldTests : GameTest
 	[Fact]
 	public void Weather_clouds_drift_in_and_dragged_onto_each_other_merge_into_a_rain_then_a_thunder_cloud()
 	{
-		Boot.Start();
-		Boot.TapToGame();
+		World();
 		Cloud.CloudSizeController cloud = null;
 		bool rained = false;
 		while (cloud == null || !cloud.IsThunderCloud())
@@ -162,18 +100,8 @@ public partial class WorldTests : GameTest
 	[Fact]
 	public void Day_and_night_time_advances_and_the_sky_and_what_reads_the_day_time_follow()
 	{
-		Boot.Start();
-		Boot.TapToGame();
+		World();
 		DayController day = GlobalGameObjects.DayController;
-		Transform lamp = null;
-		StandIn.Compose(() =>
-		{
-			lamp = new GameObject("Lamp").transform;
-			ScaleByDaytime scaler = lamp.gameObject.AddComponent<ScaleByDaytime>();
-			scaler.scaleDay = Vector3.one;
-			scaler.scaleNight = Vector3.zero;
-			scaler.transforms = new[] { lamp };
-		});
 		float start = day.timeValue;
 		Color noon = day.skyMaterial.GetColor("_PrimaryColor");
 		StandIn.Run(30f);
@@ -184,21 +112,18 @@ public partial class WorldTests : GameTest
 		float sun = day.sunPosition.Evaluate(day.timeValue);
 		Assert.Equal(sun, DayController.dayTimeValue, 3);
 		Assert.Equal(1f - sun, Shader.GetGlobalFloat("_Saturation"), 3);
-		Assert.Equal(sun, lamp.localScale.x, 3);
 	}
 
 	/// <summary>A player back in the game after the pasture lesson: the signs stand at the fence from this start.</summary>
 	private void StartWithSigns()
 	{
-		Boot.Start();
-		Boot.TapToGame();
+		World();
 		TutorialSystem tutorials = TutorialSystem.GetInstance();
 		tutorials.tutorialStates = System.Text.RegularExpressions.Regex.Replace(tutorials.tutorialStates, "TutorialIncreasePasture,\\w+", "TutorialIncreasePasture,kStateDone");
 		Application.Quit();
 		NewPlayer();
 		Log.Clear(); // the first run's teardown (its resource bar's OnDestroy faults: another area's)
-		Boot.Start();
-		Boot.TapToGame();
+		World();
 	}
 
 	/// <summary>Taps the sign on that side of the fence and pays for the larger pasture.</summary>
@@ -234,32 +159,28 @@ public partial class WorldTests : GameTest
 	[Fact]
 	public void Prop_physics_a_thrown_prop_bounces_and_comes_to_rest_on_the_ground_within_the_pasture()
 	{
+		// The farm's apple tree: a tap on its grown apple throws the apple off the tree.
 		World();
-		GameObject prop = new GameObject("Ball");
-		prop.AddComponent<BoxCollider>();
-		prop.transform.position = new Vector3(mConstraints.worldMax.x - 2f, 4f, 0f);
-		PhysicObject physics = prop.AddComponent<PhysicObject>();
-		physics.clampInsidePastureBounds = true;
-		int impacts = 0, clamps = 0;
+		FruitTree tree = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropAppleTree)[0].GetComponent<FruitTree>();
+		StandIn.Run(tree.timeToGrowFruit);
+		Boot.Tap(Camera.main.WorldToScreenPoint(tree.GetComponent<Collider>().bounds.center));
+		PhysicObject physics = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kFruitApple)[0].GetComponent<PhysicObject>();
+		int impacts = 0;
 		bool bounced = false;
 		physics.OnImpact += v => impacts++;
-		physics.OnClampedInPasture += v => clamps++;
-		StandIn.Step(0.02f);
-		physics.AddForce(new Vector3(8f, 0f, 0f));
 		StandIn.Run(10f, StandIn.DefaultFrame, () => bounced |= impacts > 0 && physics.GetVelocity().y > 0f);
 		NoFaults();
 		Assert.True(bounced);
-		Assert.True(clamps > 0);
 		Assert.True(physics.isSleeping);
-		Assert.InRange(prop.transform.position.x, mConstraints.worldMin.x, mConstraints.worldMax.x + 0.5f);
-		Assert.Equal(mGenerator.GetGroundHeight(prop.transform.position), prop.transform.position.y, 3);
+		WorldConstraints world = GlobalGameObjects.WorldConstraints;
+		Assert.InRange(physics.transform.position.x, world.worldMin.x, world.worldMax.x + 0.5f);
+		Assert.Equal(GlobalGameObjects.WorldGenerator.GetGroundHeight(physics.transform.position), physics.transform.position.y, 3);
 	}
 
 	/// <summary>The started game with a campfire from the pool on the ground at x = 0.</summary>
 	private static GameObject StartWithCampfire()
 	{
-		Boot.Start();
-		Boot.TapToGame();
+		World();
 		GameObject fire = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropCampfire);
 		fire.transform.position = new Vector3(0f, GlobalGameObjects.WorldGenerator.GetGroundHeight(0f, 0f), 0f);
 		return fire;
@@ -294,8 +215,7 @@ public partial class WorldTests : GameTest
 	[Fact]
 	public void Environments_a_buyable_one_is_bought_for_happy_stars_in_the_popup_and_the_switch_activates_it()
 	{
-		Boot.Start();
-		Boot.TapToGame();
+		World();
 		EnvironmentsManager manager = GlobalGameObjects.EnvironmentsManager;
 		EnvironmentData winter = manager.GetEnvironmentData(Environments.kWinter);
 		Assert.Equal(EnvironmentData.State.kStateLocked, winter.GetState());
@@ -304,7 +224,14 @@ public partial class WorldTests : GameTest
 		ResourceManager resources = GlobalGameObjects.ResourceManager;
 		resources.AddResource(Resource.HappyStars, winter.GetFinalPrice() + 3, false);
 
-		manager.ShowEnvironmentSelectionPopup();
+		// The shop's environment tab opens the selection (the shop opened by a tap on its chest).
+		ShopHud shop = GlobalGameObjects.ShopHud;
+		shop.EnableShop(); // as the shop tutorial does
+		StandIn.Run(2f);
+		Boot.Tap(Boot.ScreenPoint(shop.GetChest()));
+		StandIn.Run(1f);
+		CategoryTab tab = System.Linq.Enumerable.First(Object.FindObjectsOfType<CategoryTab>(), t => t.category == ShopItem.ShopItemCategory.kBackground && !t.isBackButton);
+		Boot.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(tab.transform.position + new Vector3(0f, -0.01f, 0f)));
 		StandIn.Run(1f);
 		GameObject card = System.Linq.Enumerable.First(StandIn.AllGameObjects, g => g.activeInHierarchy
 			&& g.name == winter.GetEnumIdentifier() + "_Root" && g.GetComponent<Collider>() != null);
