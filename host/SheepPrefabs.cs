@@ -67,7 +67,18 @@ public static partial class Scenes
 		flock.energy = Need<EnergySheepValue>(60f, 0f);
 		flock.playValue = Need<PlaySheepValue>(0f, 0f);
 
-		sheep.GetComponent<SheepNeedHandler>().solutions = new[] { new SheepNeedSolution { solution = SheepNeedSolution.Solution.kGrass, need = FlockSheep.Needs.kEat, name = "T_ITEM_NAME_GRASS" } }; // what a long press names
+		// What a long press names: each remedy with a shop name, the need it meets and that name.
+		sheep.GetComponent<SheepNeedHandler>().solutions = Array.ConvertAll(new[] {
+			(SheepNeedSolution.Solution.kGrass, FlockSheep.Needs.kEat, "GRASS"), (SheepNeedSolution.Solution.kApple, FlockSheep.Needs.kEat, "APPLE"),
+			(SheepNeedSolution.Solution.kBanana, FlockSheep.Needs.kEat, "BANANA"), (SheepNeedSolution.Solution.kBlackberry, FlockSheep.Needs.kEat, "BLACKBERRY"),
+			(SheepNeedSolution.Solution.kWaterBucket, FlockSheep.Needs.kDrink, "WATER_BUCKET"), (SheepNeedSolution.Solution.kMilk, FlockSheep.Needs.kDrink, "MILK_BOTTLE"),
+			(SheepNeedSolution.Solution.kFire, FlockSheep.Needs.kHeat, "CAMPFIRE"), (SheepNeedSolution.Solution.kHotWaterBottle, FlockSheep.Needs.kHeat, "HOT_WATER_BOTTLE"),
+			(SheepNeedSolution.Solution.kCoffee, FlockSheep.Needs.kEnergy, "COFFEE"), (SheepNeedSolution.Solution.kInjection, FlockSheep.Needs.kHealth, "INJECTION"),
+			(SheepNeedSolution.Solution.kHealingHerb, FlockSheep.Needs.kPoison, "HERBS"), (SheepNeedSolution.Solution.kFlower, FlockSheep.Needs.kLove, "FLOWERS"),
+			(SheepNeedSolution.Solution.kSwing, FlockSheep.Needs.kPlay, "SWING"), (SheepNeedSolution.Solution.kSeesaw, FlockSheep.Needs.kPlay, "SEESAW"),
+			(SheepNeedSolution.Solution.kTrampoline, FlockSheep.Needs.kPlay, "TRAMPOLINE"), (SheepNeedSolution.Solution.kSled, FlockSheep.Needs.kPlay, "SLED"),
+			(SheepNeedSolution.Solution.kScissors, FlockSheep.Needs.kWool, "SCISSORS") },
+			s => new SheepNeedSolution { solution = s.Item1, need = s.Item2, name = "T_ITEM_NAME_" + s.Item3 });
 		sheep.GetComponent<SheepAnimationController>().isBaby = baby;
 		GameObject rain = PrefabObject("rain_cloud", typeof(ParticleSystem));
 		sheep.GetComponent<SheepRainTarget>().rainPrefab = rain;

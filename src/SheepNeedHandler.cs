@@ -93,6 +93,7 @@ public class SheepNeedHandler : MonoBehaviour
 		parameters.Target = (head != null) ? head.gameObject : gameObject;
 		parameters.Description = text.ToString();
 		parameters.faceLeft = transform.localScale.x > 0f;
+		parameters.ShouldPause = false; // time runs on, so the hold is measured and the bubble stays after the lift
 		PopupQueue.CreatePopup<PopupSpeechbubble>(parameters);
 	}
 }

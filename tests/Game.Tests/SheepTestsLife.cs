@@ -309,4 +309,46 @@ public partial class SheepTests
 
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception || l.Key == LogType.Error);
 	}
+
+	[Fact]
+	public void ALongPressOnAThirstySheepShowsItsRemedyUntilATapClosesIt()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		TutorialsDone();
+		ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemWater).Unlock(); // as at level 3
+		FlockSheep sheep = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
+		sheep.water.value = -60f;
+		StandIn.Run(1f);
+		Vector2 point = Camera.main.WorldToScreenPoint(sheep.transform.position);
+		StandIn.FeedTouch(0, point, TouchPhase.Began);
+		for (int i = 0; i < 30; i++) // held in place past the long press
+		{
+			StandIn.Step(StandIn.DefaultFrame);
+			StandIn.FeedTouch(0, point, TouchPhase.Stationary);
+		}
+		StandIn.FeedTouch(0, point, TouchPhase.Ended);
+		StandIn.Run(1f);
+		PopupSpeechbubble bubble = Assert.Single(UnityEngine.Object.FindObjectsOfType<PopupSpeechbubble>());
+		Assert.Contains(bubble.GetComponentsInChildren<CCText>(), t => t.Text.Contains(galrerel.Language.Get("T_ITEM_NAME_WATER_BUCKET")));
+
+		Boot.Tap(Boot.ScreenPoint(bubble.GetComponentInChildren<ButtonInputHandler>().gameObject));
+		StandIn.Run(1f);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<PopupSpeechbubble>());
+	}
+
+	[Fact]
+	public void APoisonedSheepThatEatsAHerbGetsBetter()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		TutorialsDone();
+		FlockSheep sheep = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
+		sheep.poison.value = -60f;
+		sheep.food.value = -40f; // hungry, so it eats what grows beside it
+		ConsumablesSpawnManager spawner = GlobalGameObjects.ConsumablesSpawnManager;
+		spawner.SpawnAtClosePosition(ref spawner.herbs, sheep.transform.position, true);
+		StandIn.Run(30f, 0.1f);
+		Assert.True(sheep.poison.value > -50f);
+	}
 }
