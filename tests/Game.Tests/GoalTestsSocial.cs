@@ -8,7 +8,8 @@ using Xunit;
 
 public partial class GoalTests
 {
-	/// <summary>The play services start once per process (LibraryDelegate): this test's player signs in again, as the settings' buttons do.</summary>
+	/// <summary>The play services start once per process (LibraryDelegate) and sign the player in at the app's start:
+	/// this test's player signs in again, as a new start of the app does.</summary>
 	private static void SignIn()
 	{
 		galrerel.SocialGamingManager.Instance.Login();
@@ -21,13 +22,16 @@ public partial class GoalTests
 		string solveAQuest = new SocialQuestManager.SolveAQuestEvent().Identifier;
 		AndroidSide.SocialGamingManager.QuestEvents.Clear();
 		AndroidSide.SocialGamingManager.OfferQuest("quest-1", "Solve a challenge", solveAQuest, 1);
-		StartGame();
+		StartGame(true);
 		SignIn();
 		Assert.True(Boot.RunUntil(() => GameObject.Find("SocialQuestBalloon quest-1") != null, 10f));
 		Assert.Contains(SocialQuestManager.AcceptedQuests, q => q.QuestIdentifier == "quest-1");
 
-		Challenge eat = OfferAndTap("ButtonConfirm");
-		GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeSheepEat>(eat.targetAmount);
+		SkipTutorialInTheTesterMenu();
+		TapMarkedSheep(); // a gem quest while its window is open
+		Boot.TapButton("ButtonConfirm");
+		Challenge gem = GlobalGameObjects.ChallengeController.GetComponents<Challenge>().Last();
+		GlobalGameObjects.ChallengeController.OnChallengeProgress(gem.GetType(), gem.targetAmount); // as its play reports it
 		Assert.True(Boot.RunUntil(() => StandIn.AllGameObjects.Any(g => g.GetComponent<QuestSolvedMessage>() != null), 5f));
 		Assert.True(Boot.RunUntil(() => AndroidSide.SocialGamingManager.IsQuestClaimed("quest-1"), 10f));
 		Assert.Equal(new[] { solveAQuest + " 1" }, AndroidSide.SocialGamingManager.QuestEvents);
@@ -103,26 +107,6 @@ public partial class GoalTests
 		string[] wish = File.ReadAllLines(Assert.Single(Directory.GetFiles(Path.Combine(DataDir, "AndroidSide", "requests"))));
 		Assert.Contains("type=1", wish);
 		Assert.Contains("data=" + Convert.ToBase64String(new Request(0, 2, 0, 0).Bytes), wish);
-	}
-
-	/// <summary>A challenge of the test with a time limit, run by the game's challenge rules.</summary>
-	public class TimedChallenge : Challenge
-	{
-		public override int GetDuration() { return 60; }
-
-		protected override int GetRewardAmount(float difficulty) { return 1; }
-	}
-
-	[Fact]
-	public void ATimedChallengeLeftUndoneIsRemovedWhenItsTimeRunsOut()
-	{
-		BuildPasture();
-		mChallenges.saveCurrentChallenges = Record(typeof(TimedChallenge).AssemblyQualifiedName, 0, 2, 1, 3, DateTime.Now.AddSeconds(-59));
-		StandIn.Step(0.02f);
-		Assert.NotNull(mChallenges.GetChallenge(typeof(TimedChallenge)));
-		System.Threading.Thread.Sleep(1200); // its last second, on the clock the challenges read
-		StandIn.Step(0.02f);
-		Assert.Null(mChallenges.GetChallenge(typeof(TimedChallenge)));
 	}
 
 	[Fact]

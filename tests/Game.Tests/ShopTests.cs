@@ -173,14 +173,14 @@ public partial class ShopTests : GameTest
 	[Fact]
 	public void TheShopOpensWithItsItemTilesAndTheBackKeyClosesIt()
 	{
-		Boot.Start();
-		Boot.TapToGame();
+		GoalTests.StartGame(true);
+		GoalTests.SkipTutorialInTheTesterMenu(); // past the shop lesson, which shows the chest
 		ShopHud shop = GlobalGameObjects.ShopHud;
 		Assert.All(((ItemEnum[])Enum.GetValues(typeof(ItemEnum))).Skip(1), i => Assert.Equal(i, Item(i).itemIdentifier)); // the catalogue holds every item
 		Assert.True(Item(ItemEnum.ItemAnchor).IsLockedByEnvironment() && Item(ItemEnum.ItemAnchor).ShowGreyscaledInShop()); // a pirate's item
 
 		Item(ItemEnum.ItemApple).Unlock(); // as reaching its level does
-		shop.OpenShop(); // as the tutorials open it
+		Boot.Tap(Boot.ScreenPoint(shop.GetChest())); // the chest opens it
 		StandIn.Run(1f);
 		Assert.True(shop.shopVisible);
 		ShopHudItem apple = Tile(Item(ItemEnum.ItemApple));
@@ -197,10 +197,6 @@ public partial class ShopTests : GameTest
 	[Fact]
 	public void DroppedWoolFliesToTheBarUpToTheStorageLimit()
 	{
-		GameObject wool = StandIn.CreatePrefab("WoolResource");
-		wool.AddComponent<ResourceInputHandler>().resourceType = Resource.Wool;
-		wool.AddComponent<SphereCollider>();
-		StandIn.AddAsset("Prefabs/InGameResources/WoolResource", wool);
 		Boot.Start();
 		Boot.TapToGame();
 		ResourceManager resources = GlobalGameObjects.ResourceManager;
