@@ -184,10 +184,10 @@ public partial class GoalTests : GameTest
 		StartGame(true);
 		SkipTutorialInTheTesterMenu();
 		ChallengeController challenges = GlobalGameObjects.ChallengeController;
-		GlobalGameObjects.PlayerStats.Level = 3; // a target of more than one
+		GlobalGameObjects.PlayerStats.Level = 3; // most types then count to more than one
 		Challenge offered = OfferAndTap("ButtonConfirm");
 		Type type = offered.GetType();
-		challenges.OnChallengeProgress(type, offered.targetAmount - 1);
+		challenges.OnChallengeProgress(type, offered.targetAmount - 1); // one short of its target, as its play reports it
 		challenges.timeToNextChallenge = 77f;
 		int target = offered.targetAmount, count = offered.currentAmount;
 		Assert.Equal((float)count / target, UnityEngine.Object.FindObjectOfType<ChallengeBalloon>().progress, 3); // the count on the balloon
