@@ -41,13 +41,13 @@ public class TutorialCampfire : Tutorial
 
     /// <summary>
     /// Challenges wait for this lesson (ChallengeController), so the first one is offered now.
-    /// The thunder cloud lesson follows.
+    /// The plant flowers lesson follows.
     /// </summary>
     public override void OnSolved()
     {
         base.OnSolved();
         GlobalGameObjects.ChallengeController.SkipWaitTime();
-        TutorialSystem.GetInstance().EnqueueTutorial<TutorialThunderCloud>(3f);
+        TutorialSystem.GetInstance().EnqueueTutorial<TutorialPlantFlowers>(3f);
     }
 
     /// <summary>

@@ -1,5 +1,5 @@
 /// <summary>
-/// Lesson on the health of a sheep: hearts heal it. Until it is done adult sheep keep their health constrained and babies do not seek love.
+/// Lesson on the health of a sheep: hearts heal it. Until it is done adult sheep keep their health constrained and babies do not seek love. Chains to the love lesson.
 /// </summary>
 public class TutorialHeart : Tutorial
 {
@@ -23,5 +23,12 @@ public class TutorialHeart : Tutorial
         }
 
         return false;
+    }
+
+    public override void OnSolved()
+    {
+        base.OnSolved();
+
+        TutorialSystem.GetInstance().EnqueueTutorial<TutorialLove>(3f);
     }
 }

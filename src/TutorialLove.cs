@@ -1,5 +1,5 @@
 /// <summary>
-/// Lesson on love between sheep; until it is done babies do not grow up and sheep needs do not start the long press lesson.
+/// Lesson on love between sheep; until it is done babies do not grow up and sheep needs do not start the long press lesson. Chains to the thunder cloud lesson.
 /// </summary>
 public class TutorialLove : Tutorial
 {
@@ -22,5 +22,12 @@ public class TutorialLove : Tutorial
         }
 
         return false;
+    }
+
+    public override void OnSolved()
+    {
+        base.OnSolved();
+
+        TutorialSystem.GetInstance().EnqueueTutorial<TutorialThunderCloud>(3f);
     }
 }

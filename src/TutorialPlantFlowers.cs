@@ -1,5 +1,5 @@
 /// <summary>
-/// Lesson on planting flower seedlings, finished by ItemSeedling when one is planted; until it is done adult sheep keep their love value constrained. Unlocks the flower seedling.
+/// Lesson on planting flower seedlings, queued after the campfire lesson and finished by ItemSeedling when one is planted; until it is done adult sheep keep their love value constrained. Unlocks the flower seedling. Chains to the heart lesson.
 /// </summary>
 public class TutorialPlantFlowers : Tutorial
 {
@@ -29,5 +29,12 @@ public class TutorialPlantFlowers : Tutorial
         }
 
         return false;
+    }
+
+    public override void OnSolved()
+    {
+        base.OnSolved();
+
+        TutorialSystem.GetInstance().EnqueueTutorial<TutorialHeart>(3f);
     }
 }

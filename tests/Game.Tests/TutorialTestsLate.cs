@@ -1,5 +1,5 @@
 // Tests of the end of the onboarding chain: the lessons after splitting clouds, up to the night
-// that waits for the campfire lesson.
+// that waits for the campfire lesson and the lessons on planting flowers, heart and love after it.
 using System;
 using System.Linq;
 using Cloud;
@@ -59,9 +59,9 @@ public class TutorialTestsLate : GameTest
 	}
 
 	[Fact]
-	public void SplitCloudsLeadsToFlowersTreeAndCampfireAndThenNightComes()
+	public void SplitCloudsLeadsToFlowersTreeCampfireNightAndTheLessonsOnPlantingHeartAndLove()
 	{
-		GameObject sheep = StartWith("TutorialSplitClouds", "TutorialPickFlowers", "TutorialTree", "TutorialCampfire", "TutorialThunderCloud"); // back after the puddle lessons
+		GameObject sheep = StartWith("TutorialSplitClouds", "TutorialPickFlowers", "TutorialTree", "TutorialCampfire", "TutorialPlantFlowers", "TutorialHeart", "TutorialLove", "TutorialThunderCloud"); // back after the puddle lessons
 		DayController day = GlobalGameObjects.DayController;
 		day.timeValue = day.maxTutorialDayTime;
 		StandIn.Run(1f);
@@ -83,9 +83,29 @@ public class TutorialTestsLate : GameTest
 		Read<TutorialTree>(sheep);
 		Read<TutorialCampfire>(sheep);
 		Assert.True(Tutorials.IsTutorialFinished<TutorialCampfire>());
-		Assert.True(Queued<TutorialThunderCloud>());
 		StandIn.Run(1f);
 		Assert.True(day.timeValue > day.maxTutorialDayTime); // night comes
+
+		// Planting: the lesson's seeds, bought with the picked petals and gems, are dragged out of the shop and planted.
+		FlockSheep adult = sheep.GetComponent<FlockSheep>();
+		adult.love.value = -70f;
+		Assert.Equal(-49f, adult.love.value); // held until then
+		Read<TutorialPlantFlowers>(sheep);
+		ShopTests.TapButton(ShopTests.DragOutOfTheShop(ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemFlowerSeedling), new Vector2(700f, 250f)), "Button_Accept");
+		Boot.TapButton("ButtonYes"); // the petals short of the price paid in gems
+		Assert.True(Tutorials.IsTutorialFinished<TutorialPlantFlowers>());
+		GlobalGameObjects.ShopHud.CloseShop();
+		int flowers = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableFlower).Count;
+		Read<TutorialHeart>(sheep);
+		Read<TutorialLove>(sheep);
+		Assert.True(Tutorials.IsTutorialFinished<TutorialLove>());
+		Assert.True(Queued<TutorialThunderCloud>());
+
+		// Then flowers grow by themselves, and an adult's health and love fall freely.
+		Assert.True(Boot.RunUntil(() => ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableFlower).Count > flowers, 90f));
+		adult.health.value = adult.love.value = -70f;
+		Assert.Equal(-70f, adult.health.value);
+		Assert.Equal(-70f, adult.love.value);
 	}
 
 	[Fact]
