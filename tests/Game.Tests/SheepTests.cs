@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The sheep (issue 5): a sheep composed as its prefab holds it, in a pasture with the managers it
-/// reads, driven by frames and fed input.
+/// The sheep (issue 5): the started game's sheep, driven by frames and fed input. The pasture and
+/// the sheep composed below are what the tests in SheepTestsLife.cs still build on.
 /// </summary>
 public partial class SheepTests : GameTest
 {
@@ -229,22 +229,31 @@ public partial class SheepTests : GameTest
 		return UnityEngine.Object.FindObjectOfType<ThoughtBubble>();
 	}
 
+	/// <summary>The started game's sheep, its player past the tutorials as a returning player's save holds them.</summary>
+	private static FlockSheep StartedSheep()
+	{
+		Boot.Start();
+		TutorialsDone(); // the lessons keep a sheep alive
+		Boot.TapToGame();
+		return Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
+	}
+
 	[Fact]
 	public void NeedsDriftShowTheirBubbleAndLowHealthKillsTheSheep()
 	{
-		FlockSheep sheep = OneSheep();
-		sheep.food.value = -45f;
-		sheep.food.valueChangeOverTime = sheep.food.valueChangeOverTimeTarget = -2f;
+		FlockSheep sheep = StartedSheep();
+		sheep.water.value = -45f; // thirst, as the pasture has grass for hunger but no water
+		sheep.water.valueChangeOverTime = sheep.water.valueChangeOverTimeTarget = -2f;
 
 		StandIn.Run(3f);
 		Assert.Null(Bubble());
 		StandIn.Run(5f);
-		Assert.True(sheep.food.value < -50f);
-		Assert.Equal(SheepValue.State.Low, sheep.food.state);
-		Assert.Same(sheep.food, sheep.attentionValue);
+		Assert.True(sheep.water.value < -50f);
+		Assert.Equal(SheepValue.State.Low, sheep.water.state);
+		Assert.Same(sheep.water, sheep.attentionValue);
 		Assert.True(Bubble().IsVisible());
 
-		sheep.food.value = 60f; // the sheep ate: the need is met and the bubble goes
+		sheep.water.value = 60f; // the sheep drank: the need is met and the bubble goes
 		StandIn.Run(0.5f);
 		Assert.Null(Bubble());
 		Assert.Null(sheep.attentionValue);
@@ -257,7 +266,7 @@ public partial class SheepTests : GameTest
 	[Fact]
 	public void WoolGrowsInStepsAndTheScissorsShearIt()
 	{
-		FlockSheep sheep = OneSheep();
+		FlockSheep sheep = StartedSheep();
 		WoolSizeController wool = sheep.GetComponent<WoolSizeController>();
 		sheep.food.value = sheep.water.value = 80f; // satisfied needs grow the wool counter
 		sheep.wool = 14f;
@@ -265,14 +274,18 @@ public partial class SheepTests : GameTest
 		Assert.Equal(WoolSizeController.WoolSize.kSize1, wool.GetWoolSize()); // one step, and the counter starts again
 		Assert.True(sheep.wool < 5f);
 
-		ShopItem.CurrencyPrices price = ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemScissors).itemPrice.Single();
-		GlobalGameObjects.ResourceManager.AddResource(price.resource, price.amount, false); // what the scissors cost, as collected
-		ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemScissors).ActivateItem(sheep.GetInputHandler());
+		ShopItem scissors = GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemScissors);
+		scissors.Unlock(); // as reaching its level does
+		ShopItem.CurrencyPrices price = scissors.itemPrice.Single();
+		ResourceManager resources = GlobalGameObjects.ResourceManager;
+		resources.AddResource(price.resource, price.amount, false); // what they cost, as collected
+		int before = resources.ResourceAmounts[price.resource], wools = resources.ResourceAmounts[Resource.Wool];
+		ShopTests.DragOutOfTheShop(scissors, Camera.main.WorldToScreenPoint(sheep.transform.position));
 		Assert.IsType<StateShearWool>(sheep.GetComponent<SheepStateMachine>().GetCurrentState());
 		StandIn.Run(5f);
 		Assert.Equal(WoolSizeController.WoolSize.kSizeNone, wool.GetWoolSize());
-		Assert.Equal(0, GlobalGameObjects.ResourceManager.ResourceAmounts[price.resource]);
-		Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultResourceWool));
+		Assert.Equal(before - price.amount, resources.ResourceAmounts[price.resource]);
+		Assert.Equal(wools + 1, resources.ResourceAmounts[Resource.Wool]); // its wool dropped and flew to the bar
 	}
 
 	/// <summary>A fed quick tap (press and release within one frame) on a world point.</summary>
@@ -288,23 +301,21 @@ public partial class SheepTests : GameTest
 	[Fact]
 	public void TappingTheSheepTurnsItAround()
 	{
-		FlockSheep sheep = OneSheep();
-		float facing = sheep.transform.localScale.x;
+		FlockSheep sheep = StartedSheep();
 		StandIn.Run(0.5f);
-		Tap(sheep.transform.position);
+		float facing = sheep.transform.localScale.x;
+		Boot.Tap(Camera.main.WorldToScreenPoint(sheep.transform.position));
 		StandIn.Run(0.3f);
-		Assert.IsType<StateTurnAround>(sheep.GetComponent<SheepStateMachine>().GetCurrentState());
-		StandIn.Run(2f);
-		Assert.Equal(-facing, sheep.transform.localScale.x);
+		SheepStateMachine states = sheep.GetComponent<SheepStateMachine>();
+		Assert.IsType<StateTurnAround>(states.GetCurrentState());
+		Assert.True(Boot.RunUntil(() => !(states.GetCurrentState() is StateTurnAround), 2f));
+		Assert.Equal(-facing, sheep.transform.localScale.x); // turned (it may walk on and turn again later)
 	}
 
 	[Fact]
 	public void ADeadSheepLeavesATombstoneWhoseReviveSendsAPlayerShortOfGemsToTheGemShopAndPaidShowsItsBeam()
 	{
-		Boot.Start();
-		Boot.TapToGame();
-		TutorialsDone(); // the lessons keep a sheep alive
-		FlockSheep sheep = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
+		FlockSheep sheep = StartedSheep();
 		string name = sheep.Name;
 		sheep.GetComponent<BaseAnimationController>().SetSheepColor(SheepColor.kBlack, true);
 		sheep.health.value = -85f;
@@ -348,23 +359,26 @@ public partial class SheepTests : GameTest
 	[Fact]
 	public void AHungrySheepWalksToFoodAndEatsIt()
 	{
-		FlockSheep sheep = OneSheep();
-		GrowingConsumable food = Consumable("grass", new Vector3(2f, 0f, 0f));
-		GameObject grass = food.gameObject;
-		food.foodFactor = 1f;
+		FlockSheep sheep = StartedSheep();
+		Vector3 spot = sheep.transform.position + new Vector3(2f, 0f, 0f);
+		GameObject grass = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kConsumableGrass, 0, false, true, spot); // as the pasture grows it
+		ObjectConsumable food = grass.GetComponent<ObjectConsumable>();
 		sheep.food.value = -40f;
 
 		Vector3 ateAt = Vector3.one * 100f;
-		StandIn.Run(60f, 0.1f, () => { if (sheep.GetComponent<SheepStateMachine>().GetCurrentState() is StateEating) ateAt = sheep.transform.position; });
+		Assert.True(Boot.RunUntil(() => // until its hunger is met, before the tuft, eaten up, goes back to the pool
+		{
+			if (sheep.GetComponent<SheepStateMachine>().GetCurrentState() is StateEating) ateAt = sheep.transform.position;
+			return sheep.food.value > 0f;
+		}, 60f));
 		Assert.True(Vector3.Distance(ateAt, grass.transform.position) < 1.5f); // it walked over to the grass
-		Assert.True(sheep.food.value > 0f);
 		Assert.True(food.consumeValue < 100f - sheep.food.value);
 	}
 
 	[Fact]
 	public void AHappySheepJumpsAndLeavesAHappyStar()
 	{
-		FlockSheep sheep = OneSheep();
+		FlockSheep sheep = StartedSheep();
 		sheep.mood = 80f;
 		bool jumped = false;
 		StandIn.Run(10f, StandIn.DefaultFrame, () => jumped |= sheep.GetComponent<SheepStateMachine>().GetCurrentState() is StateHappyStarGain);
