@@ -131,7 +131,8 @@ public static partial class Scenes
 		seesaw.GetComponent<SeeSawController>().board = PrefabChild("Board", seesaw, typeof(SpriteRenderer)).transform;
 		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefSeeSawDecay", seesaw);
 
-		GameObject trampoline = Toy<TrampolineController>("prefTrampolineDecay", ObjectPool.ObjectType.kPropTrampoline, null);
+		GameObject trampoline = Toy<TrampolineController>("prefTrampolineDecay", ObjectPool.ObjectType.kPropTrampoline, typeof(StateUseTrampoline), typeof(LongPressable), typeof(Prop));
+		trampoline.GetComponent<Prop>().poolType = ObjectPool.ObjectType.kPropTrampoline; // a long press picks it up to move it again
 		GameObject mat = PrefabChild("Mat", trampoline, typeof(SpriteRenderer), typeof(BoxCollider), typeof(ItemCollider));
 		mat.layer = Layer("CollisionObject3D"); // what a falling sheep lands on
 		mat.GetComponent<BoxCollider>().size = new Vector3(1f, 0.4f, 0.4f);

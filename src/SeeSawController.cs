@@ -8,7 +8,7 @@ using UnityEngine;
 /// the air, which ends that sheep's ride (it falls back to the ground), and every throw wears the
 /// seesaw a little. The toy can be used while a seat is free.
 /// </summary>
-public class SeeSawController : Toy
+public class SeeSawController : Toy, Highlightable
 {
 	public const float MAX_ANGLE = 20f;
 	public const float TILT_DURATION = 0.3f;
@@ -83,6 +83,14 @@ public class SeeSawController : Toy
 	public bool IsRider(GameObject sheep)
 	{
 		return sheep != null && (mLeftRider == sheep || mRightRider == sheep);
+	}
+
+	/// <summary>
+	/// A carried sheep is offered the seesaw (ObjectHighlightHandler) while a seat is free.
+	/// </summary>
+	public int GetHighlightMask()
+	{
+		return CanBeUsed(transform.position) ? HighlightProperties.HIGHLIGHT_TOYS : 0;
 	}
 
 	/// <summary>

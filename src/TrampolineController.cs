@@ -3,10 +3,10 @@ using UnityEngine;
 
 /// <summary>
 /// Trampoline toy. A sheep that falls onto it slowly enough and towards its middle starts
-/// StateUseTrampoline (StateFalling decides); a sheep that only bounces off it makes the mat
+/// StateUseTrampoline (StateFalling decides), as does one carried onto it (its use state); a sheep that only bounces off it makes the mat
 /// bounce too. Every bounce squashes the mat for a moment and wears the trampoline a little.
 /// </summary>
-public class TrampolineController : Toy
+public class TrampolineController : Toy, Highlightable
 {
 	public const float BOUNCE_DURATION = 0.3f;
 	public const float BOUNCE_SQUASH = 0.25f;
@@ -22,6 +22,14 @@ public class TrampolineController : Toy
 	private void Awake()
 	{
 		ShowTutorialOnUnlock<TutorialTrampoline>();
+	}
+
+	/// <summary>
+	/// A carried sheep is offered the trampoline (ObjectHighlightHandler) while it can be used.
+	/// </summary>
+	public int GetHighlightMask()
+	{
+		return CanBeUsed(transform.position) ? HighlightProperties.HIGHLIGHT_TOYS : 0;
 	}
 
 	public void StartBounce()

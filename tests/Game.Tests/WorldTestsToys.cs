@@ -42,6 +42,21 @@ public partial class WorldTests
 		sheep.GetComponent<SheepStateMachine>().ForceState(fall);
 	}
 
+	/// <summary>The sheep picked up by a finger, lifted a little, carried over the toy and let go there (SheepInputHandler).</summary>
+	private static void CarryOnto(FlockSheep sheep, Toy toy)
+	{
+		Vector2 from = Camera.main.WorldToScreenPoint(sheep.GetComponent<Collider>().bounds.center);
+		float x = Camera.main.WorldToScreenPoint(toy.transform.position).x;
+		StandIn.SetMousePosition(from);
+		StandIn.PressMouse(0);
+		for (int i = 0; i <= 40; i++)
+		{
+			StandIn.SetMousePosition(new Vector2(Mathf.Lerp(from.x, x, (i - 10) / 20f), from.y + 3f * Mathf.Min(i, 10)));
+			StandIn.Step(0.05f);
+		}
+		StandIn.ReleaseMouse(0);
+	}
+
 	private static ISheepState StateOf(FlockSheep sheep)
 	{
 		return sheep.GetComponent<SheepStateMachine>().GetCurrentState();
@@ -82,12 +97,12 @@ public partial class WorldTests
 	}
 
 	[Fact]
-	public void Trampoline_a_sheep_dropped_on_it_bounces_and_is_thrown_off()
+	public void Trampoline_a_sheep_carried_onto_it_bounces_and_is_thrown_off()
 	{
 		TrampolineController trampoline = InGame(ObjectPool.ObjectType.kPropTrampoline, 1f).GetComponent<TrampolineController>();
-		FlockSheep sheep = Sheep(1f);
-		LetGoOver(sheep, trampoline);
-		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateUseTrampoline, 5f));
+		FlockSheep sheep = Sheep(-1f);
+		CarryOnto(sheep, trampoline);
+		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateUseTrampoline, 0.5f)); // on it at once, not after walking there
 		float play = sheep.playValue.value;
 		Assert.True(Boot.RunUntil(() => !(StateOf(sheep) is StateUseTrampoline), 10f));
 		NoFaults();
@@ -236,12 +251,12 @@ public partial class WorldTests
 	}
 
 	[Fact]
-	public void Seesaw_a_sheep_takes_a_seat_and_a_tap_tips_the_board_and_throws_it_off()
+	public void Seesaw_a_sheep_carried_onto_it_takes_a_seat_and_a_tap_tips_the_board_and_throws_it_off()
 	{
 		SeeSawController seesaw = InGame(ObjectPool.ObjectType.kPropSeesaw, 1f).GetComponent<SeeSawController>();
 		FlockSheep sheep = Sheep(-1f);
-		DropOn(sheep, seesaw);
-		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateUseSeeSaw, 10f));
+		CarryOnto(sheep, seesaw);
+		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateUseSeeSaw, 0.5f)); // seated at once, not after walking there
 		Assert.True(seesaw.IsRider(sheep.gameObject));
 		// The first tap tips its left end down (a sheep coming from the left sits there), the next throws it up.
 		Vector2 board = Camera.main.WorldToScreenPoint(seesaw.GetComponent<Collider>().bounds.center);
