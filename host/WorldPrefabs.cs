@@ -214,6 +214,7 @@ public static partial class Scenes
 		TapTarget(tree, new Vector3(1f, 2f, 0.4f));
 		foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(ShadowMeshGenerator), typeof(EasterEggSpawner) })
 			Serialized(tree.AddComponent(t), t.Name, 0);
+		Add<Prop>(tree).poolType = ObjectPool.ObjectType.kPropBunnyTree; // its shop item is found by it when it is placed
 		GameObject spot = PrefabChild("EggSpot", tree);
 		spot.transform.localPosition = new Vector3(0f, 1.5f, 0f); // up in the crown
 		tree.GetComponent<EasterEggSpawner>().spawnData = new[] { new EasterEggSpawner.SpawnData(spot) };

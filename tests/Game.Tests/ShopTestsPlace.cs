@@ -94,6 +94,16 @@ public partial class ShopTests
 		Near(spot, Campfires().Single().transform.position);
 	}
 
+	/// <summary>The item unlocked, its price in store, dragged out of its shop tile and accepted: the one placed on the pasture.</summary>
+	internal static GameObject PlaceFromTheShop(ItemEnum item)
+	{
+		ShopItem shopItem = GlobalGameObjects.ShopItemHolder.GetItem(item);
+		shopItem.Unlock();
+		foreach (ShopItem.CurrencyPrices price in shopItem.itemPrice) GlobalGameObjects.ResourceManager.AddResource(price.resource, price.amount, false);
+		TapButton(DragOutOfTheShop(shopItem, new Vector2(700f, 250f)), "Button_Accept");
+		return ObjectPool.GetInstance().GetObjectsInPasture(shopItem.poolType).Single();
+	}
+
 	/// <summary>Water from the shop (issue 20): the bucket or the well unlocked, its price in store, dragged out and
 	/// accepted; a thirsty sheep goes to it and drinks.</summary>
 	[Theory]
@@ -103,11 +113,7 @@ public partial class ShopTests
 	{
 		Boot.Start();
 		Boot.TapToGame();
-		ShopItem water = GlobalGameObjects.ShopItemHolder.GetItem(item);
-		water.Unlock();
-		foreach (ShopItem.CurrencyPrices price in water.itemPrice) GlobalGameObjects.ResourceManager.AddResource(price.resource, price.amount, false);
-		TapButton(DragOutOfTheShop(water, new Vector2(700f, 250f)), "Button_Accept");
-		Consumable drunk = ObjectPool.GetInstance().GetObjectsInPasture(water.poolType).Single().GetComponentInChildren<Consumable>();
+		Consumable drunk = PlaceFromTheShop(item).GetComponentInChildren<Consumable>();
 		FlockSheep sheep = Object.FindObjectOfType<FlockSheep>();
 		sheep.water.value = -40f;
 		Assert.True(Boot.RunUntil(() => sheep.GetComponent<SheepStateMachine>().GetCurrentState().GetType() == drinking, 90f));

@@ -29,8 +29,11 @@ public partial class WorldTests
 	[Fact]
 	public void Easter_eggs_a_hidden_egg_is_revealed_by_a_tap_cracks_on_taps_and_bursts_into_a_resource()
 	{
-		// A hollow tree on the pasture with one hiding spot up in its crown; the hunt hides an egg in it.
-		EasterEggSpawner spawner = InGame(ObjectPool.ObjectType.kPropBunnyTree, 2f).GetComponent<EasterEggSpawner>();
+		// A hollow tree placed from its shop tile (issue 24), one hiding spot up in its crown; the hunt hides an egg in it.
+		Boot.Start();
+		Boot.TapToGame();
+		EasterEggSpawner spawner = ShopTests.PlaceFromTheShop(ItemEnum.ItemBunnyTree).GetComponent<EasterEggSpawner>();
+		NoFaults();
 		int cracks = EggCracks();
 		EasterEggManager hunt = GlobalGameObjects.EasterEggManager;
 		hunt.secondsBetweenEggs = 1f;
