@@ -228,6 +228,7 @@ public static partial class Scenes
 		warmth.isTrigger = true;
 		warmth.radius = 1f;
 		fire.GetComponent<FireDecayHandler>().minutesToDecay = 60f; // an hour of burning wears it out
+		fire.GetComponent<FireDecayHandler>().minutesToBeRemoved = 10f; // worn out, it waits that long to be rebuilt
 		fire.AddComponent<FireRainTarget>(); // rain puts it out
 		GameObject complete = PrefabChild("Complete_Root", fire);
 		PrefabChild("ScalingHelper", complete, typeof(SpriteRenderer));

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The world's props (issue 9): easter eggs and thunder, the winter stove. The scene builders and
+/// The world's props (issue 9): easter eggs and thunder, the winter stove, the campfire. The scene builders and
 /// input helpers are in WorldTests.cs.
 /// </summary>
 public partial class WorldTests
@@ -113,5 +113,25 @@ public partial class WorldTests
 		Assert.Equal(wood - 5, resources.ResourceAmounts[Resource.Wood]);
 		Assert.Equal(StoveDecayHandler.Stage.SMALL, stove.mCurrentStage);
 		Assert.Equal(2f, stove.GetComponent<LightZone>().heat);
+	}
+
+	[Fact]
+	public void Campfire_burnt_out_it_stays_and_its_price_popup_rebuilds_it()
+	{
+		FireDecayHandler fire = InGame(ObjectPool.ObjectType.kPropCampfire, 1f).GetComponent<FireDecayHandler>();
+		float minutes = fire.minutesToDecay;
+		fire.minutesToDecay = 1f / 60f; // a second of burning wears it out
+		Assert.True(Boot.RunUntil(() => fire.isDecayed, 5f));
+		fire.minutesToDecay = minutes;
+		StandIn.Run(2f);
+		ResourceManager resources = GlobalGameObjects.ResourceManager;
+		resources.AddResource(Resource.Wood, GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemCampFire).itemPrice[0].amount, false); // as felled trees give
+		Boot.Tap(Camera.main.WorldToScreenPoint(fire.GetComponent<Collider>().bounds.center));
+		Boot.TapButton("ButtonYes");
+		StandIn.Run(4f);
+		NoFaults();
+		Assert.Equal(0, resources.ResourceAmounts[Resource.Wood]);
+		Assert.True(fire.decayValue > 0.99f); // burning again
+		Assert.Contains(fire.gameObject, ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropCampfire));
 	}
 }
