@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A button of the gem shop's strip below the grid: "remove ads" with the store's price tag, or
-/// "restore purchases". A tap asks the store through InAppPurchaseManager and shows a spinner until
-/// the store answers; once the ads are removed the remove-ads button shows the bought state and
+/// "restore purchases". A tap asks the store through InAppPurchaseManager; remove-ads shows a spinner
+/// until the store answers; once the ads are removed the remove-ads button shows the bought state and
 /// takes no more taps.
 /// </summary>
 public class GemShopExtension : MonoBehaviour, IPurchaseObserver
@@ -108,7 +108,7 @@ public class GemShopExtension : MonoBehaviour, IPurchaseObserver
 		{
 			return;
 		}
-		SetWaiting(true);
+		// No spinner, as the main menu's Restore: the store answers only for what was bought, so nothing ends it.
 		GlobalGameObjects.InAppPurchaseManager.RestoreTransactions();
 	}
 

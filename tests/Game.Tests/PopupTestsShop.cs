@@ -21,6 +21,11 @@ public partial class PopupTests
 		StandIn.Run(1f);
 		Assert.Contains(galrerel.Language.Get("T_INAPP_FAILED"), ActiveTexts());
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ImportantMessageGems>());
+
+		// Restore with nothing bought (issue 24): the store answers nothing, the button waits for nothing.
+		BootTap(Find("RestoreTransactions"));
+		StandIn.Run(1f);
+		Assert.False(Find("RestoreTransactions").transform.Find("Spinner").gameObject.activeSelf);
 		AssertNoExceptions();
 	}
 
