@@ -2,6 +2,7 @@
 // Loaded additively under the loading scene. Managers that are saved sit under GlobalManager with a
 // SaveGameObjectManager; the save files name them by object name.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Scenes
@@ -307,8 +308,42 @@ public static partial class Scenes
 		shopItem.category = category;
 		shopItem.sortingOrder = sSortingOrder++;
 		shopItem.itemPrice.Add(new ShopItem.CurrencyPrices(resource, amount));
+		ItemTexts(shopItem); // its name and text, as keys of the translation table
 		StandIn.AddAsset("Prefabs/Shop/ShopItems/" + item, prefab);
 		return shopItem;
+	}
+
+	// The items whose keys (Strings.cs) are not spelt as their names: the name's word, after a slash the text's where that is another.
+	private static readonly Dictionary<string, string> sItemTexts = new Dictionary<string, string> {
+		["Apple"] = "APPLE/FOOD", ["Banana"] = "BANANA/FOOD", ["Blackberry"] = "BLACKBERRY/FOOD", ["MilkBottle"] = "MILK_BOTTLE/DRINK",
+		["Water"] = "WATER_BUCKET/DRINK", ["BuySheep"] = "NEW_SHEEP", ["Stove"] = "OVEN", ["Sledge"] = "SLED", ["Ramp"] = "JUMP", ["Reeling"] = "RAIL",
+		["StreetLight"] = "STREET_LAMP", ["BottleShip"] = "SHIP_IN_A_BOTTLE", ["BunnyTree"] = "EASTER_BUSH", ["EasterIslandStatue"] = "EASTER_HEAD",
+		["FlowerSeedling"] = "FLOWERS", ["GrassSeedling"] = "GRASS", ["HerbSeedling"] = "HERBS", ["TreeSeedling"] = "TREE",
+		["ConiferSeedling"] = "CONIFER", ["BlackberryBushSeedling"] = "BLACKBERRY_BUSH", ["HatBasecap"] = "BASEBALL_CAP", ["HatBunny"] = "HAT_BUNNY_EARS",
+		["HatChristmas"] = "SANTA_HAT", ["HatEasterBasket"] = "HAT_EASTER_BONNET", ["HatFootball"] = "FOOTBALL_HELMET", ["HatViking"] = "VIKING_HELMET",
+		["HatWoolenCap"] = "WOOLLEN_CAP", ["HatZylinder"] = "TOP_HAT", ["HatFemale01"] = "FEMALE_HAT_01", ["HatFemale02"] = "FEMALE_HAT_02",
+		["HatFemale03"] = "FEMALE_HAT_03", ["HatFemale04"] = "FEMALE_HAT_04", ["HatFemale05"] = "FEMALE_HAT_05", ["HatFemale06"] = "FEMALE_HAT_06" };
+
+	// The text of a group's items that have none of their own.
+	private static readonly Dictionary<ShopItem.ShopItemCategory, string> sGroupTexts = new Dictionary<ShopItem.ShopItemCategory, string> {
+		[ShopItem.ShopItemCategory.kSheepHat] = "HEADGEAR", [ShopItem.ShopItemCategory.kSheepColor] = "SHEEP_COLOR", [ShopItem.ShopItemCategory.kDecoObjects] = "DECO" };
+
+	/// <summary>The item's displayName and description: the T_ITEM_NAME_ and T_ITEM_DESC_ keys of the table's words, else of the key
+	/// spelling its name (a colour as SHEEP_COLOR_*, a hat's word with or without HAT after it); a text missing, its group's.</summary>
+	private static void ItemTexts(ShopItem shopItem)
+	{
+		string name = shopItem.itemIdentifier.ToString().Substring(4), upper = name.ToUpperInvariant(), hat = upper.Replace("HAT", string.Empty);
+		if (!sItemTexts.TryGetValue(name, out string words))
+			words = Array.Find(typeof(Strings).GetFields(), f => f.Name.StartsWith("T_ITEM_NAME_")
+				&& Array.IndexOf(new[] { upper, "SHEEP" + upper, hat, hat + "HAT" }, f.Name.Substring(12).Replace("_", string.Empty)) >= 0)?.Name.Substring(12);
+		string[] word = (words ?? string.Empty).Split('/');
+		shopItem.displayName = Key("T_ITEM_NAME_" + word[0]) ?? string.Empty;
+		shopItem.description = Key("T_ITEM_DESC_" + word[word.Length - 1]) ?? Key("T_ITEM_DESC_" + sGroupTexts.GetValueOrDefault(shopItem.category)) ?? string.Empty;
+	}
+
+	private static string Key(string key)
+	{
+		return typeof(Strings).GetField(key) != null ? key : null;
 	}
 
 	private static T Manager<T>(Transform globalManager, string name) where T : Component

@@ -16,9 +16,17 @@ public partial class ShopTests
 		return DragOutOfTheShop(campfire, new Vector2(700f, 250f));
 	}
 
-	/// <summary>The item's tile dragged out of the shop onto a screen point as a user does: the shop opened, the
-	/// item's tab tapped, its tile scrolled into view. The prop being placed, or null where none came out.</summary>
+	/// <summary>The item's tile dragged out of the shop onto a screen point as a user does (ShowInTheShop). The prop being
+	/// placed, or null where none came out.</summary>
 	internal static PlaceablePropInputHandler DragOutOfTheShop(ShopItem item, Vector2 to)
+	{
+		Drag(ShowInTheShop(item), to);
+		return PlaceablePropInputHandler.currentlyPlaced == null ? null : PlaceablePropInputHandler.currentlyPlaced.GetComponent<PlaceablePropInputHandler>();
+	}
+
+	/// <summary>The item's tile shown as a user finds it: the shop opened, the item's tab tapped, its tile scrolled into
+	/// view. The tile's screen point.</summary>
+	private static Vector2 ShowInTheShop(ShopItem item)
 	{
 		ShopHud shop = GlobalGameObjects.ShopHud;
 		if (!shop.shopVisible) shop.OpenShop();
@@ -31,8 +39,7 @@ public partial class ShopTests
 			Boot.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(tab.transform.position + new Vector3(0f, -0.01f, 0f)));
 			StandIn.Run(1f);
 		}
-		Drag(new Vector2(40f, TileY(item)), to);
-		return PlaceablePropInputHandler.currentlyPlaced == null ? null : PlaceablePropInputHandler.currentlyPlaced.GetComponent<PlaceablePropInputHandler>();
+		return new Vector2(40f, TileY(item));
 	}
 
 	internal static ShopHudItem Tile(ShopItem item)
@@ -121,6 +128,24 @@ public partial class ShopTests
 		Assert.True(sheep.water.value > -40f);
 		Assert.True(drunk.consumeValue < drunk.maxConsumeValue);
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
+	}
+
+	/// <summary>Item names (issue 24): a long press on an item's tile shows its name and text.</summary>
+	[Fact]
+	public void ALongPressOnAShopTileShowsTheItemsNameAndText()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		ShopItem campfire = GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemCampFire);
+		campfire.Unlock(); // as its tutorial does
+		Vector2 tile = ShowInTheShop(campfire);
+		StandIn.SetMousePosition(tile);
+		StandIn.FeedTouch(0, tile, TouchPhase.Began);
+		StandIn.PressMouse(0);
+		StandIn.Run(1f); // held
+		string[] texts = StandIn.AllGameObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<CCText>()).Select(t => t.Text).ToArray();
+		Assert.Contains(galrerel.Language.Get(Strings.T_ITEM_NAME_CAMPFIRE), texts);
+		Assert.Contains(galrerel.Language.Get(Strings.T_ITEM_DESC_CAMPFIRE), texts);
 	}
 
 	[Fact]
