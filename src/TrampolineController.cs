@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Trampoline toy. A sheep that falls onto it slowly enough and towards its middle starts
-/// StateUseTrampoline (StateFalling decides), as does one carried onto it (its use state); a sheep that only bounces off it makes the mat
-/// bounce too. Every bounce squashes the mat for a moment and wears the trampoline a little.
+/// StateUseTrampoline (StateFalling decides), as does one carried onto it (its use state); a sheep
+/// that only bounces off it makes the mat bounce too. Every bounce squashes the mat for a moment and
+/// wears the trampoline a little.
 /// </summary>
 public class TrampolineController : Toy, Highlightable
 {
