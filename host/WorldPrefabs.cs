@@ -131,7 +131,8 @@ public static partial class Scenes
 		seesaw.GetComponent<SeeSawController>().board = PrefabChild("Board", seesaw, typeof(SpriteRenderer)).transform;
 		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefSeeSawDecay", seesaw);
 
-		GameObject trampoline = Toy<TrampolineController>("prefTrampolineDecay", ObjectPool.ObjectType.kPropTrampoline, null);
+		GameObject trampoline = Toy<TrampolineController>("prefTrampolineDecay", ObjectPool.ObjectType.kPropTrampoline, typeof(StateUseTrampoline), typeof(LongPressable), typeof(Prop));
+		trampoline.GetComponent<Prop>().poolType = ObjectPool.ObjectType.kPropTrampoline; // a long press picks it up to move it again
 		GameObject mat = PrefabChild("Mat", trampoline, typeof(SpriteRenderer), typeof(BoxCollider), typeof(ItemCollider));
 		mat.layer = Layer("CollisionObject3D"); // what a falling sheep lands on
 		mat.GetComponent<BoxCollider>().size = new Vector3(1f, 0.4f, 0.4f);
@@ -213,6 +214,7 @@ public static partial class Scenes
 		TapTarget(tree, new Vector3(1f, 2f, 0.4f));
 		foreach (Type t in new[] { typeof(PlaceableObjectData), typeof(PlaceableObject), typeof(ShadowMeshGenerator), typeof(EasterEggSpawner) })
 			Serialized(tree.AddComponent(t), t.Name, 0);
+		Add<Prop>(tree).poolType = ObjectPool.ObjectType.kPropBunnyTree; // its shop item is found by it when it is placed
 		GameObject spot = PrefabChild("EggSpot", tree);
 		spot.transform.localPosition = new Vector3(0f, 1.5f, 0f); // up in the crown
 		tree.GetComponent<EasterEggSpawner>().spawnData = new[] { new EasterEggSpawner.SpawnData(spot) };
