@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Sits on the shop chest that ShopHud instantiates. A tap on the chest (through the chest's
-/// ActivateOnTap) opens the shop, or closes it when it is open. It measures the chest and its
+/// ActivateOnTap) opens the shop, or closes it when it was open at the press (a lesson pointing at
+/// the chest may open it with that same tap). It measures the chest and its
 /// band for the shop layout, and counts the unlocked items (and the unlocked environment) the
 /// player has not seen yet, shown as a number on the chest.
 /// </summary>
@@ -19,6 +20,7 @@ public class ShopChestController : MonoBehaviour, IActivatableOnTap
     private bool mUnseenEnvironment = false;
     private GameObject mIndicator = null;
     private CCText mIndicatorText = null;
+    private bool mShopVisibleAtPress = false;
 
     public void Init()
     {
@@ -123,6 +125,7 @@ public class ShopChestController : MonoBehaviour, IActivatableOnTap
     //===================================================================================
     public bool OnTapBegan(Vector3 screenPosition, ActivateOnTap.ActivatedByInputMethod inputMethod)
     {
+        this.mShopVisibleAtPress = this.mShopHud != null && this.mShopHud.shopVisible;
         return false;
     }
 
@@ -133,7 +136,7 @@ public class ShopChestController : MonoBehaviour, IActivatableOnTap
             return false;
         }
 
-        if (this.mShopHud.shopVisible)
+        if (this.mShopVisibleAtPress)
         {
             this.mShopHud.CloseShop();
         }

@@ -1,0 +1,74 @@
+// Tests of the lessons that game events start: the long press on a shop item after the level-up,
+// and the well, the lightning and the challenge balloon that start their own lessons.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TutorialTestsEvents : GameTest
+{
+	private static TutorialSystem Tutorials { get { return TutorialSystem.GetInstance(); } }
+
+	private static bool Highlighted<T>(GameObject target) where T : Tutorial
+	{
+		return Tutorials.GetTutorialState<T>() == Tutorial.TutorialState.kStateHighlight && Tutorials.IsTutorialTarget(target);
+	}
+
+	/// <summary>The finger (and mouse) held at a screen point for the seconds, then moved by the offset in ten frames and lifted.</summary>
+	private static void Press(Vector2 at, float seconds, Vector2 offset)
+	{
+		StandIn.SetMousePosition(at);
+		StandIn.FeedTouch(0, at, TouchPhase.Began);
+		StandIn.PressMouse(0);
+		StandIn.Step(StandIn.DefaultFrame);
+		StandIn.Run(seconds);
+		for (int i = 1; i <= 10; i++)
+		{
+			StandIn.SetMousePosition(at + offset * i / 10f);
+			StandIn.FeedTouch(0, at + offset * i / 10f, TouchPhase.Moved);
+			StandIn.Step(StandIn.DefaultFrame);
+		}
+		StandIn.FeedTouch(0, at + offset, TouchPhase.Ended);
+		StandIn.ReleaseMouse(0);
+		StandIn.Run(1f);
+	}
+
+	[Fact]
+	public void AfterTheShopAndLevelUpLessonsTheChestOpensTheShopAndALongPressOnItsFirstItemFinishesTheLesson()
+	{
+		TutorialTestsLate.StartWith("TutorialShop", "TutorialLevelUp", "TutorialLongpressItem", "TutorialMergeClouds");
+		GameObject chest = GlobalGameObjects.ShopHud.GetChest();
+		Assert.True(Boot.RunUntil(() => Highlighted<TutorialShop>(chest), 30f));
+		Boot.Tap(Boot.ScreenPoint(chest)); // the shop lesson: the chest opens the shop, a sheep is bought in it
+		ShopTests.TapButton(ShopTests.DragOutOfTheShop(ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemBuySheep), new Vector2(700f, 250f)), "Button_Accept");
+		Boot.TapButton("ButtonYes"); // no coins yet: paid in gems
+		Assert.True(Tutorials.IsTutorialFinished<TutorialShop>());
+
+		Ray middle = Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2f, Screen.height / 3f, 0f));
+		for (int i = 0; i < 30 && !Tutorials.IsTutorialFinished<TutorialLevelUp>(); i++) // the sheep under the arrow, then each speech bubble
+		{
+			PopupSpeechbubble bubble = Object.FindObjectOfType<PopupSpeechbubble>();
+			FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps.FirstOrDefault(s => Highlighted<TutorialLevelUp>(s.gameObject));
+			if (bubble != null)
+				Boot.Tap(Boot.ScreenPoint(bubble.GetComponentInChildren<ButtonInputHandler>().gameObject));
+			else if (sheep != null)
+			{
+				sheep.transform.position = middle.GetPoint((sheep.transform.position.y - middle.origin.y) / middle.direction.y); // in view
+				Boot.Tap(Camera.main.WorldToScreenPoint(sheep.transform.position));
+			}
+			StandIn.Run(1f);
+		}
+		Assert.True(Boot.RunUntil(() => Highlighted<TutorialLongpressItem>(chest), 60f));
+		StandIn.Run(2f); // the arrow read
+		Boot.Tap(Boot.ScreenPoint(chest)); // the tap under the arrow: the lesson's task opens the shop
+		StandIn.Run(2f);
+		Assert.True(GlobalGameObjects.ShopHud.IsShopOnScreen());
+
+		// The list is pushed until its first item is in view, which is then held down.
+		ShopHudItem first = Object.FindObjectsOfType<ShopHudItem>().Where(t => t.gameObject.activeInHierarchy).OrderByDescending(t => t.transform.position.y).First();
+		float y = 0f;
+		for (int i = 0; i < 10 && (y = GlobalGameObjects.UICamera.WorldToScreenPoint(first.GetComponentInChildren<SpriteRenderer>().bounds.center).y) < 150f || y > 570f; i++)
+			Press(new Vector2(40f, 360f), 0f, new Vector2(0f, Mathf.Clamp(360f - y, -300f, 300f)));
+		Press(new Vector2(40f, y), 1f, Vector2.zero);
+		Assert.True(Tutorials.IsTutorialFinished<TutorialLongpressItem>());
+	}
+}
