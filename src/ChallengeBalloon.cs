@@ -50,6 +50,8 @@ public class ChallengeBalloon : BalloonModule
 		mCallbackConfirm = callbackConfirm;
 		mCallbackRemove = callbackRemove;
 		OnProgress(0f);
+		// A challenge balloon up (also after a reload) points the balloon lesson at it.
+		TutorialSystem.GetInstance().ShowTutorial<TutorialReadBalloon>(gameObject);
 	}
 
 	public void OnProgress(float progress)

@@ -44,6 +44,11 @@ public class FlockManager : MonoBehaviour
 	public void SheepDied(FlockSheep sheep)
 	{
 		UnregisterSheep(sheep);
+		// A flock died out: the lesson on the chest shows where new sheep are bought.
+		if (GetSheepCount() == 0)
+		{
+			TutorialSystem.GetInstance().EnqueueTutorial<TutorialMoreSheep>();
+		}
 	}
 
 	/// <summary>

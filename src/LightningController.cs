@@ -107,6 +107,8 @@ public class LightningController : MonoBehaviour
 		}
 		if (best != null && best.Strike(mNextIdentifier++))
 		{
+			// The first strike a player sees is pointed out under its cloud.
+			TutorialSystem.GetInstance().ShowTutorial<TutorialLightning>(cloud.gameObject);
 			// A mushroom struck by lightning is what the mushroom lesson teaches.
 			ObjectConsumable consumable = best.GetComponent<ObjectConsumable>();
 			if (consumable != null && consumable.poolType == ObjectPool.ObjectType.kConsumableMushroom)

@@ -32,6 +32,25 @@ public class TutorialTestsEvents : GameTest
 		StandIn.Run(1f);
 	}
 
+	/// <summary>Taps each speech bubble and the sheep under the lesson's arrow (carried into view) until the lesson waits for its task or is done.</summary>
+	private static void Read<T>() where T : Tutorial
+	{
+		Ray middle = Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2f, Screen.height / 3f, 0f));
+		for (int i = 0; i < 30 && (Tutorials.GetTutorialState<T>() < Tutorial.TutorialState.kStateActive || Object.FindObjectOfType<PopupSpeechbubble>() != null); i++)
+		{
+			PopupSpeechbubble bubble = Object.FindObjectOfType<PopupSpeechbubble>();
+			FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps.FirstOrDefault(s => Highlighted<T>(s.gameObject));
+			if (bubble != null)
+				Boot.Tap(Boot.ScreenPoint(bubble.GetComponentInChildren<ButtonInputHandler>().gameObject));
+			else if (sheep != null)
+			{
+				sheep.transform.position = middle.GetPoint((sheep.transform.position.y - middle.origin.y) / middle.direction.y);
+				Boot.Tap(Camera.main.WorldToScreenPoint(sheep.transform.position));
+			}
+			StandIn.Run(1f);
+		}
+	}
+
 	[Fact]
 	public void AfterTheShopAndLevelUpLessonsTheChestOpensTheShopAndALongPressOnItsFirstItemFinishesTheLesson()
 	{
@@ -43,20 +62,8 @@ public class TutorialTestsEvents : GameTest
 		Boot.TapButton("ButtonYes"); // no coins yet: paid in gems
 		Assert.True(Tutorials.IsTutorialFinished<TutorialShop>());
 
-		Ray middle = Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2f, Screen.height / 3f, 0f));
-		for (int i = 0; i < 30 && !Tutorials.IsTutorialFinished<TutorialLevelUp>(); i++) // the sheep under the arrow, then each speech bubble
-		{
-			PopupSpeechbubble bubble = Object.FindObjectOfType<PopupSpeechbubble>();
-			FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps.FirstOrDefault(s => Highlighted<TutorialLevelUp>(s.gameObject));
-			if (bubble != null)
-				Boot.Tap(Boot.ScreenPoint(bubble.GetComponentInChildren<ButtonInputHandler>().gameObject));
-			else if (sheep != null)
-			{
-				sheep.transform.position = middle.GetPoint((sheep.transform.position.y - middle.origin.y) / middle.direction.y); // in view
-				Boot.Tap(Camera.main.WorldToScreenPoint(sheep.transform.position));
-			}
-			StandIn.Run(1f);
-		}
+		Read<TutorialLevelUp>(); // its sheep and speech bubbles
+		Assert.True(Tutorials.IsTutorialFinished<TutorialLevelUp>());
 		Assert.True(Boot.RunUntil(() => Highlighted<TutorialLongpressItem>(chest), 60f));
 		StandIn.Run(2f); // the arrow read
 		Boot.Tap(Boot.ScreenPoint(chest)); // the tap under the arrow: the lesson's task opens the shop
@@ -70,5 +77,40 @@ public class TutorialTestsEvents : GameTest
 			Press(new Vector2(40f, 360f), 0f, new Vector2(0f, Mathf.Clamp(360f - y, -300f, 300f)));
 		Press(new Vector2(40f, y), 1f, Vector2.zero);
 		Assert.True(Tutorials.IsTutorialFinished<TutorialLongpressItem>());
+	}
+
+	[Fact]
+	public void AWellPlacedFromTheShopStartsTheWellLessonOnIt()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		ShopItem well = GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemWell);
+		well.Unlock();
+		foreach (ShopItem.CurrencyPrices price in well.itemPrice) GlobalGameObjects.ResourceManager.AddResource(price.resource, price.amount, false);
+		ShopTests.TapButton(ShopTests.DragOutOfTheShop(well, new Vector2(700f, 250f)), "Button_Accept");
+		StandIn.Run(1f);
+		Assert.True(Highlighted<TutorialWell>(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropWell).Single()));
+	}
+
+	[Fact]
+	public void AThunderCloudsFirstStrikeStartsTheLightningLessonUnderTheCloud()
+	{
+		GameObject sheep = TutorialTestsLate.StartWith(null, "TutorialLightning");
+		Vector3 above = sheep.transform.position;
+		Cloud.CloudSizeController cloud = GlobalGameObjects.CloudMaster.CreateCloud(new Vector3(above.x, GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(above.z), above.z), Cloud.CloudSizeController.THUNDER_CLOUD_SIZE);
+		Assert.True(Boot.RunUntil(() => Highlighted<TutorialLightning>(cloud.gameObject), 30f));
+	}
+
+	[Fact]
+	public void TheBalloonOfTheFirstChallengeStartsTheBalloonLessonAndATapOnItFinishesIt()
+	{
+		TutorialTestsLate.StartWith("TutorialPlay", "TutorialReadBalloon");
+		Read<TutorialPlay>();
+		Boot.TapButton("ButtonConfirm"); // the challenge taken: its balloon goes up
+		GameObject balloon = Object.FindObjectsOfType<ChallengeBalloon>().Single().gameObject;
+		Assert.True(Highlighted<TutorialReadBalloon>(balloon));
+		StandIn.Run(2f);
+		Boot.Tap(Camera.main.WorldToScreenPoint(balloon.GetComponentInChildren<Collider>().bounds.center));
+		Assert.True(Tutorials.IsTutorialFinished<TutorialReadBalloon>());
 	}
 }
