@@ -13,23 +13,18 @@ public class TutorialTestsEvents : GameTest
 		return Tutorials.GetTutorialState<T>() == Tutorial.TutorialState.kStateHighlight && Tutorials.IsTutorialTarget(target);
 	}
 
-	/// <summary>The finger (and mouse) held at a screen point for the seconds, then moved by the offset in ten frames and lifted.</summary>
+	/// <summary>The finger (and mouse) down at a screen point, held there the seconds, moved by the offset in ten frames and lifted.</summary>
 	private static void Press(Vector2 at, float seconds, Vector2 offset)
 	{
-		StandIn.SetMousePosition(at);
-		StandIn.FeedTouch(0, at, TouchPhase.Began);
 		StandIn.PressMouse(0);
-		StandIn.Step(StandIn.DefaultFrame);
-		StandIn.Run(seconds);
-		for (int i = 1; i <= 10; i++)
+		for (int i = 0; i <= 11; i++)
 		{
-			StandIn.SetMousePosition(at + offset * i / 10f);
-			StandIn.FeedTouch(0, at + offset * i / 10f, TouchPhase.Moved);
-			StandIn.Step(StandIn.DefaultFrame);
+			Vector2 point = at + offset * Mathf.Clamp01((i - 1) / 10f);
+			StandIn.SetMousePosition(point);
+			StandIn.FeedTouch(0, point, i == 0 ? TouchPhase.Began : i < 11 ? TouchPhase.Moved : TouchPhase.Ended);
+			if (i == 11) StandIn.ReleaseMouse(0);
+			StandIn.Run(i == 0 ? StandIn.DefaultFrame + seconds : i < 11 ? StandIn.DefaultFrame : 1f);
 		}
-		StandIn.FeedTouch(0, at + offset, TouchPhase.Ended);
-		StandIn.ReleaseMouse(0);
-		StandIn.Run(1f);
 	}
 
 	/// <summary>Taps each speech bubble and the sheep under the lesson's arrow (carried into view) until the lesson waits for its task or is done.</summary>
