@@ -44,6 +44,7 @@ public class FlockManager : MonoBehaviour
 	public void SheepDied(FlockSheep sheep)
 	{
 		UnregisterSheep(sheep);
+		TutorialSystem.GetInstance().OnSheepDied(GetSheepCount());
 		// A flock died out: the lesson on the chest shows where new sheep are bought.
 		if (GetSheepCount() == 0)
 		{
