@@ -1,6 +1,6 @@
 // The popups' prefabs and scene values (see Scenes.cs): the storage upgrade tile in the resource
-// shop, the storage upgrade popup's layout, the help board's slide animation, the notices' timing
-// and the XP bubble at rest.
+// shop, the storage upgrade popup's layout, the friends' requests overview's layout, the help
+// board's slide animation, the notices' timing and the XP bubble at rest.
 using System.Linq;
 using calrivan.WeatherEngine;
 using UnityEngine;
@@ -30,6 +30,17 @@ public static partial class Scenes
 		layout.padding.top = 0.2f;
 		layout.Modules = new[] { new ModulePosition { ModulePrefab = tile, X = 0, Y = 0 } };
 		StandIn.AddAsset(PopupStorageIncrease.PREFAB_PATH, storage);
+
+		// The friends' requests overview (world units; the screen is two high): its size, the elements
+		// below the headline, the scroll area's height (its buttons take presses only inside it), and
+		// the accept and reject buttons side by side with a gap.
+		PopupGoogleGiftOverview.GifOverviewConfig gifts = PopupConfiguration.GoogleGiftConfig();
+		gifts.Size = new Vector2(2.4f, 2f);
+		gifts.TopOffset = 0.4f;
+		gifts.ScrollAreaTextHeight = 0.6f;
+		gifts.ButtonStretchBoxSize = new Vector2(0.3f, 0.12f);
+		gifts.ButtonsIngoingSpacing = 0.1f;
+		gifts.ButtonsIngoingOffset = new Vector2(0.3f, 0.03f);
 
 		// The help board's slides: one Animator playing the topics' states.
 		GameObject game = GameObject.Find("Game");

@@ -57,7 +57,7 @@ public partial class GoalTests
 		Assert.Equal(petals + 2, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Petal]);
 	}
 
-	/// <summary>Taps the gift button and presses the accept button of the overview's first request.</summary>
+	/// <summary>Taps the gift button and the accept button of the overview's first request.</summary>
 	private static void AcceptInTheOverview()
 	{
 		GameObject giftButton = GameObject.Find("GiftButton");
@@ -65,7 +65,8 @@ public partial class GoalTests
 		Boot.Tap(Boot.ScreenPoint(giftButton));
 		Assert.True(Boot.RunUntil(() => PopupQueue.GetCurrentPopup() is PopupGoogleGiftOverview, 10f));
 		GameObject accept = StandIn.AllGameObjects.First(g => g.name == "button" && g.GetComponentsInChildren<CCText>().Any(t => t.Text == galrerel.Language.Get("T_GIFT_ACCEPT")));
-		accept.GetComponent<ButtonInputHandler>().OnInputEnd();
+		StandIn.Run(1f); // the popup settles
+		Boot.Tap(Boot.ScreenPoint(accept));
 		StandIn.Run(1f);
 	}
 
