@@ -15,6 +15,7 @@ public static partial class Scenes
 		GameObject gift = PrefabObject("Gift", typeof(GiftModule));
 		gift.GetComponent<GiftModule>().GridWidth = 2;
 		ResourceShopLayout shop = Resources.Load<GameObject>("Prefabs/PopupLayouts/ResourceShop").GetComponent<ResourceShopLayout>();
+		shop.gameObject.layer = LayerMask.NameToLayer("UI"); // the layout gives its modules its layer
 		shop.Rows = 3;
 		shop.Columns = 2;
 		shop.Modules = shop.Modules.Concat(new[] { new ModulePosition { ModulePrefab = tile, X = 0, Y = 0 }, new ModulePosition { ModulePrefab = gift, X = 0, Y = 2 } }).ToArray();

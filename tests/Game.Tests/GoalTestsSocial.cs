@@ -97,7 +97,9 @@ public partial class GoalTests
 	public void AskingFriendsForResourcesSendsAWish()
 	{
 		StartGame();
-		RequestManager.ShowResourcePopup(new PopupQueue.PopupSocialRequestParameters { ShouldPause = true }); // the resource shop's gift tile
+		Boot.Tap(Boot.ScreenPoint(UnityEngine.Object.FindObjectsOfType<ResourceDisplayInputHandler>().First(h => h.resource == Resource.Wool).gameObject));
+		StandIn.Run(1f); // the wool shop
+		Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.First(g => g.name == "GiftTile" && g.activeInHierarchy)));
 		Assert.True(Boot.RunUntil(() => PopupQueue.GetCurrentPopup() is PopupSocialRequest, 10f));
 		Action<string> press = name => StandIn.AllGameObjects.First(g => g.name == name && g.activeInHierarchy
 			&& (g.transform.parent.parent.name == "Wool" || name == "ok")).GetComponent<ButtonInputHandler>().OnInputEnd();

@@ -81,10 +81,13 @@ namespace calrivan.WeatherEngine
                 }
                 InitModule(module);
 
-                // Built only after the derived layout has set the module up in InitModule.
+                // Built only after the derived layout has set the module up in InitModule, and at
+                // scale one, then scaled to the cell: what a module parents keeps its world scale
+                // (Transform.parent), so scaling after the build keeps one module unit a cell.
                 if (module != null)
                 {
                     module.Init(this);
+                    module.transform.localScale = new Vector3(mCellSize.x, mCellSize.y, 1f);
                 }
             }
         }
@@ -127,8 +130,8 @@ namespace calrivan.WeatherEngine
         }
 
         /// <summary>
-        /// Puts the module's upper left corner on its cell and scales it to the cell size. The
-        /// module builds its content after this.
+        /// Puts the module's upper left corner on its cell. The module builds its content after
+        /// this and is then scaled to the cell size.
         /// </summary>
         protected virtual void InitModule(FlexGridModule module)
         {
@@ -140,7 +143,6 @@ namespace calrivan.WeatherEngine
             float left = -mLayoutSize.x * 0.5f + padding.left;
             float top = mLayoutSize.y * 0.5f - padding.top;
             module.transform.localPosition = new Vector3(left + module.X * mCellSize.x, top - module.Y * mCellSize.y, -0.1f);
-            module.transform.localScale = new Vector3(mCellSize.x, mCellSize.y, 1f);
         }
 
         /// <summary>
