@@ -57,7 +57,7 @@ public partial class GoalTests
 		Assert.Equal(petals + 2, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Petal]);
 	}
 
-	/// <summary>Taps the gift button and presses the accept button of the overview's first request.</summary>
+	/// <summary>Taps the gift button and the accept button of the overview's first request.</summary>
 	private static void AcceptInTheOverview()
 	{
 		GameObject giftButton = GameObject.Find("GiftButton");
@@ -65,7 +65,8 @@ public partial class GoalTests
 		Boot.Tap(Boot.ScreenPoint(giftButton));
 		Assert.True(Boot.RunUntil(() => PopupQueue.GetCurrentPopup() is PopupGoogleGiftOverview, 10f));
 		GameObject accept = StandIn.AllGameObjects.First(g => g.name == "button" && g.GetComponentsInChildren<CCText>().Any(t => t.Text == galrerel.Language.Get("T_GIFT_ACCEPT")));
-		accept.GetComponent<ButtonInputHandler>().OnInputEnd();
+		StandIn.Run(1f); // the popup settles
+		Boot.Tap(Boot.ScreenPoint(accept));
 		StandIn.Run(1f);
 	}
 
@@ -96,7 +97,9 @@ public partial class GoalTests
 	public void AskingFriendsForResourcesSendsAWish()
 	{
 		StartGame();
-		RequestManager.ShowResourcePopup(new PopupQueue.PopupSocialRequestParameters { ShouldPause = true }); // the resource shop's gift tile
+		Boot.Tap(Boot.ScreenPoint(UnityEngine.Object.FindObjectsOfType<ResourceDisplayInputHandler>().First(h => h.resource == Resource.Wool).gameObject));
+		StandIn.Run(1f); // the wool shop
+		Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.First(g => g.name == "GiftTile" && g.activeInHierarchy)));
 		Assert.True(Boot.RunUntil(() => PopupQueue.GetCurrentPopup() is PopupSocialRequest, 10f));
 		Action<string> press = name => StandIn.AllGameObjects.First(g => g.name == name && g.activeInHierarchy
 			&& (g.transform.parent.parent.name == "Wool" || name == "ok")).GetComponent<ButtonInputHandler>().OnInputEnd();
