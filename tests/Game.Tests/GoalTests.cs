@@ -170,7 +170,7 @@ public partial class GoalTests : GameTest
 	}
 
 	/// <summary>The player leaves the app, which saves it going to the background, and starts it again, which loads the save.</summary>
-	private static void LeaveAndStartAgain()
+	internal static void LeaveAndStartAgain()
 	{
 		StandIn.Pause(true);
 		StandIn.Step(StandIn.DefaultFrame);

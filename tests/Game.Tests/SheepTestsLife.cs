@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// The sheep (issue 5), continued: life and death, items, weather, touch, save and load, and the
-/// rules these rest on. The pasture and the sheep are composed in SheepTests.cs.
+/// rules these rest on.
 /// </summary>
 public partial class SheepTests
 {
@@ -24,15 +24,11 @@ public partial class SheepTests
 	[Fact]
 	public void ABoughtSheepIsALambThatGrowsUp()
 	{
-		World(newGame: true);
-		FlockSheep first = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
-		TutorialsDone();
-		ItemBuySheep buy = (ItemBuySheep)ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemBuySheep);
-		buy.isLocked = false; // as the save game of a player who has unlocked it restores it
-		buy.AddCharges(1); // a free one, as one flown into the shop gives
-		GameObject drop = new GameObject("drop");
-		drop.transform.position = new Vector3(-2f, 0f, 1f);
-		buy.ActivateItem(drop.AddComponent<ModularInputHandler>(), null, null);
+		FlockSheep first = StartedSheep();
+		ShopItem buy = ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemBuySheep);
+		buy.Unlock(); // as the shop tutorial does
+		ShopTests.TapButton(ShopTests.DragOutOfTheShop(buy, new Vector2(700f, 250f)), "Button_Accept");
+		Boot.TapButton("ButtonYes"); // no coins: the shortfall is paid in gems
 		StandIn.Run(5f);
 		Assert.Equal(2, GlobalGameObjects.FlockManager.GetSheepCount());
 		FlockSheep lamb = GlobalGameObjects.FlockManager.mSheeps.Single(s => s != first);
@@ -50,7 +46,7 @@ public partial class SheepTests
 	[Fact]
 	public void ColourHatAndSexChangeItemsChangeTheSheep()
 	{
-		FlockSheep sheep = OneSheep();
+		FlockSheep sheep = StartedSheep();
 		BaseAnimationController looks = sheep.GetComponent<BaseAnimationController>();
 		FlockSheep.SheepGender gender = sheep.gender;
 		ResourceManager resources = GlobalGameObjects.ResourceManager;
@@ -74,7 +70,7 @@ public partial class SheepTests
 	[Fact]
 	public void ThunderFlashesTheSheepAndTakesAWoolStepAndRainCoolsIt()
 	{
-		FlockSheep sheep = OneSheep();
+		FlockSheep sheep = StartedSheep();
 		WoolSizeController wool = sheep.GetComponent<WoolSizeController>();
 		wool.SetWoolSize(WoolSizeController.WoolSize.kSize2, false);
 		sheep.heat.value = 50f;
@@ -90,7 +86,7 @@ public partial class SheepTests
 
 		float heat = sheep.heat.value;
 		sheep.GetComponent<SheepRainTarget>().HitByRain(60f); // a rain cloud above it
-		Assert.NotNull(mSheepRoot.transform.Find("rain_cloud(Clone)"));
+		Assert.NotNull(GameObject.Find("sheep").transform.Find("rain_cloud(Clone)"));
 		StandIn.Run(2f);
 		Assert.True(sheep.heat.value < heat - 4f); // 3 a second, less the warmth of its wool
 	}
@@ -98,7 +94,7 @@ public partial class SheepTests
 	[Fact]
 	public void ADraggedSheepIsLiftedAndThrownAndLands()
 	{
-		FlockSheep sheep = OneSheep();
+		FlockSheep sheep = StartedSheep();
 		SheepStateMachine states = sheep.GetComponent<SheepStateMachine>();
 		List<Type> seen = new List<Type>();
 		float landedX = float.NaN;
@@ -160,7 +156,7 @@ public partial class SheepTests
 	[Fact]
 	public void ATiredSheepSleepsUntilRestedAndAThirstyOneDrinks()
 	{
-		FlockSheep sheep = OneSheep();
+		FlockSheep sheep = StartedSheep();
 		SheepStateMachine states = sheep.GetComponent<SheepStateMachine>();
 		sheep.energy.value = -70f;
 		StandIn.Run(10f, 0.25f);
@@ -169,18 +165,20 @@ public partial class SheepTests
 		StandIn.Run(150f, 0.25f, () => { if (float.IsNaN(wokeWith) && !(states.GetCurrentState() is StateSleeping)) wokeWith = sheep.energy.value; });
 		Assert.True(wokeWith >= SheepValue.LIMIT_SATISFIED - 1f); // it slept until rested
 
-		GrowingConsumable water = Consumable("water", sheep.transform.position + new Vector3(-2f, 0f, 0f));
-		water.waterFactor = 1f;
+		ShopItem bucket = GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemWater);
+		bucket.Unlock(); // as at level 3
+		GlobalGameObjects.ResourceManager.AddResource(bucket.itemPrice.Single().resource, bucket.itemPrice.Single().amount, false);
+		ShopTests.TapButton(ShopTests.DragOutOfTheShop(bucket, Camera.main.WorldToScreenPoint(sheep.transform.position + new Vector3(-2f, 0f, 0f))), "Button_Accept");
 		sheep.water.value = -40f;
 		StandIn.Run(60f, 0.1f);
 		Assert.True(sheep.water.value > 0f);
-		Assert.True(water.consumeValue < 60f);
+		Assert.Empty(ObjectPool.GetInstance().GetObjectsInPasture(bucket.poolType)); // it drank the bucket up
 	}
 
 	[Fact]
 	public void ASavedSheepComesBackAfterALoad()
 	{
-		FlockSheep sheep = OneSheep();
+		FlockSheep sheep = StartedSheep();
 		sheep.Name = "T_NAME_FEMALE_03";
 		sheep.gender = FlockSheep.SheepGender.Female;
 		sheep.statisticsLifeTime = 120f;
@@ -190,13 +188,7 @@ public partial class SheepTests
 		sheep.GetComponent<WoolSizeController>().SetWoolSize(WoolSizeController.WoolSize.kSize3, false);
 		sheep.GetComponent<BaseAnimationController>().SetSheepColor(SheepColor.kBlack, true);
 		sheep.GetComponent<BaseAnimationController>().SetHatSprite(HatSpriteProvider.Hat.kHatBasecap, AnimatedSprite.HatType.kDefault);
-		string file = System.IO.Path.Combine(DataDir, "GlobalObjects.xml");
-		SaveGameManager.CreateSaveFile(new SaveGameSerializer(), file, new[] { typeof(SaveGameObjectPoolGlobal) }, false, typeof(SaveGameValue));
-
-		StandIn.Reset(); // a new start of the game, which loads the save
-		World();
-		new SaveGameDeserializer().LoadGame(file);
-		StandIn.Run(0.5f);
+		GoalTests.LeaveAndStartAgain(); // saved on leaving, loaded on the new start
 		FlockSheep back = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
 		Assert.Equal("T_NAME_FEMALE_03", back.Name);
 		Assert.Equal(FlockSheep.SheepGender.Female, back.gender);
@@ -213,8 +205,9 @@ public partial class SheepTests
 	[Fact]
 	public void NeedsStayAboveTheAlarmUntilTheTutorialsAreDoneThenPassThroughTheirStates()
 	{
-		World(); // a new player: the tutorials are not done
-		FlockSheep sheep = Spawn(Vector3.zero);
+		Boot.Start(); // a new player: the tutorials are not done
+		Boot.TapToGame();
+		FlockSheep sheep = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
 		sheep.food.valueChangeOverTime = sheep.food.valueChangeOverTimeTarget = -20f;
 		StandIn.Run(10f);
 		Assert.Equal(SheepValue.LIMIT_LOW + 1f, sheep.food.value);
@@ -242,7 +235,7 @@ public partial class SheepTests
 	[Fact]
 	public void WoolAsksForScissorsFromTheThirdStepAndStopsGrowingAtTheMaximum()
 	{
-		FlockSheep sheep = OneSheep();
+		FlockSheep sheep = StartedSheep();
 		WoolSizeController wool = sheep.GetComponent<WoolSizeController>();
 		wool.SetWoolSize(WoolSizeController.WoolSize.kSize2, false);
 		Assert.True(sheep.GetNeedsByImportance() == null || !sheep.GetNeedsByImportance().Contains(FlockSheep.Needs.kWool));
@@ -259,22 +252,18 @@ public partial class SheepTests
 	[Fact]
 	public void TheRevivePriceRisesWithEachReviveUpToItsCap()
 	{
-		World();
-		TutorialsDone();
 		int[] prices = new int[3];
 		int[] revives = { 0, 1, 4 };
 		for (int i = 0; i < revives.Length; i++)
 		{
-			FlockSheep sheep = Spawn(new Vector3(-3f + 3f * i, 0f, 0f));
+			FlockSheep sheep = i == 0 ? StartedSheep() : GlobalGameObjects.SheepSpawner.SpawnSheep(new Vector3(-3f + 3f * i, 0f, 0f)).GetComponent<FlockSheep>();
 			sheep.reviveCount = revives[i];
 			sheep.health.value = -85f;
 			StandIn.Run(8f);
 			Tombstone stone = UnityEngine.Object.FindObjectsOfType<Tombstone>().Single(t => t.enabled && t.reviveCount == revives[i]);
-			Tap(stone.transform.position);
+			Boot.Tap(Camera.main.WorldToScreenPoint(stone.GetComponent<Collider>().bounds.center));
 			prices[i] = ((PopupQueue.PopupYesNoPriceTextParameters)PopupQueue.currentlyOpenPopupParameters).Prices[0].amount;
-			StandIn.Run(1f);
-			Tap(GameObject.Find("ButtonNo").GetComponent<Collider>().bounds.center, GlobalGameObjects.UICamera); // no, thanks
-			StandIn.Run(1f);
+			Boot.TapButton("ButtonNo"); // no, thanks
 		}
 		Assert.Equal(new[] { 5, 15, TombstoneManager.GEM_COST_FOR_REVIVE }, prices);
 	}
@@ -282,10 +271,8 @@ public partial class SheepTests
 	[Fact]
 	public void TwoSheepInLoveMeetAndALambIsBorn()
 	{
-		World(newGame: true);
-		TutorialsDone();
-		FlockSheep he = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
-		FlockSheep she = Spawn(he.transform.position + new Vector3(2f, 0f, 0f));
+		FlockSheep he = StartedSheep();
+		FlockSheep she = GlobalGameObjects.SheepSpawner.SpawnSheep(he.transform.position + new Vector3(2f, 0f, 0f)).GetComponent<FlockSheep>();
 		she.gender = FlockSheep.SheepGender.Female;
 		he.love.value = she.love.value = -60f;
 		bool flirted = false;
@@ -299,10 +286,7 @@ public partial class SheepTests
 	[Fact]
 	public void TheHostsSheepDriftsItsNeeds()
 	{
-		Boot.Start();
-		Boot.TapToGame();
-		TutorialsDone();
-		FlockSheep sheep = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
+		FlockSheep sheep = StartedSheep();
 		float food = sheep.food.value;
 		StandIn.Run(30f);
 		Assert.True(sheep.food.value < food - 10f); // its prefab's drift
@@ -313,11 +297,8 @@ public partial class SheepTests
 	[Fact]
 	public void ALongPressOnAThirstySheepShowsItsRemedyUntilATapClosesIt()
 	{
-		Boot.Start();
-		Boot.TapToGame();
-		TutorialsDone();
+		FlockSheep sheep = StartedSheep();
 		ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemWater).Unlock(); // as at level 3
-		FlockSheep sheep = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
 		sheep.water.value = -60f;
 		StandIn.Run(1f);
 		Vector2 point = Camera.main.WorldToScreenPoint(sheep.transform.position);
@@ -340,10 +321,7 @@ public partial class SheepTests
 	[Fact]
 	public void APoisonedSheepThatEatsAHerbGetsBetter()
 	{
-		Boot.Start();
-		Boot.TapToGame();
-		TutorialsDone();
-		FlockSheep sheep = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
+		FlockSheep sheep = StartedSheep();
 		sheep.poison.value = -60f;
 		sheep.food.value = -40f; // hungry, so it eats what grows beside it
 		ConsumablesSpawnManager spawner = GlobalGameObjects.ConsumablesSpawnManager;
