@@ -42,8 +42,8 @@ public static partial class Scenes
 		controller.maxTimeToSpawnObject = 60f;
 		controller.flowerSpawnProbability = 0.3f;
 		PuddleWaterController water = Add<PuddleWaterController>(puddle);
-		water.minStartWater = 40f;
-		water.maxStartWater = 80f;
+		water.minStartWater = 10f;
+		water.maxStartWater = 20f;
 		PuddleConsumable consumable = Add<PuddleConsumable>(puddle);
 		consumable.poolType = ObjectPool.ObjectType.kPuddlePuddle;
 		consumable.consumableTypeName = "Puddle";

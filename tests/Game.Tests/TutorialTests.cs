@@ -173,9 +173,9 @@ public class TutorialTests : GameTest
 	}
 
 	[Fact]
-	public void ALongPressOnAShopItemAndTwoMergedCloudsFinishTheirLessons()
+	public void ALongPressOnAShopItemTwoMergedCloudsAndTheirRainFinishTheirLessons()
 	{
-		TutorialTestsLate.StartWith("TutorialLongpressItem", "TutorialMergeClouds"); // back after the level-up lesson
+		TutorialTestsLate.StartWith("TutorialLongpressItem", "TutorialMergeClouds", "TutorialPuddlesSmall", "TutorialPuddlesLarge", "TutorialSplitClouds"); // back after the level-up lesson
 		GameObject chest = GlobalGameObjects.ShopHud.GetChest();
 		Assert.True(Boot.RunUntil(() => IsState<TutorialLongpressItem>(Tutorial.TutorialState.kStateHighlight), 30f));
 		Assert.True(Tutorials.IsTutorialTarget(chest));
@@ -200,6 +200,14 @@ public class TutorialTests : GameTest
 		Drag(from, Enumerable.Range(1, 20).Select(i => Vector3.Lerp(from, to, i / 20f)).ToArray());
 		StandIn.Run(1f);
 		Assert.True(Tutorials.IsTutorialFinished<TutorialMergeClouds>());
+
+		// The rain cloud's puddles: a fresh one grows grass before the rain makes it big; then one grows big.
+		ReadLesson<TutorialPuddlesSmall>(Sheep.gameObject);
+		Assert.True(Boot.RunUntil(() => Tutorials.IsTutorialFinished<TutorialPuddlesSmall>(), 60f));
+		ReadLesson<TutorialPuddlesLarge>(Sheep.gameObject);
+		Assert.True(Boot.RunUntil(() => Tutorials.IsTutorialFinished<TutorialPuddlesLarge>(), 60f));
+		ReadLesson<TutorialSplitClouds>(Sheep.gameObject);
+		Assert.True(Tutorials.IsTutorialFinished<TutorialSplitClouds>());
 	}
 
 	[Fact]
