@@ -241,7 +241,7 @@ public static partial class Scenes
 		// Seedlings: dragged out as the pool's bag of seeds (Prefabs/Seedlings/Bags/pref<name>Bag), they plant
 		// that many of what grows from them around the drop.
 		foreach (var (item, bag, plant, amount, petals) in new[] {
-			(ItemEnum.ItemFlowerSeedling, ObjectPool.ObjectType.kPropFlowerBag, ObjectPool.ObjectType.kConsumableFlowerSeedling, 3, 4),
+			(ItemEnum.ItemFlowerSeedling, ObjectPool.ObjectType.kPropFlowerBag, ObjectPool.ObjectType.kConsumableFlowerSeedling, 3, 2),
 			(ItemEnum.ItemGrassSeedling, ObjectPool.ObjectType.kPropGrassBag, ObjectPool.ObjectType.kConsumableGrassSeedling, 3, 2),
 			(ItemEnum.ItemHerbSeedling, ObjectPool.ObjectType.kPropHerbBag, ObjectPool.ObjectType.kConsumableHerbSeedling, 2, 4),
 			(ItemEnum.ItemTreeSeedling, ObjectPool.ObjectType.kPropTreeBag, ObjectPool.ObjectType.kPropTreeSeedling, 1, 5),

@@ -138,7 +138,7 @@ public partial class ShopTests : GameTest
 		var planted = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableFlowerSeedling);
 		Assert.Equal(3, planted.Count);
 		Assert.All(planted, p => Assert.True(Vector2.Distance(new Vector2(p.transform.position.x, p.transform.position.z), new Vector2(spot.x, spot.z)) <= 1f));
-		Assert.Equal(10 - 4, Amount(Resource.Petal));
+		Assert.Equal(10 - 2, Amount(Resource.Petal));
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 

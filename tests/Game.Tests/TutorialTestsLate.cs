@@ -86,13 +86,12 @@ public class TutorialTestsLate : GameTest
 		StandIn.Run(1f);
 		Assert.True(day.timeValue > day.maxTutorialDayTime); // night comes
 
-		// Planting: the lesson's seeds, bought with the picked petals and gems, are dragged out of the shop and planted.
+		// Planting: the lesson's seeds, bought with the picked petals, are dragged out of the shop and planted.
 		FlockSheep adult = sheep.GetComponent<FlockSheep>();
 		adult.love.value = -70f;
 		Assert.Equal(-49f, adult.love.value); // held until then
 		Read<TutorialPlantFlowers>(sheep);
 		ShopTests.TapButton(ShopTests.DragOutOfTheShop(ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemFlowerSeedling), new Vector2(700f, 250f)), "Button_Accept");
-		Boot.TapButton("ButtonYes"); // the petals short of the price paid in gems
 		Assert.True(Tutorials.IsTutorialFinished<TutorialPlantFlowers>());
 		GlobalGameObjects.ShopHud.CloseShop();
 		int flowers = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableFlower).Count;
