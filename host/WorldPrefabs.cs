@@ -198,15 +198,16 @@ public static partial class Scenes
 	{
 		GameObject egg = PrefabObject("prefEasterEgg", typeof(SpriteRenderer));
 		TapTarget(egg, new Vector3(0.6f, 0.6f, 0.4f));
-		foreach (Type t in new[] { typeof(PhysicObject), typeof(EventDispatcherThunderTarget), typeof(EasterEgg) })
+		foreach (Type t in new[] { typeof(PhysicObject), typeof(EventDispatcherThunderTarget), typeof(EasterEgg), typeof(TossableItem) })
 			Serialized(egg.AddComponent(t), t.Name, 0);
+		egg.GetComponent<TossableItem>().priority = -1; // asked after its tap (ActivateOnTap): a tap cracks it, a drag throws it
 		EasterEgg easterEgg = egg.GetComponent<EasterEgg>();
 		Set(easterEgg, "cracks", new[] { PrefabChild("crack1", egg, typeof(SpriteRenderer)), PrefabChild("crack2", egg, typeof(SpriteRenderer)) });
 		Type colorType = typeof(EasterEgg).GetNestedType("EggColor", System.Reflection.BindingFlags.NonPublic);
 		Array colors = Array.CreateInstance(colorType, 1);
 		colors.SetValue(Activator.CreateInstance(colorType), 0);
 		Set(easterEgg, "eggColors", colors);
-		Set(easterEgg, "crackImpactVelocity", new[] { 4f, 8f });
+		Set(easterEgg, "crackImpactVelocity", new[] { 2f, 2.4f }); // under its fastest fall (PhysicObject: 9.81 * gravityScale 0.25)
 		StandIn.AddAsset("Prefabs/prefEasterEgg", egg);
 		StandIn.AddAsset("Prefabs/EggBreakParticle", PrefabObject("EggBreakParticle", typeof(ParticleSystem)));
 

@@ -27,7 +27,7 @@ public partial class WorldTests
 	}
 
 	[Fact]
-	public void Easter_eggs_a_hidden_egg_is_revealed_by_a_tap_cracks_on_taps_and_bursts_into_a_resource()
+	public void Easter_eggs_a_hidden_egg_is_revealed_by_a_tap_cracks_on_taps_and_thrown_bursts_into_a_resource()
 	{
 		// A hollow tree placed from its shop tile (issue 24), one hiding spot up in its crown; the hunt hides an egg in it.
 		Boot.Start();
@@ -51,9 +51,11 @@ public partial class WorldTests
 			Boot.Tap(Camera.main.WorldToScreenPoint(egg.GetComponent<Collider>().bounds.center));
 			Assert.Equal(tap, egg.crackProgress);
 		}
-		Boot.Tap(Camera.main.WorldToScreenPoint(egg.GetComponent<Collider>().bounds.center));
+		// Picked up and thrown by a drag, it cracks on landing, past its last crack.
+		Vector3 center = egg.GetComponent<Collider>().bounds.center;
+		Drag(center, center + new Vector3(0f, 1f, 0f));
+		Assert.True(Boot.RunUntil(() => egg.crackProgress > cracks, 15f));
 		NoFaults();
-		Assert.Equal(cracks + 1, egg.crackProgress);
 		Assert.DoesNotContain(egg.gameObject, ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropEasterEgg));
 		StandIn.Run(5f);
 		NoFaults();
