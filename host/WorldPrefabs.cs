@@ -142,6 +142,7 @@ public static partial class Scenes
 
 		GameObject sledge = Toy<SledgeController>("pref_sledge", ObjectPool.ObjectType.kPropSledge, typeof(StateUseSledge), typeof(SledgeInputModule), typeof(PhysicObject));
 		PrefabChild("SheepAnchor", PrefabChild("rotation", sledge.GetComponent<ToyDecayHandler>().completeObject)).transform.localPosition = new Vector3(0f, 0.3f, 0f);
+		sledge.GetComponent<PhysicObject>().clampInsidePastureBounds = true; // it stops at the pasture's edge and drops its rider (OnClampedInPasture)
 		StandIn.AddAsset("Prefabs/Props/WinterObjects/pref_sledge", sledge);
 		SnowballPrefabs();
 	}

@@ -233,21 +233,40 @@ public partial class WorldTests
 		Boot.TapButton("ButtonOK"); // the first visit's message
 	}
 
-	[Fact]
-	public void Sledge_a_sheep_rides_it_and_is_thrown_off_when_it_slows()
+	/// <summary>A sheep at sheepX dropped on the sledge; answers the sledge's x as the ride begins, once the sheep is off
+	/// it again.</summary>
+	private static float Ride(SledgeController sledge, float sheepX)
 	{
-		Winter(); // the sledge is a winter toy: the pool holds it once the winter pasture is active
-		SledgeController sledge = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropSledge, 0, false, true,
-			new Vector3(1f, GlobalGameObjects.WorldGenerator.GetGroundHeight(1f, 0f), 0f)).GetComponent<SledgeController>();
 		StandIn.Run(0.5f);
-		FlockSheep sheep = Sheep(-1f);
+		FlockSheep sheep = Sheep(sheepX);
 		DropOn(sheep, sledge);
 		Assert.True(Boot.RunUntil(() => StateOf(sheep) is StateUseSledge, 10f));
 		float x = sledge.transform.position.x;
 		Assert.True(Boot.RunUntil(() => !(StateOf(sheep) is StateUseSledge), 15f));
+		return x;
+	}
+
+	/// <summary>A sledge out of the pool on the ground at x; a ride pushes it to the left.</summary>
+	private static SledgeController Sledge(float x)
+	{
+		return ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropSledge, 0, false, true,
+			new Vector3(x, GlobalGameObjects.WorldGenerator.GetGroundHeight(x, 0f), 0f)).GetComponent<SledgeController>();
+	}
+
+	[Fact]
+	public void Sledge_a_sheep_rides_it_and_is_thrown_off_when_it_slows_or_at_the_pasture_edge()
+	{
+		Winter(); // the sledge is a winter toy: the pool holds it once the winter pasture is active
+		SledgeController sledge = Sledge(1f);
+		float x = Ride(sledge, -1f);
 		NoFaults();
 		Assert.NotEqual(x, sledge.transform.position.x);
 		Assert.True(sledge.GetComponent<ToyDecayHandler>().decayValue < 1f);
+		// One ridden from just inside the pasture's left edge stops there instead of sliding out.
+		float edge = GlobalGameObjects.WorldConstraints.worldMin.x;
+		SledgeController atEdge = Sledge(edge + 0.1f);
+		Ride(atEdge, edge + 1.5f);
+		Assert.True(atEdge.transform.position.x > edge - 0.05f);
 	}
 
 	[Fact]
