@@ -355,8 +355,7 @@ public partial class WorldTests
 	public void Day_time_curve_it_is_night_while_the_sun_is_low()
 	{
 		World();
-		DayController day = new GameObject("Day").AddComponent<DayController>();
-		day.sunPosition = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+		DayController day = GlobalGameObjects.DayController; // its sun curve as the host's scene holds it
 		day.timeValue = 0.5f; // noon
 		Assert.False(day.IsNight());
 		day.timeValue = 0.02f; // midnight
