@@ -43,6 +43,26 @@ public static partial class Scenes
 		gifts.ButtonsIngoingSpacing = 0.1f;
 		gifts.ButtonsIngoingOffset = new Vector2(0.3f, 0.03f);
 
+		// The ask-a-friend popup (2 by 1.1, from its lower left corner): the four pickers two by two
+		// below the headline (minus, icon, amount, plus on a bar), OK and Cancel along the bottom.
+		PopupSocialRequest.PopupSocialRequestConfig social = PopupConfiguration.SocialRequestConfig();
+		social.happyStarConfig = new PopupSocialRequest.ResourceConfig { position = new Vector3(0.1f, 0.55f, 0f) };
+		social.woolConfig = new PopupSocialRequest.ResourceConfig { position = new Vector3(1.05f, 0.55f, 0f) };
+		social.woodConfig = new PopupSocialRequest.ResourceConfig { position = new Vector3(0.1f, 0.3f, 0f) };
+		social.petalConfig = new PopupSocialRequest.ResourceConfig { position = new Vector3(1.05f, 0.3f, 0f) };
+		social.buttonSize = 0.15f;
+		social.decreaseOffset = new Vector2(0.075f, 0.075f);
+		social.increaseOffset = new Vector2(0.775f, 0.075f);
+		social.iconSize = 0.15f;
+		social.iconOffset = new Vector2(0.25f, 0.075f);
+		social.barSize = new Vector2(0.85f, 0.15f);
+		social.barOffset = Vector2.zero;
+		social.textSize = new Vector2(0.3f, 0.1f);
+		social.textOffset = new Vector2(0.5f, 0.075f);
+		social.navigationButtonSize = 0.2f;
+		social.cancelButtonOffset = new Vector2(0.6f, 0.12f);
+		social.okButtonOffset = new Vector2(1.4f, 0.12f);
+
 		// The help board's slides: one Animator playing the topics' states.
 		GameObject game = GameObject.Find("Game");
 		Set(game.GetComponent<PopupConfiguration>(), "tutorialAnimationPrefab", PrefabObject("TutorialAnimation", typeof(Animator)));

@@ -101,11 +101,12 @@ public partial class GoalTests
 		StandIn.Run(1f); // the wool shop
 		Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.First(g => g.name == "GiftTile" && g.activeInHierarchy)));
 		Assert.True(Boot.RunUntil(() => PopupQueue.GetCurrentPopup() is PopupSocialRequest, 10f));
-		Action<string> press = name => StandIn.AllGameObjects.First(g => g.name == name && g.activeInHierarchy
-			&& (g.transform.parent.parent.name == "Wool" || name == "ok")).GetComponent<ButtonInputHandler>().OnInputEnd();
-		press("increase");
-		press("increase");
-		press("ok");
+		StandIn.Run(1f); // opened
+		Action<string> tap = name => Boot.Tap(Boot.ScreenPoint(StandIn.AllGameObjects.First(g => g.name == name && g.activeInHierarchy
+			&& (g.transform.parent.parent.name == "Wool" || name == "ok"))));
+		tap("increase");
+		tap("increase");
+		tap("ok");
 		StandIn.Run(1f);
 		string[] wish = File.ReadAllLines(Assert.Single(Directory.GetFiles(Path.Combine(DataDir, "AndroidSide", "requests"))));
 		Assert.Contains("type=1", wish);
