@@ -53,10 +53,11 @@ public partial class SheepTests
 		ShopItem[] items = Array.ConvertAll(new[] { ItemEnum.ItemColorBlue, ItemEnum.ItemHatBasecap, ItemEnum.ItemSexChange }, ShopItemHolder.GetInstance().GetItem);
 		foreach (ShopItem item in items)
 		{
+			item.Unlock(); // as reaching its level does
 			ShopItem.CurrencyPrices price = item.itemPrice.Single();
 			resources.AddResource(price.resource, price.amount, false); // as collected
 			int before = resources.ResourceAmounts[price.resource];
-			item.ActivateItem(sheep.GetInputHandler());
+			ShopTests.DragOutOfTheShop(item, Camera.main.WorldToScreenPoint(sheep.transform.position));
 			StandIn.Run(5f);
 			Assert.Equal(before - price.amount, resources.ResourceAmounts[price.resource]);
 		}

@@ -24,7 +24,7 @@ public partial class ShopTests
 		return PlaceablePropInputHandler.currentlyPlaced == null ? null : PlaceablePropInputHandler.currentlyPlaced.GetComponent<PlaceablePropInputHandler>();
 	}
 
-	/// <summary>The item's tile shown as a user finds it: the shop opened, the item's tab tapped, its tile scrolled into
+	/// <summary>The item's tile shown as a user finds it: the shop opened, the item's tab (and subcategory) tapped, its tile scrolled into
 	/// view. The tile's screen point.</summary>
 	private static Vector2 ShowInTheShop(ShopItem item)
 	{
@@ -35,8 +35,15 @@ public partial class ShopTests
 		category = category == ShopItem.ShopItemCategory.kNone ? item.category : category;
 		if (shop.GetCurrentlyShownCategory() != category)
 		{
-			CategoryTab tab = Object.FindObjectsOfType<CategoryTab>().First(t => t.category == category && !t.isBackButton);
+			CategoryTab tab = Object.FindObjectsOfType<CategoryTab>().First(t => t.category == category && t.gameObject.activeInHierarchy); // in a subcategory, its back tab
 			Boot.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(tab.transform.position + new Vector3(0f, -0.01f, 0f)));
+			StandIn.Run(1f);
+		}
+		if (category != item.category && shop.GetCurrentlyShownCategory() != item.category) // its subcategory's tile tapped
+		{
+			SubCategoryShopItem sub = Object.FindObjectsOfType<SubCategoryShopItem>().Single(t => t.gameObject.activeInHierarchy && t.category == item.category);
+			// near its top edge: ItemSelectionInputHandler.GetCurrentCategory reads a tap on its middle as the next tile's
+			Boot.Tap(new Vector2(40f, GlobalGameObjects.UICamera.WorldToScreenPoint(sub.GetComponentInChildren<SpriteRenderer>().bounds.max).y - 5f));
 			StandIn.Run(1f);
 		}
 		return new Vector2(40f, TileY(item));
