@@ -26,7 +26,7 @@ public partial class SheepTests : GameTest
 	}
 
 	/// <summary>The started game's sheep, its player past the tutorials as a returning player's save holds them.</summary>
-	private static FlockSheep StartedSheep()
+	internal static FlockSheep StartedSheep()
 	{
 		Boot.Start();
 		TutorialsDone(); // the lessons keep a sheep alive

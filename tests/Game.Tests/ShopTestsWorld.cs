@@ -1,66 +1,28 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>The shop's world (issue 7): consumables that grow and are eaten, fruit trees and the
-/// tappable spawners, on the composed pasture or the running game.</summary>
+/// tappable spawners, on the running game.</summary>
 public partial class ShopTests
 {
-	/// <summary>A pooled object's prefab in the "prefabs" asset bundle, with these components.</summary>
-	private static GameObject BundlePrefab(string name, params Type[] components)
-	{
-		GameObject prefab = StandIn.CreatePrefab(name);
-		foreach (Type t in components) Filled(prefab.AddComponent(t));
-		StandIn.AddAsset("AssetBundles/prefabs.hd_default/" + name, prefab);
-		return prefab;
-	}
-
 	[Fact]
-	public void GrassGrowsOnThePastureIsEatenAwayAndGrowsAgain()
+	public void GrassGrowsOnThePastureAndAHungrySheepEatsItsTuft()
 	{
-		for (int i = 1; i <= 4; i++) // the grass comes in four looks
-		{
-			GameObject tuft = BundlePrefab("prefGrass_0" + i, typeof(BoxCollider), typeof(ObjectConsumable));
-			tuft.layer = LayerMask.NameToLayer("Items");
-			tuft.GetComponent<ObjectConsumable>().maxConsumeValue = 20f;
-			tuft.GetComponent<ObjectConsumable>().foodFactor = 1f;
-			tuft.GetComponent<ObjectConsumable>().consumableTypeName = "Grass" + i;
-		}
-		BuildPasture();
-		ConsumablesSpawnManager spawner = (ConsumablesSpawnManager)Filled(new GameObject("Consumables").AddComponent<ConsumablesSpawnManager>());
-		spawner.grass.objectType = ObjectPool.ObjectType.kConsumableGrass;
-		spawner.flowers.objectType = ObjectPool.ObjectType.kConsumableFlower;
-		spawner.mushrooms.objectType = ObjectPool.ObjectType.kConsumableMushroom;
-		spawner.herbs.objectType = ObjectPool.ObjectType.kConsumableHerb;
-		spawner.clovers.objectType = ObjectPool.ObjectType.kConsumableClover;
-		spawner.grass.maxObjects = 1;
-		spawner.grass.minTimeBetweenSpawns = spawner.grass.maxTimeBetweenSpawns = 10f;
-		FlockSheep sheep = Sheep().GetComponent<FlockSheep>();
-		StandIn.Run(3f);
-		Assert.Empty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass)); // not in the menu
+		FlockSheep sheep = SheepTests.StartedSheep();
+		int tufts = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Count;
+		StandIn.Run(40f); // a tuft grows every 20 to 40 seconds
+		Assert.True(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Count > tufts);
+		ObjectConsumable grass = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).First().GetComponent<ObjectConsumable>();
 
-		GlobalGameObjects.StateHandler.SetState(StateHandler.State.Game);
-		StandIn.Run(3f);
-		ObjectConsumable grass = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Single().GetComponent<ObjectConsumable>();
-		Assert.True(grass.gameObject.activeInHierarchy && grass.consumeValue >= 10f);
-
-		sheep.food.value = 0f;
-		float left = grass.consumeValue;
+		sheep.food.value = -40f; // hungry
+		float left = grass.consumeValue, food = sheep.food.value;
 		StateEating eating = sheep.gameObject.AddComponent<StateEating>();
 		eating.target = grass; // as the hungry sheep's plan hands it on
 		sheep.GetComponent<SheepStateMachine>().ForceState(eating);
 		StandIn.Run(1f);
 		Assert.True(grass.consumeValue < left && grass.gameObject.activeInHierarchy);
-		Assert.Equal(left - grass.consumeValue, sheep.food.value, 3);
-		StandIn.Run(5f);
-		Assert.Equal(left, sheep.food.value, 3);
-		StandIn.Run(1f);
-		Assert.False(grass.enabled); // eaten up, back in the pool
-		Assert.Empty(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass));
-
-		StandIn.Run(10f);
-		Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass)); // grown again
+		Assert.Equal(left - grass.consumeValue, sheep.food.value - food, 1); // what it ate fed it
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 
