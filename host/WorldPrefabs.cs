@@ -38,12 +38,13 @@ public static partial class Scenes
 		mesh.minSeedlings = 2;
 		mesh.maxSeedlings = 4;
 		PuddleController controller = Add<PuddleController>(puddle);
-		controller.minTimeToSpawnObject = 30f;
-		controller.maxTimeToSpawnObject = 60f;
+		controller.minTimeToSpawnObject = 10f; // past the ~5 s a rain cloud takes to fill a puddle big, and within the
+		controller.maxTimeToSpawnObject = 20f; // ≤30 s a small (≤ half full) one lasts once the rain has left it
 		controller.flowerSpawnProbability = 0.3f;
 		PuddleWaterController water = Add<PuddleWaterController>(puddle);
 		water.minStartWater = 10f;
 		water.maxStartWater = 20f;
+		water.consumeValueLossPerMinute = 100f; // the class's 1 a minute at its scale of 1, for the water's maxConsumeValue 100
 		PuddleConsumable consumable = Add<PuddleConsumable>(puddle);
 		consumable.poolType = ObjectPool.ObjectType.kPuddlePuddle;
 		consumable.consumableTypeName = "Puddle";

@@ -188,21 +188,26 @@ public partial class WorldTests
 		Assert.Equal(0.5f, puddle.transform.position.x, 3);
 		PuddleMeshGenerator mesh = puddle.GetComponent<PuddleMeshGenerator>();
 		Assert.True(Boot.RunUntil(() => mesh.isBigPuddle, 20f));
-		cloud.SetSize(1);
+		Drag(cloud.transform.position, cloud.transform.position + new Vector3(-3f, 0f, 0f)); // the rain leaves it
 
-		Consumable water = puddle.GetComponent<Consumable>();
-		puddle.GetComponent<PuddleWaterController>().consumeValueLossPerMinute = 60f * water.maxConsumeValue; // a hot day
-		Assert.True(Boot.RunUntil(() => Pooled(puddle, ObjectPool.ObjectType.kPuddlePuddle), 5f));
+		// Left alone, it loses its full water (maxConsumeValue) a minute: from a little over half full it is dry within 40 s.
+		float left = Time.time;
+		Assert.True(Boot.RunUntil(() => Pooled(puddle, ObjectPool.ObjectType.kPuddlePuddle), 40f));
+		Assert.InRange(Time.time - left, 25f, 40f);
 		NoFaults();
 	}
 
 	[Fact]
 	public void Puddles_a_small_puddle_grows_grass_and_shrinks_away()
 	{
-		GameObject puddle = InGame(ObjectPool.ObjectType.kPuddlePuddle, 0.5f);
+		Cloud.CloudSizeController cloud;
+		GameObject puddle = RainedPuddle(out cloud);
 		int grass = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Count;
-		Assert.True(Boot.RunUntil(() => Pooled(puddle, ObjectPool.ObjectType.kPuddlePuddle), puddle.GetComponent<PuddleController>().maxTimeToSpawnObject + 5f));
+		StandIn.Run(3f);
+		Drag(cloud.transform.position, cloud.transform.position + new Vector3(-3f, 0f, 0f)); // the rain leaves it small
+		Assert.True(Boot.RunUntil(() => Pooled(puddle, ObjectPool.ObjectType.kPuddlePuddle), puddle.GetComponent<PuddleController>().maxTimeToSpawnObject));
 		NoFaults();
+		Assert.False(puddle.GetComponent<PuddleMeshGenerator>().isBigPuddle);
 		Assert.True(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Count > grass);
 	}
 
