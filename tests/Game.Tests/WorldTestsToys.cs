@@ -181,19 +181,19 @@ public partial class WorldTests
 	}
 
 	[Fact]
-	public void Puddles_rain_makes_a_puddle_and_fills_it_to_a_big_one_which_dries_away()
+	public void Puddles_rain_makes_a_puddle_which_dries_away_once_the_cloud_leaves_and_fills_one_it_stays_over_to_a_big_one()
 	{
 		Cloud.CloudSizeController cloud;
 		GameObject puddle = RainedPuddle(out cloud);
 		Assert.Equal(0.5f, puddle.transform.position.x, 3);
-		PuddleMeshGenerator mesh = puddle.GetComponent<PuddleMeshGenerator>();
-		Assert.True(Boot.RunUntil(() => mesh.isBigPuddle, 20f));
+		int grass = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Count;
 		Drag(cloud.transform.position, cloud.transform.position + new Vector3(-3f, 0f, 0f)); // the rain leaves it
 
-		// Left alone, it loses its full water (maxConsumeValue) a minute: from a little over half full it is dry within 40 s.
-		float left = Time.time;
-		Assert.True(Boot.RunUntil(() => Pooled(puddle, ObjectPool.ObjectType.kPuddlePuddle), 40f));
-		Assert.InRange(Time.time - left, 25f, 40f);
+		// Left alone, a puddle loses its full water (maxConsumeValue) a minute: a fresh one is dry in seconds, before it grows anything.
+		Assert.True(Boot.RunUntil(() => Pooled(puddle, ObjectPool.ObjectType.kPuddlePuddle), 10f));
+		Assert.Equal(grass, ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Count);
+		Assert.True(Boot.RunUntil(() => ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPuddlePuddle)
+			.Exists(p => p.GetComponent<PuddleMeshGenerator>().isBigPuddle), 10f));
 		NoFaults();
 	}
 
