@@ -114,6 +114,8 @@ public static partial class Scenes
 		Transform hud = Child("HUD", null, uiCamera.transform.position + new Vector3(0f, 0f, 10f)).transform;
 		hud.gameObject.layer = ui;
 		ShopHud shop = Add<ShopHud>(Child("ShopHud", hud, Vector3.zero));
+		// The subcategory tile's background has its pivot at its bottom centre: ItemSelectionInputHandler anchors each tile at its slot's lower edge.
+		shop.subcategoryBackground = UnityEngine.Sprite.Create(shop.subcategoryBackground.texture, shop.subcategoryBackground.rect, new Vector2(0.5f, 0f));
 		shop.chestPrefab = PrefabObject("Chest", typeof(Animator), typeof(SpriteRenderer));
 		PrefabChild("BandBack", shop.chestPrefab, typeof(ShopPartBandBack), typeof(SpriteRenderer));
 		PrefabChild("band_front_sprite", PrefabChild("band_front", PrefabChild("chest_big", shop.chestPrefab)), typeof(SpriteRenderer));

@@ -749,15 +749,14 @@ public class ItemSelectionInputHandler : InputHandler, IInputModuleDispatcher, I
             float screenWorldHeight = ScreenHelper.GetScreenWorldHeight();
             float screenSpaceShopHeight = Screen.height - Config.GetAdHeight();
 
-            // SHOP_ITEM_EDGE_LENGTH omits the 0.9 factor AddItems uses for the tile edge, so this
-            // pitch is based on the unscaled edge length.
-            float itemSelectionHeight = GlobalGameObjects.ShopHud.GetShopWidth() * SHOP_ITEM_EDGE_LENGTH / screenWorldHeight * screenSpaceShopHeight;
+            // The tile edge as AddItems lays it: SHOP_ITEM_EDGE_LENGTH times 0.9.
+            float itemSelectionHeight = GlobalGameObjects.ShopHud.GetShopWidth() * SHOP_ITEM_EDGE_LENGTH * 0.9f / screenWorldHeight * screenSpaceShopHeight;
             float shopMargin = GlobalGameObjects.ShopHud.GetShopWidth() *  SHOP_ITEM_OFFSET / screenWorldHeight * screenSpaceShopHeight;
             float shopPos = screenSpaceShopHeight / screenWorldHeight * (this.itemSelectionWrapper.transform.localPosition.y - mHeightOfShownItems);
 
-            // One extra margin is added because the first tile starts one offset below the
+            // One margin is taken off because the first tile starts one offset below the
             // wrapper's top.
-            float local = screenSpaceShopHeight - screenPosition.y + shopPos + shopMargin;
+            float local = screenSpaceShopHeight - screenPosition.y + shopPos - shopMargin;
 
             float shopSubCategoryHeight = itemSelectionHeight + shopMargin;
 

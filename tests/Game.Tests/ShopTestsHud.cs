@@ -34,6 +34,25 @@ public partial class ShopTests
 	}
 
 	[Fact]
+	public void ACentreTapOnEachSubcategoryTileOpensItsList()
+	{
+		ShopHud shop = OpenShop();
+		foreach (ShopItem item in new[] { GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemColorBlue), GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemHatBasecap) })
+		{
+			ShowInTheShop(item); // from the sheep items, the hat's after the colours' back tab
+			Assert.Equal(item.category, shop.GetCurrentlyShownCategory());
+		}
+		// Back to the sheep items, the colour tile tapped just above its lower edge.
+		Boot.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(UnityEngine.Object.FindObjectsOfType<CategoryTab>().Single(t => t.isBackButton).transform.position));
+		StandIn.Run(1f);
+		Bounds colour = UnityEngine.Object.FindObjectsOfType<SubCategoryShopItem>().Single(t => t.gameObject.activeInHierarchy && t.category == ShopItem.ShopItemCategory.kSheepColor).GetComponentInChildren<SpriteRenderer>().bounds;
+		Boot.Tap(new Vector2(40f, GlobalGameObjects.UICamera.WorldToScreenPoint(colour.min).y + 5f));
+		StandIn.Run(1f);
+		Assert.Equal(ShopItem.ShopItemCategory.kSheepColor, shop.GetCurrentlyShownCategory());
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
+	}
+
+	[Fact]
 	public void ALockedTileIsGreyedWithItsLockShown()
 	{
 		OpenShop();

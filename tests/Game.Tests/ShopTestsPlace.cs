@@ -42,8 +42,7 @@ public partial class ShopTests
 		if (category != item.category && shop.GetCurrentlyShownCategory() != item.category) // its subcategory's tile tapped
 		{
 			SubCategoryShopItem sub = Object.FindObjectsOfType<SubCategoryShopItem>().Single(t => t.gameObject.activeInHierarchy && t.category == item.category);
-			// near its top edge: ItemSelectionInputHandler.GetCurrentCategory reads a tap on its middle as the next tile's
-			Boot.Tap(new Vector2(40f, GlobalGameObjects.UICamera.WorldToScreenPoint(sub.GetComponentInChildren<SpriteRenderer>().bounds.max).y - 5f));
+			Boot.Tap(new Vector2(40f, GlobalGameObjects.UICamera.WorldToScreenPoint(sub.GetComponentInChildren<SpriteRenderer>().bounds.center).y));
 			StandIn.Run(1f);
 		}
 		return new Vector2(40f, TileY(item));
