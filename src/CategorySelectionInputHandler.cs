@@ -92,7 +92,7 @@ public class CategorySelectionInputHandler : InputHandler
 		tabObject.transform.parent = transform;
 		tabObject.transform.localPosition = Vector3.zero;
 		tabObject.transform.localScale = Vector3.one;
-		// Inactive until shown; the tab builds its sprites in Start.
+		// Inactive until shown.
 		tabObject.SetActive(false);
 
 		CategoryTab tab = tabObject.AddComponent<CategoryTab>();
@@ -102,6 +102,12 @@ public class CategorySelectionInputHandler : InputHandler
 		tab.categoryBigBackground = categoryBgBig;
 		tab.categoryBigForeground = categoryBgBigForeground;
 		tab.categoryTabSize = mTabSize;
+		// Built now (GetSize builds a tab not built yet), not first when shown: a discount reads
+		// the size of a subcategory's tab (ShopHud.OnDiscountChanged) before its list was opened.
+		if (!isBackButton)
+		{
+			tab.GetSize();
+		}
 		return tab;
 	}
 

@@ -104,6 +104,31 @@ public partial class ShopTests : GameTest
 	}
 
 	[Fact]
+	public void AHatDiscountMarksItsTab()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		ShopItem hat = Item(ItemEnum.ItemHatBasecap);
+		hat.Unlock(); // as reaching its level does
+		// A saved game past the campfire lesson whose sale time has come, the three open gem items the last ones on sale: the roll falls on the hat.
+		TutorialSystem.GetInstance().tutorialStates = "TutorialCampfire,kStateDone;\n";
+		GlobalGameObjects.DiscountManager.lastDiscountItems = new System.Collections.Generic.Queue<ItemEnum>(new[] { ItemEnum.ItemAlpecin, ItemEnum.ItemPuberty, ItemEnum.ItemAddHappyStar });
+		GlobalGameObjects.DiscountManager.nextDiscountTime = DateTime.Now;
+		StandIn.Run(1f);
+		Assert.Same(hat, GlobalGameObjects.DiscountManager.currentDiscountItem);
+
+		ShopHud shop = GlobalGameObjects.ShopHud;
+		shop.OpenShop(); // as the tutorials open it
+		StandIn.Run(1f);
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<SubCategoryShopItem>().Single(t => t.gameObject.activeInHierarchy && t.category == hat.category).GetComponentsInChildren<Transform>(), t => t.name == "_discount");
+		CategoryTab deco = UnityEngine.Object.FindObjectsOfType<CategoryTab>().First(t => t.category == ShopItem.ShopItemCategory.kDecoObjects && !t.isBackButton);
+		Boot.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(deco.transform.position + new Vector3(0f, -0.01f, 0f)));
+		StandIn.Run(1f);
+		Assert.Contains(shop.GetCategoryInputHandler().GetCategoryTabForCategory(ShopItem.ShopItemCategory.kSheepItem).GetComponentsInChildren<Transform>(), t => t.name == "_discount");
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
+	}
+
+	[Fact]
 	public void TheShopOpensWithItsItemTilesAndTheBackKeyClosesIt()
 	{
 		GoalTests.StartGame(true);
