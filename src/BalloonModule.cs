@@ -51,6 +51,9 @@ public class BalloonModule : MonoBehaviour, ISavegameSerializeable, IActivatable
 			return;
 		}
 		mDestroyed = true;
+		// A balloon lesson still pointing at the balloon ends with it, tapped or not (it can be
+		// solved during its highlight), rather than being queued again onto a sheep.
+		TutorialSystem.GetInstance().FinishTutorial<TutorialReadBalloon>(0, false, null, gameObject);
 		OnBalloonRemoved(success);
 		identifier = null;
 		ObjectPool pool = ObjectPool.GetInstance();

@@ -2,9 +2,12 @@ using UnityEngine;
 
 /// <summary>
 /// Points at an object, by default the tutorial's target, with an arrow and a text, or with a
-/// plain dot. While it is shown the tutorial is in its highlight state; with endOnTap a tap on the
-/// object makes the tutorial active and moves on to the next element, without taking the tap
-/// from the object's own handlers.
+/// plain dot. While it is shown the tutorial is in its highlight state; a tap on the object makes
+/// the tutorial active (its target got clicked), without taking the tap from the object's own
+/// handlers, and with endOnTap moves on to the next element. Without endOnTap the arrow stays on
+/// the object while the tutorial waits, active, for its game event (TutorialWell). An object that
+/// takes no taps (a cloud) is not waited on: with endOnTap the arrow on it ends once shown
+/// (TutorialLightning).
 /// </summary>
 public class TutorialElementArrow : TutorialElement, IActivatableOnTap
 {
@@ -33,7 +36,7 @@ public class TutorialElementArrow : TutorialElement, IActivatableOnTap
 	private ButtonInputHandler mButton;
 
 	/// <param name="target">The object pointed at; null means the tutorial's target.</param>
-	/// <param name="endOnTap">A tap on the object ends the element.</param>
+	/// <param name="endOnTap">A tap on the object ends the element; on an object that takes no taps, it ends once shown.</param>
 	/// <param name="offset">Distance of the arrow from the object.</param>
 	/// <param name="dot">A dot without text instead of an arrow.</param>
 	/// <param name="uiTarget">The object belongs to the user interface (shop, resource bar).</param>
@@ -82,20 +85,21 @@ public class TutorialElementArrow : TutorialElement, IActivatableOnTap
 			mHighlightIndex = display.ShowHighlight(mShownTarget, text, mDirection, mOffset);
 		}
 
-		if (mEndOnTap)
+		mActivateOnTap = mShownTarget.GetComponent<ActivateOnTap>();
+		if (mActivateOnTap != null)
 		{
-			mActivateOnTap = mShownTarget.GetComponent<ActivateOnTap>();
-			if (mActivateOnTap != null)
+			mActivateOnTap.RegisterActivatable(this);
+		}
+		else
+		{
+			mButton = mShownTarget.GetComponent<ButtonInputHandler>();
+			if (mButton != null)
 			{
-				mActivateOnTap.RegisterActivatable(this);
+				mButton.OnInputEnd += OnTargetTapped;
 			}
-			else
+			else if (mEndOnTap)
 			{
-				mButton = mShownTarget.GetComponent<ButtonInputHandler>();
-				if (mButton != null)
-				{
-					mButton.OnInputEnd += OnTargetTapped;
-				}
+				End();
 			}
 		}
 	}
@@ -127,7 +131,10 @@ public class TutorialElementArrow : TutorialElement, IActivatableOnTap
 	private void OnTargetTapped()
 	{
 		mTutorial.SetState(Tutorial.TutorialState.kStateActive);
-		End();
+		if (mEndOnTap)
+		{
+			End();
+		}
 	}
 
 	#region IActivatableOnTap implementation

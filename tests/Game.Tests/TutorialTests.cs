@@ -137,6 +137,9 @@ public class TutorialTests : GameTest
 			Boot.RunUntil(() => sheep.GetComponent<SheepStateMachine>().GetCurrentState() is StateIdle, 10f);
 		}
 		Assert.True(Tutorials.IsTutorialFinished<TutorialPlay>());
+		StandIn.Run(1f);
+		Assert.True(Tutorials.IsTutorialFinished<TutorialReadBalloon>()); // its balloon, never tapped, went with the challenge
+		Assert.DoesNotContain(Enumerable.Range(0, 8).Select(display.GetHighlight), h => h != null); // no lesson left pointing
 
 		// Happy stars: the happy sheep's next star is pointed at; collected, it opens the shop lesson on the chest.
 		CarryIntoView(sheep);

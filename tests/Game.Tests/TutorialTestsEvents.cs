@@ -75,7 +75,7 @@ public class TutorialTestsEvents : GameTest
 	}
 
 	[Fact]
-	public void AWellPlacedFromTheShopStartsTheWellLessonOnIt()
+	public void AWellPlacedFromTheShopStartsTheWellLessonOnItAndATapOnTheWellFinishesIt()
 	{
 		Boot.Start();
 		Boot.TapToGame();
@@ -84,16 +84,19 @@ public class TutorialTestsEvents : GameTest
 		foreach (ShopItem.CurrencyPrices price in well.itemPrice) GlobalGameObjects.ResourceManager.AddResource(price.resource, price.amount, false);
 		ShopTests.TapButton(ShopTests.DragOutOfTheShop(well, new Vector2(700f, 250f)), "Button_Accept");
 		StandIn.Run(1f);
-		Assert.True(Highlighted<TutorialWell>(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropWell).Single()));
+		GameObject placed = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropWell).Single();
+		Assert.True(Highlighted<TutorialWell>(placed));
+		Boot.Tap(Camera.main.WorldToScreenPoint(placed.GetComponent<Collider>().bounds.center)); // the well under the arrow
+		Assert.True(Tutorials.IsTutorialFinished<TutorialWell>());
 	}
 
 	[Fact]
-	public void AThunderCloudsFirstStrikeStartsTheLightningLessonUnderTheCloud()
+	public void AThunderCloudsFirstStrikeStartsTheLightningLessonWhichEndsWithoutATap()
 	{
 		GameObject sheep = TutorialTestsLate.StartWith(null, "TutorialLightning");
 		Vector3 above = sheep.transform.position;
-		Cloud.CloudSizeController cloud = GlobalGameObjects.CloudMaster.CreateCloud(new Vector3(above.x, GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(above.z), above.z), Cloud.CloudSizeController.THUNDER_CLOUD_SIZE);
-		Assert.True(Boot.RunUntil(() => Highlighted<TutorialLightning>(cloud.gameObject), 30f));
+		GlobalGameObjects.CloudMaster.CreateCloud(new Vector3(above.x, GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(above.z), above.z), Cloud.CloudSizeController.THUNDER_CLOUD_SIZE);
+		Assert.True(Boot.RunUntil(() => Tutorials.IsTutorialFinished<TutorialLightning>(), 30f)); // its strike shows it under the cloud, and nothing is tapped
 	}
 
 	[Fact]
