@@ -2,10 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// The well prop. PlaceablePropInputHandler keeps it active while the well is being placed. A
-/// well standing in the pasture (not the one being dragged out of the shop) starts the well lesson;
-/// a tap on the well under the lesson's arrow (which makes the lesson active) finishes it.
+/// well standing in the pasture (not the one being dragged out of the shop) starts the well lesson,
+/// and a tap on the well under the lesson's arrow, which makes the lesson active, finishes it.
 /// </summary>
-public class WellController : MonoBehaviour, IActivatableOnTap
+public class WellController : MonoBehaviour
 {
 	private void Start()
 	{
@@ -13,34 +13,13 @@ public class WellController : MonoBehaviour, IActivatableOnTap
 		{
 			TutorialSystem.GetInstance().ShowTutorial<TutorialWell>(gameObject);
 		}
-		GetComponent<ActivateOnTap>().RegisterActivatable(this);
 	}
 
-	#region IActivatableOnTap implementation
-
-	public bool OnTapBegan(Vector3 screenPosition, ActivateOnTap.ActivatedByInputMethod inputMethod)
+	private void Update()
 	{
-		return false;
-	}
-
-	public bool OnTapSuccess(Vector3 screenPosition, bool justCleanUp, ActivateOnTap.ActivatedByInputMethod inputMethod)
-	{
-		if (!justCleanUp)
+		if (TutorialSystem.GetInstance().IsTutorialActive<TutorialWell>())
 		{
 			TutorialSystem.GetInstance().FinishTutorial<TutorialWell>(0, false, transform.position + Checkmark.OFFSET_SHEEP, gameObject);
 		}
-		return false;
 	}
-
-	public int GetPriority()
-	{
-		return 0;
-	}
-
-	public bool ReceiveHitEvents()
-	{
-		return false;
-	}
-
-	#endregion
 }
