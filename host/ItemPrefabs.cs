@@ -108,6 +108,10 @@ public static partial class Scenes
 		Consumables(ObjectPool.ObjectType.kConsumableFlower, "prefFlower_0", "Flower", 2, 100f, c => { c.foodFactor = 0.5f; c.loveFactor = 0.5f; });
 		Consumables(ObjectPool.ObjectType.kConsumableMushroom, "prefMushroom_0", "Mushroom", 3, 100f, c => { c.foodFactor = 0.5f; c.poisonFactor = 1f; Add<ThunderTarget>(c.gameObject); });
 		Consumables(ObjectPool.ObjectType.kConsumableHerb, "prefHerb_0", "Herb", 4, 100f, c => { c.foodFactor = 0.25f; c.poisonFactor = -1f; c.healthFactor = 0.5f; });
+		// A seed bag of the shop plants these very plants (ItemSeedling): a flower (its petals picked, TutorialPrefabs), grass, a herb.
+		foreach (var (seedling, plant) in new[] { ("prefFlowerSeedling", "prefFlower_01"), ("prefFlowerSeedlingBig", "prefFlower_02"),
+			("prefGrassSeedling", "prefGrass_01"), ("prefHerbSeedling", "prefHerb_01") })
+			StandIn.AddAsset("AssetBundles/prefabs.hd_default/" + seedling, Resources.Load<GameObject>("AssetBundles/prefabs.hd_default/" + plant));
 
 		Spawn(spawner.grass, 12, 20f, 40f);
 		Spawn(spawner.clovers, 4, 40f, 80f);

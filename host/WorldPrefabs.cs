@@ -65,30 +65,45 @@ public static partial class Scenes
 	private static void TreePrefabs()
 	{
 		for (int i = 1; i <= 5; i++) Tree("prefTreeDecay_00" + i);
-		FruitTree tree = Add<FruitTree>(Tree("prefTreeDecay_appletree"));
-		tree.poolType = ObjectPool.ObjectType.kFruitApple;
-		tree.timeToGrowFruit = 20f;
-		tree.regrowFruit = true;
-		tree.randomSpawnForceMin = new Vector3(-1f, 1f, 0f);
-		tree.randomSpawnForceMax = new Vector3(1f, 2f, 0f);
-		tree.fruits = new Fruit[3];
-		for (int i = 0; i < tree.fruits.Length; i++)
+		Tree("prefTreeSeedling"); // what the shop's tree seeds plant (ItemSeedling): a tree that gives wood
+		// The apple tree, and the fruit trees and the blackberry bush the shop's seeds plant, each bearing its fruit.
+		foreach (var (name, bears) in new[] { ("prefTreeDecay_appletree", ObjectPool.ObjectType.kFruitApple), ("prefAppleTreeSeedling", ObjectPool.ObjectType.kFruitApple),
+			("prefBananaTreeSeedling", ObjectPool.ObjectType.kFruitBanana), ("prefBlackberryBushSeedling", ObjectPool.ObjectType.kFruitBlackberry) })
 		{
-			tree.fruits[i] = Data<Fruit>();
-			GameObject apple = PrefabChild("Apple" + i, tree.gameObject, typeof(SpriteRenderer));
-			apple.transform.localPosition = new Vector3(0.3f * i - 0.3f, 1.4f + 0.2f * (i % 2), 0f); // in the crown
-			Set(tree.fruits[i], "spriteRenderer", apple.GetComponent<SpriteRenderer>());
+			FruitTree tree = Add<FruitTree>(Tree(name));
+			tree.poolType = bears;
+			tree.timeToGrowFruit = 20f;
+			tree.regrowFruit = true;
+			tree.randomSpawnForceMin = new Vector3(-1f, 1f, 0f);
+			tree.randomSpawnForceMax = new Vector3(1f, 2f, 0f);
+			tree.fruits = new Fruit[3];
+			for (int i = 0; i < tree.fruits.Length; i++)
+			{
+				tree.fruits[i] = Data<Fruit>();
+				GameObject apple = PrefabChild("Apple" + i, tree.gameObject, typeof(SpriteRenderer));
+				apple.transform.localPosition = new Vector3(0.3f * i - 0.3f, 1.4f + 0.2f * (i % 2), 0f); // in the crown
+				Set(tree.fruits[i], "spriteRenderer", apple.GetComponent<SpriteRenderer>());
+			}
 		}
 
-		GameObject fruit = PrefabObject("prefApple", typeof(SpriteRenderer));
-		fruit.layer = Layer("Items");
-		fruit.AddComponent<SphereCollider>().radius = 0.15f;
-		Add<PhysicObject>(fruit);
-		GrowingConsumable food = Add<GrowingConsumable>(fruit);
-		food.poolType = ObjectPool.ObjectType.kFruitApple;
-		food.maxConsumeValue = 30f;
-		food.foodFactor = 1f;
-		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefApple", fruit);
+		// The fruit, food as much as the shop's (host/Pasture.cs).
+		foreach (var (name, type, value) in new[] { ("prefApple", ObjectPool.ObjectType.kFruitApple, 30f), ("prefBanana", ObjectPool.ObjectType.kFruitBanana, 40f),
+			("prefBlackBerry", ObjectPool.ObjectType.kFruitBlackberry, 25f) })
+		{
+			GameObject fruit = PrefabObject(name, typeof(SpriteRenderer));
+			fruit.layer = Layer("Items");
+			fruit.AddComponent<SphereCollider>().radius = 0.15f;
+			Add<PhysicObject>(fruit);
+			GrowingConsumable food = Add<GrowingConsumable>(fruit);
+			food.poolType = type;
+			food.maxConsumeValue = value;
+			food.foodFactor = 1f;
+			StandIn.AddAsset("AssetBundles/prefabs.hd_default/" + name, fruit);
+		}
+
+		// The conifer and the cactus the shop's seeds plant: props of the pasture.
+		StandIn.AddAsset("AssetBundles/prefabs.hd_default/prefConiferSeedling", PlacedProp("prefConiferSeedling", ObjectPool.ObjectType.kPropConiferSeedling, new Vector3(0.6f, 1f, 0.4f)));
+		StandIn.AddAsset("Prefabs/Seedlings/prefCactusSeedling", PlacedProp("prefCactusSeedling", ObjectPool.ObjectType.kPropCactusSeedling, new Vector3(0.6f, 0.8f, 0.4f)));
 	}
 
 	private static GameObject Tree(string name)
