@@ -6,8 +6,8 @@ namespace Cloud
 	/// The rain of a cloud. While its cloud is a rain or thunder cloud, every
 	/// TIME_BETWEEN_RAIN_ON_TARGETS seconds it wets each rain target under the cloud (a sheep, a
 	/// campfire, a puddle) by rainPerSecond for that time, and makes a puddle where none is under
-	/// it. After rainDuration seconds of rain the cloud has rained itself out and shrinks to
-	/// rainedOutSize.
+	/// it. A cloud holds rainDuration seconds of rain for each RAIN_CLOUD_SIZE of its size, so a
+	/// merge adds the rain of the cloud merged in; rained out, it shrinks to rainedOutSize.
 	/// </summary>
 	[RequireComponent(typeof(CloudSizeController))]
 	public class RainController : MonoBehaviour
@@ -50,7 +50,7 @@ namespace Cloud
 				mRainedTime += TIME_BETWEEN_RAIN_ON_TARGETS;
 			}
 
-			if (mRainedTime >= rainDuration)
+			if (mRainedTime >= rainDuration * mCloud.GetSize() / CloudSizeController.RAIN_CLOUD_SIZE)
 			{
 				mRainedTime = 0f;
 				mCloud.SetSize(rainedOutSize);
