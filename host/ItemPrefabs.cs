@@ -105,7 +105,7 @@ public static partial class Scenes
 	{
 		Consumables(ObjectPool.ObjectType.kConsumableGrass, "prefGrass_0", "Grass", 4, 100f, c => c.foodFactor = 1f);
 		Consumables(ObjectPool.ObjectType.kConsumableClover, "prefClover_0", "Clover", 4, 100f, c => { c.foodFactor = 1f; c.moodFactor = 0.5f; });
-		Consumables(ObjectPool.ObjectType.kConsumableFlower, "prefFlower_0", "Flower", 2, 100f, c => { c.foodFactor = 0.5f; c.loveFactor = 0.5f; });
+		Consumables(ObjectPool.ObjectType.kConsumableFlower, "prefFlower_0", "Flower", 2, 100f, c => { c.foodFactor = 0.5f; c.loveFactor = 1f; });
 		Consumables(ObjectPool.ObjectType.kConsumableMushroom, "prefMushroom_0", "Mushroom", 3, 100f, c => { c.foodFactor = 0.5f; c.poisonFactor = 1f; Add<ThunderTarget>(c.gameObject); });
 		Consumables(ObjectPool.ObjectType.kConsumableHerb, "prefHerb_0", "Herb", 4, 100f, c => { c.foodFactor = 0.25f; c.poisonFactor = -1f; c.healthFactor = 0.5f; });
 

@@ -180,7 +180,7 @@ public static partial class Scenes
 		coffee.waterValue = 10f;
 		coffee.heatValue = 10f;
 		ShopItemPrefab<ItemHotWaterBottle>(ItemEnum.ItemHotWaterBottle, sheep, Resource.Wood, 4).heatValue = 40f;
-		ShopItemPrefab<ItemPerfume>(ItemEnum.ItemPerfume, sheep, Resource.Petal, 6).loveValue = 40f;
+		ShopItemPrefab<ItemPerfume>(ItemEnum.ItemPerfume, sheep, Resource.Petal, 6).loveValue = -60f;
 		foreach (var (item, type, resource, amount) in new[] {
 			(ItemEnum.ItemScissors, typeof(ItemScissor), Resource.HappyStars, 2), (ItemEnum.ItemInjection, typeof(ItemInjection), Resource.HappyStars, 5),
 			(ItemEnum.ItemGoblet, typeof(ItemGoblet), Resource.Gem, 3), (ItemEnum.ItemAlpecin, typeof(ItemAlpecin), Resource.Gem, 4),

@@ -65,9 +65,9 @@ public static partial class Scenes
 		flock.health = Need<HealthSheepValue>(0f, 0f);
 		flock.love = Need<SheepValue>(0f, 0f);
 		flock.energy = Need<EnergySheepValue>(60f, 0f);
-		flock.playValue = Need<PlaySheepValue>(0f, 0f);
+		flock.playValue = Need<PlaySheepValue>(0f, -0.2f);
 
-		// What a long press names: each remedy with a shop name, the need it meets and that name.
+		// What a long press names: each remedy with the need it meets and its name, a shop item's or, for the remedies always open, the hint that tells of it.
 		sheep.GetComponent<SheepNeedHandler>().solutions = Array.ConvertAll(new[] {
 			(SheepNeedSolution.Solution.kGrass, FlockSheep.Needs.kEat, "GRASS"), (SheepNeedSolution.Solution.kApple, FlockSheep.Needs.kEat, "APPLE"),
 			(SheepNeedSolution.Solution.kBanana, FlockSheep.Needs.kEat, "BANANA"), (SheepNeedSolution.Solution.kBlackberry, FlockSheep.Needs.kEat, "BLACKBERRY"),
@@ -77,8 +77,10 @@ public static partial class Scenes
 			(SheepNeedSolution.Solution.kHealingHerb, FlockSheep.Needs.kPoison, "HERBS"), (SheepNeedSolution.Solution.kFlower, FlockSheep.Needs.kLove, "FLOWERS"),
 			(SheepNeedSolution.Solution.kSwing, FlockSheep.Needs.kPlay, "SWING"), (SheepNeedSolution.Solution.kSeesaw, FlockSheep.Needs.kPlay, "SEESAW"),
 			(SheepNeedSolution.Solution.kTrampoline, FlockSheep.Needs.kPlay, "TRAMPOLINE"), (SheepNeedSolution.Solution.kSled, FlockSheep.Needs.kPlay, "SLED"),
-			(SheepNeedSolution.Solution.kScissors, FlockSheep.Needs.kWool, "SCISSORS") },
-			s => new SheepNeedSolution { solution = s.Item1, need = s.Item2, name = "T_ITEM_NAME_" + s.Item3 });
+			(SheepNeedSolution.Solution.kScissors, FlockSheep.Needs.kWool, "SCISSORS"),
+			(SheepNeedSolution.Solution.kPuddle, FlockSheep.Needs.kDrink, "T_HINT_DRINK"), (SheepNeedSolution.Solution.kThrow, FlockSheep.Needs.kPlay, "T_HINT_THROW"),
+			(SheepNeedSolution.Solution.kRoll, FlockSheep.Needs.kPlay, "T_HINT_ROLL"), (SheepNeedSolution.Solution.kCuddle, FlockSheep.Needs.kLove, "T_HINT_HEART") },
+			s => new SheepNeedSolution { solution = s.Item1, need = s.Item2, name = s.Item3.StartsWith("T_") ? s.Item3 : "T_ITEM_NAME_" + s.Item3 });
 		sheep.GetComponent<SheepAnimationController>().isBaby = baby;
 		GameObject rain = PrefabObject("rain_cloud", typeof(ParticleSystem));
 		sheep.GetComponent<SheepRainTarget>().rainPrefab = rain;
