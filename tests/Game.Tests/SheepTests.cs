@@ -25,6 +25,37 @@ public partial class SheepTests : GameTest
 		return UnityEngine.Object.FindObjectOfType<ThoughtBubble>();
 	}
 
+	/// <summary>A finger picks the sheep up, carries it across to x (in its own row: carried, it keeps its depth) and lets it go there.</summary>
+	private static void Carry(FlockSheep sheep, float x)
+	{
+		Vector2 from = Camera.main.WorldToScreenPoint(sheep.GetComponent<Collider>().bounds.center);
+		float over = Camera.main.WorldToScreenPoint(new Vector3(x, sheep.transform.position.y, sheep.transform.position.z)).x;
+		StandIn.SetMousePosition(from);
+		StandIn.PressMouse(0);
+		for (int i = 1; i <= 40; i++) // lifted, carried across, held still
+		{
+			StandIn.SetMousePosition(new Vector2(Mathf.Lerp(from.x, over, (i - 10) / 20f), from.y + 3f * Mathf.Min(i, 10)));
+			StandIn.Step(0.05f);
+		}
+		StandIn.ReleaseMouse(0);
+		StandIn.Step(0.05f);
+	}
+
+	/// <summary>A finger held still on the sheep past the long press, then lifted: the texts of the speech bubble it opened.</summary>
+	private static string[] LongPress(FlockSheep sheep)
+	{
+		Vector2 point = Camera.main.WorldToScreenPoint(sheep.transform.position);
+		StandIn.FeedTouch(0, point, TouchPhase.Began);
+		for (int i = 0; i < 30; i++)
+		{
+			StandIn.Step(StandIn.DefaultFrame);
+			StandIn.FeedTouch(0, point, TouchPhase.Stationary);
+		}
+		StandIn.FeedTouch(0, point, TouchPhase.Ended);
+		StandIn.Run(1f);
+		return UnityEngine.Object.FindObjectsOfType<PopupSpeechbubble>().SelectMany(b => b.GetComponentsInChildren<CCText>()).Select(t => t.Text).ToArray();
+	}
+
 	/// <summary>The started game's sheep, its player past the tutorials as a returning player's save holds them.</summary>
 	internal static FlockSheep StartedSheep()
 	{

@@ -285,6 +285,27 @@ public partial class SheepTests
 	}
 
 	[Fact]
+	public void ASheepRidesTheSwingAgainOnceItsPlayHasFallen()
+	{
+		FlockSheep sheep = StartedSheep();
+		ShopItem item = ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemSwing);
+		item.Unlock(); // as reaching its level does
+		item.itemPrice.ToList().ForEach(p => GlobalGameObjects.ResourceManager.AddResource(p.resource, p.amount, false)); // as collected
+		ShopTests.TapButton(ShopTests.DragOutOfTheShop(item, Camera.main.WorldToScreenPoint(sheep.transform.position + new Vector3(1.5f, 0f, 0f))), "Button_Accept"); // in the sheep's row
+		SwingController swing = UnityEngine.Object.FindObjectsOfType<SwingController>().Single(s => s.GetComponent<Collider>().enabled && Mathf.Abs(s.transform.position.x - sheep.transform.position.x) < 5f);
+		SheepStateMachine states = sheep.GetComponent<SheepStateMachine>();
+		float[] rides = new float[2];
+		for (int i = 0; i < 2; i++)
+		{
+			StandIn.Run(i == 0 ? 0f : 90f, 0.25f); // its play falls
+			Carry(sheep, swing.transform.position.x);
+			StandIn.Run(10f, 0.05f, () => rides[i] += states.GetCurrentState() is StateUseSwing ? 0.05f : 0f);
+		}
+		Assert.True(rides[0] > 2f);
+		Assert.True(rides[1] > 0.5f); // had its play not fallen from the first ride's end, it would end in its first frame
+	}
+
+	[Fact]
 	public void TheHostsSheepDriftsItsNeeds()
 	{
 		FlockSheep sheep = StartedSheep();
@@ -302,17 +323,8 @@ public partial class SheepTests
 		ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemWater).Unlock(); // as at level 3
 		sheep.water.value = -60f;
 		StandIn.Run(1f);
-		Vector2 point = Camera.main.WorldToScreenPoint(sheep.transform.position);
-		StandIn.FeedTouch(0, point, TouchPhase.Began);
-		for (int i = 0; i < 30; i++) // held in place past the long press
-		{
-			StandIn.Step(StandIn.DefaultFrame);
-			StandIn.FeedTouch(0, point, TouchPhase.Stationary);
-		}
-		StandIn.FeedTouch(0, point, TouchPhase.Ended);
-		StandIn.Run(1f);
+		Assert.Contains(LongPress(sheep), t => t.Contains(galrerel.Language.Get("T_ITEM_NAME_WATER_BUCKET")));
 		PopupSpeechbubble bubble = Assert.Single(UnityEngine.Object.FindObjectsOfType<PopupSpeechbubble>());
-		Assert.Contains(bubble.GetComponentsInChildren<CCText>(), t => t.Text.Contains(galrerel.Language.Get("T_ITEM_NAME_WATER_BUCKET")));
 
 		Boot.Tap(Boot.ScreenPoint(bubble.GetComponentInChildren<ButtonInputHandler>().gameObject));
 		StandIn.Run(1f);
@@ -329,5 +341,15 @@ public partial class SheepTests
 		spawner.SpawnAtClosePosition(ref spawner.herbs, sheep.transform.position, true);
 		StandIn.Run(30f, 0.1f);
 		Assert.True(sheep.poison.value > -50f);
+	}
+
+	[Fact]
+	public void ALongPressOnAThirstySheepAtLevelOneNamesThePuddle()
+	{
+		FlockSheep sheep = StartedSheep(); // at level 1, where the shop's remedies for thirst are locked
+		for (int i = 0; i < 30 && sheep.attentionValue != sheep.water; i++)
+			StandIn.Run(10f, 0.25f); // its water drifts down until its thirst shows
+		Assert.Same(sheep.water, sheep.attentionValue);
+		Assert.Contains(LongPress(sheep), t => t.Contains(galrerel.Language.Get("T_HINT_DRINK")));
 	}
 }
