@@ -103,7 +103,8 @@ public static partial class Scenes
 		PastureLimitter limitter = Add<PastureLimitter>(constraints.gameObject);
 		limitter.maxFlockSizeOnStart = 5;
 		limitter.limitsLeft = new[] { PastureLimit(2f, 2, 10), PastureLimit(2f, 3, 20) };
-		limitter.limitsRight = new[] { PastureLimit(2f, 2, 10), PastureLimit(2f, 3, 20) };
+		// Right steps up to size 6, the largest PastureSizeRightRequirement unlocks an item at (the farm starts at none, -1).
+		limitter.limitsRight = new[] { PastureLimit(2f, 2, 10), PastureLimit(2f, 3, 20), PastureLimit(2f, 4, 30), PastureLimit(2f, 5, 40), PastureLimit(2f, 6, 50), PastureLimit(2f, 7, 60), PastureLimit(2f, 8, 70) };
 		WorldGenerator generator = Add<WorldGenerator>(constraints.gameObject);
 		generator.maxHeight = 1f;
 		generator.floorNoise = new Vector2(3f, 3f);

@@ -43,4 +43,25 @@ public partial class WorldTests
 		Assert.True(sheep.food.value > food);
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
+
+	[Fact]
+	public void PayingAtTheRightSignStepByStepUnlocksTheAppleTreeSeedsInTheShop()
+	{
+		StartWithSigns();
+		PastureLimitter limitter = GlobalGameObjects.PastureLimitter;
+		GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem] = limitter.limitsRight.Sum(l => l.price[0].amount); // as the toys' lessons' test gives them
+		ShopItem apple = GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemAppleTreeSeedling);
+		for (int size = 0; size <= 6; size++) // the farm's right side starts at no increase (-1); the apple tree seeds ask for size 6
+		{
+			Assert.True(apple.isLocked);
+			// The view dragged back from the fence it scrolled to: at the camera's right limit the screenshot button covers the sign.
+			Vector3 sky = Camera.main.transform.position + new Vector3(0f, 3f, 10f);
+			Drag(sky, sky + Vector3.right * 20f);
+			PayAtSign(PastureLimitter.PastureSide.kSideRight);
+			Assert.Equal(size, limitter.GetCurrentLimitRight());
+		}
+		NoFaults();
+		Assert.False(apple.isLocked);
+		Assert.Equal(0, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+	}
 }
