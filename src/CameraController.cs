@@ -377,7 +377,8 @@ public class CameraController : IInputModule
 
 	/// <summary>
 	/// Keeps the pasture edges at least PASTURE_EDGE_ON_SCREEN of the screen width inside the
-	/// screen; a pasture narrower than that stays centred.
+	/// screen, measured at the pasture's front (worldMin.y), where they come nearest the screen
+	/// edges and near which the signs stand; a pasture narrower than that stays centred.
 	/// </summary>
 	private float ClampX(float x)
 	{
@@ -387,7 +388,7 @@ public class CameraController : IInputModule
 			return x;
 		}
 
-		float depth = Mathf.Max(Mathf.Abs(transform.position.z), mCamera.nearClipPlane);
+		float depth = Mathf.Max(constraints.worldMin.y - transform.position.z, mCamera.nearClipPlane);
 		float halfScreen = mCamera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height * 0.5f, depth)).x
 		                   - mCamera.ScreenToWorldPoint(new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, depth)).x;
 		float inset = Mathf.Abs(halfScreen) * (1.0f - 2.0f * PASTURE_EDGE_ON_SCREEN);

@@ -41,16 +41,17 @@ public partial class WorldTests : GameTest
 		Assert.Equal(ground.GetGroundHeight(egg.position), egg.position.y, 3);
 	}
 
-	/// <summary>Drags with the mouse (or a finger) from one world point to another, a frame a step.</summary>
+	/// <summary>Drags with the mouse (or a finger) from one world point to another, where the screen shows them as the drag begins, a frame a step.</summary>
 	private static void Drag(Vector3 from, Vector3 to)
 	{
 		Camera camera = Camera.main;
-		StandIn.SetMousePosition(camera.WorldToScreenPoint(from));
+		Vector3 start = camera.WorldToScreenPoint(from), end = camera.WorldToScreenPoint(to);
+		StandIn.SetMousePosition(start);
 		StandIn.PressMouse(0);
 		StandIn.Step(0.02f);
 		for (int i = 1; i <= 10; i++)
 		{
-			StandIn.SetMousePosition(camera.WorldToScreenPoint(Vector3.Lerp(from, to, i / 10f)));
+			StandIn.SetMousePosition(Vector3.Lerp(start, end, i / 10f));
 			StandIn.Step(0.02f);
 		}
 		StandIn.ReleaseMouse(0);
@@ -126,12 +127,22 @@ public partial class WorldTests : GameTest
 		World();
 	}
 
-	/// <summary>Taps the sign on that side of the fence and pays for the larger pasture.</summary>
+	/// <summary>Drags the view over the sky to that side's end, taps the sign there on the screen and pays for the larger pasture.</summary>
 	private static void PayAtSign(PastureLimitter.PastureSide side)
 	{
 		GameObject sign = System.Linq.Enumerable.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropIncreasePastureSign),
 			s => s.GetComponent<PastureIncreaseHandler>().side == side);
-		Boot.Tap(Camera.main.WorldToScreenPoint(sign.GetComponent<Collider>().bounds.center));
+		Vector3 sweep = Vector3.right * (side == PastureLimitter.PastureSide.kSideRight ? 6f : -6f);
+		for (float x = float.NaN; x != Camera.main.transform.position.x;) // until the camera stops at its limit
+		{
+			x = Camera.main.transform.position.x;
+			Vector3 sky = Camera.main.transform.position + new Vector3(0f, 1f, 10f);
+			Drag(sky + sweep, sky - sweep);
+		}
+		Vector3 point = Camera.main.WorldToScreenPoint(sign.GetComponent<Collider>().bounds.center);
+		Assert.True(point.x > 0f && point.x < Screen.width && point.y > 0f && point.y < Screen.height, "the sign is off the screen at " + point);
+		Boot.Tap(point);
+		Assert.True(PopupQueue.PopupCurrentlyActive<PopupIncreasePasture>(), "the tap at " + point + " missed the sign"); // not a HUD button over it
 		StandIn.Run(1f);
 		Boot.TapButton("ButtonYes");
 		StandIn.Run(3f);

@@ -54,9 +54,6 @@ public partial class WorldTests
 		for (int size = 0; size <= 6; size++) // the farm's right side starts at no increase (-1); the apple tree seeds ask for size 6
 		{
 			Assert.True(apple.isLocked);
-			// The view dragged back from the fence it scrolled to: at the camera's right limit the screenshot button covers the sign.
-			Vector3 sky = Camera.main.transform.position + new Vector3(0f, 3f, 10f);
-			Drag(sky, sky + Vector3.right * 20f);
 			PayAtSign(PastureLimitter.PastureSide.kSideRight);
 			Assert.Equal(size, limitter.GetCurrentLimitRight());
 		}
