@@ -270,16 +270,36 @@ public partial class SheepTests
 	}
 
 	[Fact]
-	public void TwoSheepInLoveMeetAndALambIsBorn()
+	public void TwoSheepFedFlowersGiveALamb()
 	{
 		FlockSheep he = StartedSheep();
-		FlockSheep she = GlobalGameObjects.SheepSpawner.SpawnSheep(he.transform.position + new Vector3(2f, 0f, 0f)).GetComponent<FlockSheep>();
-		she.gender = FlockSheep.SheepGender.Female;
-		he.love.value = she.love.value = -60f;
-		bool flirted = false;
-		StandIn.Run(60f, 0.1f, () => flirted |= he.GetComponent<StateFlirting>() != null || she.GetComponent<StateFlirting>() != null);
-		Assert.True(flirted);
-		Assert.True(he.love.value > 50f && she.love.value > 50f); // fulfilled (and slowly fading since)
+		ShopItemHolder shop = ShopItemHolder.GetInstance();
+		Array.ForEach(new[] { ItemEnum.ItemBuySheep, ItemEnum.ItemPuberty, ItemEnum.ItemFlowerSeedling }, i => shop.GetItem(i).Unlock()); // as their lessons and levels do
+		ShopTests.TapButton(ShopTests.DragOutOfTheShop(shop.GetItem(ItemEnum.ItemBuySheep), Camera.main.WorldToScreenPoint(he.transform.position + new Vector3(-4f, 0f, 0f))), "Button_Accept"); // in its row, towards the middle
+		Boot.TapButton("ButtonYes"); // no coins: paid in gems
+		ShopTests.DragOutOfTheShop(shop.GetItem(ItemEnum.ItemPuberty), Camera.main.WorldToScreenPoint(GlobalGameObjects.FlockManager.mSheeps.Single(s => s != he).transform.position)); // onto the lamb
+		StandIn.Run(5f);
+		FlockSheep she = GlobalGameObjects.FlockManager.mSheeps.Single(s => s != he);
+		Assert.False(she.IsBaby()); // the bought lamb, a ewe, grew up
+		FlockSheep[] pair = { he, she };
+		StandIn.Run(20f, 0.25f); // they grow hungry
+		foreach (FlockSheep sheep in pair) // flowers planted beside each, in its row (a carried sheep keeps its depth)
+		{
+			ShopTests.TapButton(ShopTests.DragOutOfTheShop(shop.GetItem(ItemEnum.ItemFlowerSeedling), Camera.main.WorldToScreenPoint(sheep.transform.position + new Vector3(-1.5f, 0f, 0f))), "Button_Accept");
+			Boot.TapButton("ButtonYes"); // the petals, paid in gems
+		}
+		bool together = false;
+		for (int i = 0; i < 6 && GlobalGameObjects.FlockManager.GetSheepCount() < 3; i++)
+		{
+			foreach (FlockSheep sheep in pair.Where(s => s.love.value >= -50f)) // one not yet ready for a partner is set down by its nearest flower
+			{
+				WorldTests.SetDownBeside(sheep, ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableFlowerSeedling)
+					.OrderBy(f => (f.transform.position - sheep.transform.position).sqrMagnitude).First().transform.position);
+				StandIn.Step(StandIn.DefaultFrame); // the finger lifted before the next press
+			}
+			StandIn.Run(15f, 0.1f, () => together |= pair.All(s => s.love.value < -50f)); // it eats while below its fill, each bite lowering its love
+		}
+		Assert.True(together); // both ready at once, they met
 		Assert.Equal(3, GlobalGameObjects.FlockManager.GetSheepCount());
 		Assert.True(GlobalGameObjects.FlockManager.mSheeps.Single(s => s != he && s != she).IsBaby());
 	}

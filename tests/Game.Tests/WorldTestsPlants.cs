@@ -7,7 +7,7 @@ public partial class WorldTests
 {
 	/// <summary>The sheep picked up by a finger, carried and set down beside that point (SheepInputHandler): landed, it goes for
 	/// what is nearest (PlanController.StartGuessIntention).</summary>
-	private static void SetDownBeside(FlockSheep sheep, Vector3 point)
+	internal static void SetDownBeside(FlockSheep sheep, Vector3 point)
 	{
 		Vector2 from = Camera.main.WorldToScreenPoint(sheep.GetComponent<Collider>().bounds.center);
 		Vector2 up = new Vector2(0f, 30f), to = (Vector2)Camera.main.WorldToScreenPoint(point + new Vector3(0.6f, 0f, 0f)) + up;
