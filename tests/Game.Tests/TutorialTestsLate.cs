@@ -43,19 +43,6 @@ public class TutorialTestsLate : GameTest
 		StandIn.Run(0.5f);
 	}
 
-	/// <summary>Drags the cloud by the mouse to a point of the sky, in ten frames, and lets it go there.</summary>
-	private static void DragCloud(CloudSizeController cloud, Vector3 to)
-	{
-		Vector3 from = cloud.transform.position;
-		for (int i = 0; i <= 11; i++)
-		{
-			StandIn.SetMousePosition(Camera.main.WorldToScreenPoint(Vector3.Lerp(from, to, Mathf.Min(i, 10) / 10f)));
-			if (i == 0) StandIn.PressMouse(0);
-			if (i == 11) StandIn.ReleaseMouse(0);
-			StandIn.Step(0.02f);
-		}
-	}
-
 	private static bool Queued<T>() where T : Tutorial
 	{
 		return Tutorials.tutorialStates.Contains(typeof(T) + ",kStateAvailable,True");
@@ -117,7 +104,7 @@ public class TutorialTestsLate : GameTest
 		Vector3 middle = new Vector3(Camera.main.transform.position.x, GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(4f), 4f);
 		Vector3 upwind = Vector3.left * 4f * Mathf.Sign(GlobalGameObjects.CloudMaster.windForce); // so that it drifts over the screen
 		CloudSizeController cloud = GlobalGameObjects.CloudMaster.CreateCloud(middle + upwind, 8);
-		DragCloud(GlobalGameObjects.CloudMaster.CreateCloud(middle, 8), cloud.transform.position);
+		WorldTests.Drag(GlobalGameObjects.CloudMaster.CreateCloud(middle, 8).transform.position, cloud.transform.position);
 		Assert.True(cloud.IsRainCloud());
 		Assert.True(Boot.RunUntil(() => ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableFlower).Count > flowers, 90f));
 		adult.health.value = adult.love.value = -70f;
@@ -127,14 +114,14 @@ public class TutorialTestsLate : GameTest
 		// The storm: the rain cloud, most of its 40 s rained by now, brought back; another rain cloud dragged onto it makes the
 		// thunder cloud, which, dragged over the lesson's mushroom, strikes it.
 		Read<TutorialThunderCloud>(sheep);
-		DragCloud(cloud, middle);
-		DragCloud(GlobalGameObjects.CloudMaster.CreateCloud(middle + upwind, CloudSizeController.RAIN_CLOUD_SIZE), middle);
+		WorldTests.Drag(cloud.transform.position, middle);
+		WorldTests.Drag(GlobalGameObjects.CloudMaster.CreateCloud(middle + upwind, CloudSizeController.RAIN_CLOUD_SIZE).transform.position, middle);
 		Assert.True(cloud.IsThunderCloud());
 		Assert.True(Tutorials.IsTutorialFinished<TutorialThunderCloud>());
 		Read<TutorialMushroom>(sheep); // the board's end spawns the mushroom
 		GameObject mushroom = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableMushroom).Single();
 		mushroom.transform.position = new Vector3(middle.x, GlobalGameObjects.WorldGenerator.GetGroundHeight(middle.x, middle.z), middle.z); // in view, as the player scrolls to it
-		DragCloud(cloud, middle);
+		WorldTests.Drag(cloud.transform.position, middle);
 		Assert.True(Boot.RunUntil(() => Tutorials.IsTutorialFinished<TutorialMushroom>(), 15f));
 	}
 

@@ -42,7 +42,7 @@ public partial class WorldTests : GameTest
 	}
 
 	/// <summary>Drags with the mouse (or a finger) from one world point to another, where the screen shows them as the drag begins, a frame a step.</summary>
-	private static void Drag(Vector3 from, Vector3 to)
+	internal static void Drag(Vector3 from, Vector3 to)
 	{
 		Camera camera = Camera.main;
 		Vector3 start = camera.WorldToScreenPoint(from), end = camera.WorldToScreenPoint(to);
