@@ -249,10 +249,10 @@ public static class SaveGameValueSerializer
     {
       string output = string.Empty;
       var list = (Queue<ItemEnum>)(object)variable;
-      // Dequeue empties the live queue as it saves. The order is kept.
-      while (list.Count > 0)
+      // Read in order; the live queue is left as it is.
+      foreach (ItemEnum item in list)
       {
-        output += list.Dequeue().ToSaveGameValue() + "\n";
+        output += item.ToSaveGameValue() + "\n";
       }
       return output;
     }

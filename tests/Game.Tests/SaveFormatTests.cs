@@ -244,13 +244,13 @@ public class SaveFormatTests : GameTest
 	}
 
 	[Fact]
-	public void A_queue_of_items_is_emptied_by_saving_and_keeps_its_order()
+	public void A_queue_of_items_is_saved_in_its_order_and_left_as_it_was()
 	{
 		Queue<ItemEnum> queue = new Queue<ItemEnum>(new[] { ItemEnum.ItemHatBasecap, ItemEnum.ItemApple });
 		mHolder.ItemQueueValue = queue;
 		Queue<ItemEnum> loaded = SaveAndLoad().ItemQueueValue;
-		Assert.Empty(queue);
-		Assert.Equal(new[] { ItemEnum.ItemHatBasecap, ItemEnum.ItemApple }, loaded.ToArray());
+		Assert.Equal(new[] { ItemEnum.ItemHatBasecap, ItemEnum.ItemApple }, queue.ToArray());
+		Assert.Equal(queue.ToArray(), loaded.ToArray());
 	}
 
 	// ---- the game's own records ----

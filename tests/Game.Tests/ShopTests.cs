@@ -104,6 +104,27 @@ public partial class ShopTests : GameTest
 	}
 
 	[Fact]
+	public void TwoDiscountsWithAnAutosaveBetweenAreTwoDifferentItems()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		DiscountManager discounts = GlobalGameObjects.DiscountManager;
+		TutorialSystem.GetInstance().tutorialStates = "TutorialCampfire,kStateDone;\n"; // as a saved game holds it
+		discounts.nextDiscountTime = DateTime.Now; // as a saved game whose sale time has come
+		StandIn.Run(1f);
+		ShopItem first = discounts.currentDiscountItem;
+		Assert.NotNull(first);
+
+		StandIn.Run(130f); // the sale ends; the game autosaves every minute
+		Assert.Null(discounts.currentDiscountItem);
+		Assert.Contains(first.itemIdentifier, discounts.lastDiscountItems);
+		discounts.nextDiscountTime = DateTime.Now; // the five minutes to the next sale passed
+		StandIn.Run(1f);
+		Assert.NotNull(discounts.currentDiscountItem);
+		Assert.NotSame(first, discounts.currentDiscountItem);
+	}
+
+	[Fact]
 	public void AHatDiscountMarksItsTab()
 	{
 		Boot.Start();
