@@ -26,6 +26,24 @@ public partial class ShopTests
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 
+	/// <summary>Issue 32: a campfire dragged out of the shop waits on the pasture for its accept, the only one taking the world's input
+	/// meanwhile; cancelled, nothing is placed and a drag that begins on a cloud moves the cloud, not the view.</summary>
+	[Fact]
+	public void ACampfireDroppedAndCancelledPlacesNothingAndADragOnACloudMovesTheCloud()
+	{
+		Boot.Start();
+		Boot.TapToGame();
+		TapButton(DragCampfireOutOfTheShop(), "Button_Cancel");
+		Assert.Empty(Campfires());
+		float view = Camera.main.transform.position.x;
+		Cloud.CloudSizeController cloud = GlobalGameObjects.CloudMaster.CreateCloud(new Vector3(view, GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(0f), 0f), 2);
+		Vector3 from = cloud.transform.position;
+		WorldTests.Drag(from, from + Vector3.right * 3f);
+		Assert.True(cloud.transform.position.x - from.x > 2.5f);
+		Assert.Equal(view, Camera.main.transform.position.x, 2);
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
+	}
+
 	/// <summary>The started game's tree of that type, where the farm's default save plants it.</summary>
 	private static GameObject FarmTree(ObjectPool.ObjectType type)
 	{
