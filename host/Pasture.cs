@@ -29,6 +29,7 @@ public static partial class Scenes
 		gameCamera.cullingMask = ~(1 << ui);
 		Add<ModularInputHandler>(gameCamera.gameObject);
 		Add<CameraController>(gameCamera.gameObject);
+		Add<SelectedShopItemHandler>(gameCamera.gameObject); // a press lets go of a shop item selected by a tap on its tile
 		Add<ScreenSizeController>(gameCamera.gameObject);
 
 		// ---- settings, input, state ----

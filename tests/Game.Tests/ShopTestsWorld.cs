@@ -27,7 +27,7 @@ public partial class ShopTests
 	}
 
 	/// <summary>Issue 32: a campfire dragged out of the shop waits on the pasture for its accept, the only one taking the world's input
-	/// meanwhile; cancelled, nothing is placed and a drag that begins on a cloud moves the cloud, not the view.</summary>
+	/// meanwhile; cancelled, nothing is placed. A shop item selected by a tap is let go by the next press. Then a drag that begins on a cloud moves the cloud, not the view.</summary>
 	[Fact]
 	public void ACampfireDroppedAndCancelledPlacesNothingAndADragOnACloudMovesTheCloud()
 	{
@@ -35,6 +35,14 @@ public partial class ShopTests
 		Boot.TapToGame();
 		TapButton(DragCampfireOutOfTheShop(), "Button_Cancel");
 		Assert.Empty(Campfires());
+		// A tap on the tile of an item that is used, not placed, selects it, and the view alone takes the input; the next press lets it go.
+		Item(ItemEnum.ItemApple).Unlock(); // as reaching its level does
+		Boot.Tap(ShowInTheShop(Item(ItemEnum.ItemApple)));
+		StandIn.Run(1f);
+		Assert.NotNull(GlobalGameObjects.ShopHud.GetSelectedShopItem());
+		Boot.Tap(new Vector2(640f, 200f));
+		StandIn.Run(5f); // the selected item's notice over the clouds goes
+		Assert.Null(GlobalGameObjects.ShopHud.GetSelectedShopItem());
 		float view = Camera.main.transform.position.x;
 		Cloud.CloudSizeController cloud = GlobalGameObjects.CloudMaster.CreateCloud(new Vector3(view, GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(0f), 0f), 2);
 		Vector3 from = cloud.transform.position;
