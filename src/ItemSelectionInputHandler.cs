@@ -796,6 +796,13 @@ public class ItemSelectionInputHandler : InputHandler, IInputModuleDispatcher, I
 
             for (int i = 0; i < mItemHeights.Count; i++)
             {
+                // The items begin half an edge plus one offset below the last subcategory, as
+                // AddItems and UpdateItemLayout lay them (also in a category without any).
+                if (i == ShopItemCategoryRelations.GetChildCategorysFor(category).Length)
+                {
+                    local -= (GlobalGameObjects.ShopHud.GetShopWidth() * SHOP_ITEM_EDGE_LENGTH * 0.9f / 2.0f) * localWorldHeight + shopMargin;
+                }
+
                 if (local < 0)
                 {
                     return null;

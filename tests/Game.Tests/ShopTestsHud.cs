@@ -45,8 +45,8 @@ public partial class ShopTests
 		// Back to the sheep items, the colour tile tapped just above its lower edge.
 		Boot.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(UnityEngine.Object.FindObjectsOfType<CategoryTab>().Single(t => t.isBackButton).transform.position));
 		StandIn.Run(1f);
-		Bounds colour = UnityEngine.Object.FindObjectsOfType<SubCategoryShopItem>().Single(t => t.gameObject.activeInHierarchy && t.category == ShopItem.ShopItemCategory.kSheepColor).GetComponentInChildren<SpriteRenderer>().bounds;
-		Boot.Tap(new Vector2(40f, GlobalGameObjects.UICamera.WorldToScreenPoint(colour.min).y + 5f));
+		SubCategoryShopItem colour = UnityEngine.Object.FindObjectsOfType<SubCategoryShopItem>().Single(t => t.gameObject.activeInHierarchy && t.category == ShopItem.ShopItemCategory.kSheepColor);
+		Boot.Tap(new Vector2(Middle(colour).x, GlobalGameObjects.UICamera.WorldToScreenPoint(colour.GetComponentInChildren<SpriteRenderer>().bounds.min).y + 5f));
 		StandIn.Run(1f);
 		Assert.Equal(ShopItem.ShopItemCategory.kSheepColor, shop.GetCurrentlyShownCategory());
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
@@ -89,7 +89,7 @@ public partial class ShopTests
 	public void ALongPressOnALockedItemTellsItsUnmetLevelWithoutItsName()
 	{
 		OpenShop();
-		Vector2 point = new Vector2(40f, TileY(GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemInjection))); // locked until level 2
+		Vector2 point = ShowInTheShop(GlobalGameObjects.ShopItemHolder.GetItem(ItemEnum.ItemInjection)); // locked until level 2
 
 		StandIn.SetMousePosition(point);
 		StandIn.FeedTouch(0, point, TouchPhase.Began);
@@ -110,4 +110,31 @@ public partial class ShopTests
 		Assert.False(shown.IsShown());
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
+
+	/// <summary>The only sheep dead, the buy-sheep tile (free, so no price tag) unlocked as the more-sheep lesson does, in the sheep
+	/// items under the colour and hat tiles: pressed on the middle of what is drawn of it and dragged out, it brings out a sheep, at
+	/// two scrolls of the list made by dragging it.</summary>
+	[Fact]
+	public void APressOnTheMiddleOfTheBuySheepTileBelowTheSubcategoryTilesDragsOutASheepAtTwoScrolls()
+	{
+		SheepTests.StartedSheep().health.value = -85f; // left to starve
+		Assert.True(Boot.RunUntil(() => GlobalGameObjects.FlockManager.GetSheepCount() == 0, 60f));
+		ShopItem buySheep = Item(ItemEnum.ItemBuySheep);
+		buySheep.Unlock();
+		Vector2 middle = ShowInTheShop(buySheep);
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<SubCategoryShopItem>().Count(t => t.gameObject.activeInHierarchy && t.transform.position.y > Tile(buySheep).transform.position.y));
+
+		PlaceablePropInputHandler sheep = DragOutOfTheShop(buySheep, new Vector2(700f, 250f)); // pressed on that middle
+		Assert.NotNull(sheep);
+		TapButton(sheep, "Button_Cancel");
+		Drag(middle, middle + new Vector2(0f, 90f)); // the list pushed up
+		Vector2 pushed = Middle(Tile(buySheep));
+		Assert.True(Mathf.Abs(pushed.y - middle.y) > 50f);
+		Drag(pushed, new Vector2(700f, 250f));
+		sheep = PlaceablePropInputHandler.currentlyPlaced.GetComponent<PlaceablePropInputHandler>();
+		TapButton(sheep, "Button_Accept");
+		Assert.Equal(1, GlobalGameObjects.FlockManager.GetSheepCount());
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
+	}
+
 }

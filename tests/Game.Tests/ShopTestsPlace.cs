@@ -25,7 +25,7 @@ public partial class ShopTests
 	}
 
 	/// <summary>The item's tile shown as a user finds it: the shop opened, the item's tab (and subcategory) tapped, its tile scrolled into
-	/// view. The tile's screen point.</summary>
+	/// view. The screen point in the middle of the drawn tile.</summary>
 	private static Vector2 ShowInTheShop(ShopItem item)
 	{
 		ShopHud shop = GlobalGameObjects.ShopHud;
@@ -42,10 +42,10 @@ public partial class ShopTests
 		if (category != item.category && shop.GetCurrentlyShownCategory() != item.category) // its subcategory's tile tapped
 		{
 			SubCategoryShopItem sub = Object.FindObjectsOfType<SubCategoryShopItem>().Single(t => t.gameObject.activeInHierarchy && t.category == item.category);
-			Boot.Tap(new Vector2(40f, GlobalGameObjects.UICamera.WorldToScreenPoint(sub.GetComponentInChildren<SpriteRenderer>().bounds.center).y));
+			Boot.Tap(Middle(sub));
 			StandIn.Run(1f);
 		}
-		return new Vector2(40f, TileY(item));
+		return new Vector2(Middle(Tile(item)).x, TileY(item));
 	}
 
 	internal static ShopHudItem Tile(ShopItem item)
@@ -53,18 +53,33 @@ public partial class ShopTests
 		return Object.FindObjectsOfType<ShopHudItem>().Single(t => t.gameObject.activeInHierarchy && t.GetShopItem() == item);
 	}
 
-	/// <summary>The screen height of the item's tile in the open list, which is dragged until the tile is in view.</summary>
+	/// <summary>The screen height of the middle of the item's drawn tile in the open list, which is dragged until the tile is in view.</summary>
 	private static float TileY(ShopItem item)
 	{
-		float y = 0f;
+		Vector2 middle = Vector2.zero;
 		for (int i = 0; i < 10; i++)
 		{
-			y = GlobalGameObjects.UICamera.WorldToScreenPoint(Tile(item).GetComponentInChildren<SpriteRenderer>().bounds.center).y;
-			if (y > 150f && y < 570f) break;
-			float by = Mathf.Clamp(360f - y, -500f, 500f);
-			Drag(new Vector2(40f, 360f - by / 2f), new Vector2(40f, 360f + by / 2f));
+			middle = Middle(Tile(item));
+			if (middle.y > 150f && middle.y < 570f) break;
+			float by = Mathf.Clamp(360f - middle.y, -500f, 500f);
+			Drag(new Vector2(middle.x, 360f - by / 2f), new Vector2(middle.x, 360f + by / 2f));
 		}
-		return y;
+		return middle.y;
+	}
+
+	/// <summary>The world box around all the sprites drawn of a shop tile.</summary>
+	internal static Bounds Drawn(Component tile)
+	{
+		SpriteRenderer[] sprites = tile.GetComponentsInChildren<SpriteRenderer>().Where(s => s.enabled).ToArray();
+		Bounds drawn = sprites[0].bounds;
+		foreach (SpriteRenderer sprite in sprites) drawn.Encapsulate(sprite.bounds);
+		return drawn;
+	}
+
+	/// <summary>The screen point in the middle of all that is drawn of a shop tile.</summary>
+	internal static Vector2 Middle(Component tile)
+	{
+		return GlobalGameObjects.UICamera.WorldToScreenPoint(Drawn(tile).center);
 	}
 
 	internal static void TapButton(PlaceablePropInputHandler prop, string name)
