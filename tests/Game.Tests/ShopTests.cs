@@ -76,7 +76,7 @@ public partial class ShopTests : GameTest
 	}
 
 	[Fact]
-	public void ADiscountCutsThePriceFor120SecondsThenRestoresIt()
+	public void ADiscountCutsThePriceFor120SecondsThenRestoresItAndTheNextSaleIsAnotherItem()
 	{
 		Boot.Start();
 		Boot.TapToGame();
@@ -96,32 +96,17 @@ public partial class ShopTests : GameTest
 		Assert.True(prices[sale].Sum() > 3 && sale.CanBeBought());
 		Assert.Equal(prices[sale].Select(a => Mathf.CeilToInt(a * (prices[sale].Sum() < 15 ? 0.5f : 2f / 3f))), sale.itemPrice.Select(p => p.amount));
 
-		StandIn.Run(120f);
+		StandIn.Run(120f); // the game autosaves every minute meanwhile
 		Assert.Null(discounts.currentDiscountItem);
 		Assert.False(announced);
 		Assert.Equal(prices[sale], sale.itemPrice.Select(p => p.amount));
-		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
-	}
+		Assert.Contains(sale.itemIdentifier, discounts.lastDiscountItems); // the saves left the recent items as they were
 
-	[Fact]
-	public void TwoDiscountsWithAnAutosaveBetweenAreTwoDifferentItems()
-	{
-		Boot.Start();
-		Boot.TapToGame();
-		DiscountManager discounts = GlobalGameObjects.DiscountManager;
-		TutorialSystem.GetInstance().tutorialStates = "TutorialCampfire,kStateDone;\n"; // as a saved game holds it
-		discounts.nextDiscountTime = DateTime.Now; // as a saved game whose sale time has come
-		StandIn.Run(1f);
-		ShopItem first = discounts.currentDiscountItem;
-		Assert.NotNull(first);
-
-		StandIn.Run(130f); // the sale ends; the game autosaves every minute
-		Assert.Null(discounts.currentDiscountItem);
-		Assert.Contains(first.itemIdentifier, discounts.lastDiscountItems);
 		discounts.nextDiscountTime = DateTime.Now; // the five minutes to the next sale passed
 		StandIn.Run(1f);
 		Assert.NotNull(discounts.currentDiscountItem);
-		Assert.NotSame(first, discounts.currentDiscountItem);
+		Assert.NotSame(sale, discounts.currentDiscountItem);
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 
 	[Fact]
