@@ -120,9 +120,7 @@ public static partial class Scenes
 		shop.subcategoryBackground = UnityEngine.Sprite.Create(shop.subcategoryBackground.texture, shop.subcategoryBackground.rect, new Vector2(0.5f, 0f));
 		shop.chestPrefab = PrefabObject("Chest", typeof(Animator), typeof(SpriteRenderer));
 		PrefabChild("BandBack", shop.chestPrefab, typeof(ShopPartBandBack), typeof(SpriteRenderer));
-		// The front band is the item list's centre line (ShopHud moves the list to it): half the back band's width (its 1-unit
-		// sprite, the shop's width) right of the back band, which marks the shop's left edge (ShopHud.GetCurrentWidth).
-		PrefabChild("band_front_sprite", PrefabChild("band_front", PrefabChild("chest_big", shop.chestPrefab)), typeof(SpriteRenderer)).transform.localPosition = new Vector3(0.5f, 0f, 0f);
+		PrefabChild("band_front_sprite", PrefabChild("band_front", PrefabChild("chest_big", shop.chestPrefab)), typeof(SpriteRenderer));
 		ExperienceDisplay experience = Add<ExperienceDisplay>(Child("ExperienceDisplay", hud, Vector3.zero));
 		experience.bubblePrefab = PrefabObject("ExpBubble", typeof(Animator), typeof(ExperienceDisplayAnimation));
 		// The bubble's front, 0.15 of the UI camera's two units high (the environment popup steps down by its height).

@@ -313,6 +313,7 @@ public partial class SheepTests
 		item.itemPrice.ToList().ForEach(p => GlobalGameObjects.ResourceManager.AddResource(p.resource, p.amount, false)); // as collected
 		ShopTests.TapButton(ShopTests.DragOutOfTheShop(item, Camera.main.WorldToScreenPoint(sheep.transform.position + new Vector3(1.5f, 0f, 0f))), "Button_Accept"); // in the sheep's row
 		SwingController swing = UnityEngine.Object.FindObjectsOfType<SwingController>().Single(s => s.GetComponent<Collider>().enabled && Mathf.Abs(s.transform.position.x - sheep.transform.position.x) < 5f);
+		GlobalGameObjects.ShopHud.CloseShop(); // its list lies over the pasture's left
 		SheepStateMachine states = sheep.GetComponent<SheepStateMachine>();
 		float[] rides = new float[2];
 		for (int i = 0; i < 2; i++)

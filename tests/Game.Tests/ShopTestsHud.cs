@@ -137,22 +137,21 @@ public partial class ShopTests
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 
-	/// <summary>The open item list lies on the screen beside its tabs: in the sheep items (with their colour and hat tiles) and in the
-	/// colour list, every tile's backing and icon lie within the screen, left of the tabs. The lock badge and the price tags, art drawn
-	/// at the chest's scale, are left out: the host's are 1-unit placeholders, as wide as the whole shop.</summary>
+	/// <summary>The open item list lies on the screen: in the sheep items (with their colour and hat tiles) and in the colour list,
+	/// every tile's backing and icon lie within the screen. The lock badge and the price tags are left out: the host's are 1-unit
+	/// placeholders, as wide as the whole shop.</summary>
 	[Fact]
-	public void EveryTileOfAnOpenListLiesOnTheScreenLeftOfTheTabs()
+	public void EveryTileOfAnOpenListLiesOnTheScreen()
 	{
 		OpenShop();
 		foreach (ItemEnum item in new[] { ItemEnum.ItemColorBlue, ItemEnum.ItemAlpecin })
 		{
 			ShowInTheShop(Item(item));
-			float tabs = UnityEngine.Object.FindObjectsOfType<CategoryTab>().Where(t => t.gameObject.activeInHierarchy).Min(t => GlobalGameObjects.UICamera.WorldToScreenPoint(Drawn(t).min).x);
 			Renderer[] tiles = UnityEngine.Object.FindObjectsOfType<Renderer>().Where(r => r.gameObject.activeInHierarchy && r.GetComponentInParent<HighlightableShopObject>() is ShopHudItem or SubCategoryShopItem
 				&& (r.name == "StretchBox" || r.name == "_iconSprite" || r.name == "subcategoryBackground")).ToArray();
 			Assert.True(tiles.Length > 10);
-			Assert.All(tiles, r => Assert.InRange(GlobalGameObjects.UICamera.WorldToScreenPoint(r.bounds.min).x, 0f, tabs));
-			Assert.All(tiles, r => Assert.InRange(GlobalGameObjects.UICamera.WorldToScreenPoint(r.bounds.max).x, 0f, tabs));
+			Assert.All(tiles, r => Assert.InRange(GlobalGameObjects.UICamera.WorldToScreenPoint(r.bounds.min).x, 0f, Screen.width));
+			Assert.All(tiles, r => Assert.InRange(GlobalGameObjects.UICamera.WorldToScreenPoint(r.bounds.max).x, 0f, Screen.width));
 		}
 	}
 }

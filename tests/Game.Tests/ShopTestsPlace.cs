@@ -45,7 +45,8 @@ public partial class ShopTests
 			Boot.Tap(Middle(sub));
 			StandIn.Run(1f);
 		}
-		return new Vector2(Middle(Tile(item)).x, TileY(item));
+		float y = TileY(item);
+		return new Vector2(Middle(Tile(item)).x, y);
 	}
 
 	internal static ShopHudItem Tile(ShopItem item)
