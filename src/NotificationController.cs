@@ -185,7 +185,7 @@ public class NotificationController : MonoBehaviour, INotificationProvider, ISav
 
 		// The index wraps to 0 at the array end so the search runs around the day as a ring until
 		// it reaches the current slot.
-		for (int i = endSlot; i != startSlot; i ++)
+		for (int i = endSlot; i != startSlot; i = (i + 1) % numberOfGameStarts.Length)
 		{
 			if (i >= numberOfGameStarts.Length)
 				i = 0;
