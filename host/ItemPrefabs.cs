@@ -65,11 +65,12 @@ public static partial class Scenes
 	// the back band's sprite marks the shop's right edge (ShopHud.GetCurrentWidth); the big chest's
 	// front carries the discount sign (ShopHud.OnDiscountChanged); the chest's open and close animation, which the Animator
 	// stand-in doesn't play, moves the front band, the item list's centre line (ShopHud.UpdateItemLocation), out by half the
-	// back band's 1-unit width (the shop's width) while the shop is open, so the list lies right of the back band ----
+	// back band's 1-unit width (the shop's width) while the shop is open, so the list lies right of the back band, and back
+	// past the chest when it closes, so the closed list lies off the screen's left ----
 	private static void ChestTapTarget()
 	{
 		ShopHud shop = GameObject.Find("ShopHud").GetComponent<ShopHud>();
-		shop.shopOpenStateChangedCallback += () => shop.GetChest().transform.Find("chest_big_transform/band_front/band_front_sprite").localPosition = new Vector3(shop.shopVisible ? 0.5f : 0f, 0f, 0f);
+		shop.shopOpenStateChangedCallback += () => shop.GetChest().transform.Find("chest_big_transform/band_front/band_front_sprite").localPosition = new Vector3(shop.shopVisible ? 0.5f : -1f, 0f, 0f);
 		GameObject chest = shop.chestPrefab;
 		TapTarget(chest, new Vector3(0.3f, 0.3f, 0.2f), "UI");
 		PrefabChild("band_back_sprite", chest.GetComponentInChildren<ShopPartBandBack>(true).gameObject, typeof(SpriteRenderer));

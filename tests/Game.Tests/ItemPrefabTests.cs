@@ -7,7 +7,7 @@ using Xunit;
 public class ItemPrefabTests : GameTest
 {
 	[Fact]
-	public void ATapOnTheChestOpensTheShop_ConsumablesSpawn_PickupsFlyToTheBar()
+	public void ATapOnTheChestOpensTheShopAndAnotherClosesItOffThePasture_ConsumablesSpawn_PickupsFlyToTheBar()
 	{
 		Boot.Start();
 		// A player back with every lesson done: before their lessons only grass grows (WorldGenerator.Spawn*).
@@ -25,6 +25,11 @@ public class ItemPrefabTests : GameTest
 		Boot.Tap(Boot.ScreenPoint(chest));
 		StandIn.Run(1f);
 		Assert.False(shop.shopVisible);
+		FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps[0]; // walked to the screen's left, where the open list lay: carried
+		Vector3 left = Camera.main.ScreenToWorldPoint(new Vector3(100f, 0f, Camera.main.WorldToScreenPoint(sheep.transform.position).z));
+		sheep.transform.position = new Vector3(left.x + sheep.transform.position.x - sheep.GetComponent<Collider>().bounds.center.x, sheep.transform.position.y, sheep.transform.position.z);
+		SheepTests.Carry(sheep, sheep.transform.position.x + 5f);
+		Assert.InRange(Camera.main.WorldToScreenPoint(sheep.GetComponent<Collider>().bounds.center).x, 300f, 1280f);
 
 		StandIn.Run(70f); // each kind grows on its timer, up to its cap
 		ConsumablesSpawnManager spawner = GlobalGameObjects.ConsumablesSpawnManager;

@@ -26,7 +26,7 @@ public partial class SheepTests : GameTest
 	}
 
 	/// <summary>A finger picks the sheep up, carries it across to x (in its own row: carried, it keeps its depth) and lets it go there.</summary>
-	private static void Carry(FlockSheep sheep, float x)
+	internal static void Carry(FlockSheep sheep, float x)
 	{
 		Vector2 from = Camera.main.WorldToScreenPoint(sheep.GetComponent<Collider>().bounds.center);
 		float over = Camera.main.WorldToScreenPoint(new Vector3(x, sheep.transform.position.y, sheep.transform.position.z)).x;
