@@ -158,9 +158,8 @@ public class CameraEffect : MonoBehaviour
 
     private bool CheckNewEffect(int priority, bool hideUI = false)
     {
-        // A new effect wins only if strictly higher than the running one; equal priority is
-        // rejected, despite the summary.
-        if (priority <= mCurrentEffectPriority)
+        // A new effect wins if its priority is equal to or higher than the running one.
+        if (priority < mCurrentEffectPriority)
         {
             return false;
         }
