@@ -163,9 +163,9 @@ public class CategoryTab : HighlightableCategory
 		else
 		{
 			// Selecting before Init builds the children and retries once; a back button never has
-			// a selected object, so it would loop.
-			Init();
-			Select();
+			// a selected object, so the retry only happens when Init just ran.
+			if(Init())
+				Select();
 		}
 	}
 
