@@ -759,7 +759,9 @@ public class
             challenge.tutorialElement = tutorialElement;
             challenge.StartChallenge();
             if (challenge.GetChallengeType() == Challenge.ChallengeType.GemQuest) {
-                StartGemQuest();
+                AllowGemQuests();
+                currentGemQuest = challenge;
+                StartCoroutine(CheckTimedQuest());
                 ShowGemPopup(target);
             } else {
                 mCurrentChallenges.Add(challenge.GetType(), challenge);
