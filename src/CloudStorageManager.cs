@@ -162,7 +162,7 @@ public class CloudStorageManager : MonoBehaviour, ISaveGameAuthorizer, ISavegame
 		cloudStorageText.mesh.RecalculateBounds();
 		
 		float scale = cloudStorageText.transform.localScale.x;
-		cloudStorageRenderer.transform.localScale *= scale;
+		cloudStorageRenderer.transform.localScale = Vector3.one * 1.5f * scale;
 		float textWidth = cloudStorageText.mesh.bounds.size.x * scale;
 		float iconWidth = cloudStorageRenderer.sprite.bounds.size.x * scale;
 		float spacing = 0.2f / scale;
