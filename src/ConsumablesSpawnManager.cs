@@ -196,7 +196,7 @@ public class ConsumablesSpawnManager : MonoBehaviour {
 		// Sets the cell aspect ratio so that whole cells exactly span the width. For example, a
 		// width-to-height ratio of 2.5 gives 2.5/2 = 1.25.
 		float rectWidth = (southeast - northwest) / (northeast - southwest);
-		rectWidth = rectWidth / Mathf.Floor(rectWidth);
+		rectWidth = rectWidth / Mathf.Max(1f, Mathf.Floor(rectWidth));
         
         float rectSizeX = rectHeight * rectWidth;
         float rectSizeY = rectHeight;
