@@ -72,11 +72,11 @@ public class DayController : MonoBehaviour, ISavegameSerializeable
             {
                 // Rising means the curve grows with time, so a high value moves the guess earlier;
                 // at sunset it moves later.
-                time = val > 0.25f ? time - step : time + step;
+                time = val > target ? time - step : time + step;
             }
             else
             {
-                time = val > 0.25f ? time + step : time - step;
+                time = val > target ? time + step : time - step;
             }
 
             step *= 0.5f;
