@@ -414,6 +414,7 @@ public abstract class DecayHandler : MonoBehaviour, ISavegameSerializeable, IAct
         else
         {
             OnRebuild();
+            mIsRebuilding = true;
         }
     }
 
