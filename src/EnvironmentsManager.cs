@@ -543,7 +543,7 @@ public class EnvironmentsManager : MonoBehaviour, ISaveGameAuthorizer, ISavegame
 		mDict[CurrentEnvironment].Activate();
 
 		// Remove the environment specific objects of the previous environment
-		for(int i = 0; i < mDict[previous].environmentSpecificObjects.Count; ++i)
+		for(int i = 0; mDict.ContainsKey(previous) && i < mDict[previous].environmentSpecificObjects.Count; ++i)
 		{
 			EnvironmentSpecificObject comp = GetComponent(mDict[previous].environmentSpecificObjects[i]) as EnvironmentSpecificObject;
 			if(comp) 
