@@ -84,6 +84,12 @@ public class ExperienceDisplay : MonoBehaviour
     {
         Init();
     }
+
+    private void OnDestroy()
+    {
+        Config.OnAdsDisabled -= this.OnAdsVisibilityChanged;
+        Config.OnAdsEnabled -= this.OnAdsVisibilityChanged;
+    }
     
     /// <summary>
     /// Ad visibility changes the screen area, so any slide in progress is dropped and the display
