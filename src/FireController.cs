@@ -141,6 +141,7 @@ public class FireController : MonoBehaviour, IPoolable, ISavegameSerializeable
 		// leaving Game with the fire still lit.
 		if(mPlayFireLoopOnStateChange && current == StateHandler.State.Game)
 		{
+			mSound.position = transform.position;
 			MasterAudio.PlaySound3DAtTransform("Fire", mSound, 1f, null, 0, "sfx_fire_burning_loop");
 		}
 
