@@ -72,6 +72,19 @@ public class GamePadButtonHint : MonoBehaviour
 		mActiveGamepadCount++;
 	}
 
+	void OnDestroy()
+    {
+		for (int controllerID = 0; controllerID < 1; controllerID++) 
+        {
+			GamePad gamePad = GamePadController.GetGamePad(controllerID);
+			if (gamePad != null) 
+            {
+				gamePad.becomeActiveCallback -= OnGamePadBecameActive;
+				gamePad.becomeInactiveCallback -= OnGamePadBecameInactive;
+			}
+		}
+	}
+
 	void OnGamePadBecameInactive()
     {
 		mActiveGamepadCount--;
