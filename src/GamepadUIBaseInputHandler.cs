@@ -72,10 +72,13 @@ public class GamepadUIBaseInputHandler : InputHandler {
 			if (gamePad.IsClaimed()) {
 				InputHandler gamePadClaimee = gamePad.GetClaimee();
 				// When a pad is already held by another gamepad UI, store that UI's own initial
-				// claimee, so closing nested popups hands the pad back past all of them rather
-				// than to the inner popup.
-				if (gamePadClaimee != null && gamePadClaimee is GamepadUIBaseInputHandler)
-					gamePadClaimee = (gamePad.GetClaimee() as GamepadUIBaseInputHandler).mGamePadIndexToInitialClaimee[gamePad.GetIndex()];
+				// claimee if it recorded one, so closing nested popups hands the pad back past all
+				// of them rather than to the inner popup.
+				if (gamePadClaimee != null && gamePadClaimee is GamepadUIBaseInputHandler) {
+					InputHandler outerInitialClaimee;
+					if ((gamePad.GetClaimee() as GamepadUIBaseInputHandler).mGamePadIndexToInitialClaimee.TryGetValue(gamePad.GetIndex(), out outerInitialClaimee))
+						gamePadClaimee = outerInitialClaimee;
+				}
 				mGamePadIndexToInitialClaimee.Add(gamePad.GetIndex(), gamePadClaimee);
 				// Stored above before handing over, because the earlier claimee is needed again
 				// when this handler releases.
