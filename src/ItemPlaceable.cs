@@ -29,6 +29,8 @@ public class ItemPlaceable : ShopItem
 				position.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(position);
 				
 				GameObject	obj = ObjectPool.GetInstance().GetObject(poolType, poolVariation, false, true, position);
+				if (obj == null)
+					return 0;
 				
 				DecayHandler decayHandler = obj.GetComponent<DecayHandler>();
 				if (decayHandler != null)
@@ -56,8 +58,7 @@ public class ItemPlaceable : ShopItem
 					GlobalGameObjects.AchievementManager.AddProgress("grp.com.hg.cloudsandsheep2.artcollector", 1);
 				}
 				
-				// Reports 0 when the pool gave no object; the calls above dereference obj first,
-				// though.
+				// Reports 0 when the pool gave no object; that case returns early above.
 				return (obj != null) ? 1 : 0;
 			};
 			
