@@ -78,7 +78,7 @@ public class ObjectHighlightHandler : MonoBehaviour {
 		for (int i=0; i<mHighlightRequesters.Count; i++) {
 			// Requesters destroyed without being removed are dropped here; the index steps back so
 			// the next entry is not skipped.
-			if (mHighlightRequesters[i] == null) {
+			if (mHighlightRequesters[i] == null || (mHighlightRequesters[i] is UnityEngine.Object && (UnityEngine.Object)mHighlightRequesters[i] == null)) {
 				mHighlightRequesters.RemoveAt(i);
 				i--;
 				continue;
@@ -245,6 +245,7 @@ public class ObjectHighlightHandler : MonoBehaviour {
 
 	public InputHandler GetHighlightedObject( IHighlightRequester requester ) {
 		// Unknown requesters return null instead of throwing KeyNotFoundException.
+		Init();
 		if (mHighlightedObjects.Keys.Contains(requester)) {
 			return mHighlightedObjects[requester];
 		}
