@@ -44,10 +44,11 @@ public class OnScreenInputModule : GamepadUIBaseInputHandler {
             if (gamePad.IsClaimed()) {
                 InputHandler claimee = gamePad.GetClaimee();
                 // When another instance of this module already holds the pad, the claimee that
-                // instance saved is recorded instead, so releasing the inputs returns them past
-                // the whole chain of modules.
-                if (claimee != null && claimee is OnScreenInputModule) {
-                    claimee = (gamePad.GetClaimee() as OnScreenInputModule).mGamePadIndexToInitialClaimee[gamePad.GetIndex()];
+                // instance saved, if it saved one, is recorded instead, so releasing the inputs
+                // returns them past the whole chain of modules.
+                InputHandler initialClaimee;
+                if (claimee != null && claimee is OnScreenInputModule && (claimee as OnScreenInputModule).mGamePadIndexToInitialClaimee.TryGetValue(gamePad.GetIndex(), out initialClaimee)) {
+                    claimee = initialClaimee;
                 }
                 // Add throws on a duplicate key, so this relies on the map not already holding
                 // this pad index from an earlier enable.
