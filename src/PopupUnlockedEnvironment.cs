@@ -102,13 +102,15 @@ public class PopupUnlockedEnvironment : Popup
         // and sale badge are left out, and any non-zero value, even a negative one, shows all
         // three.
         CreateDescriptionText(popup.transform, param.percentage == 0 ? Language.Get("T_SCENARIO_POPUP_QUESTION") : Language.Get("T_SCENARIO_POPUP_QUESTION_DISCOUNT"), PopupConfiguration.UnlockedEnvironmentParams().textOffset, PopupConfiguration.UnlockedEnvironmentParams().textSize);
+		Vector2 savedNewPriceOffset = PopupConfiguration.UnlockedEnvironmentParams().newPriceOffset;
 		if (param.percentage == 0) {
             // Writes into the shared configuration object, not a copy, so the no-discount offset
-            // replaces newPriceOffset for every later popup as well. After one non-discount popup,
-            // a discounted popup also uses the no-discount position.
+            // replaces newPriceOffset only while the new price is built. The saved offset is put
+            // back right after, so later popups keep the configured position.
             PopupConfiguration.UnlockedEnvironmentParams().newPriceOffset = PopupConfiguration.UnlockedEnvironmentParams().newPriceOffsetNoDiscount;
         }
         CreateNewPrice(popup.transform, param.newPrice.resource, param.newPrice.amount);
+        PopupConfiguration.UnlockedEnvironmentParams().newPriceOffset = savedNewPriceOffset;
         if (param.percentage != 0) {
             CreateOldPrice(popup.transform, param.oldPrice.resource, param.oldPrice.amount);
         }
