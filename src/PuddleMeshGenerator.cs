@@ -232,9 +232,10 @@ public class PuddleMeshGenerator : MeshGenerator, IResetable, ISavegameSerialize
 
 
 
-        // With a zero size, GenerateAlignedMesh returns false straight away, so the puddle starts
-        // with no visible surface until SetSize gives it one.
-        shadowSize = Vector2.zero;
+        // A fresh puddle starts at zero size. GenerateAlignedMesh then returns false straight away,
+        // so it has no visible surface until SetSize gives it one. A loaded puddle keeps its size.
+        if (!mIsLoadedFromSavegame)
+            shadowSize = Vector2.zero;
 
 		GenerateAlignedMesh(transform.position, shadowSize);
     }
@@ -1012,6 +1013,8 @@ public class PuddleMeshGenerator : MeshGenerator, IResetable, ISavegameSerialize
         mIsBeingRemoved = false;
         mRemovingSeedlings = false;
         mIsLoadedFromSavegame = false;
+        mTransparentMeshIsAnimated = false;
+        mNormalMeshIsAnimated = false;
 
         isBigPuddle = false;
 
