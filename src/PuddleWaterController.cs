@@ -38,6 +38,9 @@ public class PuddleWaterController : RainTarget, IPoolable, ISavegameSerializeab
     [SaveGameValue] 
     public float saveRainAmount {
         get {
+            if (mConsumable != null) {
+                return mConsumable.consumeValue / mConsumable.maxConsumeValue * maxRainAmount;
+            }
             return rainAmount;
         } 
         set {
