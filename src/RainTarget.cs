@@ -34,7 +34,7 @@ public abstract class RainTarget : MonoBehaviour {
 				OnDrench();
 			}
 
-			if (rainAmount > maxRainAmount) {
+			if (rainAmount >= maxRainAmount) {
 				OnMaxRainAmountReached();
 				rainAmount = maxRainAmount;
 			}
