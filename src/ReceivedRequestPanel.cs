@@ -28,10 +28,10 @@ public class ReceivedRequestPanel : MonoBehaviour
 		
 		bool enableAcceptButton = true;
 		var resources = GlobalGameObjects.ResourceManager.ResourceAmounts;
-		if (resources[Resource.HappyStars] < request.HappyStarAmount
+		if (isWish && (resources[Resource.HappyStars] < request.HappyStarAmount
 			|| resources[Resource.Wool] < request.WoolAmount
 			|| resources[Resource.Wood] < request.WoodAmount
-			|| resources[Resource.Petal] < request.PetalAmount) {
+			|| resources[Resource.Petal] < request.PetalAmount)) {
 			enableAcceptButton = false;
 		}
 
