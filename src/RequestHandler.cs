@@ -18,6 +18,14 @@ public class RequestHandler : MonoBehaviour
         RequestManager.GetRequests();
     }
 
+    private void OnDestroy()
+    {
+        RequestManager.RequestReceived -= RequestManager_RequestReceived;
+        RequestManager.GiftReceived -= RequestManager_GiftReceived;
+        RequestManager.SentResources -= RequestManager_SentResources;
+        RequestManager.GotResources -= RequestManager_GotResources;
+    }
+
     private void RequestManager_GotResources(Request obj)
     {
         GlobalGameObjects.ResourceManager.AddResource(Resource.HappyStars, obj.HappyStarAmount, true);
