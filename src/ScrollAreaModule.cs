@@ -200,11 +200,11 @@ public class ScrollAreaModule : IInputModule
 						// The friction term grows with speed. At or above 0.1 the Min caps the
 						// argument, and below that the step shrinks. The Max(0, ...) stops the
 						// velocity from crossing zero and reversing.
-						mDelta.x = Mathf.Max(0, mDelta.x - (Mathf.Cos(1-Mathf.Min(1, mDelta.x * 10) * Mathf.PI)) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
+						mDelta.x = Mathf.Max(0, mDelta.x - (Mathf.Cos(1-Mathf.Min(1, mDelta.x * 10))) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
 					}
 					else if (mDelta.x < 0)
 					{
-						mDelta.x = Mathf.Min(0, mDelta.x + (Mathf.Cos(1-Mathf.Min(1, mDelta.x * -10) * Mathf.PI)) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
+						mDelta.x = Mathf.Min(0, mDelta.x + (Mathf.Cos(1-Mathf.Min(1, mDelta.x * -10))) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
 					}
 
 				}
@@ -212,11 +212,11 @@ public class ScrollAreaModule : IInputModule
 				{
 					if (mDelta.y > 0)
 					{
-						mDelta.y = Mathf.Max(0, mDelta.y - (Mathf.Cos(1-Mathf.Min(1, mDelta.y * 10) * Mathf.PI)) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
+						mDelta.y = Mathf.Max(0, mDelta.y - (Mathf.Cos(1-Mathf.Min(1, mDelta.y * 10))) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
 					}
 					else if (mDelta.y < 0)
 					{
-						mDelta.y = Mathf.Min(0, mDelta.y + (Mathf.Cos(1-Mathf.Min(1, mDelta.y * -10) * Mathf.PI)) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
+						mDelta.y = Mathf.Min(0, mDelta.y + (Mathf.Cos(1-Mathf.Min(1, mDelta.y * -10))) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
 					}
 				}
 				// While coasting, the velocity is scaled by frame time times 300 so speed doesn't
