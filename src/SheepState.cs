@@ -134,7 +134,7 @@ public abstract class ISheepState : MonoBehaviour
             {
                 if (reference == null)
                 {
-                    return false;
+                    return true;
                 }
                 else if (references == null)
                 {
