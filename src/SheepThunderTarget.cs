@@ -85,7 +85,7 @@ public class SheepThunderTarget : ThunderTarget
     private IEnumerator ReleaseIdentifier(int identifier)
     {
         yield return new WaitForSeconds(0.75f);
-        GlobalGameObjects.LightningController.InformSheepStrikeEnd(mLastLightningIdentifier);
+        GlobalGameObjects.LightningController.InformSheepStrikeEnd(identifier);
     }
 
     private void InvokeDamage()
