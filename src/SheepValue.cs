@@ -136,11 +136,11 @@ public class SheepValue
         {
             // Moves the drift toward its target at target/5 per second. For example, a target of
             // 10 climbs by 2 per second, reaching it from 0 in 5 seconds.
-            valueChangeOverTime = Mathf.Min(valueChangeOverTime + dt * valueChangeOverTimeTarget / VALUE_CHANGE_OVER_TIME_TARGET_DELAY, valueChangeOverTimeTarget);
+            valueChangeOverTime = Mathf.Min(valueChangeOverTime + dt * Mathf.Abs(valueChangeOverTimeTarget) / VALUE_CHANGE_OVER_TIME_TARGET_DELAY, valueChangeOverTimeTarget);
         }
         else if (valueChangeOverTime > valueChangeOverTimeTarget)
         {
-            valueChangeOverTime = Mathf.Max(valueChangeOverTime + dt * valueChangeOverTimeTarget / VALUE_CHANGE_OVER_TIME_TARGET_DELAY, valueChangeOverTimeTarget);
+            valueChangeOverTime = Mathf.Max(valueChangeOverTime - dt * Mathf.Abs(valueChangeOverTimeTarget != 0f ? valueChangeOverTimeTarget : valueChangeOverTime) / VALUE_CHANGE_OVER_TIME_TARGET_DELAY, valueChangeOverTimeTarget);
         }
     }
 
