@@ -91,8 +91,7 @@ public class ShopHud : MonoBehaviour, IBackButtonReceiver, INullableUnityObject
 
         this.shopItemDescriptionmanager = this.gameObject.AddComponent<ItemDescriptionManager>();
 
-        // These subscriptions are never removed in this class, so the managers keep references to
-        // this instance.
+        // These subscriptions are removed again in OnDestroy.
         Config.OnAdsDisabled += this.UpdateShopPosition;
         Config.OnAdsEnabled += this.UpdateShopPosition;
         GlobalGameObjects.EnvironmentsManager.OnEnvironmentUnlocked += OnEnvironmentUnlocked;
@@ -102,6 +101,16 @@ public class ShopHud : MonoBehaviour, IBackButtonReceiver, INullableUnityObject
         this.mMovedOutOfScreen = false;
 
         this.UpdateShopPosition();
+    }
+
+    private void OnDestroy()
+    {
+        Config.OnAdsDisabled -= this.UpdateShopPosition;
+        Config.OnAdsEnabled -= this.UpdateShopPosition;
+        if (GlobalGameObjects.EnvironmentsManager != null)
+            GlobalGameObjects.EnvironmentsManager.OnEnvironmentUnlocked -= OnEnvironmentUnlocked;
+        if (GlobalGameObjects.DiscountManager != null)
+            GlobalGameObjects.DiscountManager.OnDiscountChanged -= this.OnDiscountChanged;
     }
 
     public float GetShopWidth()
