@@ -312,9 +312,10 @@ public class ShopHudItem : HighlightableShopObject {
                 contentSpace.x / (textDimensions.x + iconDimensions.x));
             carrier.transform.localScale = Vector3.one * carrierScale;
 
-            // Positions are divided by carrierScale because they are local to the scaled carrier.
+            // The icon position is divided by carrierScale because its bounds are read after the
+            // carrier is scaled. The text was measured before scaling, so it is used as is.
             iconHolder.transform.localPosition = new Vector3(((i % 2 == 0) ? 1 : -1) * (iconRenderer.bounds.size.x / 2.0f) / carrierScale, 0f, 0f);
-            labelText.transform.localPosition = new Vector3(((i % 2 == 0) ? -1 : 1) * (textDimensions.x / 2.0f) / carrierScale, 0f, -0.001f);
+            labelText.transform.localPosition = new Vector3(((i % 2 == 0) ? -1 : 1) * (textDimensions.x / 2.0f), 0f, -0.001f);
 
             float carrierScaleGlobal = Helper.GetGlobalScaleForTransform(carrier.transform).x;
 
