@@ -402,7 +402,7 @@ public class SnowballController : MonoBehaviour, Highlightable, IPoolable, ISave
         if (mCollidedWithRamp)
         {
             mCollidedWithRamp = false;
-            SheepNeedHandler sheepNeedHandler = GetComponent<SheepNeedHandler>();
+            SheepNeedHandler sheepNeedHandler = sheepPrefab.GetComponent<SheepNeedHandler>();
             if (sheepNeedHandler != null)
             {
                 sheepNeedHandler.OnNeedSolved(SheepNeedSolution.Solution.kRamp);
@@ -892,6 +892,7 @@ public class SnowballController : MonoBehaviour, Highlightable, IPoolable, ISave
     public void OnActivated()
     {
         popoutTime = 0;
+        lifetime = 0;
         SetNewRandomWobbleTime();
         stackedSnowballId = -1;
         currentVariationIndex = -1;
