@@ -63,8 +63,8 @@ public class SocialQuestDisplay : MonoBehaviour
 
     private void SocialQuestManager_QuestCompleted(SocialGamingManager.Quest obj)
     {
-        // Add throws if the same quest is already waiting for its icon.
-        mData.Add(obj, new NewQuestImportantMessage.MessageData());
+        // Replaces any entry of the same quest that is still waiting for its icon.
+        mData[obj] = new NewQuestImportantMessage.MessageData();
 
         mData[obj].Text = obj.QuestName;
         mData[obj].Heading = Language.Get("T_QUESTS_HEADLINE_SOLVED");
