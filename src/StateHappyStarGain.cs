@@ -55,7 +55,7 @@ public class StateHappyStarGain : ISheepState
             SpawnHappyStar(transform.position.y + 0.75f);
         }
 
-        if (mTimer > 0.0f)
+        if (mTimer < mAnimationDuration)
         {
             if (OnStateFailed != null)
             {
