@@ -64,13 +64,14 @@ public class StoveController : IInputModule, IPoolable
         Vector2 oldSize = mLightMeshGenerator.shadowSize;
         Vector2 tarSize = new Vector2(newSize, newSize);
 
-        // With a transition time of zero the loop never runs and the size is never set here.
+        // With a transition time of zero the loop never runs and the size is set directly below.
         while (done < mLightMeshTransitionTime)
         {
             mLightMeshGenerator.shadowSize = Vector2.Lerp(oldSize, tarSize, done / mLightMeshTransitionTime);
             yield return null;
             done += Time.deltaTime;
         }
+        mLightMeshGenerator.shadowSize = tarSize;
     }
 
     IEnumerator StageRoutine(StageParams stage)
