@@ -356,7 +356,7 @@ public class StoveDecayHandler : DecayHandler, IPoolable, ISavegameSerializeable
                 // costs 1/3, so the third burn-out breaks the stove.
                 decayValue -= 1.0f / (mRebuildTimes + 1);
             }
-            bool broken = false;
+            bool broken = mCurrentStage == Stage.BROKEN;
             // Breaking replaces the exit trigger; the next stage still runs without overwriting
             // BROKEN as the current stage.
             if (mCurrentStage == Stage.SMALL && decayValue < 0.001f)
@@ -450,7 +450,7 @@ public class StoveDecayHandler : DecayHandler, IPoolable, ISavegameSerializeable
 
     private bool IsOffStage(Stage stage)
     {
-        return stage == Stage.OFF || stage == Stage.EMBER;
+        return stage == Stage.OFF || stage == Stage.EMBER || stage == Stage.BROKEN;
     }
 
     private void ForceStage(Stage stage)
