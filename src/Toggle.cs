@@ -31,6 +31,7 @@ public class Toggle : MonoBehaviour
 
 	public void Init(Vector3 position, Vector2 size, float priority, float border, Sprite backgroundSprite, Vector4 backColor, Sprite foregroundSprite, Vector4 frontColor, Sprite thumbSprite, Vector4 thumbColor, Sprite thumbIcon, bool startValue, Material mat, System.Action<bool> callback)
 	{
+		mSize = size;
 		mWidth = size.x;
 		mHeight = size.y;
 		mBorder = border;
