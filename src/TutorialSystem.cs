@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Singleton MonoBehaviour that owns one instance of every concrete Tutorial subclass, queues them,
@@ -70,7 +71,7 @@ public class TutorialSystem: MonoBehaviour, ISavegameSerializeable
 				case Tutorial.TutorialState.kStateHighlight:
 				case Tutorial.TutorialState.kStateActive:
 				    Tutorial t = mAvailableTutorials[keys[i]];
-					states += string.Format("{0},{1},{2},{3},{4},{5},{6};\n", keys[i], state, t.GetProgress(), t.GetTargetId(), t.GetHighlightId(), t.hintTimer, t.activeSeconds);
+					states += string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5},{6};\n", keys[i], state, t.GetProgress(), t.GetTargetId(), t.GetHighlightId(), t.hintTimer, t.activeSeconds);
 					break;
 				}
 			}
@@ -114,7 +115,7 @@ public class TutorialSystem: MonoBehaviour, ISavegameSerializeable
 					Int32.TryParse(tutorialState[2], out progress);
 					Int64.TryParse(tutorialState[3], out targetId);
 					Int64.TryParse(tutorialState[4], out highlightId);
-					Single.TryParse(tutorialState[5], out hintTimer);
+					Single.TryParse(tutorialState[5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out hintTimer);
 					// The seventh field is written from activeSeconds and read back here as the
 					// challenge step.
 					Int32.TryParse(tutorialState[6], out challengeStep);
