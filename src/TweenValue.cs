@@ -94,7 +94,7 @@ public class TweenValue : Tween
 			else if(progress < 5.0f/6.0f)
 				progress = (3f - Mathf.Pow(3f * progress - 1.5f, 4)) / 3.0f;
 			else
-				progress = 4.0f * Mathf.Pow(3f * progress - 3f, 2.0f) / 3.0f;
+				progress = 8.0f * Mathf.Pow(3f * progress - 3f, 2.0f) / 3.0f;
 			break;
 		}
 		
@@ -110,7 +110,7 @@ public class TweenValue : Tween
 			// A duration of zero or less finishes on the first frame.
 			mProgress = (mDuration <= 0) ? 1 : 1  - mCurrentDuration / mDuration;
 			
-			if (mProgress > 1.0f)
+			if (mProgress >= 1.0f)
 			{
 				mProgress = 1.0f;
 				keepRunning = false;
