@@ -84,6 +84,8 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 
 	private IEnumerator mShakeAction;
 
+	private IEnumerator mScaleAction;
+
 	private Vector3 mDefaultScale = Vector3.zero;
 
 	[SerializeField]
@@ -147,10 +149,16 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		{
 			CreatePriceBox(mRoot, vector, buttonSize);
 		}
+		if (mScaleAction != null)
+		{
+			StopCoroutine(mScaleAction);
+			mScaleAction = null;
+		}
 		// Only tiles inside the storage upgrade layout pulse.
 		if (mParent != null && mParent is UpgradeStorageSpaceLayout)
 		{
-			StartCoroutine(ScaleAnimation());
+			mScaleAction = ScaleAnimation();
+			StartCoroutine(mScaleAction);
 		}
 	}
 
