@@ -64,6 +64,20 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
         mShopHud.shopMoved += ResetCursorPositions;
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        for (int i = 0; i < 1; ++i)
+        {
+            GamePad currentGamePad = GamePadController.GetGamePad(i);
+            if (currentGamePad != null)
+            {
+                currentGamePad.becomeActiveCallback -= OnGamePadBecameActive;
+                currentGamePad.becomeInactiveCallback -= OnGamePadBecameInactive;
+            }
+        }
+    }
+
     private void OnShopOpenStateChanged()
     {
         // On close, highlights and claims are dropped and the cursor is put back where it was
