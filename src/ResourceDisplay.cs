@@ -183,6 +183,12 @@ public class ResourceDisplay : MonoBehaviour
         Config.OnAdsDisabled += this.OnAdStateChanged;
 	}
 
+    private void OnDestroy()
+    {
+        Config.OnAdsEnabled -= this.OnAdStateChanged;
+        Config.OnAdsDisabled -= this.OnAdStateChanged;
+    }
+
 	private void OnAdStateChanged()
     {
         // we store the frame in which we should do an update since it is not safe to assume that UpdateResourceDisplayPosition will always be processed after a check on the current ad activation status
