@@ -1,6 +1,8 @@
 // Tests of the tutorials in the running game: the onboarding chain, the tutorials started by game
 // events, the stuck hint and the rate-me question.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -244,6 +246,35 @@ public class TutorialTests : GameTest
 		StandIn.Run(1f);
 		PopupSpeechbubble bubble = UnityEngine.Object.FindObjectOfType<PopupSpeechbubble>();
 		Assert.Contains(bubble.GetComponentsInChildren<CCText>(), t => t.Text == galrerel.Language.Get("T_HINT_MERGE_CLOUDS"));
+	}
+
+	[Fact]
+	public void ALessonSavedWhereTheDecimalSeparatorIsACommaResumesWithItsHintTime()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			TutorialTestsLate.StartWith("TutorialMergeClouds");
+			ReadLesson<TutorialMergeClouds>(Sheep.gameObject);
+			StandIn.Run(2.5f);
+			float hintTimer = Lesson<TutorialMergeClouds>().hintTimer;
+			Application.Quit();
+
+			NewPlayer();
+			Boot.Start();
+			Assert.Equal(hintTimer, Lesson<TutorialMergeClouds>().hintTimer, 3);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	private static Tutorial Lesson<T>() where T : Tutorial
+	{
+		return ((Dictionary<Type, Tutorial>)typeof(TutorialSystem).GetField("mAvailableTutorials",
+			System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Tutorials))[typeof(T)];
 	}
 
 	/// <summary>A player back in the game after the flower lesson: the rate-me lesson, queued on
