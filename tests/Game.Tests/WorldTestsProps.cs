@@ -115,6 +115,16 @@ public partial class WorldTests
 		Assert.Equal(wood - 5, resources.ResourceAmounts[Resource.Wood]);
 		Assert.Equal(StoveDecayHandler.Stage.SMALL, stove.mCurrentStage);
 		Assert.Equal(2f, stove.GetComponent<LightZone>().heat);
+
+		// Burnt out and relit once more, it uses up its wear and breaks; it stays broken past its embers.
+		Assert.True(Boot.RunUntil(() => stove.mCurrentStage == StoveDecayHandler.Stage.OFF, 10f));
+		resources.AddResource(Resource.Wood, 5, false);
+		Boot.Tap(Camera.main.WorldToScreenPoint(stove.transform.position));
+		StandIn.Run(1f);
+		Boot.TapButton("ButtonYes");
+		Assert.True(Boot.RunUntil(() => stove.mCurrentStage == StoveDecayHandler.Stage.BROKEN, 10f));
+		StandIn.Run(5f);
+		Assert.Equal(StoveDecayHandler.Stage.BROKEN, stove.mCurrentStage);
 	}
 
 	[Fact]
