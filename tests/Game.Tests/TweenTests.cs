@@ -20,6 +20,20 @@ public class TweenTests : GameTest
 	}
 
 	[Fact]
+	public void A_tween_of_no_duration_ends_on_its_first_frame_and_the_next_one_runs()
+	{
+		GameObject go = new GameObject("mover");
+		TweenComponent tweens = go.AddComponent<TweenComponent>();
+		tweens.RunInternally(
+			new TweenValueMove(go.transform, Vector3.zero, Vector3.one, 0f, Tween.TweenType.kTweenLinear),
+			new TweenValueScale(go.transform, Vector3.one, new Vector3(2f, 2f, 2f), 0.5f, Tween.TweenType.kTweenLinear));
+
+		StandIn.Run(1f);
+		Assert.Equal(Vector3.one, go.transform.localPosition);
+		Assert.Equal(new Vector3(2f, 2f, 2f), go.transform.localScale);
+	}
+
+	[Fact]
 	public void Skip_jumps_every_remaining_tween_to_its_end()
 	{
 		GameObject go = new GameObject("mover");
