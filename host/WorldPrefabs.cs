@@ -251,6 +251,7 @@ public static partial class Scenes
 		Add<Prop>(stove).poolType = ObjectPool.ObjectType.kPropStove; // the shop's stove is found by it when it is placed
 		StoveDecayHandler handler = stove.GetComponent<StoveDecayHandler>();
 		Set(handler, "mRebuildTimes", 2);
+		handler.minutesToBeRemoved = 10f; // broken, it waits that long to be rebuilt
 		Set(handler, "mStages", new List<StoveDecayHandler.StageParams> {
 			Stage(StoveDecayHandler.Stage.BIG, 120f, StoveDecayHandler.Stage.SMALL, 3f),
 			Stage(StoveDecayHandler.Stage.SMALL, 120f, StoveDecayHandler.Stage.EMBER, 2f),
