@@ -323,6 +323,15 @@ public partial class WorldTests
 		Assert.True(Boot.RunUntil(() => Snowballs().Length == 0, ball.timeToPopOutUnstacked + 10f));
 		NoFaults();
 		Assert.Contains(GlobalGameObjects.FlockManager.mSheeps, s => s.Name == name && s.gameObject.activeInHierarchy);
+		// the pool hands this ball out again after its two others: the new sheep's time in it (its heat change) counts from zero
+		SnowballController again = null;
+		for (int i = 0; i < 3 && again != ball; i++)
+		{
+			again = Roll(Sheep(-3f), 2f);
+			if (again != ball) Assert.True(Boot.RunUntil(() => Snowballs().Length == 0, again.timeToPopOutUnstacked + 10f));
+		}
+		Assert.Same(ball, again);
+		Assert.InRange(again.lifetime, 0f, 1f);
 	}
 
 	[Fact]
