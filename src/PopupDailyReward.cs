@@ -50,64 +50,64 @@ public class PopupDailyReward : Popup
 		size.y *= 0.8f;
 		// The double-reward offer is shown only if the reward is not already doubled, the ad
 		// module for that slot is not "dummy", and an ad is ready right now.
-		bool flag = !param.doubledReward && AbstractManager<InterstitialManager, InterstitialConnector, InterstitialManager.Delegate>.Instance.GetModuleType("AdColonyDoubleDaily") != "dummy" && GlobalGameObjects.InterstitialManager.IsDoubleDailyInterstitialReady();
+		bool showDoubleOffer = !param.doubledReward && AbstractManager<InterstitialManager, InterstitialConnector, InterstitialManager.Delegate>.Instance.GetModuleType("AdColonyDoubleDaily") != "dummy" && GlobalGameObjects.InterstitialManager.IsDoubleDailyInterstitialReady();
 		int layer = LayerMask.NameToLayer("UI");
-		float num = 0.08f;
-		float num2 = num;
+		float padding = 0.08f;
+		float currentHeight = padding;
 		float backgroundAlpha = 0.4f;
-		GameObject gameObject = new GameObject("PopupRoot");
-		PopupDailyReward popupDailyReward = gameObject.AddComponent<PopupDailyReward>();
+		GameObject root = new GameObject("PopupRoot");
+		PopupDailyReward popupDailyReward = root.AddComponent<PopupDailyReward>();
 		popupDailyReward.mPauseGame = param.ShouldPause;
 		float height;
 		GameObject headline = Popup.CreateHeadline(size, Language.Get("T_DAILY_REWARD"), out height);
-		headline.transform.parent = gameObject.transform;
-		headline.transform.localPosition = new Vector3(0f, -num2 - height * 0.5f, -1f);
-		num2 += height + num;
+		headline.transform.parent = root.transform;
+		headline.transform.localPosition = new Vector3(0f, -currentHeight - height * 0.5f, -1f);
+		currentHeight += height + padding;
 		GameObject gemDisplay = popupDailyReward.GetGemDisplay(param.gemAmount, size.x * 0.8f, 0.3f);
-		gemDisplay.transform.parent = gameObject.transform;
-		gemDisplay.transform.localPosition = new Vector3(0f, -num2 - 0.15f, -1f);
-		num2 += 0.25f + num;
+		gemDisplay.transform.parent = root.transform;
+		gemDisplay.transform.localPosition = new Vector3(0f, -currentHeight - 0.15f, -1f);
+		currentHeight += 0.25f + padding;
 		GameObject buttons = popupDailyReward.GetButtons(size, 0.2f, new Action(popupDailyReward.ClosePopup), false, 0f);
-		buttons.transform.parent = gameObject.transform;
-		buttons.transform.localPosition = new Vector3(size.x * 0.5f - size.x * 0.5f, -num2 - Popup.FONT_SIZE_TEXT, -5f);
+		buttons.transform.parent = root.transform;
+		buttons.transform.localPosition = new Vector3(size.x * 0.5f - size.x * 0.5f, -currentHeight - Popup.FONT_SIZE_TEXT, -5f);
 		GameObject counterObject = popupDailyReward.GetCounterObject(param.maxDays, param.consecutiveDay, size.x * 0.7f, Popup.FONT_SIZE_TEXT);
-		counterObject.transform.parent = gameObject.transform;
-		counterObject.transform.localPosition = new Vector3(size.x * 0.075f - size.x * 0.5f, -num2 - Popup.FONT_SIZE_TEXT, -5f);
-		num2 += 0.25f + num;
-		// The background is built last because its height is the sum num2 collected from all rows
+		counterObject.transform.parent = root.transform;
+		counterObject.transform.localPosition = new Vector3(size.x * 0.075f - size.x * 0.5f, -currentHeight - Popup.FONT_SIZE_TEXT, -5f);
+		currentHeight += 0.25f + padding;
+		// The background is built last because its height is the sum currentHeight collected from all rows
 		// above it.
-		GameObject gameObject2 = popupDailyReward.CreateBackground(new Vector2(size.x, num2), backgroundAlpha);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localPosition = new Vector3(-size.x * 0.5f, -num2, 0f);
-		size.y = num2;
-		Popup.PlaceInMidOfScreen(gameObject, true);
+		GameObject background = popupDailyReward.CreateBackground(new Vector2(size.x, currentHeight), backgroundAlpha);
+		background.transform.parent = root.transform;
+		background.transform.localPosition = new Vector3(-size.x * 0.5f, -currentHeight, 0f);
+		size.y = currentHeight;
+		Popup.PlaceInMidOfScreen(root, true);
 		// When the offer message is shown, the popup is lifted two thirds of its height instead of
 		// half, to leave room for the message below it.
-		gameObject.transform.position = gameObject.transform.position + Vector3.up * num2 * ((!flag) ? 0.5f : 0.666666687f);
-		bool flag2 = flag;
+		root.transform.position = root.transform.position + Vector3.up * currentHeight * ((!showDoubleOffer) ? 0.5f : 0.666666687f);
+		bool flag2 = showDoubleOffer;
 		if (flag2)
 		{
 			GameObject message = popupDailyReward.GetMessage();
-			message.transform.parent = gameObject.transform;
-			float num3 = 0.5f * Config.GetAvailableScreenHeight(true);
-			// The icon bounds must be read here, before line 89 sets the message scale to zero.
+			message.transform.parent = root.transform;
+			float iconHeight = 0.5f * Config.GetAvailableScreenHeight(true);
+			// The icon bounds must be read here, before the message scale is set to zero below.
 			// Zero bounds would make this a division by zero. The resulting scale makes the icon
 			// half the available screen height tall.
-			popupDailyReward.mMaxMessageScale = Vector3.one * (num3 / popupDailyReward.mMessageIconRenderer.bounds.size.y);
+			popupDailyReward.mMaxMessageScale = Vector3.one * (iconHeight / popupDailyReward.mMessageIconRenderer.bounds.size.y);
 			// The closed scale keeps x and z and sets y to zero, so opening and closing stretch
 			// the message vertically instead of growing it from a point.
-			popupDailyReward.mMinMessageScale = new Vector3(1f, 0f, 1f) * (num3 / popupDailyReward.mMessageIconRenderer.bounds.size.y);
+			popupDailyReward.mMinMessageScale = new Vector3(1f, 0f, 1f) * (iconHeight / popupDailyReward.mMessageIconRenderer.bounds.size.y);
 			// The message is centred vertically between the popup background and the bottom edge
 			// of the screen.
-			message.transform.position = new Vector3(gameObject.transform.position.x, (gameObject2.transform.position.y + ScreenHelper.GetScreenLowerLeftCorner(true).y) * 0.5f, 0f);
+			message.transform.position = new Vector3(root.transform.position.x, (background.transform.position.y + ScreenHelper.GetScreenLowerLeftCorner(true).y) * 0.5f, 0f);
 			message.transform.localScale = Vector3.zero;
 		}
 		// Layers are set only after every child exists, so all parts built above are drawn by the
 		// UI camera.
-		Transform[] componentsInChildren = gameObject.GetComponentsInChildren<Transform>();
+		Transform[] componentsInChildren = root.GetComponentsInChildren<Transform>();
 		int i = 0;
-		int num4 = componentsInChildren.Length;
-		while (i < num4)
+		int count = componentsInChildren.Length;
+		while (i < count)
 		{
 			Transform t = componentsInChildren[i];
 			t.gameObject.layer = layer;
@@ -170,8 +170,8 @@ public class PopupDailyReward : Popup
 
 	private GameObject GetMessage()
 	{
-		GameObject gameObject = new GameObject("Message");
-		this.messageTween = gameObject.AddComponent<TweenComponent>();
+		GameObject message = new GameObject("Message");
+		this.messageTween = message.AddComponent<TweenComponent>();
 		this.messageTween.destroyOnFinish = false;
 		float availableScreenHeight = Config.GetAvailableScreenHeight(true);
 		float screenWidth = (float)Screen.width;
@@ -179,53 +179,53 @@ public class PopupDailyReward : Popup
 		// This is the screen width in UI units, taken from the orthographic camera height and the
 		// aspect ratio. The background is twice this width and is shifted left by one width so it
 		// spans the screen.
-		Vector2 vector = new Vector2(GlobalGameObjects.UICamera.orthographicSize * 2f * (screenWidth / screenHeight) / ScreenData.densityScale / availableScreenHeight, 0.15f);
-		StretchBox background = new StretchBox(vector.x * 2f, vector.y, Popup.FONT_SIZE_TEXT, PopupConfiguration.RewardBackground(), PopupConfiguration.PopupBackgroundMaterial(), false);
-		background.gameObject.transform.parent = gameObject.transform;
-		background.gameObject.transform.localPosition = new Vector3(-vector.x, -0.5f * vector.y, -1f);
-		GameObject gameObject2 = new GameObject("Icon");
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localScale = Vector3.one * 0.25f;
-		gameObject2.transform.localPosition = new Vector3(0f, 0f, -1.1f);
-		this.mMessageIconRenderer = gameObject2.AddComponent<SpriteRenderer>();
+		Vector2 bandSize = new Vector2(GlobalGameObjects.UICamera.orthographicSize * 2f * (screenWidth / screenHeight) / ScreenData.densityScale / availableScreenHeight, 0.15f);
+		StretchBox background = new StretchBox(bandSize.x * 2f, bandSize.y, Popup.FONT_SIZE_TEXT, PopupConfiguration.RewardBackground(), PopupConfiguration.PopupBackgroundMaterial(), false);
+		background.gameObject.transform.parent = message.transform;
+		background.gameObject.transform.localPosition = new Vector3(-bandSize.x, -0.5f * bandSize.y, -1f);
+		GameObject icon = new GameObject("Icon");
+		icon.transform.parent = message.transform;
+		icon.transform.localScale = Vector3.one * 0.25f;
+		icon.transform.localPosition = new Vector3(0f, 0f, -1.1f);
+		this.mMessageIconRenderer = icon.AddComponent<SpriteRenderer>();
 		this.mMessageIconRenderer.sprite = PopupConfiguration.DailyRewardDoubleIcon();
 		GameObject speechBubble = new GameObject("SpeechBubble");
-		speechBubble.transform.parent = gameObject2.transform;
-		StretchBox stretchBox = new StretchBox(Popup.DEFAULT_SIZE.x * 0.8f, 2.25f * vector.y, 0.365f, PopupConfiguration.SpeechbubbleStretchbox(), PopupConfiguration.PopupBackgroundMaterial(), false);
+		speechBubble.transform.parent = icon.transform;
+		StretchBox stretchBox = new StretchBox(Popup.DEFAULT_SIZE.x * 0.8f, 2.25f * bandSize.y, 0.365f, PopupConfiguration.SpeechbubbleStretchbox(), PopupConfiguration.PopupBackgroundMaterial(), false);
 		stretchBox.gameObject.transform.parent = speechBubble.transform;
 		stretchBox.gameObject.transform.localPosition = Vector3.zero;
-		float num = PopupConfiguration.SpeechbubbleStretchbox().textureRect.width;
-		float num2 = PopupConfiguration.SpeechbubbleStretchbox().textureRect.height;
-		float num3 = 0.12166667f * num / num2;
+		float textureWidth = PopupConfiguration.SpeechbubbleStretchbox().textureRect.width;
+		float textureHeight = PopupConfiguration.SpeechbubbleStretchbox().textureRect.height;
+		float tailOffset = 0.12166667f * textureWidth / textureHeight;
 		// The bubble's tail is set by the sprite's texture proportions, so the tail points at the
 		// icon at any bubble width.
-		float x = 0.5f * this.mMessageIconRenderer.sprite.bounds.size.x - num3 * speechBubble.transform.localScale.x;
+		float x = 0.5f * this.mMessageIconRenderer.sprite.bounds.size.x - tailOffset * speechBubble.transform.localScale.x;
 		speechBubble.transform.localPosition = new Vector3(x, -0.6f, 0.05f);
-		GameObject gameObject3 = new GameObject("Button");
-		gameObject3.transform.parent = speechBubble.transform;
+		GameObject buttonCarrier = new GameObject("Button");
+		buttonCarrier.transform.parent = speechBubble.transform;
 		this.mPlayButton = BasicButton.CreateButton("ButtonDoubleReward", PopupConfiguration.DailyRewardDoubleButton(), delegate
 		{
 			this.ShowInterstitial();
-		}, gameObject3.transform, 12000f, true);
-		this.mPlayButton.transform.parent = gameObject3.transform;
+		}, buttonCarrier.transform, 12000f, true);
+		this.mPlayButton.transform.parent = buttonCarrier.transform;
 		this.mPlayButton.transform.localScale = Vector3.one * 0.25f;
 		this.mPlayButton.transform.localPosition = Vector3.zero;
-		gameObject3.transform.localPosition = new Vector3(stretchBox.width - 0.75f * this.mPlayButton.GetComponent<SpriteRenderer>().sprite.bounds.size.x * this.mPlayButton.transform.localScale.x, 0.1975f, -1.15f);
-		this.CreateSpinner(gameObject3);
-		GameObject gameObject4 = new GameObject("Textbox");
-		gameObject4.transform.parent = speechBubble.transform;
+		buttonCarrier.transform.localPosition = new Vector3(stretchBox.width - 0.75f * this.mPlayButton.GetComponent<SpriteRenderer>().sprite.bounds.size.x * this.mPlayButton.transform.localScale.x, 0.1975f, -1.15f);
+		this.CreateSpinner(buttonCarrier);
+		GameObject textbox = new GameObject("Textbox");
+		textbox.transform.parent = speechBubble.transform;
 		// This is the free width left of the play button inside the bubble. It is used as the text
 		// box width.
-		float num4 = gameObject3.transform.localPosition.x - stretchBox.gameObject.transform.localPosition.x - this.mPlayButton.GetComponent<SpriteRenderer>().sprite.bounds.size.x * this.mPlayButton.transform.localScale.x;
-		gameObject4.transform.localPosition = new Vector3(0.5f * num4 + 0.3f * this.mPlayButton.GetComponent<SpriteRenderer>().sprite.bounds.size.x * this.mPlayButton.transform.localScale.x, gameObject3.transform.localPosition.y, -1.15f);
-		CCText cCText = Helper.CreateText(gameObject4, GlobalGameObjects.PopupProvider.materialSpeechBubble, Language.Get("T_DOUBLE_REWARD"));
-		Popup.FitTextBoxInSpace(cCText, num4, stretchBox.height - 0.15f, 1f);
+		float textBoxWidth = buttonCarrier.transform.localPosition.x - stretchBox.gameObject.transform.localPosition.x - this.mPlayButton.GetComponent<SpriteRenderer>().sprite.bounds.size.x * this.mPlayButton.transform.localScale.x;
+		textbox.transform.localPosition = new Vector3(0.5f * textBoxWidth + 0.3f * this.mPlayButton.GetComponent<SpriteRenderer>().sprite.bounds.size.x * this.mPlayButton.transform.localScale.x, buttonCarrier.transform.localPosition.y, -1.15f);
+		CCText cCText = Helper.CreateText(textbox, GlobalGameObjects.PopupProvider.materialSpeechBubble, Language.Get("T_DOUBLE_REWARD"));
+		Popup.FitTextBoxInSpace(cCText, textBoxWidth, stretchBox.height - 0.15f, 1f);
 		// The icon is moved left by half the bubble width only after the bubble is built, because
 		// that width is known only then.
-		gameObject2.transform.localPosition = new Vector3(-(0.5f * (stretchBox.width - num3)), gameObject2.transform.localPosition.y, gameObject2.transform.localPosition.z);
+		icon.transform.localPosition = new Vector3(-(0.5f * (stretchBox.width - tailOffset)), icon.transform.localPosition.y, icon.transform.localPosition.z);
 		// The message opens with a 0.5 second delay and takes 0.25 seconds.
 		base.StartCoroutine(this.OpenMessage(0.25f, true, 0.5f));
-		return gameObject;
+		return message;
 	}
 
 	protected void CreateSpinner(GameObject root)
@@ -242,61 +242,61 @@ public class PopupDailyReward : Popup
 
 	protected GameObject GetButtons(Vector2 popupSize, float height, Action callback, bool shouldPauseGame, float borderDistance)
 	{
-		GameObject gameObject = new GameObject("ButtonRoot");
-		GameObject gameObject2 = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), delegate()
+		GameObject buttonRoot = new GameObject("ButtonRoot");
+		GameObject buttonYes = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), delegate()
 		{
 			base.StartCoroutine(this.ClosePopupWithMessage());
-		}, gameObject.transform, 12000f, true);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localScale = Vector3.one * height / gameObject2.GetComponent<Renderer>().bounds.size.y;
-		gameObject2.transform.localPosition = new Vector3(popupSize.x * 0.375f, 0f, -1f);
+		}, buttonRoot.transform, 12000f, true);
+		buttonYes.transform.parent = buttonRoot.transform;
+		buttonYes.transform.localScale = Vector3.one * height / buttonYes.GetComponent<Renderer>().bounds.size.y;
+		buttonYes.transform.localPosition = new Vector3(popupSize.x * 0.375f, 0f, -1f);
 		// The accept button is the default input target. It goes through the same reward path as
 		// ClosePopup.
-		this.defaultInputHandler = gameObject2.GetComponent<InputHandler>();
-		return gameObject;
+		this.defaultInputHandler = buttonYes.GetComponent<InputHandler>();
+		return buttonRoot;
 	}
 
 	protected GameObject GetGemDisplay(int gems, float width, float height)
 	{
-		GameObject gameObject = new GameObject("GemDisplayCarrier");
+		GameObject displayCarrier = new GameObject("GemDisplayCarrier");
 		// The whole gem display is a tap target with the same priority as the buttons. A tap on it
 		// also closes the popup and gives the reward.
-		BoxCollider boxCollider = gameObject.AddComponent<BoxCollider>();
+		BoxCollider boxCollider = displayCarrier.AddComponent<BoxCollider>();
 		boxCollider.size = new Vector2(width, height);
-		gameObject.AddComponent<ModularInputHandler>().SetPriority(12000f);
-		ButtonInputHandler buttonInputHandler = gameObject.AddComponent<ButtonInputHandler>();
+		displayCarrier.AddComponent<ModularInputHandler>().SetPriority(12000f);
+		ButtonInputHandler buttonInputHandler = displayCarrier.AddComponent<ButtonInputHandler>();
 		buttonInputHandler.OnInputEnd += new ButtonInputHandler.InputEndDelegate(this.ClosePopup);
 		buttonInputHandler.ShouldBounce(false);
 		StretchBox stretchBox = new StretchBox(width, height, 0.04f, PopupConfiguration.EnvironmentStretchboxBack(), PopupConfiguration.PopupBackgroundMaterial(), false);
-		stretchBox.gameObject.transform.parent = gameObject.transform;
+		stretchBox.gameObject.transform.parent = displayCarrier.transform;
 		stretchBox.gameObject.transform.localPosition = new Vector3(-width / 2f, -height / 2f, -0.1f);
-		float num = 0.02f;
-		new StretchBox(width - num, height - num, 0.04f, PopupConfiguration.EnvironmentStretchboxBack(), PopupConfiguration.PopupBackgroundMaterial(), false)
+		float inset = 0.02f;
+		new StretchBox(width - inset, height - inset, 0.04f, PopupConfiguration.EnvironmentStretchboxBack(), PopupConfiguration.PopupBackgroundMaterial(), false)
 		{
 			gameObject = 
 			{
 				transform = 
 				{
-					parent = gameObject.transform,
-					localPosition = new Vector3(-width / 2f + num / 2f, -height / 2f + num / 2f, -0.15f)
+					parent = displayCarrier.transform,
+					localPosition = new Vector3(-width / 2f + inset / 2f, -height / 2f + inset / 2f, -0.15f)
 				}
 			}
 		}.SetColor(new Color(0.8784314f, 0.9490196f, 1f));
 		Sprite gemSprite = PopupConfiguration.RewardGem();
-		Vector3 vector = new Vector3(width / 2f, height / 2f, -0.1f);
-		float num2 = 0f;
-		float a = 1f;
+		Vector3 gemCentre = new Vector3(width / 2f, height / 2f, -0.1f);
+		float offset = 0f;
+		float pairScale = 1f;
 		for (int i = 0; i < 3; i++)
 		{
-			GameObject gameObject2 = new GameObject("glowCarrier");
-			SpriteRenderer spriteRenderer = gameObject2.AddComponent<SpriteRenderer>();
+			GameObject glow = new GameObject("glowCarrier");
+			SpriteRenderer spriteRenderer = glow.AddComponent<SpriteRenderer>();
 			spriteRenderer.sprite = PopupConfiguration.RewardGlow();
-			gameObject2.transform.parent = stretchBox.gameObject.transform;
-			gameObject2.transform.localPosition = new Vector3(width / 2f, height / 2f, -0.5f);
-			base.StartCoroutine(this.Rotate(gameObject2));
+			glow.transform.parent = stretchBox.gameObject.transform;
+			glow.transform.localPosition = new Vector3(width / 2f, height / 2f, -0.5f);
+			base.StartCoroutine(this.Rotate(glow));
 		}
 		this.mGems = new List<GameObject>();
-		float num3 = 0f;
+		float shrinkParity = 0f;
 		// Gems alternate right and left of the centre. With an even count, the start is moved
 		// right by half a step so the row stays centred. Example with 4 gems: the step is width *
 		// min(0.15, 0.25) = 0.15 * width, so the gems sit at +0.075, -0.075, +0.225 and -0.225 of
@@ -306,29 +306,29 @@ public class PopupDailyReward : Popup
 		{
 			// With zero gems this branch still runs, because 0 % 2 == 0. 1f / 0 gives infinity,
 			// Min keeps 0.15, and the loop below draws nothing.
-			vector.x += 0.5f * width * Mathf.Min(0.15f, 1f / (float)gems);
-			// num3 chooses which index parity shrinks the next gems, so each mirrored pair gets
+			gemCentre.x += 0.5f * width * Mathf.Min(0.15f, 1f / (float)gems);
+			// shrinkParity chooses which index parity shrinks the next gems, so each mirrored pair gets
 			// the same scale. With 4 gems the scales are 1, 1, 0.85, 0.85. With 3 gems they are 1,
 			// 0.85, 0.85.
-			num3 = 1f;
+			shrinkParity = 1f;
 		}
 		for (int j = 0; j < gems; j++)
 		{
-			GameObject gameObject3 = new GameObject("gem " + j);
-			SpriteRenderer spriteRenderer2 = gameObject3.AddComponent<SpriteRenderer>();
+			GameObject gem = new GameObject("gem " + j);
+			SpriteRenderer spriteRenderer2 = gem.AddComponent<SpriteRenderer>();
 			spriteRenderer2.sprite = gemSprite;
-			gameObject3.transform.parent = stretchBox.gameObject.transform;
-			gameObject3.transform.localPosition = vector + new Vector3(((j % 2 != 0) ? -1 : 1) * num2, 0f, -3f);
+			gem.transform.parent = stretchBox.gameObject.transform;
+			gem.transform.localPosition = gemCentre + new Vector3(((j % 2 != 0) ? -1 : 1) * offset, 0f, -3f);
 			// The scale is capped at 1 so a small sprite is never blown up. It is then reduced by
-			// the pair factor a and by 0.8.
-			gameObject3.transform.localScale = Mathf.Clamp01(Mathf.Min(width / spriteRenderer2.bounds.size.x, height / spriteRenderer2.bounds.size.y)) * a * Vector3.one * 0.8f;
-			this.mGems.Add(gameObject3);
-			base.StartCoroutine(PopupDailyReward.AnimateGem(gameObject3, j));
-			GameObject gameObject4 = new GameObject("gemShadow");
-			gameObject4.transform.parent = gameObject3.transform;
-			gameObject4.transform.localPosition = new Vector3(0f, -0.1f, Popup.FONT_SIZE_TEXT);
-			gameObject4.transform.localScale = Vector3.one;
-			SpriteRenderer spriteRenderer3 = gameObject4.AddComponent<SpriteRenderer>();
+			// the pair factor pairScale and by 0.8.
+			gem.transform.localScale = Mathf.Clamp01(Mathf.Min(width / spriteRenderer2.bounds.size.x, height / spriteRenderer2.bounds.size.y)) * pairScale * Vector3.one * 0.8f;
+			this.mGems.Add(gem);
+			base.StartCoroutine(PopupDailyReward.AnimateGem(gem, j));
+			GameObject gemShadow = new GameObject("gemShadow");
+			gemShadow.transform.parent = gem.transform;
+			gemShadow.transform.localPosition = new Vector3(0f, -0.1f, Popup.FONT_SIZE_TEXT);
+			gemShadow.transform.localScale = Vector3.one;
+			SpriteRenderer spriteRenderer3 = gemShadow.AddComponent<SpriteRenderer>();
 			spriteRenderer3.sprite = gemSprite;
 			spriteRenderer3.color = new Color(0f, 0f, 0f, 0.3f);
 			bool flag2 = j % 2 == 0;
@@ -336,15 +336,15 @@ public class PopupDailyReward : Popup
 			{
 				// The offset grows only after even indices, so the next odd gem mirrors the even
 				// gem just placed.
-				num2 += width * Mathf.Min(0.15f, 1f / (float)gems);
+				offset += width * Mathf.Min(0.15f, 1f / (float)gems);
 			}
-			bool flag3 = j % 2 == num3;
+			bool flag3 = j % 2 == shrinkParity;
 			if (flag3)
 			{
-				a -= 0.15f;
+				pairScale -= 0.15f;
 			}
 		}
-		return gameObject;
+		return displayCarrier;
 	}
 
 	private IEnumerator Rotate(GameObject go)
@@ -386,9 +386,9 @@ public class PopupDailyReward : Popup
 
 	protected GameObject GetCounterObject(int maxAmount, int currentAmount, float width, float height)
 	{
-		GameObject gameObject = new GameObject("counter carrier");
+		GameObject counterCarrier = new GameObject("counter carrier");
 		StretchBox stretchBox = new StretchBox(width, height, 0.15f, PopupConfiguration.ChallengeRewardBackground(), PopupConfiguration.PopupBackgroundMaterial(), false);
-		stretchBox.gameObject.transform.parent = gameObject.transform;
+		stretchBox.gameObject.transform.parent = counterCarrier.transform;
 		stretchBox.gameObject.transform.localPosition = new Vector3(0f, -height / 2f, 0f);
 		// The fill width is the fraction of days reached. A maxAmount of zero would make it
 		// infinite or NaN, and the loop below would draw no numbers.
@@ -398,7 +398,7 @@ public class PopupDailyReward : Popup
 			{
 				transform = 
 				{
-					parent = gameObject.transform,
+					parent = counterCarrier.transform,
 					localPosition = new Vector3(width * 0.01f, -height / 2f + 0.01f, -0.1f)
 				}
 			}
@@ -411,45 +411,45 @@ public class PopupDailyReward : Popup
 			bool flag = i < currentAmount;
 			if (flag)
 			{
-				float num = width / (float)maxAmount;
-				float height2 = height * 1.2f;
-				GameObject gameObject2 = new GameObject("inner outline " + i);
-				Popup.FitTextBoxInSpace(Helper.CreateText(gameObject2, PopupConfiguration.DailyRewardOutlineMaterialInner(), i.ToString()), num, height2, 1f);
-				gameObject2.transform.parent = stretchBox.gameObject.transform;
+				float slotWidth = width / (float)maxAmount;
+				float numberHeight = height * 1.2f;
+				GameObject innerOutline = new GameObject("inner outline " + i);
+				Popup.FitTextBoxInSpace(Helper.CreateText(innerOutline, PopupConfiguration.DailyRewardOutlineMaterialInner(), i.ToString()), slotWidth, numberHeight, 1f);
+				innerOutline.transform.parent = stretchBox.gameObject.transform;
 				// Each number is centred in its 1/maxAmount slice of the bar. For example, day 1
 				// of 7 sits at width / 14.
-				gameObject2.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -0.05f);
-				GameObject gameObject3 = new GameObject("outer outline " + i);
-				Popup.FitTextBoxInSpace(Helper.CreateText(gameObject3, PopupConfiguration.DailyRewardOutlineMaterialOuter(), i.ToString()), num, height2, 1f);
-				gameObject3.transform.parent = stretchBox.gameObject.transform;
-				gameObject3.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -1f);
+				innerOutline.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -0.05f);
+				GameObject outerOutline = new GameObject("outer outline " + i);
+				Popup.FitTextBoxInSpace(Helper.CreateText(outerOutline, PopupConfiguration.DailyRewardOutlineMaterialOuter(), i.ToString()), slotWidth, numberHeight, 1f);
+				outerOutline.transform.parent = stretchBox.gameObject.transform;
+				outerOutline.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -1f);
 			}
 			else
 			{
 				bool flag2 = i == currentAmount;
 				if (flag2)
 				{
-					float num2 = width / (float)maxAmount;
-					float height3 = height * 1.6f;
-					GameObject gameObject4 = new GameObject("inner outline " + i);
-					Popup.FitTextBoxInSpace(Helper.CreateText(gameObject4, PopupConfiguration.DailyRewardHighlightedMaterial(), i.ToString()), num2, height3, 1f);
-					gameObject4.transform.parent = stretchBox.gameObject.transform;
-					gameObject4.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -1f);
+					float slotWidth = width / (float)maxAmount;
+					float numberHeight = height * 1.6f;
+					GameObject currentDayNumber = new GameObject("inner outline " + i);
+					Popup.FitTextBoxInSpace(Helper.CreateText(currentDayNumber, PopupConfiguration.DailyRewardHighlightedMaterial(), i.ToString()), slotWidth, numberHeight, 1f);
+					currentDayNumber.transform.parent = stretchBox.gameObject.transform;
+					currentDayNumber.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -1f);
 				}
 				else
 				{
-					float num3 = width / (float)maxAmount;
-					float height4 = height * 1f;
-					GameObject gameObject5 = new GameObject("inner outline " + i);
-					CCText cCText = Helper.CreateText(gameObject5, PopupConfiguration.DailyRewardLaterMaterial(), i.ToString());
-					Popup.FitTextBoxInSpace(cCText, num3, height4, 1f);
-					gameObject5.transform.parent = stretchBox.gameObject.transform;
-					gameObject5.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -0.05f);
+					float slotWidth = width / (float)maxAmount;
+					float numberHeight = height * 1f;
+					GameObject laterDayNumber = new GameObject("inner outline " + i);
+					CCText cCText = Helper.CreateText(laterDayNumber, PopupConfiguration.DailyRewardLaterMaterial(), i.ToString());
+					Popup.FitTextBoxInSpace(cCText, slotWidth, numberHeight, 1f);
+					laterDayNumber.transform.parent = stretchBox.gameObject.transform;
+					laterDayNumber.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -0.05f);
 				}
 			}
 			i++;
 		}
-		return gameObject;
+		return counterCarrier;
 	}
 
 	public void HideMessage(bool instant = false)
@@ -522,19 +522,19 @@ public class PopupDailyReward : Popup
 
 	private void AnimateGemsToResourceDisplay()
 	{
-		foreach (GameObject gameObject in this.mGems)
+		foreach (GameObject gem in this.mGems)
 		{
 			// Each gem is copied so the flight can outlive the popup. The original is destroyed at
 			// once.
-			GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-			gameObject2.transform.position = gameObject.transform.position;
-			gameObject2.transform.localScale = gameObject.transform.localScale;
-			gameObject2.transform.rotation = gameObject.transform.rotation;
-			FlyTowardsRessourceDisplay flyTowardsRessourceDisplay = gameObject2.AddComponent<FlyTowardsRessourceDisplay>();
+			GameObject flyingGem = UnityEngine.Object.Instantiate<GameObject>(gem);
+			flyingGem.transform.position = gem.transform.position;
+			flyingGem.transform.localScale = gem.transform.localScale;
+			flyingGem.transform.rotation = gem.transform.rotation;
+			FlyTowardsRessourceDisplay flyTowardsRessourceDisplay = flyingGem.AddComponent<FlyTowardsRessourceDisplay>();
 			flyTowardsRessourceDisplay.isInHud = true;
 			flyTowardsRessourceDisplay.resourceType = Resource.Gem;
 			flyTowardsRessourceDisplay.Init(Resource.Gem);
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(gem);
 		}
 	}
 }
