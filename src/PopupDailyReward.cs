@@ -28,8 +28,7 @@ public class PopupDailyReward : Popup
 
 	private void Update()
 	{
-		bool flag = this.mSpinner != null && this.mSpinner.activeSelf;
-		if (flag)
+		if (this.mSpinner != null && this.mSpinner.activeSelf)
 		{
 			// Turns the spinner 180 degrees per second clockwise. Real delta time keeps it turning
 			// while the game is paused.
@@ -40,8 +39,7 @@ public class PopupDailyReward : Popup
 
 	public static Popup Create(PopupQueue.PopupDailyRewardParameters param)
 	{
-		bool shouldPause = param.ShouldPause;
-		if (shouldPause)
+		if (param.ShouldPause)
 		{
 			Popup.StopTimeScale();
 		}
@@ -84,8 +82,7 @@ public class PopupDailyReward : Popup
 		// When the offer message is shown, the popup is lifted two thirds of its height instead of
 		// half, to leave room for the message below it.
 		root.transform.position = root.transform.position + Vector3.up * currentHeight * ((!showDoubleOffer) ? 0.5f : 0.666666687f);
-		bool flag2 = showDoubleOffer;
-		if (flag2)
+		if (showDoubleOffer)
 		{
 			GameObject message = popupDailyReward.GetMessage();
 			message.transform.parent = root.transform;
@@ -123,8 +120,7 @@ public class PopupDailyReward : Popup
 		// If no further ad is ready after showing one, the button is disabled, greyed out through
 		// a material copy with zero saturation, and a spinner is shown in its place. The copy
 		// keeps the shared button material unchanged.
-		bool flag = !GlobalGameObjects.InterstitialManager.IsDoubleDailyInterstitialReady();
-		if (flag)
+		if (!GlobalGameObjects.InterstitialManager.IsDoubleDailyInterstitialReady())
 		{
 			this.mPlayButton.GetComponent<BoxCollider>().enabled = false;
 			Material sharedMaterial = new Material(GlobalGameObjects.PopupProvider.buttonMaterial);
@@ -136,8 +132,7 @@ public class PopupDailyReward : Popup
 
 	public void PlayMessageAnimation(float time, bool open)
 	{
-		bool flag = open;
-		if (flag)
+		if (open)
 		{
 			base.StartCoroutine(this.messageTween.Run(new Tween[]
 			{
@@ -155,8 +150,7 @@ public class PopupDailyReward : Popup
 
 	private IEnumerator OpenMessage(float time, bool open, float invoke = 0f)
 	{
-		bool flag = invoke > 0f;
-		if (flag)
+		if (invoke > 0f)
 		{
 			yield return base.StartCoroutine(Helper.WaitForRealSeconds(invoke));
 		}
@@ -301,8 +295,7 @@ public class PopupDailyReward : Popup
 		// right by half a step so the row stays centred. Example with 4 gems: the step is width *
 		// min(0.15, 0.25) = 0.15 * width, so the gems sit at +0.075, -0.075, +0.225 and -0.225 of
 		// width from the middle.
-		bool flag = gems % 2 == 0;
-		if (flag)
+		if (gems % 2 == 0)
 		{
 			// With zero gems this branch still runs, because 0 % 2 == 0. 1f / 0 gives infinity,
 			// Min keeps 0.15, and the loop below draws nothing.
@@ -331,15 +324,13 @@ public class PopupDailyReward : Popup
 			SpriteRenderer spriteRenderer3 = gemShadow.AddComponent<SpriteRenderer>();
 			spriteRenderer3.sprite = gemSprite;
 			spriteRenderer3.color = new Color(0f, 0f, 0f, 0.3f);
-			bool flag2 = j % 2 == 0;
-			if (flag2)
+			if (j % 2 == 0)
 			{
 				// The offset grows only after even indices, so the next odd gem mirrors the even
 				// gem just placed.
 				offset += width * Mathf.Min(0.15f, 1f / (float)gems);
 			}
-			bool flag3 = j % 2 == shrinkParity;
-			if (flag3)
+			if (j % 2 == shrinkParity)
 			{
 				pairScale -= 0.15f;
 			}
@@ -408,8 +399,7 @@ public class PopupDailyReward : Popup
 		{
 			// Earlier days get outlined numbers, the current day a larger highlighted number (1.6
 			// times the height), and later days plain numbers.
-			bool flag = i < currentAmount;
-			if (flag)
+			if (i < currentAmount)
 			{
 				float slotWidth = width / (float)maxAmount;
 				float numberHeight = height * 1.2f;
@@ -426,8 +416,7 @@ public class PopupDailyReward : Popup
 			}
 			else
 			{
-				bool flag2 = i == currentAmount;
-				if (flag2)
+				if (i == currentAmount)
 				{
 					float slotWidth = width / (float)maxAmount;
 					float numberHeight = height * 1.6f;
@@ -454,16 +443,13 @@ public class PopupDailyReward : Popup
 
 	public void HideMessage(bool instant = false)
 	{
-		bool flag = this.mSpinner != null;
-		if (flag)
+		if (this.mSpinner != null)
 		{
 			this.mSpinner.SetActive(false);
 		}
-		bool flag2 = this.mMessageOpened;
-		if (flag2)
+		if (this.mMessageOpened)
 		{
-			bool flag3 = instant;
-			if (flag3)
+			if (instant)
 			{
 				// The instant path sets the scale to zero directly and clears the flag without a
 				// tween.
@@ -484,16 +470,14 @@ public class PopupDailyReward : Popup
 	/// </summary>
 	private IEnumerator ClosePopupWithMessage()
 	{
-		bool flag = this.mMessageOpened;
-		if (flag)
+		if (this.mMessageOpened)
 		{
 			base.StartCoroutine(this.OpenMessage(0.125f, false, 0f));
 			yield return base.StartCoroutine(Helper.WaitForRealSeconds(0.125f));
 		}
 		this.AnimateGemsToResourceDisplay();
 		GlobalGameObjects.DailyRewardManager.UpdateConsecutiveDays();
-		bool flag2 = GlobalGameObjects.DialogSystem.onDailyRewardEnded != null;
-		if (flag2)
+		if (GlobalGameObjects.DialogSystem.onDailyRewardEnded != null)
 		{
 			GlobalGameObjects.DialogSystem.onDailyRewardEnded();
 		}

@@ -35,9 +35,7 @@ public class SheepRainTarget : RainTarget, IPoolable
 	
 	public override void OnDrench()
 	{
-        ChallengeController e = GlobalGameObjects.ChallengeController;
-        Vector3? nullable2 = transform.position + Checkmark.OFFSET_SHEEP;
-        e.OnChallengeProgress<ChallengeDrenchSheep>(1, true, ItemEnum.PlaceHolder, nullable2);
+        GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeDrenchSheep>(1, true, ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_SHEEP);
 		if(rainPrefab != null)
 		{
 			if(mRainObject == null)

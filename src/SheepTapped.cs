@@ -79,13 +79,9 @@ public class SheepTapped : IInputModule, IActivatableOnTap
 
 			Vector3 position = mHead != null ? mHead.transform.position : transform.position;
 
-            ChallengeController e = GlobalGameObjects.ChallengeController;
-            Vector3? nullable2 = position;
-            e.OnChallengeProgress<ChallengeTurnSheep>(1, true, ItemEnum.PlaceHolder, nullable2);
+            GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeTurnSheep>(1, true, ItemEnum.PlaceHolder, position);
 
-            ChallengeController controller = GlobalGameObjects.ChallengeController;
-            Vector3? nullable4 = position;
-            controller.OnChallengeProgress<ChallengeTurnSheepSingle>(1, true, ItemEnum.PlaceHolder, nullable4);
+            GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeTurnSheepSingle>(1, true, ItemEnum.PlaceHolder, position);
 
 			TutorialSystem.GetInstance().FinishTutorial<TutorialTurnSheep>(0, true, position);
 		}
