@@ -6,7 +6,7 @@ public class PopupGoogleAnalytics : PopupYesNoText
 {
 	/// <summary>
 	/// Stacks headline, text, buttons and background downwards from y = 0, counting the used height
-	/// in num3, then shifts everything up by half of it so the popup is centred.
+	/// in currentHeight, then shifts everything up by half of it so the popup is centred.
 	/// </summary>
 	public static Popup Create(PopupQueue.PopupGoogleAnalyticsParameters param)
 	{
@@ -14,59 +14,59 @@ public class PopupGoogleAnalytics : PopupYesNoText
 		{
 			Popup.StopTimeScale();
 		}
-		Vector2 vector = new Vector2(2f, 2f);
-		int num = LayerMask.NameToLayer("UI");
-		float num2 = 0.06f;
-		// num3 starts at one gap of 0.06 as top padding.
-		float num3 = num2;
+		Vector2 size = new Vector2(2f, 2f);
+		int layer = LayerMask.NameToLayer("UI");
+		float padding = 0.06f;
+		// currentHeight starts at one gap of 0.06 as top padding.
+		float currentHeight = padding;
 		float borderDistance = 0.4f;
 		GameObject root = new GameObject("PopupRoot");
 		PopupGoogleAnalytics popup = root.AddComponent<PopupGoogleAnalytics>();
 		popup.mPauseGame = param.ShouldPause;
 		float height = 0f;
-		Vector2 popupSize = new Vector2(vector.x, FONT_SIZE_TEXT);
-		GameObject gameObject = Popup.CreateHeadline(popupSize, param.Title, out height);
-		gameObject.transform.parent = root.transform;
+		Vector2 popupSize = new Vector2(size.x, FONT_SIZE_TEXT);
+		GameObject headline = Popup.CreateHeadline(popupSize, param.Title, out height);
+		headline.transform.parent = root.transform;
 		// Children are placed by their centre, so each one moves down by the running total plus
 		// half its own height.
-		gameObject.transform.localPosition = new Vector3(0f, 0f - num3 - height * 0.5f, -1f);
-		num3 += height + num2;
+		headline.transform.localPosition = new Vector3(0f, 0f - currentHeight - height * 0.5f, -1f);
+		currentHeight += height + padding;
 		height = 0.7f;
-		GameObject gameObject2 = new GameObject("textCarrier");
-		gameObject2.transform.parent = root.transform;
-		GameObject gameObject3 = new GameObject("text");
-		gameObject3.transform.parent = gameObject2.transform;
-		gameObject3.transform.localPosition = Vector3.zero;
-		CCText cCText = Helper.CreateText(gameObject3, GlobalGameObjects.PopupProvider.materialChallengeDescription, param.Text);
+		GameObject textCarrier = new GameObject("textCarrier");
+		textCarrier.transform.parent = root.transform;
+		GameObject text = new GameObject("text");
+		text.transform.parent = textCarrier.transform;
+		text.transform.localPosition = Vector3.zero;
+		CCText cCText = Helper.CreateText(text, GlobalGameObjects.PopupProvider.materialChallengeDescription, param.Text);
 		// Text is fitted into 80% of the popup width and 0.7 of height, but the space taken is
 		// read from the renderer bounds afterwards.
-		Popup.FitTextBoxInSpace(cCText, vector.x * 0.8f, height, FONT_SIZE_TEXT);
-		gameObject2.transform.localPosition = new Vector3(0f, 0f - num3 - cCText.GetComponent<Renderer>().bounds.size.y * 0.5f, -1f);
-		num3 += cCText.GetComponent<Renderer>().bounds.size.y + num2;
-		GameObject buttons = popup.GetButtons(vector, 0.25f, param.CallbackCancel, param.CallbackConfirm, param.ShouldPause, borderDistance);
+		Popup.FitTextBoxInSpace(cCText, size.x * 0.8f, height, FONT_SIZE_TEXT);
+		textCarrier.transform.localPosition = new Vector3(0f, 0f - currentHeight - cCText.GetComponent<Renderer>().bounds.size.y * 0.5f, -1f);
+		currentHeight += cCText.GetComponent<Renderer>().bounds.size.y + padding;
+		GameObject buttons = popup.GetButtons(size, 0.25f, param.CallbackCancel, param.CallbackConfirm, param.ShouldPause, borderDistance);
 		buttons.transform.parent = root.transform;
 		height = 0.25f;
-		buttons.transform.localPosition = new Vector3(0f, 0f - num3 - height * 0.5f, -1.1f);
-		num3 += height + num2;
+		buttons.transform.localPosition = new Vector3(0f, 0f - currentHeight - height * 0.5f, -1.1f);
+		currentHeight += height + padding;
 		// A second gap adds bottom padding below the buttons.
-		num3 += num2;
-		GameObject gameObject4 = popup.CreateBackground(new Vector2(vector.x, num3), borderDistance);
-		gameObject4.transform.parent = root.transform;
+		currentHeight += padding;
+		GameObject background = popup.CreateBackground(new Vector2(size.x, currentHeight), borderDistance);
+		background.transform.parent = root.transform;
 		// The background is placed from its corner, so x shifts by half the width and y by the
 		// full height.
-		gameObject4.transform.localPosition = new Vector3((0f - vector.x) * 0.5f, 0f - num3);
+		background.transform.localPosition = new Vector3((0f - size.x) * 0.5f, 0f - currentHeight);
 		root.transform.localScale = Vector3.one;
 		Popup.PlaceInMidOfScreen(root, considerAdHeight: false);
-		gameObject.transform.localPosition += new Vector3(0f, num3 * 0.5f, 0f);
-		gameObject2.transform.localPosition += new Vector3(0f, num3 * 0.5f, 0f);
-		buttons.transform.localPosition += new Vector3(0f, num3 * 0.5f, 0f);
-		gameObject4.transform.localPosition += new Vector3(0f, num3 * 0.5f, 0f);
+		headline.transform.localPosition += new Vector3(0f, currentHeight * 0.5f, 0f);
+		textCarrier.transform.localPosition += new Vector3(0f, currentHeight * 0.5f, 0f);
+		buttons.transform.localPosition += new Vector3(0f, currentHeight * 0.5f, 0f);
+		background.transform.localPosition += new Vector3(0f, currentHeight * 0.5f, 0f);
 		// The layer is set after all children exist, so every created object, the background
 		// included, ends up on the UI layer.
 		Transform[] componentsInChildren = root.GetComponentsInChildren<Transform>();
 		foreach (Transform transform in componentsInChildren)
 		{
-			transform.gameObject.layer = num;
+			transform.gameObject.layer = layer;
 		}
 		// The back button cancels.
 		popup.backbuttonCallback += param.CallbackCancel;
@@ -79,25 +79,25 @@ public class PopupGoogleAnalytics : PopupYesNoText
 	/// </summary>
 	protected override GameObject GetButtons(Vector2 popupSize, float height, Action negativeCallback, Action positiveCallback, bool shouldPauseGame, float borderDistance)
 	{
-		GameObject gameObject = new GameObject("ButtonRoot");
-		float num = 0.125f;
-		GameObject gameObject2 = BasicButton.CreateButton("ButtonNo", PopupConfiguration.ButtonIconCancel(), ClosePopupWithCallback(negativeCallback), gameObject.transform, 12000f, true);
-		gameObject2.transform.parent = gameObject.transform;
+		GameObject buttonRoot = new GameObject("ButtonRoot");
+		float margin = 0.125f;
+		GameObject buttonNo = BasicButton.CreateButton("ButtonNo", PopupConfiguration.ButtonIconCancel(), ClosePopupWithCallback(negativeCallback), buttonRoot.transform, 12000f, true);
+		buttonNo.transform.parent = buttonRoot.transform;
 		// Scaled so the rendered height equals the height argument.
-		gameObject2.transform.localScale = Vector3.one * height / gameObject2.GetComponent<Renderer>().bounds.size.y;
-		gameObject2.transform.localPosition = new Vector3((0f - popupSize.x) * 0.5f + gameObject2.GetComponent<Renderer>().bounds.extents.x + num, 0f, -1f);
-		GameObject gameObject3 = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), ClosePopupWithCallback(positiveCallback), gameObject.transform, 12000f, true);
-		gameObject3.transform.parent = gameObject.transform;
-		gameObject3.transform.localScale = Vector3.one * height / gameObject3.GetComponent<Renderer>().bounds.size.y;
+		buttonNo.transform.localScale = Vector3.one * height / buttonNo.GetComponent<Renderer>().bounds.size.y;
+		buttonNo.transform.localPosition = new Vector3((0f - popupSize.x) * 0.5f + buttonNo.GetComponent<Renderer>().bounds.extents.x + margin, 0f, -1f);
+		GameObject buttonYes = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), ClosePopupWithCallback(positiveCallback), buttonRoot.transform, 12000f, true);
+		buttonYes.transform.parent = buttonRoot.transform;
+		buttonYes.transform.localScale = Vector3.one * height / buttonYes.GetComponent<Renderer>().bounds.size.y;
 		// Uses the No button's extents, so the Yes button's position relies on both buttons being
 		// the same width.
-		gameObject3.transform.localPosition = new Vector3(popupSize.x * 0.5f - gameObject2.GetComponent<Renderer>().bounds.extents.x - num, 0f, -1f);
+		buttonYes.transform.localPosition = new Vector3(popupSize.x * 0.5f - buttonNo.GetComponent<Renderer>().bounds.extents.x - margin, 0f, -1f);
 		// Yes is the button the gamepad selects first.
-		defaultInputHandler = gameObject3.GetComponent<InputHandler>();
-		GameObject gameObject4 = CreateTextButton(new Vector2(3.5f * height, height * 0.75f));
-		gameObject4.transform.parent = gameObject.transform;
-		gameObject4.transform.localPosition = new Vector3(0f, 0f, -1f);
-		return gameObject;
+		defaultInputHandler = buttonYes.GetComponent<InputHandler>();
+		GameObject privacyButton = CreateTextButton(new Vector2(3.5f * height, height * 0.75f));
+		privacyButton.transform.parent = buttonRoot.transform;
+		privacyButton.transform.localPosition = new Vector3(0f, 0f, -1f);
+		return buttonRoot;
 	}
 
 	/// <summary>
@@ -107,35 +107,35 @@ public class PopupGoogleAnalytics : PopupYesNoText
 	private GameObject CreateTextButton(Vector2 buttonSize)
 	{
 		Material material = new Material(PopupConfiguration.PopupBackgroundMaterial());
-		GameObject gameObject = new GameObject("Button");
-		gameObject.transform.parent = base.transform;
+		GameObject button = new GameObject("Button");
+		button.transform.parent = base.transform;
 		// The root is centred on the button and the boxes are offset back by half their size,
 		// because a stretch box grows from its corner.
-		gameObject.transform.localPosition = new Vector3(buttonSize.x * 0.5f, buttonSize.y * 0.5f, 0f);
+		button.transform.localPosition = new Vector3(buttonSize.x * 0.5f, buttonSize.y * 0.5f, 0f);
 		StretchBox stretchBox = new StretchBox(buttonSize.x, buttonSize.y, 0.175f, PopupConfiguration.PrivacyPolicyButtonBack(), material, false);
-		stretchBox.gameObject.transform.parent = gameObject.transform;
+		stretchBox.gameObject.transform.parent = button.transform;
 		stretchBox.gameObject.transform.localPosition = new Vector3((0f - buttonSize.x) * 0.5f, (0f - buttonSize.y) * 0.5f, 0f);
 		stretchBox = new StretchBox(buttonSize.x, buttonSize.y, 0.175f, PopupConfiguration.PrivacyPolicyButtonFront(), material, false);
-		stretchBox.gameObject.transform.parent = gameObject.transform;
+		stretchBox.gameObject.transform.parent = button.transform;
 		// The front box sits 0.05 in front of the back box, and the label sits in front of both.
 		stretchBox.gameObject.transform.localPosition = new Vector3((0f - buttonSize.x) * 0.5f, (0f - buttonSize.y) * 0.5f, -0.05f);
 		stretchBox.SetColor(new Color(0.77254903f, 0.8235294f, 1f, 1f));
-		GameObject gameObject2 = new GameObject("Label");
-		gameObject2.transform.parent = stretchBox.gameObject.transform;
-		gameObject2.transform.localPosition = new Vector3(buttonSize.x * 0.5f, buttonSize.y * 0.5f, -0.1f);
+		GameObject label = new GameObject("Label");
+		label.transform.parent = stretchBox.gameObject.transform;
+		label.transform.localPosition = new Vector3(buttonSize.x * 0.5f, buttonSize.y * 0.5f, -0.1f);
 		string text = Language.Get("T_INFO_PRIVACY_POLICY");
-		CCText cCText = Helper.CreateText(gameObject2, PopupConfiguration.PrivacyPolicyTextMaterial(), text);
+		CCText cCText = Helper.CreateText(label, PopupConfiguration.PrivacyPolicyTextMaterial(), text);
 		Popup.FitTextBoxInSpace(cCText, buttonSize.x * 0.85f, buttonSize.y * 0.85f, 1f);
-		Helper.CreateTextShadow(gameObject2, PopupConfiguration.TextShadowSmall(), new Vector2(0f, -0.01f), 0f, null);
-		BoxCollider boxCollider = gameObject.AddComponent<BoxCollider>();
+		Helper.CreateTextShadow(label, PopupConfiguration.TextShadowSmall(), new Vector2(0f, -0.01f), 0f, null);
+		BoxCollider boxCollider = button.AddComponent<BoxCollider>();
 		boxCollider.size = new Vector3(buttonSize.x, buttonSize.y, 0.2f);
 		// The collider is pushed towards the camera so it is hit before the graphics behind it.
 		boxCollider.center = new Vector3(0f, 0f, -0.2f);
-		ModularInputHandler modularInputHandler = gameObject.AddComponent<ModularInputHandler>();
+		ModularInputHandler modularInputHandler = button.AddComponent<ModularInputHandler>();
 		modularInputHandler.SetPriority(12000f);
-		ButtonInputHandler buttonInputHandler = gameObject.AddComponent<ButtonInputHandler>();
+		ButtonInputHandler buttonInputHandler = button.AddComponent<ButtonInputHandler>();
 		buttonInputHandler.OnInputEnd += ShowPrivacyPolicy;
-		return gameObject;
+		return button;
 	}
 
 	private void ShowPrivacyPolicy()
