@@ -68,11 +68,11 @@ public class PhysicObject : MonoBehaviour, IResetable
 		{
 			// Normalised position of the obstacle point across the collider width, 0 at the left
 			// edge and 1 at the right.
-			float num = Mathf.Abs((obstacle.x - this.mCollider.bounds.min.x) / this.mCollider.bounds.size.x);
+			float relativeX = Mathf.Abs((obstacle.x - this.mCollider.bounds.min.x) / this.mCollider.bounds.size.x);
 			// sin(pi + pi*t) + 1 is 1 at both edges and 0 in the middle, so the contact height is
 			// lowered by the full collisionSphere at the edges and not at all at the centre,
 			// giving a rounded underside.
-			float num2 = Mathf.Lerp(0f, this.collisionSphere, Mathf.Sin(3.14159274f + 3.14159274f * num) + 1f);
+			float lowering = Mathf.Lerp(0f, this.collisionSphere, Mathf.Sin(3.14159274f + 3.14159274f * relativeX) + 1f);
 			RaycastHit raycastHit;
 			float y = base.transform.position.y;
 			if (Physics.Raycast(base.transform.position + Vector3.up, Vector3.down, out raycastHit, 2f, LayerMask.GetMask(new string[]
@@ -85,7 +85,7 @@ public class PhysicObject : MonoBehaviour, IResetable
 			}
 			// The result never drops below the prop's own height or the terrain or obstacle under
 			// it, so the rounding cannot push the prop down into them.
-			return Mathf.Max(y, obstacle.y - num2);
+			return Mathf.Max(y, obstacle.y - lowering);
 		}
 		return obstacle.y;
 	}
@@ -95,19 +95,19 @@ public class PhysicObject : MonoBehaviour, IResetable
 		this.mCollidesWithRamp = false;
 		// Search radius is the full collider width, not half, so obstacles just past the edge are
 		// found as well.
-		Collider[] array = Physics.OverlapSphere(base.transform.position, this.mCollider.bounds.size.x, LayerMask.GetMask(new string[]
+		Collider[] colliders = Physics.OverlapSphere(base.transform.position, this.mCollider.bounds.size.x, LayerMask.GetMask(new string[]
 		{
 			"CollisionObject3D"
 		}));
 		Vector3 position = base.transform.position;
-		Vector3 vector = base.transform.position;
-		for (int i = 0; i < array.Length; i++)
+		Vector3 highestPoint = base.transform.position;
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			if (Helper.GetHighestCollisionPoint(array[i], this.mCollider.bounds.center, this.mCollider.bounds.extents, ref vector))
+			if (Helper.GetHighestCollisionPoint(colliders[i], this.mCollider.bounds.center, this.mCollider.bounds.extents, ref highestPoint))
 			{
-				this.mObstacle = vector;
+				this.mObstacle = highestPoint;
 			}
-			if (array[i].CompareTag("Ramp"))
+			if (colliders[i].CompareTag("Ramp"))
 			{
 				// Ramp pushes only apply while the prop rests on or under the highest collision
 				// point found so far in this loop, which depends on the order of the overlap
@@ -117,15 +117,15 @@ public class PhysicObject : MonoBehaviour, IResetable
 					this.mCollidesWithRamp = true;
 					// Fast movement toward the ramp launches the prop up it; slower movement lets
 					// it slide back away from the ramp centre.
-					if (Mathf.Abs(this.mVelocity.x) > 2.5f && Mathf.Sign(this.mVelocity.x) == Mathf.Sign(array[i].transform.position.x - base.transform.position.x))
+					if (Mathf.Abs(this.mVelocity.x) > 2.5f && Mathf.Sign(this.mVelocity.x) == Mathf.Sign(colliders[i].transform.position.x - base.transform.position.x))
 					{
 						this.mVelocity.x = this.mVelocity.x + Mathf.Sign(this.mVelocity.x) * 7.5f * Time.deltaTime;
 						this.mVelocity.y = this.mVelocity.y + 75f * Time.deltaTime;
 					}
 					else if (Mathf.Abs(this.mVelocity.x) < 4f)
 					{
-						float num = Mathf.Sign(base.transform.position.x - array[i].transform.position.x);
-						this.mVelocity.x = this.mVelocity.x + num * 10f * Time.deltaTime;
+						float awayFromRamp = Mathf.Sign(base.transform.position.x - colliders[i].transform.position.x);
+						this.mVelocity.x = this.mVelocity.x + awayFromRamp * 10f * Time.deltaTime;
 					}
 				}
 			}
@@ -143,7 +143,7 @@ public class PhysicObject : MonoBehaviour, IResetable
 					ray = new Ray(this.mCollider.bounds.center - new Vector3(this.mCollider.bounds.extents.x, 0f, 0f), Vector3.right * this.mCollider.bounds.size.x * 2f);
 				}
 				RaycastHit raycastHit;
-				if (array[i].Raycast(ray, out raycastHit, 2f))
+				if (colliders[i].Raycast(ray, out raycastHit, 2f))
 				{
 					if ((this.mVelocity.x < 0f && raycastHit.point.x > this.mCollider.bounds.center.x - this.mCollider.bounds.extents.x) || (this.mVelocity.x > 0f && raycastHit.point.x < this.mCollider.bounds.center.x + this.mCollider.bounds.extents.x))
 					{
@@ -155,7 +155,7 @@ public class PhysicObject : MonoBehaviour, IResetable
 						{
 							// Guarantees a minimum sideways drift away from the obstacle so the
 							// prop does not stay stuck against it in depth.
-							this.mVelocity.z = Mathf.Sign(base.transform.position.z - array[i].transform.position.z) * 0.25f;
+							this.mVelocity.z = Mathf.Sign(base.transform.position.z - colliders[i].transform.position.z) * 0.25f;
 						}
 						this.mObstacle.y = position.y;
 					}
@@ -234,22 +234,22 @@ public class PhysicObject : MonoBehaviour, IResetable
 			}
 			if (this.allowRotation && this.rotationTransforms != null)
 			{
-				float num = 0f;
+				float angle = 0f;
 				if (this.isGrounded)
 				{
 					// Ground distance divided by circumference gives turns; times 360 gives
 					// degrees, halved here. Moving right gives a negative angle.
-					num = (position.x - base.transform.position.x) / (6.28318548f * this.mCollider.bounds.extents.x) * 360f * 0.5f;
+					angle = (position.x - base.transform.position.x) / (6.28318548f * this.mCollider.bounds.extents.x) * 360f * 0.5f;
 				}
 				else
 				{
 					// In the air, spin follows horizontal speed, scaled to roughly one step per
 					// frame at 60 fps.
-					num = -this.mVelocity.x * Time.deltaTime * 60f;
+					angle = -this.mVelocity.x * Time.deltaTime * 60f;
 				}
 				for (int i = 0; i < this.rotationTransforms.Length; i++)
 				{
-					this.rotationTransforms[i].Rotate(0f, 0f, num);
+					this.rotationTransforms[i].Rotate(0f, 0f, angle);
 					if (this.rotationOffset != null)
 					{
 						// The offset curve is sampled by rotation angle in 0..1, so a non-round
@@ -323,10 +323,10 @@ public class PhysicObject : MonoBehaviour, IResetable
 					transform = this.massPoints[i];
 				}
 			}
-			Vector3 vector = transform.position - this.mCollider.bounds.center;
-			if (Vector3.Dot(Vector3.down, vector.normalized) < 0.975f)
+			Vector3 toLowestPoint = transform.position - this.mCollider.bounds.center;
+			if (Vector3.Dot(Vector3.down, toLowestPoint.normalized) < 0.975f)
 			{
-				this.AddForce(new Vector3(vector.x * Time.deltaTime * 20f, 0f, 0f));
+				this.AddForce(new Vector3(toLowestPoint.x * Time.deltaTime * 20f, 0f, 0f));
 			}
 		}
 	}
@@ -386,16 +386,16 @@ public class PhysicObject : MonoBehaviour, IResetable
 		float min = base.GetComponent<Collider>().bounds.min.x;
 		float max = base.GetComponent<Collider>().bounds.max.x;
 		float y = base.transform.position.y;
-		float num = y + this.collisionSphere;
-		int num2 = 12;
-		for (int i = 0; i < num2; i++)
+		float topY = y + this.collisionSphere;
+		int segments = 12;
+		for (int i = 0; i < segments; i++)
 		{
-			float x = Mathf.Lerp(min, max, (float)i / (float)num2);
-			float x2 = Mathf.Lerp(min, max, (float)(i + 1) / (float)num2);
+			float startX = Mathf.Lerp(min, max, (float)i / (float)segments);
+			float endX = Mathf.Lerp(min, max, (float)(i + 1) / (float)segments);
 			// Draws the same rounded collision profile used by GetCollisionHeight, in 12 segments.
-			float y2 = Mathf.Lerp(y, num, Mathf.Sin(3.14159274f + 3.14159274f * ((float)i / (float)num2)) + 1f);
-			float y3 = Mathf.Lerp(y, num, Mathf.Sin(3.14159274f + 3.14159274f * ((float)(i + 1) / (float)num2)) + 1f);
-			Gizmos.DrawLine(new Vector3(x, y2, base.transform.position.z), new Vector3(x2, y3, base.transform.position.z));
+			float startY = Mathf.Lerp(y, topY, Mathf.Sin(3.14159274f + 3.14159274f * ((float)i / (float)segments)) + 1f);
+			float endY = Mathf.Lerp(y, topY, Mathf.Sin(3.14159274f + 3.14159274f * ((float)(i + 1) / (float)segments)) + 1f);
+			Gizmos.DrawLine(new Vector3(startX, startY, base.transform.position.z), new Vector3(endX, endY, base.transform.position.z));
 		}
 	}
 	private void OnTriggerEnter(Collider other)
