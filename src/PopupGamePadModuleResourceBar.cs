@@ -25,42 +25,42 @@ public class PopupGamePadModuleResourceBar : PopupGamePadModule
 	{
 		// Inactive elements are removed from this copy so the wrap-around below only cycles
 		// through active ones.
-		List<IResourceBarElement> list = new List<IResourceBarElement>(ResourceBarManager.GetList());
-		List<InputHandler> list2 = new List<InputHandler>(currHandler);
-		int num = -1;
-		for (int i = 0; i < list.Count; i++)
+		List<IResourceBarElement> activeElements = new List<IResourceBarElement>(ResourceBarManager.GetList());
+		List<InputHandler> handlers = new List<InputHandler>(currHandler);
+		int currentIndex = -1;
+		for (int i = 0; i < activeElements.Count; i++)
 		{
-			if (list[i].IsActive())
+			if (activeElements[i].IsActive())
 			{
-				list2.Add(list[i].GetInputHandler());
-				if (list[i].BelongsToCurrentPopup())
+				handlers.Add(activeElements[i].GetInputHandler());
+				if (activeElements[i].BelongsToCurrentPopup())
 				{
-					num = i;
+					currentIndex = i;
 					if (popup.GetDefaultInputHandler() != null)
 					{
-						popup.GetComponent<PopupInputhandler>().HighlightInputHandler(list[i].GetInputHandler());
+						popup.GetComponent<PopupInputhandler>().HighlightInputHandler(activeElements[i].GetInputHandler());
 					}
 				}
 			}
 			else
 			{
-				list.RemoveAt(i);
+				activeElements.RemoveAt(i);
 				// Step back after RemoveAt so the element that shifted into slot i is not skipped.
 				i--;
 			}
 		}
 		// If no active element belongs to the current popup, the previous and next targets keep
 		// their earlier values.
-		if (num >= 0)
+		if (currentIndex >= 0)
 		{
 			// Wrap both ways: with 3 active elements and the current at 2, next is 0; with the
 			// current at 0, previous is 2.
-			int index = ((num != list.Count - 1) ? (num + 1) : 0);
-			int index2 = ((num != 0) ? (num - 1) : (list.Count - 1));
-			mNextElement = list[index];
-			mPreviousElement = list[index2];
+			int nextIndex = ((currentIndex != activeElements.Count - 1) ? (currentIndex + 1) : 0);
+			int previousIndex = ((currentIndex != 0) ? (currentIndex - 1) : (activeElements.Count - 1));
+			mNextElement = activeElements[nextIndex];
+			mPreviousElement = activeElements[previousIndex];
 		}
-		currHandler = list2.ToArray();
+		currHandler = handlers.ToArray();
 	}
 
 	public override void GamePadUpdate(GamePad gamePad, Vector3 movement)
@@ -70,14 +70,14 @@ public class PopupGamePadModuleResourceBar : PopupGamePadModule
 		{
 			// A trigger counts only on the frame it crosses AxisPressedRatio, so holding it does
 			// not fire every frame.
-			bool flag = gamePad.GetButtonDown(GamePadButton.kButtonLeftShoulderUpper) || (!mLeftTriggerWasPressed && Mathf.Abs(gamePad.GetAxis(GamePadAxis.kAxisShoulderLeft)) > Config.AxisPressedRatio);
-			bool flag2 = gamePad.GetButtonDown(GamePadButton.kButtonRightShoulderUpper) || (!mRightTriggerWasPressed && Mathf.Abs(gamePad.GetAxis(GamePadAxis.kAxisShoulderRight)) > Config.AxisPressedRatio);
+			bool previousPressed = gamePad.GetButtonDown(GamePadButton.kButtonLeftShoulderUpper) || (!mLeftTriggerWasPressed && Mathf.Abs(gamePad.GetAxis(GamePadAxis.kAxisShoulderLeft)) > Config.AxisPressedRatio);
+			bool nextPressed = gamePad.GetButtonDown(GamePadButton.kButtonRightShoulderUpper) || (!mRightTriggerWasPressed && Mathf.Abs(gamePad.GetAxis(GamePadAxis.kAxisShoulderRight)) > Config.AxisPressedRatio);
 			// Left wins when both shoulders fire in the same frame.
-			if (flag && mPreviousElement != null)
+			if (previousPressed && mPreviousElement != null)
 			{
 				mPreviousElement.ActivateElement();
 			}
-			else if (flag2 && mNextElement != null)
+			else if (nextPressed && mNextElement != null)
 			{
 				mNextElement.ActivateElement();
 			}
