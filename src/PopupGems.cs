@@ -14,17 +14,17 @@ public class PopupGems : Popup
 			TimeScaleHandler.RequestStop();
 		}
 		GameObject prefab = GlobalGameObjects.PrefabPreloader.GetPrefab("Prefabs/PopupLayouts/GemShop");
-		GameObject gameObject = new GameObject("PopupResourceShopParent");
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(prefab);
-		gameObject2.transform.parent = gameObject.transform;
-		PopupGems popup = gameObject.AddComponent<PopupGems>();
+		GameObject shopParent = new GameObject("PopupResourceShopParent");
+		GameObject shop = UnityEngine.Object.Instantiate(prefab);
+		shop.transform.parent = shopParent.transform;
+		PopupGems popup = shopParent.AddComponent<PopupGems>();
 		popup.mPauseGame = param.ShouldPause;
 		popup.mCancelCallback = param.CallbackCancel;
 		popup.backbuttonCallback += param.CallbackSuccess;
-		Popup.PlaceInMidOfScreen(gameObject, true);
+		Popup.PlaceInMidOfScreen(shopParent, true);
 		float shopExtentX = GlobalGameObjects.ShopHud.GetShopExtentX();
 		// Shop width is what is left of the screen after the resource display and the shop HUD.
-		float num = ScreenHelper.GetScreenWorldWidth() - GlobalGameObjects.ResourceDisplay.GetResourceDisplayWidth() - shopExtentX;
+		float shopWidth = ScreenHelper.GetScreenWorldWidth() - GlobalGameObjects.ResourceDisplay.GetResourceDisplayWidth() - shopExtentX;
 		ResourceDisplay.ResourceGraphics graphicsForResource = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(Resource.Gem);
 		// The back button runs the success callback, not the cancel callback, and then closes; it
 		// does nothing while the popup cannot take input.
@@ -39,10 +39,10 @@ public class PopupGems : Popup
 				popup.ClosePopup();
 			}
 		}, popup.transform, 12000f, true);
-		ResourceShopLayout component = gameObject2.GetComponent<ResourceShopLayout>();
-		component.Initialize(new ResourceShopLayout.ResourceShopLayoutData(gameObject.transform.position, new Vector3(num, ScreenHelper.GetScreenWorldHeight(true), 0f), popup, buttonGO, Resource.Gem));
+		ResourceShopLayout layout = shop.GetComponent<ResourceShopLayout>();
+		layout.Initialize(new ResourceShopLayout.ResourceShopLayoutData(shopParent.transform.position, new Vector3(shopWidth, ScreenHelper.GetScreenWorldHeight(true), 0f), popup, buttonGO, Resource.Gem));
 		// Scaled after Initialize, by the available screen height.
-		gameObject2.transform.localScale = Vector3.one * Config.GetAvailableScreenHeight(true);
+		shop.transform.localScale = Vector3.one * Config.GetAvailableScreenHeight(true);
 		GoogleAnalyticsHandler.LogView("GEM_TEASER_POPUP");
 		return popup;
 	}
