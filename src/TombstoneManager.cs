@@ -46,15 +46,15 @@ public class TombstoneManager : MonoBehaviour {
         int availableVariant = this.GetAvailableVariant();
         // A coin flip picks special or normal, but it is forced to special when only special is
         // free and to normal when no special is free.
-        bool flag = Random.Range(0, 2) == 0;
+        bool special = Random.Range(0, 2) == 0;
         if (availableSpecialVariant != -1 && availableVariant == -1) {
-            flag = true;
+            special = true;
         }
         else if (availableSpecialVariant == -1) {
-            flag = false;
+            special = false;
         }
 
-        if (flag) {
+        if (special) {
             // Spawned far away at (100,100,100) so it does not show at a wrong spot before Init
             // places it and the scale-in starts.
             gameObject = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropTombstoneSpecial, availableSpecialVariant, false, true, new Vector3(100f, 100f, 100f), null);
@@ -126,7 +126,7 @@ public class TombstoneManager : MonoBehaviour {
         position.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(position.x, position.z);
         // If no variation was free this passes -1, so the tombstone never changes the in-use flags
         // later.
-        tombstone.Init((int) causeOfDeath, sheep.Name, flag ? availableSpecialVariant : availableVariant, flag, (int) sheep.GetWoolSize(), sheep.reviveCount, hat, hatType, color: woolColorType, gender: sheep.gender, statisticsLifetime: sheep.statisticsLifeTime, position: position);
+        tombstone.Init((int) causeOfDeath, sheep.Name, special ? availableSpecialVariant : availableVariant, special, (int) sheep.GetWoolSize(), sheep.reviveCount, hat, hatType, color: woolColorType, gender: sheep.gender, statisticsLifetime: sheep.statisticsLifeTime, position: position);
         tombstone.isFirstStart = true;
         gameObject.transform.localScale = Vector3.zero;
         StartCoroutine(ShowTombstone(gameObject));
