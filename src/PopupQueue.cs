@@ -77,14 +77,14 @@ public static class PopupQueue
 	{
 		if (param.PopupType.HasCustomAttribute<PopupSupportsResourceBarAttribute>())
 		{
-			bool flag = false;
+			bool openSupportsResourceBar = false;
 			if (PopupQueue.currentlyOpenPopupParameters != null)
 			{
-				flag = PopupQueue.currentlyOpenPopupParameters.PopupType.HasCustomAttribute<PopupSupportsResourceBarAttribute>();
+				openSupportsResourceBar = PopupQueue.currentlyOpenPopupParameters.PopupType.HasCustomAttribute<PopupSupportsResourceBarAttribute>();
 			}
 			// An open resource-bar pop-up that Compare() calls equal to the request absorbs it, so
 			// asking twice for the same resource shop opens nothing new.
-			if (flag && PopupQueue.currentlyOpenPopupParameters.Compare(param))
+			if (openSupportsResourceBar && PopupQueue.currentlyOpenPopupParameters.Compare(param))
 			{
 				return true;
 			}
@@ -101,7 +101,7 @@ public static class PopupQueue
 					}
 				}
 			}
-			else if (flag && PopupQueue.GetCurrentPopup() != null)
+			else if (openSupportsResourceBar && PopupQueue.GetCurrentPopup() != null)
 			{
 				PopupQueue.GetCurrentPopup().OnBackButtonPressed();
 			}
@@ -287,8 +287,8 @@ public static class PopupQueue
 	private static bool ClosePopupWithLowerPriority()
 	{
 		PopupManager popupManager = GlobalGameObjects.PopupManager;
-		int num = (PopupQueue.currentlyOpenPopupParameters == null) ? 0 : PopupQueue.currentlyOpenPopupParameters.PopupPriority;
-		if (popupManager.IsPopupOpen() && PopupQueue.mPopupQueue.Count > 0 && PopupQueue.mPopupQueue[0].PopupPriority > num)
+		int openPriority = (PopupQueue.currentlyOpenPopupParameters == null) ? 0 : PopupQueue.currentlyOpenPopupParameters.PopupPriority;
+		if (popupManager.IsPopupOpen() && PopupQueue.mPopupQueue.Count > 0 && PopupQueue.mPopupQueue[0].PopupPriority > openPriority)
 		{
 			if (PopupQueue.mCurrentPopup != null)
 			{
