@@ -317,13 +317,13 @@ public class ItemSpawner : IInputModule, IPoolable, ISavegameSerializeable
 		}
 		if (gamePad.GetButtonUp(GamePadButton.kButtonA))
 		{
-			Collider component = transform.GetComponent<Collider>();
-			if (component == null)
+			Collider itemCollider = transform.GetComponent<Collider>();
+			if (itemCollider == null)
 			{
-				component = transform.GetComponentInChildren<Collider>();
+				itemCollider = transform.GetComponentInChildren<Collider>();
 			}
-			Vector3 vector = new Vector3(component.bounds.size.x * UnityEngine.Random.value - component.bounds.size.x * 0.5f, component.bounds.size.y * UnityEngine.Random.value, 0f);
-			this.mInputLocation = GlobalGameObjects.CameraController.GetComponent<Camera>().WorldToScreenPoint(this.transform.position + vector);
+			Vector3 tapOffset = new Vector3(itemCollider.bounds.size.x * UnityEngine.Random.value - itemCollider.bounds.size.x * 0.5f, itemCollider.bounds.size.y * UnityEngine.Random.value, 0f);
+			this.mInputLocation = GlobalGameObjects.CameraController.GetComponent<Camera>().WorldToScreenPoint(this.transform.position + tapOffset);
 			this.OnTapped();
 		}
 		return false;
@@ -395,12 +395,12 @@ public class ItemSpawner : IInputModule, IPoolable, ISavegameSerializeable
 	{
 		if (this.particleSystemGameObject != null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.particleSystemGameObject);
-			gameObject.name = "GlitterParticle";
-			gameObject.AddComponent<MeshFilter>().mesh = this.particleMesh;
-			gameObject.transform.parent = base.gameObject.transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			this.mParticleInstance = gameObject.GetComponent<ParticleEmitter>();
+			GameObject glitter = UnityEngine.Object.Instantiate<GameObject>(this.particleSystemGameObject);
+			glitter.name = "GlitterParticle";
+			glitter.AddComponent<MeshFilter>().mesh = this.particleMesh;
+			glitter.transform.parent = base.gameObject.transform;
+			glitter.transform.localPosition = Vector3.zero;
+			this.mParticleInstance = glitter.GetComponent<ParticleEmitter>();
 			this.mParticleInstance.minEmission = 0f;
 			this.mParticleInstance.maxEmission = 0f;
 		}
