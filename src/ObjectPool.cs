@@ -250,7 +250,7 @@ public class ObjectPool
 				return MAX_TIME_TO_LOAD_PER_FRAME;
 			case LoadingState.kLoadPrefabs_02:
 				PoolLoadByEnvironmentRequirement pirateEnv = new PoolLoadByEnvironmentRequirement(Environments.kPirate);
-				PoolLoadByEnvironmentRequirement westwernEnv = new PoolLoadByEnvironmentRequirement(Environments.kWildWest);
+				PoolLoadByEnvironmentRequirement wildWestEnv = new PoolLoadByEnvironmentRequirement(Environments.kWildWest);
 				PoolLoadByEnvironmentRequirement winterEnv = new PoolLoadByEnvironmentRequirement(Environments.kWinter);
 
 				AddPrefabFromResources(ObjectType.kPropBottle, 1, ltype, pirateEnv, "Prefabs/Props/PirateObjects/bottle");
@@ -259,21 +259,21 @@ public class ObjectPool
 				AddPrefabFromResources(ObjectType.kPropBarrel, 1, ltype, pirateEnv, "Prefabs/Props/PirateObjects/BarrelComplete");
 				AddPrefabFromResources(ObjectType.kPropSaber, 1, ltype, pirateEnv, "Prefabs/Props/PirateObjects/SaberComplete");
 
-				AddPrefabFromResources(ObjectType.kPropAxe, 1, ltype, westwernEnv, "Prefabs/Props/CowboyObjects/pref_axe");
-				AddPrefabFromResources(ObjectType.kPropGold, 1, ltype, westwernEnv, "Prefabs/Props/CowboyObjects/pref_gold");
-				AddPrefabFromResources(ObjectType.kPropLamp, 1, ltype, westwernEnv, "Prefabs/Props/CowboyObjects/pref_lamp");
-				AddPrefabFromResources(ObjectType.kPropStake, 1, ltype, westwernEnv, "Prefabs/Props/CowboyObjects/pref_stake");
-				AddPrefabFromResources(ObjectType.kPropSkeleton, 1, ltype, westwernEnv, "Prefabs/Props/CowboyObjects/prefSkeletonComplete");
-				AddPrefabFromResources(ObjectType.kPropSkull, 1, ltype, westwernEnv, "Prefabs/Props/CowboyObjects/prefSkullComplete");
+				AddPrefabFromResources(ObjectType.kPropAxe, 1, ltype, wildWestEnv, "Prefabs/Props/CowboyObjects/pref_axe");
+				AddPrefabFromResources(ObjectType.kPropGold, 1, ltype, wildWestEnv, "Prefabs/Props/CowboyObjects/pref_gold");
+				AddPrefabFromResources(ObjectType.kPropLamp, 1, ltype, wildWestEnv, "Prefabs/Props/CowboyObjects/pref_lamp");
+				AddPrefabFromResources(ObjectType.kPropStake, 1, ltype, wildWestEnv, "Prefabs/Props/CowboyObjects/pref_stake");
+				AddPrefabFromResources(ObjectType.kPropSkeleton, 1, ltype, wildWestEnv, "Prefabs/Props/CowboyObjects/prefSkeletonComplete");
+				AddPrefabFromResources(ObjectType.kPropSkull, 1, ltype, wildWestEnv, "Prefabs/Props/CowboyObjects/prefSkullComplete");
 
-				AddPrefabFromResources(ObjectType.kPropCactus, 1, ltype, westwernEnv, "Prefabs/Props/CowboyObjects/Cactus/cacti");
+				AddPrefabFromResources(ObjectType.kPropCactus, 1, ltype, wildWestEnv, "Prefabs/Props/CowboyObjects/Cactus/cacti");
 
-				AddPrefabFromResources(ObjectType.kPropLeather, 1, ltype, westwernEnv, "Prefabs/Props/CowboyObjects/prefLeatherComplete");
-				AddPrefabFromResources(ObjectType.kPropSaddle, 1, ltype, westwernEnv, "Prefabs/Props/CowboyObjects/pref_saddle");
-				AddPrefabFromResources(ObjectType.kPropBottles, 1, ltype, westwernEnv, "Prefabs/Props/CowboyObjects/pref_bottles");
+				AddPrefabFromResources(ObjectType.kPropLeather, 1, ltype, wildWestEnv, "Prefabs/Props/CowboyObjects/prefLeatherComplete");
+				AddPrefabFromResources(ObjectType.kPropSaddle, 1, ltype, wildWestEnv, "Prefabs/Props/CowboyObjects/pref_saddle");
+				AddPrefabFromResources(ObjectType.kPropBottles, 1, ltype, wildWestEnv, "Prefabs/Props/CowboyObjects/pref_bottles");
 
-				AddPrefabFromResources(ObjectType.kPropCactusSeedling, 1, ltype, westwernEnv, "Prefabs/Seedlings/prefCactusSeedling");
-				AddPrefabFromResources(ObjectType.kPropCactusSeedlingBag, 1, ltype, westwernEnv, "Prefabs/Seedlings/Bags/prefCactusBag");
+				AddPrefabFromResources(ObjectType.kPropCactusSeedling, 1, ltype, wildWestEnv, "Prefabs/Seedlings/prefCactusSeedling");
+				AddPrefabFromResources(ObjectType.kPropCactusSeedlingBag, 1, ltype, wildWestEnv, "Prefabs/Seedlings/Bags/prefCactusBag");
 
 				AddPrefabFromResources(ObjectType.kPropAnchor, 1, ltype, pirateEnv, "Prefabs/Props/PirateObjects/Anker");
 
@@ -311,7 +311,7 @@ public class ObjectPool
 				AddPrefabFromResources(ObjectType.kPropResurrection, 1,
 					ltype, "Prefabs/tombstone/pref_ResurrectionBeam");
 				AddPrefabFromResources(ObjectType.kPropTumbleweed, 1,
-					ltype, westwernEnv, "Prefabs/Props/CowboyObjects/pref_tumbleweed");
+					ltype, wildWestEnv, "Prefabs/Props/CowboyObjects/pref_tumbleweed");
 
 				AddPrefabFromResources(ObjectType.kRewardedVideoBalloon, 1,
 					stype, "Prefabs/Balloons/Rewarded_Video_Balloon");
