@@ -72,7 +72,7 @@ public class PhysicObject : MonoBehaviour, IResetable
 			// sin(pi + pi*t) + 1 is 1 at both edges and 0 in the middle, so the contact height is
 			// lowered by the full collisionSphere at the edges and not at all at the centre,
 			// giving a rounded underside.
-			float lowering = Mathf.Lerp(0f, this.collisionSphere, Mathf.Sin(3.14159274f + 3.14159274f * relativeX) + 1f);
+			float lowering = Mathf.Lerp(0f, this.collisionSphere, Mathf.Sin(Mathf.PI + Mathf.PI * relativeX) + 1f);
 			RaycastHit raycastHit;
 			float y = base.transform.position.y;
 			if (Physics.Raycast(base.transform.position + Vector3.up, Vector3.down, out raycastHit, 2f, LayerMask.GetMask(new string[]
@@ -239,7 +239,7 @@ public class PhysicObject : MonoBehaviour, IResetable
 				{
 					// Ground distance divided by circumference gives turns; times 360 gives
 					// degrees, halved here. Moving right gives a negative angle.
-					angle = (position.x - base.transform.position.x) / (6.28318548f * this.mCollider.bounds.extents.x) * 360f * 0.5f;
+					angle = (position.x - base.transform.position.x) / (2f * Mathf.PI * this.mCollider.bounds.extents.x) * 360f * 0.5f;
 				}
 				else
 				{
@@ -393,8 +393,8 @@ public class PhysicObject : MonoBehaviour, IResetable
 			float startX = Mathf.Lerp(min, max, (float)i / (float)segments);
 			float endX = Mathf.Lerp(min, max, (float)(i + 1) / (float)segments);
 			// Draws the same rounded collision profile used by GetCollisionHeight, in 12 segments.
-			float startY = Mathf.Lerp(y, topY, Mathf.Sin(3.14159274f + 3.14159274f * ((float)i / (float)segments)) + 1f);
-			float endY = Mathf.Lerp(y, topY, Mathf.Sin(3.14159274f + 3.14159274f * ((float)(i + 1) / (float)segments)) + 1f);
+			float startY = Mathf.Lerp(y, topY, Mathf.Sin(Mathf.PI + Mathf.PI * ((float)i / (float)segments)) + 1f);
+			float endY = Mathf.Lerp(y, topY, Mathf.Sin(Mathf.PI + Mathf.PI * ((float)(i + 1) / (float)segments)) + 1f);
 			Gizmos.DrawLine(new Vector3(startX, startY, base.transform.position.z), new Vector3(endX, endY, base.transform.position.z));
 		}
 	}

@@ -361,7 +361,7 @@ public class PopupDailyReward : Popup
 		// The integer division makes gems pair up in phase: positions 1 and 2 both start at (1 -
 		// 0.04) * pi, positions 3 and 4 at (1 - 0.08) * pi, and position 0 at pi. The mirrored
 		// gems on the left and right therefore bob together.
-		float timer = (1f - (float)((position + 1) / 2) * 0.04f) * 3.14159274f;
+		float timer = (1f - (float)((position + 1) / 2) * 0.04f) * Mathf.PI;
 		float duration = 1f;
 		float magnitude = 0.01f;
 		while (true)
@@ -370,7 +370,7 @@ public class PopupDailyReward : Popup
 			// The bob is a sine with a period of duration, here one second, and an amplitude of
 			// magnitude. It is driven by real time, so it keeps moving while the time scale is
 			// stopped.
-			gem.transform.localPosition = defaultGemheight + new Vector3(0f, magnitude * Mathf.Sin(timer / duration * 3.14159274f * 2f), 0f);
+			gem.transform.localPosition = defaultGemheight + new Vector3(0f, magnitude * Mathf.Sin(timer / duration * Mathf.PI * 2f), 0f);
 			yield return new WaitForEndOfFrame();
 		}
 	}

@@ -533,7 +533,7 @@ public class Tombstone : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 
         do {
             float range = (float) tries / (float) maxTries * 5f;
-            float angle = UnityEngine.Random.value * 3.14159274f * 2f;
+            float angle = UnityEngine.Random.value * Mathf.PI * 2f;
             targetPosition = location + new Vector3(Mathf.Cos(angle) * range, 0f, Mathf.Sin(angle) * range);
             // Keeps the stone at least one unit inside the world bounds. The world's y bound
             // limits the z axis.
