@@ -739,7 +739,7 @@ public abstract class Popup : MonoBehaviour, IBackButtonReceiver, INullableUnity
     /// <param name="callback">Callback.</param>
     /// <param name="parent">Parent.</param>
     protected static GameObject CreateCloseButton(Sprite icon, ButtonInputHandler.InputEndDelegate callback, Transform parent) {
-        GameObject backButton = BasicButton.CreateButton("Back-Button", icon, callback, parent, 12000, true);
+        GameObject backButton = BasicButton.CreateButton("Back-Button", icon, callback, parent, BasicButton.DEFAULT_PRIORITY, true);
         // A doubled collider gives the close button a bigger touch area than its sprite.
         backButton.GetComponent<BoxCollider>().size *= 2f;
         return backButton;

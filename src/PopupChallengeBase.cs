@@ -311,7 +311,7 @@ public abstract class PopupChallengeBase : Popup
 		    }
 	    };
 
-            GameObject buttonAccept = BasicButton.CreateButton("ButtonConfirm", PopupConfiguration.ButtonAccept(), action, containerObject.transform, 12000f, true);
+            GameObject buttonAccept = BasicButton.CreateButton("ButtonConfirm", PopupConfiguration.ButtonAccept(), action, containerObject.transform, BasicButton.DEFAULT_PRIORITY, true);
 
             buttonAccept.transform.parent = containerObject.transform;
 
@@ -360,7 +360,7 @@ public abstract class PopupChallengeBase : Popup
 		    };
 		    PopupQueue.CreatePopup<PopupYesNo>(param);
         };
-            GameObject buttonRemove = BasicButton.CreateButton("ButtonRemove", PopupConfiguration.ButtonDustBin(), delegateRemove, containerObject.transform, 12000f, true);
+            GameObject buttonRemove = BasicButton.CreateButton("ButtonRemove", PopupConfiguration.ButtonDustBin(), delegateRemove, containerObject.transform, BasicButton.DEFAULT_PRIORITY, true);
             
             buttonRemove.transform.parent = containerObject.transform;
             

@@ -200,7 +200,7 @@ public class PopupDailyReward : Popup
 		this.mPlayButton = BasicButton.CreateButton("ButtonDoubleReward", PopupConfiguration.DailyRewardDoubleButton(), delegate
 		{
 			this.ShowInterstitial();
-		}, buttonCarrier.transform, 12000f, true);
+		}, buttonCarrier.transform, BasicButton.DEFAULT_PRIORITY, true);
 		this.mPlayButton.transform.parent = buttonCarrier.transform;
 		this.mPlayButton.transform.localScale = Vector3.one * 0.25f;
 		this.mPlayButton.transform.localPosition = Vector3.zero;
@@ -240,7 +240,7 @@ public class PopupDailyReward : Popup
 		GameObject buttonYes = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), delegate()
 		{
 			base.StartCoroutine(this.ClosePopupWithMessage());
-		}, buttonRoot.transform, 12000f, true);
+		}, buttonRoot.transform, BasicButton.DEFAULT_PRIORITY, true);
 		buttonYes.transform.parent = buttonRoot.transform;
 		buttonYes.transform.localScale = Vector3.one * height / buttonYes.GetComponent<Renderer>().bounds.size.y;
 		buttonYes.transform.localPosition = new Vector3(popupSize.x * 0.375f, 0f, -1f);

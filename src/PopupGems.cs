@@ -38,7 +38,7 @@ public class PopupGems : Popup
 				}
 				popup.ClosePopup();
 			}
-		}, popup.transform, 12000f, true);
+		}, popup.transform, BasicButton.DEFAULT_PRIORITY, true);
 		ResourceShopLayout layout = shop.GetComponent<ResourceShopLayout>();
 		layout.Initialize(new ResourceShopLayout.ResourceShopLayoutData(shopParent.transform.position, new Vector3(shopWidth, ScreenHelper.GetScreenWorldHeight(true), 0f), popup, buttonGO, Resource.Gem));
 		// Scaled after Initialize, by the available screen height.

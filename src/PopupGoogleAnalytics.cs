@@ -81,12 +81,12 @@ public class PopupGoogleAnalytics : PopupYesNoText
 	{
 		GameObject buttonRoot = new GameObject("ButtonRoot");
 		float margin = 0.125f;
-		GameObject buttonNo = BasicButton.CreateButton("ButtonNo", PopupConfiguration.ButtonIconCancel(), ClosePopupWithCallback(negativeCallback), buttonRoot.transform, 12000f, true);
+		GameObject buttonNo = BasicButton.CreateButton("ButtonNo", PopupConfiguration.ButtonIconCancel(), ClosePopupWithCallback(negativeCallback), buttonRoot.transform, BasicButton.DEFAULT_PRIORITY, true);
 		buttonNo.transform.parent = buttonRoot.transform;
 		// Scaled so the rendered height equals the height argument.
 		buttonNo.transform.localScale = Vector3.one * height / buttonNo.GetComponent<Renderer>().bounds.size.y;
 		buttonNo.transform.localPosition = new Vector3((0f - popupSize.x) * 0.5f + buttonNo.GetComponent<Renderer>().bounds.extents.x + margin, 0f, -1f);
-		GameObject buttonYes = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), ClosePopupWithCallback(positiveCallback), buttonRoot.transform, 12000f, true);
+		GameObject buttonYes = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), ClosePopupWithCallback(positiveCallback), buttonRoot.transform, BasicButton.DEFAULT_PRIORITY, true);
 		buttonYes.transform.parent = buttonRoot.transform;
 		buttonYes.transform.localScale = Vector3.one * height / buttonYes.GetComponent<Renderer>().bounds.size.y;
 		// Uses the No button's extents, so the Yes button's position relies on both buttons being

@@ -37,7 +37,7 @@ public class PopupNotifications : PopupSettingsPage
 
 		GameObject ok = new GameObject("Ok");
 		ok.transform.SetParent(container.transform);
-		BasicButton.CreateButton("ok", PopupConfiguration.ButtonAccept(), popup.OnCloseButton, ok.transform, 12000f, true);
+		BasicButton.CreateButton("ok", PopupConfiguration.ButtonAccept(), popup.OnCloseButton, ok.transform, BasicButton.DEFAULT_PRIORITY, true);
 		ok.transform.localScale = Vector3.one * 0.275f;
 		ok.transform.localPosition = new Vector3(size.x * 0.5f, 0.225f, -2f);
 

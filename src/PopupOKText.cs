@@ -59,7 +59,7 @@ public class PopupOKText : Popup
 		textCarrier.transform.localPosition = new Vector3(0f, -currentHeight - textHeight * 0.5f, -1f);
 		currentHeight += textHeight + DEFAULT_PADDING;
 
-		GameObject button = BasicButton.CreateButton("ButtonOK", PopupConfiguration.ButtonAccept(), popup.OnConfirm, root.transform, 12000f, true);
+		GameObject button = BasicButton.CreateButton("ButtonOK", PopupConfiguration.ButtonAccept(), popup.OnConfirm, root.transform, BasicButton.DEFAULT_PRIORITY, true);
 		button.transform.parent = root.transform;
 		float buttonSize = button.GetComponent<Renderer>().bounds.size.y;
 		button.transform.localScale = Vector3.one * (buttonSize > Mathf.Epsilon ? BUTTON_HEIGHT / buttonSize : 1f);

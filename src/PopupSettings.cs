@@ -325,7 +325,7 @@ public class PopupSettings : Popup
 				"button_stats",
 				PopupConfiguration.ButtonStats(),
 				OpenStatisticsPopup,
-				root.transform, 12000,
+				root.transform, BasicButton.DEFAULT_PRIORITY,
 				true);
 			// The main menu has no home button, so its first left button starts lower, at 0.85 of
 			// a scaled button height, lining up with the info button on the right. The in-game
@@ -340,7 +340,7 @@ public class PopupSettings : Popup
 				"button_notify",
 				PopupConfiguration.ButtonNotifications(),
 				OpenNotificationsPopup,
-				root.transform, 12000,
+				root.transform, BasicButton.DEFAULT_PRIORITY,
 				true);
 			btnOffsetY -= 0.5f * defaultButtonSize.y * scale + distanceButton * 0.775f;
 			buttonNotifications.transform.parent = root.transform;
@@ -353,7 +353,7 @@ public class PopupSettings : Popup
 				"button_home",
 				PopupConfiguration.ButtonHome(),
 				OpenMainMenu,
-				root.transform, 12000,
+				root.transform, BasicButton.DEFAULT_PRIORITY,
 				true);
 			btnOffsetY = -defaultButtonSize.y * scale * 0.3f;
 			buttonHomomenu.transform.parent = root.transform;
@@ -364,7 +364,7 @@ public class PopupSettings : Popup
 				"button_stats",
 				PopupConfiguration.ButtonStats(),
 				OpenStatisticsPopup,
-				root.transform, 12000,
+				root.transform, BasicButton.DEFAULT_PRIORITY,
 				true);
 			btnOffsetY -= 0.5f * defaultButtonSize.y * scale + distanceButton * 0.7f;
 			buttonStats.transform.parent = root.transform;
@@ -374,7 +374,7 @@ public class PopupSettings : Popup
 				"button_notify",
 				PopupConfiguration.ButtonNotifications(),
 				OpenNotificationsPopup,
-				root.transform, 12000,
+				root.transform, BasicButton.DEFAULT_PRIORITY,
 				true);
 			btnOffsetY -= 0.5f * defaultButtonSize.y * scale + distanceButton * 0.7f;
 			buttonNotifications.transform.parent = root.transform;
@@ -420,7 +420,7 @@ public class PopupSettings : Popup
 				"button_leaderboard",
 				PopupConfiguration.ButtonAppleLeaderboard(),
 				OpenLeaderbord,
-				root.transform, 12000,
+				root.transform, BasicButton.DEFAULT_PRIORITY,
 				true);
 			buttonLeaderboard.transform.parent = root.transform;
 			buttonLeaderboard.transform.localPosition = new Vector3(0.5f * size.x - defaultButtonSize.x / 2f * scale - sizeOfBorder / scale - 0.75f * distanceButton, size.y * (buttonPosY) + defaultButtonSize.y / 2f * scale , -0.15f);
@@ -430,7 +430,7 @@ public class PopupSettings : Popup
 				"button_achievements",
 				PopupConfiguration.ButtonAppleAchievements(),
 				OpenAchievements,
-				root.transform, 12000,
+				root.transform, BasicButton.DEFAULT_PRIORITY,
 				true);
 			buttonAchievements.transform.parent = root.transform;
 			buttonAchievements.transform.localPosition = new Vector3(0.5f * size.x + defaultButtonSize.x / 2f * scale + sizeOfBorder / scale + 0.75f * distanceButton, size.y * (buttonPosY) + defaultButtonSize.y / 2f * scale , -0.15f);
@@ -461,7 +461,7 @@ public class PopupSettings : Popup
 				"button_leaderboard",
 				PopupConfiguration.ButtonGoogleLeaderboard(),
 				OpenLeaderbord,
-				root.transform, 12000,
+				root.transform, BasicButton.DEFAULT_PRIORITY,
 				true);
 			
 			// The Play Services buttons are placed using each button's own renderer bounds rather
@@ -478,7 +478,7 @@ public class PopupSettings : Popup
 				"button_achievements",
 				PopupConfiguration.ButtonGoogleAchievements(),
 				OpenAchievements,
-				root.transform, 12000,
+				root.transform, BasicButton.DEFAULT_PRIORITY,
 				true);
 			
 			buttonAchievements.transform.parent = root.transform;
@@ -490,7 +490,7 @@ public class PopupSettings : Popup
 				"button_quests",
 				PopupConfiguration.ButtonGoogleQuests(),
 				OpenQuests,
-				root.transform, 12000,
+				root.transform, BasicButton.DEFAULT_PRIORITY,
 				true);
 			buttonQuests.transform.parent = root.transform;
 			posX = 0.5f * size.x + buttonQuests.GetComponent<Renderer>().bounds.size.x / 2f * scale + sizeOfBorder / scale + (hasCloudSave ? 0.5f : 1.1f) * distanceButton;
@@ -503,7 +503,7 @@ public class PopupSettings : Popup
 					"button_saved_games",
 					PopupConfiguration.ButtonGoogleSavedGames(),
 					OpenCloudStorage,
-					root.transform, 12000,
+					root.transform, BasicButton.DEFAULT_PRIORITY,
 					true);
 				
 				buttonGameSave.transform.parent = root.transform;
@@ -540,7 +540,7 @@ public class PopupSettings : Popup
 			"button_info",
 			PopupConfiguration.ButtonInfo(),
 			OpenInfoPopup,
-			root.transform, 12000,
+			root.transform, BasicButton.DEFAULT_PRIORITY,
 			true);
 		
 		Renderer iconRenderer = buttonInfo.GetComponent<Renderer>();
@@ -570,7 +570,7 @@ public class PopupSettings : Popup
 				"button_cheats",
 				PopupConfiguration.LockIcon(),
 				OpenCheats,
-				root.transform, 12000,
+				root.transform, BasicButton.DEFAULT_PRIORITY,
 				true);
 			buttonCheat.transform.parent = root.transform;
 			buttonCheat.transform.localPosition = new Vector3(size.x - 0.75f * defaultButtonSize.x * scale - sizeOfBorder / scale - distanceButton + borderDistance * 0.05f, -0.5f * defaultButtonSize.y * scale * 0.75f, -0.1f);
@@ -581,7 +581,7 @@ public class PopupSettings : Popup
 			"button_help",
 			PopupConfiguration.ButtonHelp(),
 			OpenHelpPopup,
-			root.transform, 12000,
+			root.transform, BasicButton.DEFAULT_PRIORITY,
 			true);
 		
 		posOffset -= (isMainMenu ? 0.5f * defaultButtonSize.y * scale + distanceButton * 0.8f : 0.5f * defaultButtonSize.y * scale + distanceButton * 0.7f);

@@ -36,7 +36,7 @@ public class PopupStorageIncrease : Popup
 			{
 				popup.ClosePopup();
 			}
-		}, popup.transform, 12000f, true);
+		}, popup.transform, BasicButton.DEFAULT_PRIORITY, true);
 
 		UpgradeStorageSpaceLayout layout = layoutObject.GetComponent<UpgradeStorageSpaceLayout>();
 		if (layout == null)

@@ -81,12 +81,12 @@ public class PopupYesNo : Popup
 		GameObject buttonRoot = new GameObject("ButtonRoot");
 		float margin = 0.125f;
 
-		GameObject buttonNo = BasicButton.CreateButton("ButtonNo", PopupConfiguration.ButtonIconCancel(), ClosePopupWithCallback(negativeCallback), buttonRoot.transform, 12000f, true);
+		GameObject buttonNo = BasicButton.CreateButton("ButtonNo", PopupConfiguration.ButtonIconCancel(), ClosePopupWithCallback(negativeCallback), buttonRoot.transform, BasicButton.DEFAULT_PRIORITY, true);
 		buttonNo.transform.parent = buttonRoot.transform;
 		buttonNo.transform.localScale = Vector3.one * GetButtonScale(buttonNo, height);
 		buttonNo.transform.localPosition = new Vector3(-popupSize.x * 0.5f + buttonNo.GetComponent<Renderer>().bounds.extents.x + margin, 0f, -1f);
 
-		GameObject buttonYes = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), ClosePopupWithCallback(positiveCallback), buttonRoot.transform, 12000f, true);
+		GameObject buttonYes = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), ClosePopupWithCallback(positiveCallback), buttonRoot.transform, BasicButton.DEFAULT_PRIORITY, true);
 		buttonYes.transform.parent = buttonRoot.transform;
 		buttonYes.transform.localScale = Vector3.one * GetButtonScale(buttonYes, height);
 		buttonYes.transform.localPosition = new Vector3(popupSize.x * 0.5f - buttonYes.GetComponent<Renderer>().bounds.extents.x - margin, 0f, -1f);
