@@ -413,7 +413,7 @@ public class FlockSheep : MonoBehaviour, IResetable, IPoolable {
 				// A value only competes for most-important while it is not rising, so a need
 				// already being met never steals the bubble. A critical value below -50 also beats
 				// a lower non-critical one.
-				if (sheepValue.value < mostImportantValue.value || (sheepValue is CriticalSheepValue && !(mostImportantValue is CriticalSheepValue) && sheepValue.value < -50.0f)) {
+				if (sheepValue.value < mostImportantValue.value || (sheepValue is CriticalSheepValue && !(mostImportantValue is CriticalSheepValue) && sheepValue.value < SheepValue.LIMIT_LOW)) {
 					mostImportantValue = sheepValue;
 				}
 			} 
@@ -421,7 +421,7 @@ public class FlockSheep : MonoBehaviour, IResetable, IPoolable {
 			// Reaching -50 or above counts as the need met; the slot is released and may grant the
 			// need-resolved bonuses.
 			if(sheepValue.hasAttentionSlot) {
-				if (sheepValue.value >= -50.0f) {
+				if (sheepValue.value >= SheepValue.LIMIT_LOW) {
 					ReleaseAttentionSlot(attentionValue);
 				}
 			}
@@ -475,7 +475,7 @@ public class FlockSheep : MonoBehaviour, IResetable, IPoolable {
 		}
 
         // Sheep slowly recovers until needs alarm is off
-	    if (positiveHealthChange == 0 && health.value < -50) {
+	    if (positiveHealthChange == 0 && health.value < SheepValue.LIMIT_LOW) {
 	        health.value += 0.5f * Time.deltaTime;
 	    }
 
@@ -513,8 +513,8 @@ public class FlockSheep : MonoBehaviour, IResetable, IPoolable {
 
 		// Do not request another slot, if attention slot is busy or below alarm,
 		// unless it is even worse than the current one
-		if(!mThoughtBubbleProhibited && mostImportantValue.value < -50.0f && !mostImportantValue.hasAttentionSlot) {
-			if(attentionValue == null || mostImportantValue.value < -60.0f) {
+		if(!mThoughtBubbleProhibited && mostImportantValue.value < SheepValue.LIMIT_LOW && !mostImportantValue.hasAttentionSlot) {
+			if(attentionValue == null || mostImportantValue.value < SheepValue.LIMIT_VERY_LOW) {
 				RequestAttentionSlot(mostImportantValue);
 			}
 		}
@@ -534,7 +534,7 @@ public class FlockSheep : MonoBehaviour, IResetable, IPoolable {
 
 		// Called every frame at -80 or below; KillSheep guards itself with mSheepIsAboutToDie so
 		// only one death runs.
-		if(health.value <= -80.0f) {
+		if(health.value <= SheepValue.LIMIT_LETHAL) {
 			StartCoroutine(KillSheep());
 		}
 	}
@@ -564,7 +564,7 @@ public class FlockSheep : MonoBehaviour, IResetable, IPoolable {
 		while(stateMachine.GetCurrentState() != null && !stateMachine.GetCurrentState().CanBeAborted(ISheepState.AbortType.kAbortByState)) {
 			yield return new WaitForSeconds(2.0f);
 
-			if(health.value > -80.0f) {
+			if(health.value > SheepValue.LIMIT_LETHAL) {
 				// Health was ok, don't kill
 				mSheepIsAboutToDie = false;
 				yield break;
@@ -579,7 +579,7 @@ public class FlockSheep : MonoBehaviour, IResetable, IPoolable {
 
 	void RequestAttentionSlot(SheepValue sheepValue) {
 		// A value below -60 or one that harms health asks for the slot with priority.
-		sheepValue.hasAttentionSlot = mFlockManager.RequestSlot(this, sheepValue.value < -60.0f || sheepValue.healthChange < 0.0f);
+		sheepValue.hasAttentionSlot = mFlockManager.RequestSlot(this, sheepValue.value < SheepValue.LIMIT_VERY_LOW || sheepValue.healthChange < 0.0f);
 
 		if(sheepValue.hasAttentionSlot) {
 
@@ -610,7 +610,7 @@ public class FlockSheep : MonoBehaviour, IResetable, IPoolable {
 
 			// check if we really met the need
 			if(sheepValue.valueInLastFrame < sheepValue.value) {
-				if (health.value < -60.0f) {
+				if (health.value < SheepValue.LIMIT_VERY_LOW) {
 					health.value += HEALTH_BONUS_NEEDRESOLVED;
 				}
 
@@ -660,10 +660,10 @@ public class FlockSheep : MonoBehaviour, IResetable, IPoolable {
 			mThoughtBubble.SetFlip(transform.localScale.x < 0.0f);
 
 			if(attentionValue != null) {
-				if(attentionValue.healthChange < 0.0f && health.value <= -50f && !alarm) {
+				if(attentionValue.healthChange < 0.0f && health.value <= SheepValue.LIMIT_LOW && !alarm) {
 					alarm = true;
 					mThoughtBubble.SetAlarm(alarm);
-				} else if(alarm && health.value > -50f) {
+				} else if(alarm && health.value > SheepValue.LIMIT_LOW) {
 					alarm = false;
 					mThoughtBubble.SetAlarm(alarm);
 				}
@@ -791,13 +791,13 @@ public class FlockSheep : MonoBehaviour, IResetable, IPoolable {
 	}
 
 	public bool CanSpawnHappyStar() {
-		float needLimit = -50.0f;
+		float needLimit = SheepValue.LIMIT_LOW;
 
 		return mood > 50.0f && food.value >= needLimit && water.value >= needLimit && heat.value >= needLimit && energy.value >= needLimit && poison.value >= needLimit && health.value >= needLimit;
 	}
 
 	public bool HasNeeds() {
-		float needLimit = -50.0f;
+		float needLimit = SheepValue.LIMIT_LOW;
 
 		return food.value < needLimit || water.value < needLimit || love.value < needLimit || heat.value < needLimit || energy.value < needLimit || poison.value < needLimit || health.value < needLimit;
 	}

@@ -240,7 +240,7 @@ public class PlanController : MonoBehaviour, IItemUser, IPoolable
 				case FlockSheep.Needs.kEnergy:
 					// Energy and play only start a plan below -60 and -50; otherwise the next need
 					// is tried.
-					if( mSheep.energy.value < -60 )
+					if( mSheep.energy.value < SheepValue.LIMIT_VERY_LOW )
 					{
 						StartNewPlan<PlanSleep>();
 						return true;
@@ -253,7 +253,7 @@ public class PlanController : MonoBehaviour, IItemUser, IPoolable
 						( PlanController x ) => { return CheckLoveValue( x ) && CheckGender( x, mSheep.gender ); } );
 					return true;
 				case FlockSheep.Needs.kPlay:
-					if( mSheep.playValue.value < -50 )
+					if( mSheep.playValue.value < SheepValue.LIMIT_LOW )
 					{
 						StartNewPlan<PlanPlayWithToy>();
 						return true;
@@ -643,7 +643,7 @@ public class PlanController : MonoBehaviour, IItemUser, IPoolable
 	public bool CheckLoveValue(PlanController pc)
 	{
 		// Love is ready below -50.
-		return pc.mSheep.love.value < -50;
+		return pc.mSheep.love.value < SheepValue.LIMIT_LOW;
 	}
 
 	public bool CheckGender(PlanController pc, FlockSheep.SheepGender gender)

@@ -130,7 +130,7 @@ public class StateFlashed : ISheepState
 
             // Health at -80 or less makes the strike fatal. Otherwise the sheep lands with the
             // lightning animation.
-            if (mFlockSheep.health.value <= -80)
+            if (mFlockSheep.health.value <= SheepValue.LIMIT_LETHAL)
             {
                 mFlockSheep.wasKilledByFlash = true;
 
