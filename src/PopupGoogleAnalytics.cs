@@ -16,10 +16,8 @@ public class PopupGoogleAnalytics : PopupYesNoText
 		}
 		Vector2 size = new Vector2(2f, 2f);
 		int layer = LayerMask.NameToLayer("UI");
-		float padding = 0.06f;
 		// currentHeight starts at one gap of 0.06 as top padding.
-		float currentHeight = padding;
-		float borderDistance = 0.4f;
+		float currentHeight = DEFAULT_PADDING;
 		GameObject root = new GameObject("PopupRoot");
 		PopupGoogleAnalytics popup = root.AddComponent<PopupGoogleAnalytics>();
 		popup.mPauseGame = param.ShouldPause;
@@ -30,7 +28,7 @@ public class PopupGoogleAnalytics : PopupYesNoText
 		// Children are placed by their centre, so each one moves down by the running total plus
 		// half its own height.
 		headline.transform.localPosition = new Vector3(0f, 0f - currentHeight - height * 0.5f, -1f);
-		currentHeight += height + padding;
+		currentHeight += height + DEFAULT_PADDING;
 		height = 0.7f;
 		GameObject textCarrier = new GameObject("textCarrier");
 		textCarrier.transform.parent = root.transform;
@@ -42,15 +40,15 @@ public class PopupGoogleAnalytics : PopupYesNoText
 		// read from the renderer bounds afterwards.
 		Popup.FitTextBoxInSpace(cCText, size.x * 0.8f, height, FONT_SIZE_TEXT);
 		textCarrier.transform.localPosition = new Vector3(0f, 0f - currentHeight - cCText.GetComponent<Renderer>().bounds.size.y * 0.5f, -1f);
-		currentHeight += cCText.GetComponent<Renderer>().bounds.size.y + padding;
-		GameObject buttons = popup.GetButtons(size, 0.25f, param.CallbackCancel, param.CallbackConfirm, param.ShouldPause, borderDistance);
+		currentHeight += cCText.GetComponent<Renderer>().bounds.size.y + DEFAULT_PADDING;
+		GameObject buttons = popup.GetButtons(size, BUTTON_HEIGHT, param.CallbackCancel, param.CallbackConfirm, param.ShouldPause, BACKGROUND_BORDER);
 		buttons.transform.parent = root.transform;
-		height = 0.25f;
+		height = BUTTON_HEIGHT;
 		buttons.transform.localPosition = new Vector3(0f, 0f - currentHeight - height * 0.5f, -1.1f);
-		currentHeight += height + padding;
+		currentHeight += height + DEFAULT_PADDING;
 		// A second gap adds bottom padding below the buttons.
-		currentHeight += padding;
-		GameObject background = popup.CreateBackground(new Vector2(size.x, currentHeight), borderDistance);
+		currentHeight += DEFAULT_PADDING;
+		GameObject background = popup.CreateBackground(new Vector2(size.x, currentHeight), BACKGROUND_BORDER);
 		background.transform.parent = root.transform;
 		// The background is placed from its corner, so x shifts by half the width and y by the
 		// full height.

@@ -17,12 +17,9 @@ public class PopupIncreasePasture : PopupYesNoPrice
         Vector2 size = DEFAULT_SIZE;
         int     UI_LAYER = LayerMask.NameToLayer("UI");
         
-        // The default padding.
-        float   DEFAULT_PADDING = 0.06f;
         // Working variables for dynamically storing the current height to work with by determining size of elements in y-direction.
         // Accumulate and add to size when creating the background to make it fit exactly.
         float   currentHeight   = DEFAULT_PADDING;
-        float   percentage      = 0.4f;
         
         // Main GameObject.
         GameObject root = new GameObject("PopupRoot");
@@ -52,9 +49,9 @@ public class PopupIncreasePasture : PopupYesNoPrice
         priceTag.transform.parent = root.transform;
 
         // Buttons.
-        GameObject buttons = script.GetButtons(size, 0.25f, param.CallbackCancel, param.CallbackConfirm, param.ShouldPause, percentage);
+        GameObject buttons = script.GetButtons(size, BUTTON_HEIGHT, param.CallbackCancel, param.CallbackConfirm, param.ShouldPause, BACKGROUND_BORDER);
         buttons.transform.parent = root.transform;
-        headerHeight = 0.25f;
+        headerHeight = BUTTON_HEIGHT;
         // The button row is as tall as the taller of the buttons (0.25) and the price tag.
         buttons.transform.localPosition = new Vector3(0.0f, -currentHeight - (Mathf.Max(headerHeight, priceTagHeight) * 0.5f), -1.1f);
         currentHeight += Mathf.Max(headerHeight, priceTagHeight) + DEFAULT_PADDING;
@@ -70,7 +67,7 @@ public class PopupIncreasePasture : PopupYesNoPrice
         currentHeight += 1.0f * DEFAULT_PADDING;
 
         // Background.
-        GameObject background = script.CreateBackground(new Vector2(size.x, currentHeight), percentage);
+        GameObject background = script.CreateBackground(new Vector2(size.x, currentHeight), BACKGROUND_BORDER);
         background.transform.parent = root.transform;
         // The background's origin is its bottom-left corner, so it is shifted left by half the
         // width and down by the full height.

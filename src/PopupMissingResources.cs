@@ -69,9 +69,7 @@ public class PopupMissingResources : PopupYesNoPriceText
 		}
 		Vector2 size = new Vector2(DEFAULT_SIZE.x, DEFAULT_SIZE.y);
 		int layer = LayerMask.NameToLayer("UI");
-		float nextHeight = 0.06f;
-		float previousY = nextHeight;
-		float background_offset = 0.4f;
+		float previousY = DEFAULT_PADDING;
 		GameObject newPopup = new GameObject("PopupRoot");
 		PopupMissingResources popup = newPopup.AddComponent<PopupMissingResources>();
 		popup.mPauseGame = param.ShouldPause;
@@ -82,39 +80,39 @@ public class PopupMissingResources : PopupYesNoPriceText
 		headLine.transform.localPosition = new Vector3(0f, 0f - previousY - height * 0.5f, -1f);
 		// previousY accumulates the used height from the top; each element is placed at -previousY
 		// minus half its own height.
-		previousY += height + nextHeight * DEFAULT_BORDER_VALUE_WITH_CLOSE_BUTTON;
+		previousY += height + DEFAULT_PADDING * DEFAULT_BORDER_VALUE_WITH_CLOSE_BUTTON;
 		float resourceHeight = 0.15f;
 		GameObject missingResourcesBox =
 			popup.CreateMissingResourcesBox(new Vector2(size.x * 0.5f, resourceHeight), param.MissingResources);
 		missingResourcesBox.transform.parent = newPopup.transform;
 		missingResourcesBox.transform.localPosition =
 			new Vector3(0f - size.x * 0.25f, 0f - previousY - resourceHeight, -0.1f);
-		previousY += resourceHeight + nextHeight;
+		previousY += resourceHeight + DEFAULT_PADDING;
 		GameObject description = popup.CreateDescription(size, param.Text);
 		description.transform.parent = newPopup.transform;
 		height = description.GetComponentInChildren<Renderer>().bounds.size.y;
 		description.transform.localPosition = new Vector3(0f, 0f - previousY - height * 0.5f, -1f);
-		previousY += height + nextHeight;
+		previousY += height + DEFAULT_PADDING;
 		float priceHeight = 0f;
 		GameObject priceTag = popup.CreatePriceTag(param.Prices, out priceHeight);
 		priceTag.transform.parent = newPopup.transform;
 		GameObject buttons =
-			popup.GetButtons(size, 0.25f, param.CallbackCancel, param.CallbackConfirm, param.ShouldPause,
-				background_offset);
+			popup.GetButtons(size, BUTTON_HEIGHT, param.CallbackCancel, param.CallbackConfirm, param.ShouldPause,
+				BACKGROUND_BORDER);
 		buttons.transform.parent = newPopup.transform;
-		height = 0.25f;
+		height = BUTTON_HEIGHT;
 		// The button row is as tall as the larger of the buttons (0.25) and the price tag, so a
 		// tall price tag pushes the following content down.
 		buttons.transform.localPosition = new Vector3(0f, 0f - previousY - Mathf.Max(height, priceHeight) * 0.5f, -1.1f);
-		previousY += Mathf.Max(height, priceHeight) + nextHeight;
+		previousY += Mathf.Max(height, priceHeight) + DEFAULT_PADDING;
 		// The price tag is centred between the first two buttons, so this assumes GetButtons
 		// creates at least two ButtonInputHandlers.
 		ButtonInputHandler[] componentsInChildren = buttons.GetComponentsInChildren<ButtonInputHandler>();
 		Vector3 position = (componentsInChildren[0].transform.position + componentsInChildren[1].transform.position) *
 		                   0.5f;
 		priceTag.transform.position = position;
-		previousY += nextHeight;
-		GameObject background = popup.CreateBackground(new Vector2(size.x, previousY), background_offset);
+		previousY += DEFAULT_PADDING;
+		GameObject background = popup.CreateBackground(new Vector2(size.x, previousY), BACKGROUND_BORDER);
 		background.transform.parent = newPopup.transform;
 		background.transform.localPosition = new Vector3(0f - size.x * 0.5f, 0f - previousY, 0f);
 		// The background renderer serves as the area that blocks input to things behind the popup.
