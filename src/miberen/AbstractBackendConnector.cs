@@ -59,7 +59,7 @@ namespace miberen {
 		/// The module's backend data as a native map, to hand it to a native call.
 		/// </summary>
 		protected AndroidJavaObject convertDictionary(Dictionary<string, string> data) {
-			AndroidJavaObject map = new AndroidJavaObject("HashMap");
+			AndroidJavaObject map = new AndroidJavaObject("java.util.HashMap");
 			if (data != null) {
 				foreach (KeyValuePair<string, string> entry in data) {
 					map.Call<string>("put", entry.Key, entry.Value);
