@@ -121,13 +121,13 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		AddButtonComponents(mRoot, OnClicked);
 		// Bottom-left corner of the box relative to the centred root; StretchBox is positioned
 		// from that corner.
-		Vector3 vector = new Vector3((0f - mUsedSize.x) * 0.5f, (0f - mUsedSize.y) * 0.5f + heightOffset, 0f);
+		Vector3 corner = new Vector3((0f - mUsedSize.x) * 0.5f, (0f - mUsedSize.y) * 0.5f + heightOffset, 0f);
 		// One material copy is shared by both boxes, so a per-box colour must go through SetColor
 		// rather than the material.
 		Material material = new Material(defaultMaterial);
 		StretchBox stretchBox = new StretchBox(mUsedSize.x, mUsedSize.y, borderSize, this.stretchBoxBackground, material);
 		stretchBox.gameObject.transform.parent = mRoot.transform;
-		stretchBox.gameObject.transform.localPosition = vector;
+		stretchBox.gameObject.transform.localPosition = corner;
 		stretchBox.gameObject.layer = mRoot.layer;
 		if (grayedOut)
 		{
@@ -135,7 +135,7 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		}
 		stretchBox = new StretchBox(mUsedSize.x, mUsedSize.y, borderSize, this.stretchBox, material);
 		stretchBox.gameObject.transform.parent = mRoot.transform;
-		stretchBox.gameObject.transform.localPosition = vector + Vector3.back * 0.05f;
+		stretchBox.gameObject.transform.localPosition = corner + Vector3.back * 0.05f;
 		stretchBox.gameObject.layer = mRoot.layer;
 		Color color = backgroundColor;
 		if (grayedOut)
@@ -143,11 +143,11 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 			color = GrayOutColor(color);
 		}
 		stretchBox.SetColor(color);
-		CreateTitle(mRoot, vector, graphicsForResource, grayedOut);
-		CreateContent(mRoot, vector, graphicsForResource, grayedOut);
+		CreateTitle(mRoot, corner, graphicsForResource, grayedOut);
+		CreateContent(mRoot, corner, graphicsForResource, grayedOut);
 		if (!grayedOut)
 		{
-			CreatePriceBox(mRoot, vector, buttonSize);
+			CreatePriceBox(mRoot, corner, buttonSize);
 		}
 		if (mScaleAction != null)
 		{
@@ -190,32 +190,32 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 
 	private void CreateTitle(GameObject root, Vector3 rootPosition, ResourceDisplay.ResourceGraphics resourceData, bool grayScaled)
 	{
-		GameObject val = new GameObject("Title");
-		val.transform.parent = root.transform;
-		val.transform.localPosition = new Vector3(rootPosition.x + mUsedSize.x * 0.5f, rootPosition.y + mUsedSize.y + textHeightOffset, -0.25f);
-		val.layer = root.layer;
+		GameObject title = new GameObject("Title");
+		title.transform.parent = root.transform;
+		title.transform.localPosition = new Vector3(rootPosition.x + mUsedSize.x * 0.5f, rootPosition.y + mUsedSize.y + textHeightOffset, -0.25f);
+		title.layer = root.layer;
 		string text = Language.Get(resourceData.storageTitle);
 		string stringWithParams = Language.GetStringWithParams("T_STORAGE_UPGRADE", "type", text);
 		// For a custom resource the raw title is shown and the formatted upgrade string is not;
 		// the swap keeps a single CreateText call.
 		if (useCustomResource)
 		{
-			string text2 = text;
+			string swap = text;
 			text = stringWithParams;
-			stringWithParams = text2;
+			stringWithParams = swap;
 		}
-		CCText cCText = Helper.CreateText(val, resourceData.textMaterial, stringWithParams);
+		CCText cCText = Helper.CreateText(title, resourceData.textMaterial, stringWithParams);
 		// Text is shrunk to fit the inner width between the margins, capped at 0.25 high.
-		val.transform.localScale = GetTextScale(cCText, mUsedSize.x - margin * 2f, 0.25f);
+		title.transform.localScale = GetTextScale(cCText, mUsedSize.x - margin * 2f, 0.25f);
 		if (grayScaled)
 		{
 			((Component)cCText).GetComponent<Renderer>().material = GlobalGameObjects.ResourceDisplay.materialButtonTitle;
-			Helper.CreateTextShadow(val, shadowMaterial, new Vector2(0.001f, -0.03f));
+			Helper.CreateTextShadow(title, shadowMaterial, new Vector2(0.001f, -0.03f));
 		}
 		else
 		{
-			Helper.CreateTextBackground(val, backgroundMaterial, 0f);
-			Helper.CreateTextShadow(val, shadowMaterial, new Vector2(0f, -0.03f));
+			Helper.CreateTextBackground(title, backgroundMaterial, 0f);
+			Helper.CreateTextShadow(title, shadowMaterial, new Vector2(0f, -0.03f));
 		}
 	}
 
@@ -225,11 +225,11 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 	/// </summary>
 	private Color GrayOutColor(Color c)
 	{
-		Vector3 val = new Vector3(0.3f, 0.59f, 0.11f);
-		float num = Vector3.Dot(new Vector3(c.r, c.g, c.b), val);
-		c.r = num;
-		c.g = num;
-		c.b = num;
+		Vector3 luminanceWeights = new Vector3(0.3f, 0.59f, 0.11f);
+		float luminance = Vector3.Dot(new Vector3(c.r, c.g, c.b), luminanceWeights);
+		c.r = luminance;
+		c.g = luminance;
+		c.b = luminance;
 		return c;
 	}
 
@@ -238,10 +238,10 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		Material material = new Material(defaultMaterial);
 		// Bar is centred in the tile, then moved by barHeightOffset; maxed tiles drop it 0.1
 		// further because the tile is shorter.
-		Vector3 vector = new Vector3(rootPosition.x + (mUsedSize.x - barSize.x) * 0.5f, rootPosition.y + (mUsedSize.y - barSize.y) * 0.5f + barHeightOffset, -0.1f);
+		Vector3 barPosition = new Vector3(rootPosition.x + (mUsedSize.x - barSize.x) * 0.5f, rootPosition.y + (mUsedSize.y - barSize.y) * 0.5f + barHeightOffset, -0.1f);
 		if (grayedOut)
 		{
-			vector.y -= 0.1f;
+			barPosition.y -= 0.1f;
 		}
 		// Bar layers are stacked by z: background at 0, frame at -0.05, half-width fill at -0.1
 		// and -0.15, and a translucent full-width overlay at -0.075 that sits between the frame
@@ -249,7 +249,7 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		Color color = default(Color);
 		StretchBox stretchBox = new StretchBox(barSize.x, barSize.y, 0.225f, barStretchBoxBackground, material);
 		stretchBox.gameObject.transform.parent = root.transform;
-		stretchBox.gameObject.transform.localPosition = vector;
+		stretchBox.gameObject.transform.localPosition = barPosition;
 		stretchBox.gameObject.layer = root.layer;
 		color = resourceData.outlineColor;
 		if (grayedOut)
@@ -259,7 +259,7 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		stretchBox.SetColor(color);
 		stretchBox = new StretchBox(barSize.x, barSize.y, 0.225f, barStretchBox, material);
 		stretchBox.gameObject.transform.parent = root.transform;
-		stretchBox.gameObject.transform.localPosition = vector + Vector3.back * 0.05f;
+		stretchBox.gameObject.transform.localPosition = barPosition + Vector3.back * 0.05f;
 		stretchBox.gameObject.layer = root.layer;
 		color = Color.white;
 		if (grayedOut)
@@ -270,7 +270,7 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		// The fill is always half the bar width; it is decorative, not a measure of stored amount.
 		stretchBox = new StretchBox(barSize.x * 0.5f, barSize.y, 0.225f, barStretchBoxInner, material);
 		stretchBox.gameObject.transform.parent = root.transform;
-		stretchBox.gameObject.transform.localPosition = vector + Vector3.back * 0.1f;
+		stretchBox.gameObject.transform.localPosition = barPosition + Vector3.back * 0.1f;
 		stretchBox.gameObject.layer = root.layer;
 		color = resourceData.outlineColor;
 		if (grayedOut)
@@ -280,7 +280,7 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		stretchBox.SetColor(color);
 		stretchBox = new StretchBox(barSize.x * 0.5f, barSize.y, 0.225f, barStretchBox, material);
 		stretchBox.gameObject.transform.parent = root.transform;
-		stretchBox.gameObject.transform.localPosition = vector + Vector3.back * 0.15f;
+		stretchBox.gameObject.transform.localPosition = barPosition + Vector3.back * 0.15f;
 		stretchBox.gameObject.layer = root.layer;
 		color = resourceData.buttonColor;
 		if (grayedOut)
@@ -290,7 +290,7 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		stretchBox.SetColor(color);
 		stretchBox = new StretchBox(barSize.x, barSize.y, 0.225f, barStretchBox, material);
 		stretchBox.gameObject.transform.parent = root.transform;
-		stretchBox.gameObject.transform.localPosition = vector + Vector3.back * 0.075f;
+		stretchBox.gameObject.transform.localPosition = barPosition + Vector3.back * 0.075f;
 		stretchBox.gameObject.layer = root.layer;
 		color = new Color(resourceData.decoColor.r, resourceData.decoColor.g, resourceData.decoColor.b, 0.6f);
 		if (grayedOut)
@@ -298,70 +298,70 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 			color = GrayOutColor(color);
 		}
 		stretchBox.SetColor(color);
-		GameObject val = new GameObject("ResourceIcon");
-		val.transform.parent = root.transform;
-		val.layer = root.layer;
-		SpriteRenderer val2 = val.AddComponent<SpriteRenderer>();
-		val2.sprite = resourceData.IconWithshadow;
+		GameObject icon = new GameObject("ResourceIcon");
+		icon.transform.parent = root.transform;
+		icon.layer = root.layer;
+		SpriteRenderer iconRenderer = icon.AddComponent<SpriteRenderer>();
+		iconRenderer.sprite = resourceData.IconWithshadow;
 		if (grayedOut)
 		{
-			((Renderer)val2).material = GlobalGameObjects.ResourceDisplay.materialGrayscaleSprites;
+			((Renderer)iconRenderer).material = GlobalGameObjects.ResourceDisplay.materialGrayscaleSprites;
 		}
-		float x = ((Renderer)val2).bounds.size.x;
-		float y = ((Renderer)val2).bounds.size.y;
+		float x = ((Renderer)iconRenderer).bounds.size.x;
+		float y = ((Renderer)iconRenderer).bounds.size.y;
 		// Divides by the larger side so the icon fits a square of iconSize without distortion,
 		// e.g. bounds 2 x 1 give scale 0.5 * iconSize.
-		float num = ((x > y) ? (1f / x) : (1f / y));
-		val.transform.localScale = Vector3.one * num * iconSize;
-		val.transform.localPosition = new Vector3(vector.x + iconSize * 0.33f, vector.y + barSize.y * 0.5f, -0.35f);
-		GameObject val3 = new GameObject("ArrowBackground");
-		val3.transform.parent = root.transform;
-		val3.layer = root.layer;
-		SpriteRenderer val4 = val3.AddComponent<SpriteRenderer>();
-		val4.sprite = arrowBackground;
-		val4.color = resourceData.outlineColor;
+		float scale = ((x > y) ? (1f / x) : (1f / y));
+		icon.transform.localScale = Vector3.one * scale * iconSize;
+		icon.transform.localPosition = new Vector3(barPosition.x + iconSize * 0.33f, barPosition.y + barSize.y * 0.5f, -0.35f);
+		GameObject arrowBackgroundObject = new GameObject("ArrowBackground");
+		arrowBackgroundObject.transform.parent = root.transform;
+		arrowBackgroundObject.layer = root.layer;
+		SpriteRenderer arrowBackgroundRenderer = arrowBackgroundObject.AddComponent<SpriteRenderer>();
+		arrowBackgroundRenderer.sprite = arrowBackground;
+		arrowBackgroundRenderer.color = resourceData.outlineColor;
 		if (grayedOut)
 		{
-			((Renderer)val4).material = GlobalGameObjects.ResourceDisplay.materialGrayscaleSprites;
+			((Renderer)arrowBackgroundRenderer).material = GlobalGameObjects.ResourceDisplay.materialGrayscaleSprites;
 		}
-		GameObject val5 = new GameObject("Arrow");
-		val5.transform.parent = root.transform;
-		val5.layer = root.layer;
-		SpriteRenderer val6 = val5.AddComponent<SpriteRenderer>();
-		val6.sprite = arrow;
+		GameObject arrowObject = new GameObject("Arrow");
+		arrowObject.transform.parent = root.transform;
+		arrowObject.layer = root.layer;
+		SpriteRenderer arrowRenderer = arrowObject.AddComponent<SpriteRenderer>();
+		arrowRenderer.sprite = arrow;
 		if (grayedOut)
 		{
-			((Renderer)val6).material = GlobalGameObjects.ResourceDisplay.materialGrayscaleSprites;
+			((Renderer)arrowRenderer).material = GlobalGameObjects.ResourceDisplay.materialGrayscaleSprites;
 		}
 		// Arrow and its background share one factor from the background height so both end up
 		// arrowHeight tall and stay aligned.
-		num = 1f / ((Renderer)val4).bounds.size.y;
-		val3.transform.localPosition = new Vector3(0f, vector.y + barSize.y * 0.5f, -0.4f);
-		val3.transform.localScale = Vector3.one * num * arrowHeight;
-		val5.transform.localPosition = new Vector3(0f, vector.y + barSize.y * 0.5f, -0.45f);
-		val5.transform.localScale = Vector3.one * num * arrowHeight;
+		scale = 1f / ((Renderer)arrowBackgroundRenderer).bounds.size.y;
+		arrowBackgroundObject.transform.localPosition = new Vector3(0f, barPosition.y + barSize.y * 0.5f, -0.4f);
+		arrowBackgroundObject.transform.localScale = Vector3.one * scale * arrowHeight;
+		arrowObject.transform.localPosition = new Vector3(0f, barPosition.y + barSize.y * 0.5f, -0.45f);
+		arrowObject.transform.localScale = Vector3.one * scale * arrowHeight;
 		GameObject currentMax = new GameObject("CurrentMax");
 		currentMax.transform.parent = root.transform;
 		currentMax.layer = root.layer;
-		currentMax.transform.localPosition = new Vector3(val.transform.localPosition.x + iconSize * 0.5f + currentMaxWidthOffset, vector.y + barSize.y * 0.5f, -0.5f);
+		currentMax.transform.localPosition = new Vector3(icon.transform.localPosition.x + iconSize * 0.5f + currentMaxWidthOffset, barPosition.y + barSize.y * 0.5f, -0.5f);
 		// When maxed, the "current" slot shows the previous size so the pair still reads as before
 		// and after the last upgrade.
-		int num2 = ((!grayedOut) ? GlobalGameObjects.ResourceManager.ResourceMax[mResourceType] : GlobalGameObjects.ResourceManager.GetPreviousStorageSize(mResourceType));
-		mCurrentMaxText = Helper.CreateText(currentMax, resourceData.amountMaterial, num2.ToString());
+		int maxAmount = ((!grayedOut) ? GlobalGameObjects.ResourceManager.ResourceMax[mResourceType] : GlobalGameObjects.ResourceManager.GetPreviousStorageSize(mResourceType));
+		mCurrentMaxText = Helper.CreateText(currentMax, resourceData.amountMaterial, maxAmount.ToString());
 		mCurrentMaxText.Font = resourceData.amountFont;
 		// The current value must fit within 85% of the arrow's width since it is drawn over the
 		// arrow.
-		currentMax.transform.localScale = GetTextScale(mCurrentMaxText, ((Renderer)val6).bounds.size.x * 0.85f, arrowHeight);
+		currentMax.transform.localScale = GetTextScale(mCurrentMaxText, ((Renderer)arrowRenderer).bounds.size.x * 0.85f, arrowHeight);
 		if (grayedOut)
 		{
 			((Component)mCurrentMaxText).GetComponent<Renderer>().material = GlobalGameObjects.ResourceDisplay.materialGrayscaleText;
 		}
-		num2 = GlobalGameObjects.ResourceManager.GetNextStorageSize(mResourceType);
+		maxAmount = GlobalGameObjects.ResourceManager.GetNextStorageSize(mResourceType);
 		GameObject newMax = new GameObject("NewMax");
 		newMax.transform.parent = root.transform;
 		newMax.layer = root.layer;
-		newMax.transform.localPosition = new Vector3(val.transform.localPosition.x + iconSize * 0.5f + newMaxWidthOffset, vector.y + barSize.y * 0.5f, -0.5f);
-		mNewMaxText = Helper.CreateText(newMax, resourceData.amountMaterial, num2.ToString());
+		newMax.transform.localPosition = new Vector3(icon.transform.localPosition.x + iconSize * 0.5f + newMaxWidthOffset, barPosition.y + barSize.y * 0.5f, -0.5f);
+		mNewMaxText = Helper.CreateText(newMax, resourceData.amountMaterial, maxAmount.ToString());
 		mNewMaxText.Font = resourceData.amountFont;
 		newMax.transform.localScale = GetTextScale(mNewMaxText, barSize.x, arrowHeight);
 		if (grayedOut)
@@ -375,47 +375,47 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		Material material = new Material(defaultMaterial);
 		// Padding equal to 10% of the button height, used on every side of the icon and price
 		// text.
-		float num = buttonSize.y * 0.1f;
+		float padding = buttonSize.y * 0.1f;
 		int priceForStorageUpgrade = GlobalGameObjects.ResourceManager.GetPriceForStorageUpgrade(mResourceType);
 		Resource relatedResource = GlobalGameObjects.ResourceManager.GetRelatedResource(mResourceType);
-		GameObject val = new GameObject("PriceBox");
-		val.transform.parent = root.transform;
-		val.layer = root.layer;
-		val.transform.localPosition = new Vector3(rootPosition.x + mUsedSize.x * 0.5f, rootPosition.y + buttonHeightOffset, -0.25f);
+		GameObject priceBox = new GameObject("PriceBox");
+		priceBox.transform.parent = root.transform;
+		priceBox.layer = root.layer;
+		priceBox.transform.localPosition = new Vector3(rootPosition.x + mUsedSize.x * 0.5f, rootPosition.y + buttonHeightOffset, -0.25f);
 		StretchBox stretchBox = new StretchBox(buttonSize.x, buttonSize.y, 0.3f, stretchBoxBackground, material);
-		stretchBox.gameObject.transform.parent = val.transform;
+		stretchBox.gameObject.transform.parent = priceBox.transform;
 		stretchBox.gameObject.transform.localPosition = new Vector3((0f - buttonSize.x) * 0.5f, (0f - buttonSize.y) * 0.5f, -0.1f);
 		stretchBox.gameObject.layer = root.layer;
 		stretchBox = new StretchBox(buttonSize.x, buttonSize.y, 0.3f, this.stretchBox, material);
-		stretchBox.gameObject.transform.parent = val.transform;
+		stretchBox.gameObject.transform.parent = priceBox.transform;
 		stretchBox.gameObject.layer = root.layer;
 		stretchBox.gameObject.transform.localPosition = new Vector3((0f - buttonSize.x) * 0.5f, (0f - buttonSize.y) * 0.5f, -0.15f);
 		stretchBox.SetColor(GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(relatedResource).buttonColor);
-		GameObject val2 = new GameObject("PriceIcon");
-		val2.transform.parent = val.transform;
-		val2.layer = root.layer;
-		SpriteRenderer val3 = val2.AddComponent<SpriteRenderer>();
-		val3.sprite = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(relatedResource).simpleIcon;
-		float x = ((Renderer)val3).bounds.size.x;
-		float y = ((Renderer)val3).bounds.size.y;
-		float num2 = ((x > y) ? (1f / x) : (1f / y));
-		val2.transform.localScale = Vector3.one * num2 * (buttonSize.y - num * 2f);
-		GameObject val4 = new GameObject("Price");
-		val4.transform.parent = val.transform;
-		val4.layer = root.layer;
-		mPriceText = Helper.CreateText(val4, GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(relatedResource).priceMaterial, priceForStorageUpgrade.ToString());
+		GameObject priceIcon = new GameObject("PriceIcon");
+		priceIcon.transform.parent = priceBox.transform;
+		priceIcon.layer = root.layer;
+		SpriteRenderer priceIconRenderer = priceIcon.AddComponent<SpriteRenderer>();
+		priceIconRenderer.sprite = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(relatedResource).simpleIcon;
+		float x = ((Renderer)priceIconRenderer).bounds.size.x;
+		float y = ((Renderer)priceIconRenderer).bounds.size.y;
+		float iconScale = ((x > y) ? (1f / x) : (1f / y));
+		priceIcon.transform.localScale = Vector3.one * iconScale * (buttonSize.y - padding * 2f);
+		GameObject price = new GameObject("Price");
+		price.transform.parent = priceBox.transform;
+		price.layer = root.layer;
+		mPriceText = Helper.CreateText(price, GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(relatedResource).priceMaterial, priceForStorageUpgrade.ToString());
 		mPriceText.Font = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(relatedResource).priceFont;
 		// Text height gets three paddings, one more than the icon, so the digits sit a little
 		// smaller than the icon.
-		val4.transform.localScale = GetTextScale(mPriceText, buttonSize.x - ((Renderer)val3).bounds.size.x - num * 2f, buttonSize.y - num * 3f);
-		float num3 = mPriceText.mesh.bounds.size.x * ((Component)mPriceText).transform.localScale.x;
+		price.transform.localScale = GetTextScale(mPriceText, buttonSize.x - ((Renderer)priceIconRenderer).bounds.size.x - padding * 2f, buttonSize.y - padding * 3f);
+		float priceWidth = mPriceText.mesh.bounds.size.x * ((Component)mPriceText).transform.localScale.x;
 		// Leftover width split into three equal gaps: before the price, between price and icon,
 		// and after the icon.
-		float num4 = (buttonSize.x - num * 2f - num3 - ((Renderer)val3).bounds.size.x) / 3f;
-		val4.transform.localPosition = new Vector3((0f - buttonSize.x) * 0.5f + num + num4 + num3 * 0.5f, 0f, -0.25f);
-		val2.transform.localPosition = new Vector3((0f - buttonSize.x) * 0.5f + num + num4 * 2f + num3 + ((Renderer)val3).bounds.size.x * 0.5f, 0f, -0.25f);
+		float gap = (buttonSize.x - padding * 2f - priceWidth - ((Renderer)priceIconRenderer).bounds.size.x) / 3f;
+		price.transform.localPosition = new Vector3((0f - buttonSize.x) * 0.5f + padding + gap + priceWidth * 0.5f, 0f, -0.25f);
+		priceIcon.transform.localPosition = new Vector3((0f - buttonSize.x) * 0.5f + padding + gap * 2f + priceWidth + ((Renderer)priceIconRenderer).bounds.size.x * 0.5f, 0f, -0.25f);
 		// Rotation is applied last so all layout above is done in unrotated button space.
-		val.transform.localRotation = Quaternion.Euler(0f, 0f, buttonRotation);
+		priceBox.transform.localRotation = Quaternion.Euler(0f, 0f, buttonRotation);
 	}
 
 	private void OnClicked()
@@ -524,11 +524,11 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		Resource relatedResource = GlobalGameObjects.ResourceManager.GetRelatedResource(mResourceType);
 		int priceForStorageUpgrade = GlobalGameObjects.ResourceManager.GetPriceForStorageUpgrade(mResourceType);
 		int gemCostForMissingResource = ResourceManager.GetGemCostForMissingResource(relatedResource, priceForStorageUpgrade);
-		ShopItem.CurrencyPrices[] array2 = new ShopItem.CurrencyPrices[1]
+		ShopItem.CurrencyPrices[] missingResources = new ShopItem.CurrencyPrices[1]
 		{
 			new ShopItem.CurrencyPrices(relatedResource, priceForStorageUpgrade - GlobalGameObjects.ResourceManager.ResourceAmounts[relatedResource])
 		};
-		ResourceManager.CreatePayWithGemsPopup(OnPayWithGemsConfirmed, OnPayWithGemsCanceled, gemCostForMissingResource, array2, addResourceGraphic: true);
+		ResourceManager.CreatePayWithGemsPopup(OnPayWithGemsConfirmed, OnPayWithGemsCanceled, gemCostForMissingResource, missingResources, addResourceGraphic: true);
 	}
 
 	public void Shake()
