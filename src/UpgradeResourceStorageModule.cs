@@ -209,7 +209,7 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		title.transform.localScale = GetTextScale(cCText, mUsedSize.x - margin * 2f, 0.25f);
 		if (grayScaled)
 		{
-			((Component)cCText).GetComponent<Renderer>().material = GlobalGameObjects.ResourceDisplay.materialButtonTitle;
+			cCText.GetComponent<Renderer>().material = GlobalGameObjects.ResourceDisplay.materialButtonTitle;
 			Helper.CreateTextShadow(title, shadowMaterial, new Vector2(0.001f, -0.03f));
 		}
 		else
@@ -305,10 +305,10 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		iconRenderer.sprite = resourceData.IconWithshadow;
 		if (grayedOut)
 		{
-			((Renderer)iconRenderer).material = GlobalGameObjects.ResourceDisplay.materialGrayscaleSprites;
+			iconRenderer.material = GlobalGameObjects.ResourceDisplay.materialGrayscaleSprites;
 		}
-		float x = ((Renderer)iconRenderer).bounds.size.x;
-		float y = ((Renderer)iconRenderer).bounds.size.y;
+		float x = iconRenderer.bounds.size.x;
+		float y = iconRenderer.bounds.size.y;
 		// Divides by the larger side so the icon fits a square of iconSize without distortion,
 		// e.g. bounds 2 x 1 give scale 0.5 * iconSize.
 		float scale = ((x > y) ? (1f / x) : (1f / y));
@@ -322,7 +322,7 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		arrowBackgroundRenderer.color = resourceData.outlineColor;
 		if (grayedOut)
 		{
-			((Renderer)arrowBackgroundRenderer).material = GlobalGameObjects.ResourceDisplay.materialGrayscaleSprites;
+			arrowBackgroundRenderer.material = GlobalGameObjects.ResourceDisplay.materialGrayscaleSprites;
 		}
 		GameObject arrowObject = new GameObject("Arrow");
 		arrowObject.transform.parent = root.transform;
@@ -331,11 +331,11 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		arrowRenderer.sprite = arrow;
 		if (grayedOut)
 		{
-			((Renderer)arrowRenderer).material = GlobalGameObjects.ResourceDisplay.materialGrayscaleSprites;
+			arrowRenderer.material = GlobalGameObjects.ResourceDisplay.materialGrayscaleSprites;
 		}
 		// Arrow and its background share one factor from the background height so both end up
 		// arrowHeight tall and stay aligned.
-		scale = 1f / ((Renderer)arrowBackgroundRenderer).bounds.size.y;
+		scale = 1f / arrowBackgroundRenderer.bounds.size.y;
 		arrowBackgroundObject.transform.localPosition = new Vector3(0f, barPosition.y + barSize.y * 0.5f, -0.4f);
 		arrowBackgroundObject.transform.localScale = Vector3.one * scale * arrowHeight;
 		arrowObject.transform.localPosition = new Vector3(0f, barPosition.y + barSize.y * 0.5f, -0.45f);
@@ -351,10 +351,10 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		mCurrentMaxText.Font = resourceData.amountFont;
 		// The current value must fit within 85% of the arrow's width since it is drawn over the
 		// arrow.
-		currentMax.transform.localScale = GetTextScale(mCurrentMaxText, ((Renderer)arrowRenderer).bounds.size.x * 0.85f, arrowHeight);
+		currentMax.transform.localScale = GetTextScale(mCurrentMaxText, arrowRenderer.bounds.size.x * 0.85f, arrowHeight);
 		if (grayedOut)
 		{
-			((Component)mCurrentMaxText).GetComponent<Renderer>().material = GlobalGameObjects.ResourceDisplay.materialGrayscaleText;
+			mCurrentMaxText.GetComponent<Renderer>().material = GlobalGameObjects.ResourceDisplay.materialGrayscaleText;
 		}
 		maxAmount = GlobalGameObjects.ResourceManager.GetNextStorageSize(mResourceType);
 		GameObject newMax = new GameObject("NewMax");
@@ -366,7 +366,7 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		newMax.transform.localScale = GetTextScale(mNewMaxText, barSize.x, arrowHeight);
 		if (grayedOut)
 		{
-			((Component)mNewMaxText).GetComponent<Renderer>().material = GlobalGameObjects.ResourceDisplay.materialGrayscaleText;
+			mNewMaxText.GetComponent<Renderer>().material = GlobalGameObjects.ResourceDisplay.materialGrayscaleText;
 		}
 	}
 
@@ -396,8 +396,8 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		priceIcon.layer = root.layer;
 		SpriteRenderer priceIconRenderer = priceIcon.AddComponent<SpriteRenderer>();
 		priceIconRenderer.sprite = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(relatedResource).simpleIcon;
-		float x = ((Renderer)priceIconRenderer).bounds.size.x;
-		float y = ((Renderer)priceIconRenderer).bounds.size.y;
+		float x = priceIconRenderer.bounds.size.x;
+		float y = priceIconRenderer.bounds.size.y;
 		float iconScale = ((x > y) ? (1f / x) : (1f / y));
 		priceIcon.transform.localScale = Vector3.one * iconScale * (buttonSize.y - padding * 2f);
 		GameObject price = new GameObject("Price");
@@ -407,13 +407,13 @@ public class UpgradeResourceStorageModule : ResourceShopModule
 		mPriceText.Font = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(relatedResource).priceFont;
 		// Text height gets three paddings, one more than the icon, so the digits sit a little
 		// smaller than the icon.
-		price.transform.localScale = GetTextScale(mPriceText, buttonSize.x - ((Renderer)priceIconRenderer).bounds.size.x - padding * 2f, buttonSize.y - padding * 3f);
-		float priceWidth = mPriceText.mesh.bounds.size.x * ((Component)mPriceText).transform.localScale.x;
+		price.transform.localScale = GetTextScale(mPriceText, buttonSize.x - priceIconRenderer.bounds.size.x - padding * 2f, buttonSize.y - padding * 3f);
+		float priceWidth = mPriceText.mesh.bounds.size.x * mPriceText.transform.localScale.x;
 		// Leftover width split into three equal gaps: before the price, between price and icon,
 		// and after the icon.
-		float gap = (buttonSize.x - padding * 2f - priceWidth - ((Renderer)priceIconRenderer).bounds.size.x) / 3f;
+		float gap = (buttonSize.x - padding * 2f - priceWidth - priceIconRenderer.bounds.size.x) / 3f;
 		price.transform.localPosition = new Vector3((0f - buttonSize.x) * 0.5f + padding + gap + priceWidth * 0.5f, 0f, -0.25f);
-		priceIcon.transform.localPosition = new Vector3((0f - buttonSize.x) * 0.5f + padding + gap * 2f + priceWidth + ((Renderer)priceIconRenderer).bounds.size.x * 0.5f, 0f, -0.25f);
+		priceIcon.transform.localPosition = new Vector3((0f - buttonSize.x) * 0.5f + padding + gap * 2f + priceWidth + priceIconRenderer.bounds.size.x * 0.5f, 0f, -0.25f);
 		// Rotation is applied last so all layout above is done in unrotated button space.
 		priceBox.transform.localRotation = Quaternion.Euler(0f, 0f, buttonRotation);
 	}
