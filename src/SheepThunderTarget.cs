@@ -108,8 +108,7 @@ public class SheepThunderTarget : ThunderTarget
             // get health raised to -45 if it fell below -60, and have the mood loss given back.
             if (flockSheep.heat.value < -50f && challengeController.GetChallenge(typeof(ChallengeFreezingLightning)) != null)
             {
-                ChallengeController cr = challengeController;
-                cr.OnChallengeProgress<ChallengeFreezingLightning>(1, true, ItemEnum.PlaceHolder, transform.position + new Vector3(0f, 1f, 0));
+                challengeController.OnChallengeProgress<ChallengeFreezingLightning>(1, true, ItemEnum.PlaceHolder, transform.position + new Vector3(0f, 1f, 0));
                 if (flockSheep.health.value < -60f)
                 {
                     flockSheep.health.value = -45f;
