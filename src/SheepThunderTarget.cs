@@ -106,10 +106,10 @@ public class SheepThunderTarget : ThunderTarget
             ChallengeController challengeController = GlobalGameObjects.ChallengeController;
             // Frozen sheep, with heat below -50, advance the freezing challenge while it exists,
             // get health raised to -45 if it fell below -60, and have the mood loss given back.
-            if (flockSheep.heat.value < -50f && challengeController.GetChallenge(typeof(ChallengeFreezingLightning)) != null)
+            if (flockSheep.heat.value < SheepValue.LIMIT_LOW && challengeController.GetChallenge(typeof(ChallengeFreezingLightning)) != null)
             {
                 challengeController.OnChallengeProgress<ChallengeFreezingLightning>(1, true, ItemEnum.PlaceHolder, transform.position + new Vector3(0f, 1f, 0));
-                if (flockSheep.health.value < -60f)
+                if (flockSheep.health.value < SheepValue.LIMIT_VERY_LOW)
                 {
                     flockSheep.health.value = -45f;
                 }
