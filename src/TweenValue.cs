@@ -60,13 +60,13 @@ public class TweenValue : Tween
 		switch(mType)
 		{
 		case TweenType.kTweenSineIn:
-			progress =  1.0f - (float)Mathf.Cos(progress * Mathf.PI / 2.0f);
+			progress =  1.0f - Mathf.Cos(progress * Mathf.PI / 2.0f);
 			break;
 		case TweenType.kTweenSineOut:
-			progress =  (float)Mathf.Sin(progress * Mathf.PI / 2.0f);
+			progress =  Mathf.Sin(progress * Mathf.PI / 2.0f);
 			break;
 		case TweenType.kTweenSineInOut:
-			progress =  (1.0f - (float)Mathf.Cos(progress * Mathf.PI)) / 2.0f;
+			progress =  (1.0f - Mathf.Cos(progress * Mathf.PI)) / 2.0f;
 			break;
 		case TweenType.kTweenLinear:
 			break;
