@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Popups, settings, menu and HUD jobs in the running game, started from the first scene (Boot).</summary>
+/// <summary>What popups, settings, menu and HUD do in the running game, started from the first scene (Boot).</summary>
 public partial class PopupTests
 {
 	[Fact]

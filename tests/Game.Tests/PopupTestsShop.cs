@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Shop, storage, level unlock and debug menu jobs in the running game (Boot).</summary>
+/// <summary>What shop, storage, level unlock and debug menu do in the running game (Boot).</summary>
 public partial class PopupTests
 {
 	[Fact]
@@ -22,7 +22,7 @@ public partial class PopupTests
 		Assert.Contains(galrerel.Language.Get("T_INAPP_FAILED"), ActiveTexts());
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ImportantMessageGems>());
 
-		// Restore with nothing bought (issue 24): the store answers nothing, the button waits for nothing.
+		// Restore with nothing bought: the store answers nothing, the button waits for nothing.
 		BootTap(Find("RestoreTransactions"));
 		StandIn.Run(1f);
 		Assert.False(Find("RestoreTransactions").transform.Find("Spinner").gameObject.activeSelf);

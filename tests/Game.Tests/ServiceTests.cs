@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Cloud save, store purchases, daily reward and notifications (issue 12), in the whole game
+/// Cloud save, store purchases, daily reward and notifications, in the whole game
 /// started from the first scene (Boot) against the Java side's stand-ins.
 /// </summary>
 public class ServiceTests : GameTest

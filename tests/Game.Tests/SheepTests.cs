@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The sheep (issue 5): the started game's sheep, driven by frames and fed input.
+/// The sheep: the started game's sheep, driven by frames and fed input.
 /// </summary>
 public partial class SheepTests : GameTest
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The sheep (issue 5), continued: life and death, items, weather, touch, save and load, and the
+/// The sheep, continued: life and death, items, weather, touch, save and load, and the
 /// rules these rest on.
 /// </summary>
 public partial class SheepTests

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>A shop item dragged out of the open shop onto a highlighted sheep in the running game (issue 7).</summary>
+/// <summary>A shop item dragged out of the open shop onto a highlighted sheep in the running game.</summary>
 public partial class ShopTests
 {
 	[Fact]
@@ -27,7 +27,7 @@ public partial class ShopTests
 	}
 }
 
-/// <summary>The pad's cursor on a sheep in the running game (issue 6).</summary>
+/// <summary>The pad's cursor on a sheep in the running game.</summary>
 public partial class InputTests
 {
 	[Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The shop screen in the running game (issue 7): categories, tiles, descriptions.</summary>
+/// <summary>The shop screen in the running game: categories, tiles, descriptions.</summary>
 public partial class ShopTests
 {
 	/// <summary>The running game with the shop open, as the tutorials open it.</summary>

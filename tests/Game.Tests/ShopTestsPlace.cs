@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Placing a prop in the running game (issue 7): the campfire dragged out of the shop,
+/// <summary>Placing a prop in the running game: the campfire dragged out of the shop,
 /// accepted or cancelled, and a placed prop moved again.</summary>
 public partial class ShopTests
 {
@@ -133,7 +133,7 @@ public partial class ShopTests
 		return ObjectPool.GetInstance().GetObjectsInPasture(shopItem.poolType).Single();
 	}
 
-	/// <summary>Water from the shop (issue 20): the bucket or the well unlocked, its price in store, dragged out and
+	/// <summary>Water from the shop: the bucket or the well unlocked, its price in store, dragged out and
 	/// accepted; a thirsty sheep goes to it and drinks.</summary>
 	[Theory]
 	[InlineData(ItemEnum.ItemWater, typeof(StateDrinkFromWaterbucket))]
@@ -152,7 +152,7 @@ public partial class ShopTests
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 
-	/// <summary>Item names (issue 24): a long press on an item's tile shows its name and text.</summary>
+	/// <summary>Item names: a long press on an item's tile shows its name and text.</summary>
 	[Fact]
 	public void ALongPressOnAShopTileShowsTheItemsNameAndText()
 	{

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The shop's world (issue 7): consumables that grow and are eaten, fruit trees and the
+/// <summary>The shop's world: consumables that grow and are eaten, fruit trees and the
 /// tappable spawners, on the running game.</summary>
 public partial class ShopTests
 {
@@ -26,7 +26,7 @@ public partial class ShopTests
 		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
 	}
 
-	/// <summary>Issue 32: a campfire dragged out of the shop waits on the pasture for its accept, the only one taking the world's input
+	/// <summary>A campfire dragged out of the shop waits on the pasture for its accept, the only one taking the world's input
 	/// meanwhile; cancelled, nothing is placed. A shop item selected by a tap is let go by the next press. Then a drag that begins on a cloud moves the cloud, not the view.</summary>
 	[Fact]
 	public void ACampfireDroppedAndCancelledPlacesNothingAndADragOnACloudMovesTheCloud()

@@ -4,7 +4,7 @@ using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The jobs of the start, each run from the first scene as the host runs it.</summary>
+/// <summary>What the start does, each part run from the first scene as the host runs it.</summary>
 public class StartTests : GameTest
 {
 	private static readonly string[] SaveFiles = { "Manager", "GlobalObjects", "SpecificObjects_kFarm", "Local" };

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The world's jobs (issue 9): terrain, day and night, weather, pasture, environments, props, in
+/// What the world does: terrain, day and night, weather, pasture, environments, props, in
 /// the running game (Boot) on the host's objects, driven with frames and fed input.
 /// </summary>
 public partial class WorldTests : GameTest

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>What the shop's seeds plant (issue 28), in the running game from the host's start.</summary>
+/// <summary>What the shop's seeds plant, in the running game from the host's start.</summary>
 public partial class WorldTests
 {
 	/// <summary>The sheep picked up by a finger, carried and set down beside that point (SheepInputHandler): landed, it goes for

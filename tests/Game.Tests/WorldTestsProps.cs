@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The world's props (issue 9): easter eggs and thunder, the winter stove, the campfire. The scene builders and
+/// The world's props: easter eggs and thunder, the winter stove, the campfire. The scene builders and
 /// input helpers are in WorldTests.cs.
 /// </summary>
 public partial class WorldTests
@@ -29,7 +29,7 @@ public partial class WorldTests
 	[Fact]
 	public void Easter_eggs_a_hidden_egg_is_revealed_by_a_tap_cracks_on_taps_and_thrown_bursts_into_a_resource()
 	{
-		// A hollow tree placed from its shop tile (issue 24), one hiding spot up in its crown; the hunt hides an egg in it.
+		// A hollow tree placed from its shop tile, one hiding spot up in its crown; the hunt hides an egg in it.
 		Boot.Start();
 		Boot.TapToGame();
 		EasterEggSpawner spawner = ShopTests.PlaceFromTheShop(ItemEnum.ItemBunnyTree).GetComponent<EasterEggSpawner>();

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The world's toys, puddles and snowballs (issue 9) through the host's prefabs in the running game,
+/// The world's toys, puddles and snowballs through the host's prefabs in the running game,
 /// and the rules of rain and day time. The scene builders and input helpers are in WorldTests.cs.
 /// </summary>
 public partial class WorldTests
