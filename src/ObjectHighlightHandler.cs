@@ -78,7 +78,7 @@ public class ObjectHighlightHandler : MonoBehaviour {
 		for (int i=0; i<mHighlightRequesters.Count; i++) {
 			// Requesters destroyed without being removed are dropped here; the index steps back so
 			// the next entry is not skipped.
-			if (mHighlightRequesters[i] == null || (mHighlightRequesters[i] is UnityEngine.Object && (UnityEngine.Object)mHighlightRequesters[i] == null)) {
+			if (mHighlightRequesters[i].IsNull()) {
 				mHighlightRequesters.RemoveAt(i);
 				i--;
 				continue;
