@@ -838,13 +838,14 @@ public class ItemSelectionInputHandler : InputHandler, IInputModuleDispatcher, I
     {
         int shopItemIndex = GetShopObjectIndex(item, subcategory);
 
-        // Only shop items can be highlighted; subcategory indices come before them.
+        // Only shop items can be highlighted; subcategory indices come before them, so the item's
+        // own index is the list index less the subcategory count.
         if (showHighlight && shopItemIndex >= GetSubCategoryAmount())
         {
-            mShopHud.GetGamePadInputHandler().SetSelectedItem(shopItemIndex);
+            mShopHud.GetGamePadInputHandler().SetSelectedItem(shopItemIndex - GetSubCategoryAmount());
             mShopHud.GetGamePadInputHandler().RemoveAllHighlights();
 
-            mShopItemShopHudItem[CategoryShopItems[shopItemIndex]].AddHighlight();
+            mShopItemShopHudItem[CategoryShopItems[shopItemIndex - GetSubCategoryAmount()]].AddHighlight();
         }
 
         float stretch = GetHighestScrollPosition() - GetLowestScrollPosition();
