@@ -105,11 +105,10 @@ public static class SaveGameValueSerializer
     {
       string str = string.Empty;
       var stack = (Stack<Type>)(object)variable;
-      // Pop empties the stack that is passed in, so saving clears the live property. The top item
-      // is written first, so reloading with Push reverses the order.
-      for (int i = stack.Count, k = 0; k < i; k++)
+      // Read from the top down; the live stack is left as it is.
+      foreach (Type item in stack)
       {
-        str += string.Format(NumberFormatInfoProvider, "{0},", stack.Pop().ToSaveGameValue());
+        str += string.Format(NumberFormatInfoProvider, "{0},", item.ToSaveGameValue());
       }
       return str;
     }
@@ -260,9 +259,10 @@ public static class SaveGameValueSerializer
     {
       string output = string.Empty;
       var list = (Queue<DateTime>)(object)variable;
-      while (list.Count > 0)
+      // Read in order; the live queue is left as it is.
+      foreach (DateTime date in list)
       {
-        output += list.Dequeue().ToSaveGameValue() + "\n";
+        output += date.ToSaveGameValue() + "\n";
       }
       return output;
     }
@@ -389,10 +389,10 @@ public static class SaveGameValueSerializer
       string[] param = inputString.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
       var stack = new Stack<Type>();
 
-      for (int i = 0; i < param.Length; i++)
+      // The saved text runs from the top of the stack down, so it is pushed from its end to keep
+      // the old top item on top.
+      for (int i = param.Length - 1; i >= 0; i--)
       {
-        // The saved text runs from the top of the stack down, so pushing in that order leaves the
-        // old bottom item on top.
         stack.Push((Type)FromSaveGameValue(param[i], typeof(Type)));
       }
       return stack;
@@ -493,9 +493,8 @@ public static class SaveGameValueSerializer
     }
     else if (propertytype == typeof(SheepSaveData))
     {
-      // RemoveEmptyEntries drops an empty line, such as a null field that was saved as empty.
-      // Every later field then moves up one position and is read into the wrong member.
-      string[] param = inputString.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
+      // Empty lines are kept, such as an empty name, so every field stays at its position.
+      string[] param = inputString.Split(new string[] { "\n" }, StringSplitOptions.None);
       SheepSaveData data = new SheepSaveData();
       data.name = param[0];
       // A missing line leaves the member at its SheepSaveData default. A line that is present but

@@ -169,13 +169,13 @@ public class SaveFormatTests : GameTest
 	}
 
 	[Fact]
-	public void A_stack_of_types_is_emptied_by_saving_and_reads_back_reversed()
+	public void A_stack_of_types_is_left_as_it_was_and_reads_back_in_its_order()
 	{
 		Stack<Type> stack = new Stack<Type>(new[] { typeof(PlanGuessIntention), typeof(FlockSheep) });
 		mHolder.TypeStackValue = stack;
 		Stack<Type> loaded = SaveAndLoad().TypeStackValue;
-		Assert.Empty(stack);
-		Assert.Equal(new[] { typeof(PlanGuessIntention), typeof(FlockSheep) }, loaded.ToArray());
+		Assert.Equal(new[] { typeof(FlockSheep), typeof(PlanGuessIntention) }, stack.ToArray()); // the top first
+		Assert.Equal(stack.ToArray(), loaded.ToArray());
 	}
 
 	[Fact]
@@ -210,12 +210,12 @@ public class SaveFormatTests : GameTest
 	}
 
 	[Fact]
-	public void A_queue_of_dates_is_emptied_by_saving_and_keeps_its_order()
+	public void A_queue_of_dates_is_left_as_it_was_and_keeps_its_order()
 	{
 		Queue<DateTime> queue = new Queue<DateTime>(new[] { Date(1), Date(2) });
 		mHolder.DateQueueValue = queue;
 		Queue<DateTime> loaded = SaveAndLoad().DateQueueValue;
-		Assert.Empty(queue);
+		Assert.Equal(new[] { Date(1), Date(2) }, queue.ToArray());
 		Assert.Equal(new[] { Date(1), Date(2) }, loaded.ToArray());
 	}
 
@@ -297,18 +297,31 @@ public class SaveFormatTests : GameTest
 	[Fact]
 	public void A_sheep_reads_back_field_by_field()
 	{
-		mHolder.SheepValue = new SheepSaveData {
-			name = "Dolly", sheepAge = 3.5f, gender = FlockSheep.SheepGender.Female, isBaby = true, woolSize = WoolSizeController.WoolSize.kSize2,
-			woolColor = SheepColor.kBlack, wool = 0.75f, currentHat = HatSpriteProvider.Hat.kHatCowboy, currentHatType = AnimatedSprite.HatType.kCoverEars,
-			mood = -20f, foodValue = new CriticalSheepValue { value = 11f }, waterValue = new CriticalSheepValue { value = 12f },
-			healthValue = new SheepValue { value = 13f }, loveValue = new SheepValue { value = 14f }, heatValue = new HeatSheepValue { value = 15f },
-			sleepValue = new EnergySheepValue { value = 16f }, poisonValue = new PoisonSheepValue { value = 17f }, playValue = new PlaySheepValue { value = 18f },
-			reviveCount = 2 };
+		mHolder.SheepValue = Sheep("Dolly");
 		SheepSaveData s = SaveAndLoad().SheepValue;
 		Assert.Equal(("Dolly", 3.5f, FlockSheep.SheepGender.Female, true, WoolSizeController.WoolSize.kSize2, SheepColor.kBlack, 0.75f),
 			(s.name, s.sheepAge, s.gender, s.isBaby, s.woolSize, s.woolColor, s.wool));
 		Assert.Equal((HatSpriteProvider.Hat.kHatCowboy, AnimatedSprite.HatType.kCoverEars, -20f, 2), (s.currentHat, s.currentHatType, s.mood, s.reviveCount));
 		Assert.Equal(new[] { 11f, 12f, 13f, 14f, 15f, 16f, 17f, 18f }, new[] { s.foodValue.value, s.waterValue.value, s.healthValue.value,
 			s.loveValue.value, s.heatValue.value, s.sleepValue.value, s.poisonValue.value, s.playValue.value });
+	}
+
+	[Fact]
+	public void A_sheep_with_an_empty_name_keeps_every_other_field_in_its_place()
+	{
+		mHolder.SheepValue = Sheep(string.Empty);
+		SheepSaveData s = SaveAndLoad().SheepValue;
+		Assert.Equal((string.Empty, 3.5f, FlockSheep.SheepGender.Female, 2, 18f), (s.name, s.sheepAge, s.gender, s.reviveCount, s.playValue.value));
+	}
+
+	private static SheepSaveData Sheep(string name)
+	{
+		return new SheepSaveData {
+			name = name, sheepAge = 3.5f, gender = FlockSheep.SheepGender.Female, isBaby = true, woolSize = WoolSizeController.WoolSize.kSize2,
+			woolColor = SheepColor.kBlack, wool = 0.75f, currentHat = HatSpriteProvider.Hat.kHatCowboy, currentHatType = AnimatedSprite.HatType.kCoverEars,
+			mood = -20f, foodValue = new CriticalSheepValue { value = 11f }, waterValue = new CriticalSheepValue { value = 12f },
+			healthValue = new SheepValue { value = 13f }, loveValue = new SheepValue { value = 14f }, heatValue = new HeatSheepValue { value = 15f },
+			sleepValue = new EnergySheepValue { value = 16f }, poisonValue = new PoisonSheepValue { value = 17f }, playValue = new PlaySheepValue { value = 18f },
+			reviveCount = 2 };
 	}
 }
