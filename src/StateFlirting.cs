@@ -41,12 +41,12 @@ public class StateFlirting : ISheepState
 
     protected override void EndState(ISheepState nextState)
     {
-        // A flirt that was cut short raises both the failed and the succeeded callbacks.
+        // A flirt that was cut short fails; one that ran out its time succeeds.
         if (mTimer > 0.0f && OnStateFailed != null)
         {
             OnStateFailed();
         }
-        if (OnStateSucceded != null)
+        if (mTimer <= 0.0f && OnStateSucceded != null)
         {
             OnStateSucceded();
         }
