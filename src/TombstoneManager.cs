@@ -129,13 +129,14 @@ public class TombstoneManager : MonoBehaviour {
         tombstone.Init((int) causeOfDeath, sheep.Name, special ? availableSpecialVariant : availableVariant, special, (int) sheep.GetWoolSize(), sheep.reviveCount, hat, hatType, color: woolColorType, gender: sheep.gender, statisticsLifetime: sheep.statisticsLifeTime, position: position);
         tombstone.isFirstStart = true;
         gameObject.transform.localScale = Vector3.zero;
-        StartCoroutine(ShowTombstone(gameObject));
 
-        // These are the manager's own child renderers; ShowTombstone turns them back on.
+        // These are the manager's own child renderers; ShowTombstone, started after this, turns
+        // them back on.
         SpriteRenderer[] renderers = this.GetComponentsInChildren<SpriteRenderer>(true).ToArray<SpriteRenderer>();
         for (int i = 0; i < renderers.Length; i++) {
             renderers[i].enabled = false;
         }
+        StartCoroutine(ShowTombstone(gameObject));
     }
 
     /// <summary>
