@@ -396,9 +396,9 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver, INulla
 
         //Compute range to allow transition between item selection and category selection
         Vector2 verTransition = Vector2.zero;
-        if (itemSelection) //item selection is right of category selection
+        if (itemSelection) //category selection is right of item selection
             verTransition = new Vector2(1f, 0f);
-        else //category selection is left of item selection
+        else //item selection is left of category selection
             verTransition = new Vector2(-1f, 0f);
 
         // Only the sign of the vertical input is kept, so every accepted step moves exactly one
