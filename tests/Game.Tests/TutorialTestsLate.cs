@@ -186,4 +186,24 @@ public class TutorialTestsLate : GameTest
 		ShopTests.TapButton(ShopTests.MoveAgain(ShopTests.Campfires().Single()), "Button_Accept");
 		Assert.True(Tutorials.IsTutorialFinished<TutorialMoveObjects>());
 	}
+
+	[Fact]
+	public void AFlockThatDiedOutGetsTheLessonWhoseShopOpensWithTheBuySheepTileLit()
+	{
+		GameObject sheep = StartWith(null, "TutorialMoreSheep");
+		FlockSheep only = sheep.GetComponent<FlockSheep>();
+		only.ConstrainValues(); // its needs free, the lessons that hold them being done
+		only.health.value = -85f; // the flock's only sheep dies
+		StandIn.Run(10f);
+		Assert.Equal(0, GlobalGameObjects.FlockManager.GetSheepCount());
+		GameObject chest = GlobalGameObjects.ShopHud.GetChest();
+		Assert.True(Boot.RunUntil(() => Tutorials.GetTutorialState<TutorialMoreSheep>() == Tutorial.TutorialState.kStateHighlight, 30f));
+		Assert.True(Tutorials.IsTutorialTarget(chest));
+		Boot.Tap(Boot.ScreenPoint(chest)); // the tap under the arrow; the board after it opens the shop on the lesson's item
+		StandIn.Run(2f);
+		Assert.True(GlobalGameObjects.ShopHud.IsShopOnScreen());
+		ShopHudItem lit = Assert.Single(GlobalGameObjects.ShopHud.GetComponentsInChildren<ShopHudItem>(), t => t.IsHighlighted());
+		Assert.Equal(ItemEnum.ItemBuySheep, lit.GetShopItem().itemIdentifier);
+		Assert.DoesNotContain(Log, l => l.Key == LogType.Exception);
+	}
 }
